@@ -1,0 +1,7 @@
+namespace DrasaNia
+{
+  /// <summary>
+  /// Popup menu entries whose actions receive the Building that was tapped.
+  /// </summary>
+  public class PoiPopupSettings : PopupSettings<Building> { }
+}

@@ -1,0 +1,13 @@
+using UnityEngine;
+
+namespace DrasaNia
+{
+		public class ProfilePanel : GameBehaviour
+		{
+				public ProfilePanel ()
+				{
+				}
+		}
+
+
+}

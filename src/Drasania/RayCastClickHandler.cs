@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace DrasaNia
+{
+    /// <summary>
+    /// Empty behaviour.
+    /// </summary>
+    public class RayCastClickHandler : GameBehaviour
+    {
+    }
+}
