@@ -1,0 +1,7 @@
+/// <summary>
+/// The icon a UIVXNotificationHandler notification shows.
+/// </summary>
+public enum IconNotification
+{
+    None
+}

@@ -1,0 +1,77 @@
+// Stand-ins for Unity's asset and inspector types the scripts name: ScriptableObject, Material,
+// AnimationCurve, Animator (keeps its triggers; plays no animation) and the attributes.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public class ScriptableObject : Object
+    {
+    }
+
+    public class Material : Object
+    {
+        public bool enableInstancing { get; set; }
+    }
+
+    [Serializable]
+    public class AnimationCurve
+    {
+    }
+
+    public class Animator : Behaviour
+    {
+        internal readonly HashSet<string> triggers = new HashSet<string>();
+
+        public void SetTrigger(string name)
+        {
+            triggers.Add(name);
+        }
+
+        public void ResetTrigger(string name)
+        {
+            triggers.Remove(name);
+        }
+    }
+
+    [AttributeUsage(AttributeTargets.Field)]
+    public sealed class SerializeField : Attribute
+    {
+    }
+
+    [AttributeUsage(AttributeTargets.Field)]
+    public sealed class HideInInspector : Attribute
+    {
+    }
+
+    [AttributeUsage(AttributeTargets.Class)]
+    public sealed class CreateAssetMenuAttribute : Attribute
+    {
+        public string fileName { get; set; }
+        public string menuName { get; set; }
+        public int order { get; set; }
+    }
+}
+
+namespace UnityEngine.Events
+{
+    public delegate void UnityAction();
+
+    public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
+
+    public class UnityEvent
+    {
+        readonly List<UnityAction> listeners = new List<UnityAction>();
+
+        public void AddListener(UnityAction call)
+        {
+            listeners.Add(call);
+        }
+
+        public void Invoke()
+        {
+            foreach (UnityAction call in listeners.ToArray())
+                call?.Invoke();
+        }
+    }
+}

@@ -1,0 +1,140 @@
+// Stand-in for UnityEngine.Component, Behaviour, Transform and RectTransform: components live on
+// a GameObject; transforms make the hierarchy and do the position math.
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine
+{
+    public class Component : Object
+    {
+        public GameObject gameObject { get; internal set; }
+
+        public Transform transform
+        {
+            get { return gameObject.transform; }
+        }
+
+        public override string name
+        {
+            get { return gameObject.name; }
+            set { gameObject.name = value; }
+        }
+
+        public string tag
+        {
+            get { return gameObject.tag; }
+            set { gameObject.tag = value; }
+        }
+
+        public T GetComponent<T>()
+        {
+            return gameObject.GetComponent<T>();
+        }
+
+        public T GetComponentInChildren<T>()
+        {
+            return gameObject.GetComponentInChildren<T>();
+        }
+
+        public T[] GetComponentsInChildren<T>(bool includeInactive)
+        {
+            return gameObject.GetComponentsInChildren<T>(includeInactive);
+        }
+    }
+
+    public class Behaviour : Component
+    {
+        internal bool awoken;
+        internal bool started;
+        bool m_Enabled = true;
+
+        public bool enabled
+        {
+            get { return m_Enabled; }
+            set
+            {
+                if (m_Enabled == value)
+                    return;
+                m_Enabled = value;
+                if (awoken && gameObject.activeInHierarchy)
+                    Engine.Send(this, value ? "OnEnable" : "OnDisable");
+            }
+        }
+
+        public bool isActiveAndEnabled
+        {
+            get { return m_Enabled && gameObject.activeInHierarchy; }
+        }
+    }
+
+    public class Transform : Component
+    {
+        internal readonly List<Transform> children = new List<Transform>();
+        Transform m_Parent;
+
+        public Vector3 localPosition { get; set; }
+
+        internal Quaternion localRotation = Quaternion.identity;
+
+        internal Quaternion worldRotation
+        {
+            get { return m_Parent == null ? localRotation : m_Parent.worldRotation * localRotation; }
+        }
+
+        public Vector3 position
+        {
+            get { return m_Parent == null ? localPosition : m_Parent.position + m_Parent.worldRotation * localPosition; }
+            set { localPosition = m_Parent == null ? value : Quaternion.Inverse(m_Parent.worldRotation) * (value - m_Parent.position); }
+        }
+
+        public Transform parent
+        {
+            get { return m_Parent; }
+            set { SetParent(value); }
+        }
+
+        public Transform root
+        {
+            get { return m_Parent == null ? this : m_Parent.root; }
+        }
+
+        public void SetParent(Transform newParent)
+        {
+            SetParent(newParent, true);
+        }
+
+        public void SetParent(Transform newParent, bool worldPositionStays)
+        {
+            Vector3 world = position;
+            m_Parent?.children.Remove(this);
+            m_Parent = newParent;
+            m_Parent?.children.Add(this);
+            if (worldPositionStays)
+                position = world;
+        }
+
+        public void Rotate(Vector3 eulers)
+        {
+            localRotation = localRotation * Quaternion.Euler(eulers.x, eulers.y, eulers.z);
+        }
+
+        internal void CopyFrom(Transform other)
+        {
+            localPosition = other.localPosition;
+            localRotation = other.localRotation;
+            foreach (Transform child in other.children.ToList())
+                child.SetParent(this, false);
+            if (other.m_Parent != null)
+            {
+                int index = other.m_Parent.children.IndexOf(other);
+                other.m_Parent.children[index] = this;
+                m_Parent = other.m_Parent;
+            }
+        }
+    }
+
+    public class RectTransform : Transform
+    {
+        public Vector2 sizeDelta { get; set; }
+    }
+}

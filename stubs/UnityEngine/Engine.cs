@@ -1,0 +1,499 @@
+// The stand-in's player loop (Unity's own part, not rebuilt): it keeps the live objects, sends
+// the MonoBehaviour messages, runs frames in a fixed time step, loads the host's scenes at the end
+// of a frame and fills a built object's empty serialized fields with blank placeholders.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using UnityEngine.SceneManagement;
+
+namespace UnityEngine
+{
+    public static class Engine
+    {
+        /// <summary>Seconds of stand-in time a frame takes.</summary>
+        public const float FrameTime = 1f / 30f;
+
+        /// <summary>How many levels of blank objects fill a built object's empty fields.</summary>
+        const int PlaceholderDepth = 3;
+
+        internal struct PendingInvoke
+        {
+            public MonoBehaviour target;
+            public string method;
+            public float time;
+        }
+
+        static readonly List<GameObject> objects = new List<GameObject>();
+        static readonly List<Object> toDestroy = new List<Object>();
+        internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
+        internal static readonly List<PendingInvoke> invokes = new List<PendingInvoke>();
+        static readonly Dictionary<string, Object> resources = new Dictionary<string, Object>();
+        static readonly List<KeyValuePair<string, Action>> scenes = new List<KeyValuePair<string, Action>>();
+        static bool building;
+        static int? pendingScene;
+        static Scene activeScene;
+
+        internal static Scene SceneForNewObjects
+        {
+            get { return activeScene; }
+        }
+
+        internal static readonly Scene DontDestroyScene = new Scene("DontDestroyOnLoad", -1);
+
+        /// <summary>Where PlayerPrefs and persistentDataPath keep their files.</summary>
+        public static string DataPath { get; private set; }
+
+        internal static Scene ActiveScene
+        {
+            get { return activeScene; }
+        }
+
+        internal static int SceneCount
+        {
+            get { return scenes.Count; }
+        }
+
+        /// <summary>
+        /// Clears the world and points the stand-in at a data folder; the host then registers its
+        /// scenes and loads scene 0.
+        /// </summary>
+        public static void Reset(string dataPath)
+        {
+            foreach (GameObject go in objects.ToList())
+                go.destroyed = true;
+            foreach (Component c in objects.SelectMany(g => g.components))
+                c.destroyed = true;
+            objects.Clear();
+            toDestroy.Clear();
+            coroutines.Clear();
+            invokes.Clear();
+            resources.Clear();
+            scenes.Clear();
+            pendingScene = null;
+            activeScene = default(Scene);
+            SceneManager.ClearEvents();
+            Time.Reset();
+            DataPath = dataPath;
+            PlayerPrefs.Load();
+        }
+
+        public static void RegisterScene(string name, Action build)
+        {
+            scenes.Add(new KeyValuePair<string, Action>(name, build));
+        }
+
+        internal static int SceneIndex(string name)
+        {
+            return scenes.FindIndex(s => s.Key == name);
+        }
+
+        internal static void RequestScene(int index)
+        {
+            if (index < 0 || index >= scenes.Count)
+            {
+                Debug.LogError("Scene with build index " + index + " couldn't be loaded because it has not been added to the build settings");
+                return;
+            }
+            pendingScene = index;
+        }
+
+        /// <summary>Loads a scene at once (the host's start); otherwise loads wait for the frame's end.</summary>
+        public static void LoadScene(int index)
+        {
+            RequestScene(index);
+            LoadPendingScene();
+        }
+
+        static void LoadPendingScene()
+        {
+            if (pendingScene == null)
+                return;
+            int index = pendingScene.Value;
+            pendingScene = null;
+            foreach (GameObject root in Roots().Where(g => !g.dontDestroyOnLoad).ToList())
+                DestroyNow(root);
+            activeScene = new Scene(scenes[index].Key, index);
+            building = true;
+            try
+            {
+                scenes[index].Value();
+            }
+            finally
+            {
+                building = false;
+            }
+            foreach (GameObject go in objects.Where(g => g.sceneOf.Equals(activeScene)).ToList())
+            {
+                foreach (Component c in go.components.ToList())
+                    Awaken(c);
+            }
+            SceneManager.RaiseSceneLoaded(activeScene);
+        }
+
+        internal static void Register(GameObject go)
+        {
+            objects.Add(go);
+        }
+
+        internal static IEnumerable<GameObject> Roots()
+        {
+            return objects.Where(g => !g.destroyed && !g.asset && g.transform.parent == null).ToList();
+        }
+
+        /// <summary>The object and all below it, depth first.</summary>
+        public static List<GameObject> Tree(GameObject go)
+        {
+            List<GameObject> list = new List<GameObject> { go };
+            foreach (Transform child in go.transform.children.ToList())
+                list.AddRange(Tree(child.gameObject));
+            return list;
+        }
+
+        /// <summary>The scene's root objects and those kept across loads, in the order they were made.</summary>
+        public static List<GameObject> RootObjects()
+        {
+            return Roots().ToList();
+        }
+
+        internal static IEnumerable<Object> FindObjectsOfType(Type type)
+        {
+            IEnumerable<GameObject> live = Roots().SelectMany(Tree).Where(g => g.activeInHierarchy);
+            if (type == typeof(GameObject))
+                return live.Cast<Object>();
+            return live.SelectMany(g => g.components).Where(c => !c.destroyed && type.IsInstanceOfType(c)).Cast<Object>();
+        }
+
+        internal static Component AddComponent(GameObject go, Type type, bool asked)
+        {
+            if (typeof(Transform).IsAssignableFrom(type))
+            {
+                if (type.IsInstanceOfType(go.transform))
+                    return go.transform;
+                Transform replacement = (Transform)Activator.CreateInstance(type);
+                replacement.CopyFrom(go.transform);
+                go.components.Remove(go.transform);
+                go.transform = replacement;
+                go.Attach(replacement);
+                return replacement;
+            }
+            Component component = (Component)Activator.CreateInstance(type, true);
+            go.Attach(component);
+            if (building || asked)
+                FillPlaceholders(component, 0);
+            if (!building && !go.asset)
+                Awaken(component);
+            return component;
+        }
+
+        /// <summary>
+        /// Gives each empty serialized field of a built component a blank object named after the
+        /// field: a child holding the component for a component field, a placeholder prefab for a
+        /// GameObject field, a blank asset otherwise.
+        /// </summary>
+        static void FillPlaceholders(Component component, int depth)
+        {
+            if (depth >= PlaceholderDepth)
+                return;
+            foreach (FieldInfo field in SerializedFields(component.GetType()))
+            {
+                Type type = field.FieldType;
+                if (!typeof(Object).IsAssignableFrom(type) || type.IsAbstract || type.GetConstructor(Type.EmptyTypes) == null || field.GetValue(component) as Object != null)
+                    continue;
+                Object value;
+                if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
+                {
+                    GameObject child = new GameObject(field.Name);
+                    child.transform.SetParent(component.transform, false);
+                    child.placeholder = type == typeof(GameObject);
+                    if (type == typeof(GameObject))
+                        value = child;
+                    else
+                    {
+                        value = child.AddComponent(type);
+                        FillPlaceholders((Component)value, depth + 1);
+                    }
+                }
+                else
+                {
+                    value = (Object)Activator.CreateInstance(type, true);
+                    value.name = field.Name;
+                }
+                field.SetValue(component, value);
+            }
+        }
+
+        static IEnumerable<FieldInfo> SerializedFields(Type type)
+        {
+            for (Type t = type; t != null && t != typeof(MonoBehaviour) && t != typeof(Component); t = t.BaseType)
+            {
+                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if ((f.IsPublic || f.IsDefined(typeof(SerializeField))) && !f.IsNotSerialized && !f.IsInitOnly)
+                        yield return f;
+                }
+            }
+        }
+
+        static void Awaken(Component component)
+        {
+            Behaviour behaviour = component as Behaviour;
+            if (behaviour == null || behaviour.awoken || behaviour.destroyed || !component.gameObject.activeInHierarchy)
+                return;
+            behaviour.awoken = true;
+            Send(behaviour, "Awake");
+            if (!behaviour.destroyed && behaviour.enabled && component.gameObject.activeInHierarchy)
+                Send(behaviour, "OnEnable");
+        }
+
+        internal static void ActiveChanged(GameObject go, bool nowActive)
+        {
+            foreach (Behaviour b in go.components.OfType<Behaviour>().ToList())
+            {
+                if (nowActive)
+                {
+                    if (!b.awoken)
+                        Awaken(b);
+                    else if (b.enabled)
+                        Send(b, "OnEnable");
+                }
+                else if (b.awoken && b.enabled)
+                {
+                    Send(b, "OnDisable");
+                    coroutines.RemoveAll(c => c.owner == b);
+                }
+            }
+        }
+
+        /// <summary>Calls a message method by name, as Unity does, logging what it throws.</summary>
+        public static object Send(Object target, string message, params object[] args)
+        {
+            MethodInfo method = FindMethod(target.GetType(), message, args.Length);
+            if (method == null)
+                return null;
+            try
+            {
+                object result = method.Invoke(target, args);
+                if (message == "Start" && result is IEnumerator routine && target is MonoBehaviour mb)
+                    mb.StartCoroutine(routine);
+                return result;
+            }
+            catch (TargetInvocationException e)
+            {
+                LogException(e.InnerException);
+                return null;
+            }
+        }
+
+        static MethodInfo FindMethod(Type type, string name, int argCount)
+        {
+            for (Type t = type; t != null; t = t.BaseType)
+            {
+                MethodInfo m = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
+                    .FirstOrDefault(x => x.Name == name && x.GetParameters().Length == argCount);
+                if (m != null)
+                    return m;
+            }
+            return null;
+        }
+
+        public static void LogException(Exception e)
+        {
+            string where = (e.StackTrace ?? "").Split('\n').FirstOrDefault(l => l.Trim().Length > 0)?.Trim();
+            Debug.LogError(e.GetType().Name + ": " + e.Message + " " + where);
+        }
+
+        internal static void Destroy(Object obj)
+        {
+            if (obj != null && !toDestroy.Contains(obj))
+                toDestroy.Add(obj);
+        }
+
+        static void DestroyNow(Object obj)
+        {
+            if (obj == null)
+                return;
+            GameObject go = obj as GameObject;
+            if (go != null)
+            {
+                foreach (GameObject g in Tree(go))
+                {
+                    foreach (Component c in g.components.ToList())
+                        DestroyComponent(c);
+                    g.destroyed = true;
+                    objects.Remove(g);
+                }
+                go.transform.parent?.children.Remove(go.transform);
+                return;
+            }
+            Component component = obj as Component;
+            if (component != null)
+            {
+                DestroyComponent(component);
+                component.gameObject.components.Remove(component);
+                return;
+            }
+            obj.destroyed = true;
+        }
+
+        static void DestroyComponent(Component c)
+        {
+            Behaviour b = c as Behaviour;
+            if (b != null && b.awoken)
+            {
+                if (b.enabled && c.gameObject.activeInHierarchy)
+                    Send(b, "OnDisable");
+                Send(b, "OnDestroy");
+            }
+            coroutines.RemoveAll(x => x.owner == c);
+            c.destroyed = true;
+        }
+
+        internal static Object Instantiate(Object original, Transform parent)
+        {
+            GameObject source = original as GameObject ?? ((Component)original).gameObject;
+            Dictionary<Object, Object> map = new Dictionary<Object, Object>(ReferenceEqualityComparer.Instance);
+            GameObject copy = CloneTree(source, map);
+            copy.name = source.name + "(Clone)";
+            copy.transform.SetParent(parent, false);
+            foreach (KeyValuePair<Object, Object> pair in map.ToList())
+            {
+                if (pair.Value is Component c && !(c is Transform))
+                    CopyFields(pair.Key, c, map);
+            }
+            foreach (GameObject go in Tree(copy))
+            {
+                foreach (Component c in go.components.ToList())
+                    Awaken(c);
+            }
+            return map[original];
+        }
+
+        static GameObject CloneTree(GameObject source, Dictionary<Object, Object> map)
+        {
+            GameObject copy = new GameObject(source.name);
+            copy.tag = source.tag;
+            copy.placeholder = source.placeholder;
+            map[source] = copy;
+            if (!source.activeSelf)
+                copy.SetActive(false);
+            copy.transform.localPosition = source.transform.localPosition;
+            copy.transform.localRotation = source.transform.localRotation;
+            map[source.transform] = copy.transform;
+            foreach (Component c in source.components.Where(c => !(c is Transform)))
+            {
+                Component cc = (Component)Activator.CreateInstance(c.GetType(), true);
+                copy.Attach(cc);
+                map[c] = cc;
+            }
+            foreach (Transform child in source.transform.children)
+                CloneTree(child.gameObject, map).transform.SetParent(copy.transform, false);
+            return copy;
+        }
+
+        static void CopyFields(Object from, Component to, Dictionary<Object, Object> map)
+        {
+            if (from is Behaviour fb)
+                ((Behaviour)to).enabled = fb.enabled;
+            foreach (FieldInfo f in SerializedFields(from.GetType()))
+            {
+                object value = f.GetValue(from);
+                if (value is Object o && map.TryGetValue(o, out Object mapped))
+                    value = mapped;
+                else if (value is IList list && !(value is Array) && list.Cast<object>().Any(x => x is Object))
+                {
+                    IList copy = (IList)Activator.CreateInstance(value.GetType());
+                    foreach (object item in list)
+                        copy.Add(item is Object io && map.TryGetValue(io, out Object m) ? m : item);
+                    value = copy;
+                }
+                f.SetValue(to, value);
+            }
+        }
+
+        internal static T LoadResource<T>(string path) where T : Object
+        {
+            string key = typeof(T).Name + ":" + path;
+            if (!resources.TryGetValue(key, out Object found))
+            {
+                string name = path.Split('/').Last();
+                if (typeof(T) == typeof(GameObject) || typeof(Component).IsAssignableFrom(typeof(T)))
+                {
+                    GameObject prefab = new GameObject(name) { placeholder = true, asset = true };
+                    found = typeof(T) == typeof(GameObject) ? prefab : (Object)prefab.GetComponent(typeof(T));
+                }
+                else
+                {
+                    found = (Object)Activator.CreateInstance(typeof(T), true);
+                    found.name = name;
+                }
+                resources[key] = found;
+            }
+            return (T)found;
+        }
+
+        /// <summary>
+        /// One frame: Start for new scripts, Update, due Invokes and coroutines, LateUpdate, then
+        /// the frame's Destroy calls and a requested scene load.
+        /// </summary>
+        public static void Frame()
+        {
+            Time.Advance(FrameTime);
+            List<Behaviour> live = Roots().SelectMany(Tree).SelectMany(g => g.components).OfType<Behaviour>().ToList();
+            foreach (Behaviour b in live.Where(x => !x.started && x.awoken).ToList())
+            {
+                if (!b.destroyed && b.isActiveAndEnabled)
+                {
+                    b.started = true;
+                    Send(b, "Start");
+                }
+            }
+            SendToLive(live, "FixedUpdate");
+            SendToLive(live, "Update");
+            foreach (PendingInvoke due in invokes.Where(i => i.time <= Time.time + 0.0001f).ToList())
+            {
+                invokes.Remove(due);
+                if (due.target != null)
+                    Send(due.target, due.method);
+            }
+            foreach (Coroutine c in coroutines.ToList())
+            {
+                if (!c.done && c.Ready && c.owner != null)
+                {
+                    try
+                    {
+                        c.Step();
+                    }
+                    catch (Exception e)
+                    {
+                        c.done = true;
+                        LogException(e);
+                    }
+                }
+            }
+            coroutines.RemoveAll(c => c.done);
+            SendToLive(live, "LateUpdate");
+            foreach (Object o in toDestroy.ToList())
+                DestroyNow(o);
+            toDestroy.Clear();
+            LoadPendingScene();
+        }
+
+        static void SendToLive(List<Behaviour> live, string message)
+        {
+            foreach (Behaviour b in live)
+            {
+                if (!b.destroyed && b.started && b.isActiveAndEnabled)
+                    Send(b, message);
+            }
+        }
+
+        /// <summary>What the player does when the app closes: OnApplicationQuit on every script.</summary>
+        public static void Quit()
+        {
+            foreach (Behaviour b in Roots().SelectMany(Tree).SelectMany(g => g.components).OfType<Behaviour>().ToList())
+                Send(b, "OnApplicationQuit");
+        }
+    }
+}

@@ -1,0 +1,83 @@
+// Stand-in for UnityEngine.MonoBehaviour: the script base whose messages (Awake, Start, Update...)
+// the engine sends by name, with coroutines and Invoke in the stand-in's time.
+using System.Collections;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public class MonoBehaviour : Behaviour
+    {
+        public Coroutine StartCoroutine(IEnumerator routine)
+        {
+            Coroutine coroutine = new Coroutine(this, routine);
+            Engine.coroutines.Add(coroutine);
+            coroutine.Step();
+            return coroutine;
+        }
+
+        public void Invoke(string methodName, float time)
+        {
+            Engine.invokes.Add(new Engine.PendingInvoke { target = this, method = methodName, time = Time.time + time });
+        }
+    }
+
+    public class YieldInstruction
+    {
+    }
+
+    public sealed class WaitForSeconds : YieldInstruction
+    {
+        internal readonly float seconds;
+
+        public WaitForSeconds(float seconds)
+        {
+            this.seconds = seconds;
+        }
+    }
+
+    /// <summary>
+    /// A running routine: a stack of enumerators (a yielded IEnumerator runs nested) and what the
+    /// top one waits for.
+    /// </summary>
+    public sealed class Coroutine : YieldInstruction
+    {
+        internal readonly MonoBehaviour owner;
+        readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
+        float resumeAt;
+        internal bool done;
+
+        internal Coroutine(MonoBehaviour owner, IEnumerator routine)
+        {
+            this.owner = owner;
+            stack.Push(routine);
+        }
+
+        internal bool Ready
+        {
+            get { return Time.time >= resumeAt - 0.0001f; }
+        }
+
+        internal void Step()
+        {
+            while (!done && stack.Count > 0)
+            {
+                IEnumerator top = stack.Peek();
+                if (!top.MoveNext())
+                {
+                    stack.Pop();
+                    continue;
+                }
+                object yielded = top.Current;
+                if (yielded is IEnumerator nested)
+                {
+                    stack.Push(nested);
+                    continue;
+                }
+                if (yielded is WaitForSeconds wait)
+                    resumeAt = Time.time + wait.seconds;
+                return;
+            }
+            done = true;
+        }
+    }
+}
