@@ -10,7 +10,7 @@ namespace UnityEngine
 
     public static class Screen
     {
-        public static int width { get; set; } = 1080;
+        public static int width { get; } = 1080;
     }
 
     public enum KeyCode

@@ -20,25 +20,9 @@ namespace UnityEngine
             set { gameObject.name = value; }
         }
 
-        public string tag
-        {
-            get { return gameObject.tag; }
-            set { gameObject.tag = value; }
-        }
-
         public T GetComponent<T>()
         {
             return gameObject.GetComponent<T>();
-        }
-
-        public T GetComponentInChildren<T>()
-        {
-            return gameObject.GetComponentInChildren<T>();
-        }
-
-        public T[] GetComponentsInChildren<T>(bool includeInactive)
-        {
-            return gameObject.GetComponentsInChildren<T>(includeInactive);
         }
     }
 
@@ -90,17 +74,11 @@ namespace UnityEngine
         public Transform parent
         {
             get { return m_Parent; }
-            set { SetParent(value); }
         }
 
         public Transform root
         {
             get { return m_Parent == null ? this : m_Parent.root; }
-        }
-
-        public void SetParent(Transform newParent)
-        {
-            SetParent(newParent, true);
         }
 
         public void SetParent(Transform newParent, bool worldPositionStays)

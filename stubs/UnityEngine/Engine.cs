@@ -40,8 +40,6 @@ namespace UnityEngine
             get { return activeScene; }
         }
 
-        internal static readonly Scene DontDestroyScene = new Scene("DontDestroyOnLoad", -1);
-
         /// <summary>Where PlayerPrefs and persistentDataPath keep their files.</summary>
         public static string DataPath { get; private set; }
 
@@ -199,7 +197,7 @@ namespace UnityEngine
             foreach (FieldInfo field in SerializedFields(component.GetType()))
             {
                 Type type = field.FieldType;
-                if (!typeof(Object).IsAssignableFrom(type) || type.IsAbstract || type.GetConstructor(Type.EmptyTypes) == null || field.GetValue(component) as Object != null)
+                if (!typeof(Object).IsAssignableFrom(type) || type.IsAbstract || field.GetValue(component) as Object != null)
                     continue;
                 Object value;
                 if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
@@ -215,11 +213,13 @@ namespace UnityEngine
                         FillPlaceholders((Component)value, depth + 1);
                     }
                 }
-                else
+                else if (type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
                 {
                     value = (Object)Activator.CreateInstance(type, true);
                     value.name = field.Name;
                 }
+                else
+                    continue;
                 field.SetValue(component, value);
             }
         }
@@ -267,7 +267,7 @@ namespace UnityEngine
         }
 
         /// <summary>Calls a message method by name, as Unity does, logging what it throws.</summary>
-        public static object Send(Object target, string message, params object[] args)
+        internal static object Send(Object target, string message, params object[] args)
         {
             MethodInfo method = FindMethod(target.GetType(), message, args.Length);
             if (method == null)

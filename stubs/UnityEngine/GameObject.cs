@@ -17,10 +17,6 @@ namespace UnityEngine
         internal Scene sceneOf;
         bool m_Active = true;
 
-        public GameObject() : this("New Game Object")
-        {
-        }
-
         public GameObject(string name)
         {
             this.name = name;
@@ -33,16 +29,6 @@ namespace UnityEngine
         public Transform transform { get; internal set; }
 
         public string tag { get; set; } = "Untagged";
-
-        public GameObject gameObject
-        {
-            get { return this; }
-        }
-
-        public Scene scene
-        {
-            get { return dontDestroyOnLoad ? Engine.DontDestroyScene : transform.root.gameObject.sceneOf; }
-        }
 
         public bool activeSelf
         {
@@ -103,12 +89,7 @@ namespace UnityEngine
 
         public T GetComponentInChildren<T>()
         {
-            return GetComponentInChildren<T>(false);
-        }
-
-        public T GetComponentInChildren<T>(bool includeInactive)
-        {
-            T found = GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
+            T found = GetComponentsInChildren<T>(false).FirstOrDefault();
             if (found == null && placeholder)
                 found = GetComponent<T>();
             return found;

@@ -44,6 +44,7 @@ namespace UnityEngine
         internal readonly MonoBehaviour owner;
         readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         float resumeAt;
+        int steppedInFrame;
         internal bool done;
 
         internal Coroutine(MonoBehaviour owner, IEnumerator routine)
@@ -54,11 +55,12 @@ namespace UnityEngine
 
         internal bool Ready
         {
-            get { return Time.time >= resumeAt - 0.0001f; }
+            get { return Time.frame > steppedInFrame && Time.time >= resumeAt - 0.0001f; }
         }
 
         internal void Step()
         {
+            steppedInFrame = Time.frame;
             while (!done && stack.Count > 0)
             {
                 IEnumerator top = stack.Peek();

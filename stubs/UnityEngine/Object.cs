@@ -48,11 +48,6 @@ namespace UnityEngine
             return System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(this);
         }
 
-        public override string ToString()
-        {
-            return name;
-        }
-
         public static void Destroy(Object obj)
         {
             Engine.Destroy(obj);

@@ -12,16 +12,20 @@ namespace UnityEngine
 
         public static float deltaTime { get; private set; }
 
+        internal static int frame { get; private set; }
+
         internal static void Advance(float step)
         {
             deltaTime = step;
             now += step;
+            frame++;
         }
 
         internal static void Reset()
         {
             now = 0;
             deltaTime = 0;
+            frame = 0;
         }
     }
 }
