@@ -160,7 +160,7 @@ public static class Program
     public static string Tree()
     {
         StringBuilder text = new StringBuilder();
-        foreach (GameObject root in Engine.RootObjects().Where(g => g.activeSelf))
+        foreach (GameObject root in Engine.Roots().Where(g => g.activeSelf))
             Describe(root, 0, text);
         return text.ToString();
     }

@@ -35,12 +35,7 @@ namespace UnityEngine
         static int? pendingScene;
         static Scene activeScene;
 
-        internal static Scene SceneForNewObjects
-        {
-            get { return activeScene; }
-        }
-
-        /// <summary>Where PlayerPrefs and persistentDataPath keep their files.</summary>
+        /// <summary>Where PlayerPrefs keep their file.</summary>
         public static string DataPath { get; private set; }
 
         internal static Scene ActiveScene
@@ -135,7 +130,8 @@ namespace UnityEngine
             objects.Add(go);
         }
 
-        internal static IEnumerable<GameObject> Roots()
+        /// <summary>The scene's root objects and those kept across loads, in the order they were made.</summary>
+        public static List<GameObject> Roots()
         {
             return objects.Where(g => !g.destroyed && !g.asset && g.transform.parent == null).ToList();
         }
@@ -147,12 +143,6 @@ namespace UnityEngine
             foreach (Transform child in go.transform.children.ToList())
                 list.AddRange(Tree(child.gameObject));
             return list;
-        }
-
-        /// <summary>The scene's root objects and those kept across loads, in the order they were made.</summary>
-        public static List<GameObject> RootObjects()
-        {
-            return Roots().ToList();
         }
 
         internal static IEnumerable<Object> FindObjectsOfType(Type type)

@@ -22,7 +22,7 @@ namespace UnityEngine
             this.name = name;
             transform = new Transform();
             Attach(transform);
-            sceneOf = Engine.SceneForNewObjects;
+            sceneOf = Engine.ActiveScene;
             Engine.Register(this);
         }
 
