@@ -125,7 +125,7 @@ public static class Program
         object[] values = parameters.Select((p, i) => i < argCount ? Convert(arg, p.ParameterType) : p.DefaultValue).ToArray();
         try
         {
-            method.Invoke(target, values);
+            Engine.RunOnMain(() => method.Invoke(target, values));
         }
         catch (TargetInvocationException e)
         {
@@ -152,7 +152,7 @@ public static class Program
             Console.Out.WriteLine("type: no input field at " + path);
             return;
         }
-        property.SetValue(input, text);
+        Engine.RunOnMain(() => property.SetValue(input, text));
         Engine.Frame();
     }
 

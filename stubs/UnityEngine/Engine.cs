@@ -6,6 +6,8 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
+using System.Threading.Tasks;
 using UnityEngine.SceneManagement;
 
 namespace UnityEngine
@@ -34,6 +36,28 @@ namespace UnityEngine
         static bool building;
         static int? pendingScene;
         static Scene activeScene;
+
+        /// <summary>
+        /// The player loop's thread: a task continuation made there, and a back end's callback,
+        /// runs at the start of a later frame, as Unity code sees them when it hands them back to
+        /// the main thread.
+        /// </summary>
+        public static readonly TaskScheduler MainThread = new MainThreadScheduler();
+
+        /// <summary>Queues an action for the start of the next frame.</summary>
+        public static void Post(Action action)
+        {
+            Task.Factory.StartNew(action, CancellationToken.None, TaskCreationOptions.None, MainThread);
+        }
+
+        /// <summary>Runs a step of the player loop (a frame, a scene load, the host's input) on the main thread.</summary>
+        public static void RunOnMain(Action action)
+        {
+            Task step = new Task(action);
+            step.RunSynchronously(MainThread);
+            if (step.IsFaulted)
+                System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(step.Exception.InnerException).Throw();
+        }
 
         /// <summary>Where PlayerPrefs keep their file.</summary>
         public static string DataPath { get; private set; }
@@ -64,6 +88,7 @@ namespace UnityEngine
             invokes.Clear();
             resources.Clear();
             scenes.Clear();
+            ((MainThreadScheduler)MainThread).Clear();
             pendingScene = null;
             activeScene = default(Scene);
             SceneManager.ClearEvents();
@@ -96,7 +121,7 @@ namespace UnityEngine
         public static void LoadScene(int index)
         {
             RequestScene(index);
-            LoadPendingScene();
+            RunOnMain(LoadPendingScene);
         }
 
         static void LoadPendingScene()
@@ -429,7 +454,13 @@ namespace UnityEngine
         /// </summary>
         public static void Frame()
         {
+            RunOnMain(FrameSteps);
+        }
+
+        static void FrameSteps()
+        {
             Time.Advance(FrameTime);
+            ((MainThreadScheduler)MainThread).RunQueued();
             List<Behaviour> live = Roots().SelectMany(Tree).SelectMany(g => g.components).OfType<Behaviour>().ToList();
             foreach (Behaviour b in live.Where(x => !x.started && x.awoken).ToList())
             {
@@ -484,6 +515,53 @@ namespace UnityEngine
         {
             foreach (Behaviour b in Roots().SelectMany(Tree).SelectMany(g => g.components).OfType<Behaviour>().ToList())
                 Send(b, "OnApplicationQuit");
+        }
+    }
+
+    sealed class MainThreadScheduler : TaskScheduler
+    {
+        readonly Queue<Task> queued = new Queue<Task>();
+        Thread main;
+
+        protected override void QueueTask(Task task)
+        {
+            lock (queued)
+                queued.Enqueue(task);
+        }
+
+        protected override bool TryExecuteTaskInline(Task task, bool taskWasPreviouslyQueued)
+        {
+            main = main ?? Thread.CurrentThread;
+            return Thread.CurrentThread == main && TryExecuteTask(task);
+        }
+
+        protected override IEnumerable<Task> GetScheduledTasks()
+        {
+            lock (queued)
+                return queued.ToArray();
+        }
+
+        internal void Clear()
+        {
+            lock (queued)
+                queued.Clear();
+        }
+
+        /// <summary>Runs what was queued before this frame; what those queue waits for the next.</summary>
+        internal void RunQueued()
+        {
+            Task[] due;
+            lock (queued)
+            {
+                due = queued.ToArray();
+                queued.Clear();
+            }
+            foreach (Task task in due)
+            {
+                TryExecuteTask(task);
+                if (task.IsFaulted)
+                    Engine.LogException(task.Exception.InnerException);
+            }
         }
     }
 }
