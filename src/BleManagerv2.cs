@@ -1,4 +1,3 @@
-using MapboxExample;
 using startechplus.ble;
 using System;
 using System.Collections;

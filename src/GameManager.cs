@@ -9,4 +9,8 @@ public class GameManager : IZSingleton<GameManager>
     /// The local player's PlayerManager. Typed dynamic until PlayerManager.cs is in the build.
     /// </summary>
     public static dynamic playerManager;
+
+    public GameStates gameState;
+    public DataEntities.MatchRules matchRules;
+    public string ownerId;
 }

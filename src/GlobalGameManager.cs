@@ -4,7 +4,6 @@ using System.Collections.Generic;
 
 using Firebase;
 using Firebase.Auth;
-using Firebase.Unity.Editor;
 using Firebase.Database;
 
 using Facebook.Unity;
@@ -12,11 +11,9 @@ using Facebook.Unity;
 using UnityEngine;
 using UnityEngine.Analytics;
 
-using Com.LuisPedroFonseca.ProCamera2D;
 
-using QRCode;
 
-using DataEntities;
+using static DataEntities;
 
 using DG.Tweening;
 
@@ -354,7 +351,7 @@ public class GlobalGameManager : IZSingleton<GlobalGameManager>
 
     public void GetCurrentUserName(Action<bool, string> callback)
     {
-        Debug.Log("GetCurrentUserName root: " + Utilities.GetPath(DataConnection.DbRoot));
+        Debug.Log("GetCurrentUserName root: " + UnityUtils.Utilities.GetPath(DataConnection.DbRoot));
         Debug.Log("GetCurrentUserName usersPublic: " + Global.usersPublic);
         Debug.Log("GetCurrentUserName UserId: " + Auth.Instance.UserId);
 
@@ -382,7 +379,7 @@ public class GlobalGameManager : IZSingleton<GlobalGameManager>
         });
     }
 
-    public void OnDroneRogueTap(DroneRogue drone)
+    public void OnDroneRogueTap(FenteVel.Placeholder.RougeDrone drone)
     {
         Debug.Log("#Lasagno# On tap drone");
     }

@@ -1,4 +1,8 @@
 public enum PlayerClassType
 {
-    ENGINEER
+    ASSAULT,
+    SNIPER,
+    MEDIC,
+    ENGINEER,
+    NONE
 }

@@ -7,10 +7,10 @@ using System.Collections.Generic;
 using System;
 using System.Linq;
 using UnityEngine;
-using Mapbox.Unity.Map;
-using DataEntities;
+using static DataEntities;
 using UnityEngine.SceneManagement;
 using UnityEngine.Analytics;
+using UnityUtils;
 
 /// <summary>
 /// Single match-data connection. It subscribes to nearby tiles for invites, hands out game and
@@ -1273,14 +1273,10 @@ public sealed class QuickMatchDataConnection : IZSingleton<QuickMatchDataConnect
 
         if(rules.matchType == MatchType.TEAM_DEATHMATCH_ELIMINATION || rules.matchType == MatchType.TEAM_DEATHMATCH_RESPAWN)
         {
-            GameUIManager.previousPageName = string.Empty;
-            GameUIManager.temporaryTargetPageName = "ClassSelectionTeamDeathMatchPage";
-            SceneManager.LoadScene(Global.FPSLobbyConfigurationSceneName);
+            PageManager.Instance.ShowPage("ClassSelectionTeamDeathMatchPage", Global.FPSLobbyConfigurationSceneName);
         }else if(rules.matchType == MatchType.DEATHMATCH_ELIMINATION || rules.matchType == MatchType.DEATHMATCH_RESPAWN)
         {
-            GameUIManager.previousPageName = string.Empty;
-            GameUIManager.temporaryTargetPageName = "ClassSelectionDeathMatchPage";
-            SceneManager.LoadScene(Global.FPSLobbyConfigurationSceneName);
+            PageManager.Instance.ShowPage("ClassSelectionDeathMatchPage", Global.FPSLobbyConfigurationSceneName);
         }
         if (InvitationRecievedNotification != null)
         {

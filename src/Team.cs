@@ -1,4 +1,6 @@
 public enum Team
 {
-    EVOLVED
+    HUMAN,
+    EVOLVED,
+    NONE
 }

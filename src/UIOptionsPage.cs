@@ -2,7 +2,6 @@ using Firebase.Auth;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
-using MyLambda;
 
 public class UIOptionsPage : Page
 {

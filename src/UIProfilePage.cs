@@ -80,7 +80,7 @@ public class UIProfilePage : Page
     public void RetrieveAndCompileClassTab(string userIdentity, int classIndex)
     {
 
-        DataConnection.Instance.ReadValueAs<ClassStats>(new string[] { "usersPublic", userIdentity, "stats", classDictionary[classIndex] }, (success, stats) =>
+        DataConnection.Instance.ReadValueAs<DataEntities.CStats>(new string[] { "usersPublic", userIdentity, "stats", classDictionary[classIndex] }, (success, stats) =>
             {
                 if (success && stats != null)
                 {

@@ -8,10 +8,25 @@ namespace UnityEngine.UI
     public class Graphic : UIBehaviour
     {
         public Color color { get; set; } = new Color(1, 1, 1, 1);
+
+        public RectTransform rectTransform
+        {
+            get { return GetComponent<RectTransform>(); }
+        }
     }
 
     public class Image : Graphic
     {
+        public Sprite sprite { get; set; }
+        public float fillAmount { get; set; } = 1f;
+    }
+
+    /// <summary>No layout runs here: a rebuild has nothing to do.</summary>
+    public static class LayoutRebuilder
+    {
+        public static void ForceRebuildLayoutImmediate(RectTransform layoutRoot)
+        {
+        }
     }
 
     public class Text : Graphic
@@ -19,7 +34,80 @@ namespace UnityEngine.UI
         public string text { get; set; } = "";
     }
 
-    public class Button : UIBehaviour
+    public class Selectable : UIBehaviour
+    {
+        public bool interactable { get; set; } = true;
+    }
+
+    /// <summary>Typed text shows in its text component, as on screen.</summary>
+    public class InputField : Selectable
+    {
+        string m_Text = "";
+
+        public Text textComponent;
+
+        public string text
+        {
+            get { return m_Text; }
+            set
+            {
+                m_Text = value ?? "";
+                if (textComponent != null)
+                    textComponent.text = m_Text;
+            }
+        }
+    }
+
+    public class Toggle : Selectable
+    {
+        public class ToggleEvent : UnityEvent<bool>
+        {
+        }
+
+        bool m_IsOn;
+
+        public ToggleEvent onValueChanged { get; } = new ToggleEvent();
+
+        public bool isOn
+        {
+            get { return m_IsOn; }
+            set
+            {
+                if (m_IsOn == value)
+                    return;
+                m_IsOn = value;
+                onValueChanged.Invoke(value);
+            }
+        }
+    }
+
+    public class Slider : Selectable
+    {
+        public class SliderEvent : UnityEvent<float>
+        {
+        }
+
+        float m_Value;
+
+        public float minValue { get; set; }
+        public float maxValue { get; set; } = 100;
+        public SliderEvent onValueChanged { get; } = new SliderEvent();
+
+        public float value
+        {
+            get { return m_Value; }
+            set
+            {
+                float clamped = Mathf.Clamp(value, minValue, maxValue);
+                if (m_Value == clamped)
+                    return;
+                m_Value = clamped;
+                onValueChanged.Invoke(clamped);
+            }
+        }
+    }
+
+    public class Button : Selectable
     {
         public class ButtonClickedEvent : UnityEvent
         {
@@ -46,5 +134,20 @@ namespace UnityEngine.EventSystems
 {
     public class UIBehaviour : MonoBehaviour
     {
+    }
+
+    public interface IEventSystemHandler
+    {
+    }
+
+    public interface IDragHandler : IEventSystemHandler
+    {
+        void OnDrag(PointerEventData eventData);
+    }
+
+    /// <summary>A finger's move over the screen: the host passes a drag as "DX,DY".</summary>
+    public class PointerEventData
+    {
+        public Vector2 delta { get; set; }
     }
 }

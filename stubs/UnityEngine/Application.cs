@@ -1,16 +1,70 @@
-// Stand-in for UnityEngine.Application, Screen, Input and XR settings: values the host sets.
+// Stand-in for UnityEngine.Application, Screen, SystemInfo, Input and XR settings: values the
+// host sets. The app runs as on an Android phone.
 namespace UnityEngine
 {
+    public enum RuntimePlatform
+    {
+        OSXEditor = 0,
+        WindowsEditor = 7,
+        IPhonePlayer = 8,
+        Android = 11
+    }
+
+    public enum NetworkReachability
+    {
+        NotReachable,
+        ReachableViaCarrierDataNetwork,
+        ReachableViaLocalAreaNetwork
+    }
+
     public static class Application
     {
         public static string version { get; } = "1.0";
 
         public static int targetFrameRate { get; set; } = -1;
+
+        public static RuntimePlatform platform { get; } = RuntimePlatform.Android;
+
+        /// <summary>The device's network, which the host sets.</summary>
+        public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
+
+        /// <summary>The browser is not rebuilt: the URL is printed.</summary>
+        public static void OpenURL(string url)
+        {
+            Debug.Log("Application.OpenURL " + url);
+        }
+    }
+
+    public enum ScreenOrientation
+    {
+        Portrait = 1,
+        PortraitUpsideDown = 2,
+        LandscapeLeft = 3,
+        LandscapeRight = 4,
+        AutoRotation = 5
+    }
+
+    public static class SleepTimeout
+    {
+        public const int NeverSleep = -1;
+        public const int SystemSetting = -2;
     }
 
     public static class Screen
     {
         public static int width { get; } = 1080;
+
+        public static ScreenOrientation orientation { get; set; } = ScreenOrientation.Portrait;
+
+        public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
+    }
+
+    public static class SystemInfo
+    {
+        /// <summary>The phone's battery, from 0 to 1.</summary>
+        public static float batteryLevel { get; set; } = 1f;
+
+        public static string operatingSystem { get; } = "Android OS 9 / API-28";
     }
 
     public enum KeyCode
@@ -18,8 +72,79 @@ namespace UnityEngine
         Space = 32
     }
 
+    public struct Touch
+    {
+        public Vector2 position { get; set; }
+    }
+
+    public enum LocationServiceStatus
+    {
+        Stopped,
+        Initializing,
+        Running,
+        Failed
+    }
+
+    public struct LocationInfo
+    {
+        public float latitude { get; internal set; }
+        public float longitude { get; internal set; }
+        public float horizontalAccuracy { get; internal set; }
+        public double timestamp { get; internal set; }
+    }
+
+    /// <summary>The phone's GPS: it has a position only when the host gives one (--location, location).</summary>
+    public class LocationService
+    {
+        bool hasPosition;
+        bool started;
+        LocationInfo position;
+
+        public bool isEnabledByUser
+        {
+            get { return hasPosition; }
+        }
+
+        public LocationServiceStatus status
+        {
+            get { return !started ? LocationServiceStatus.Stopped : hasPosition ? LocationServiceStatus.Running : LocationServiceStatus.Failed; }
+        }
+
+        public LocationInfo lastData
+        {
+            get { return position; }
+        }
+
+        public void Start()
+        {
+            started = true;
+        }
+
+        /// <summary>The host's device input: where the phone is now.</summary>
+        public void SetDevicePosition(float latitude, float longitude)
+        {
+            hasPosition = true;
+            position = new LocationInfo { latitude = latitude, longitude = longitude, horizontalAccuracy = 5, timestamp = Time.time };
+        }
+    }
+
     public static class Input
     {
+        public static LocationService location { get; private set; } = new LocationService();
+
+        /// <summary>The host has no touch screen: no finger is ever down.</summary>
+        public static Touch[] touches { get; } = new Touch[0];
+
+        public static Touch GetTouch(int index)
+        {
+            return touches[index];
+        }
+
+        internal static void Reset()
+        {
+            location = new LocationService();
+        }
+
         /// <summary>The host has no keyboard: no key is ever pressed.</summary>
         public static bool GetKeyDown(KeyCode key)
         {

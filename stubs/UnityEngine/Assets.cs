@@ -32,6 +32,22 @@ namespace UnityEngine
         {
             triggers.Remove(name);
         }
+
+        /// <summary>No controller plays here: the state has no name.</summary>
+        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
+        {
+            return new AnimatorStateInfo();
+        }
+    }
+
+    public struct AnimatorStateInfo
+    {
+        string name;
+
+        public bool IsName(string name)
+        {
+            return name == (this.name ?? "");
+        }
     }
 
     [AttributeUsage(AttributeTargets.Field)]
@@ -57,6 +73,8 @@ namespace UnityEngine.Events
 {
     public delegate void UnityAction();
 
+    public delegate void UnityAction<T0>(T0 arg0);
+
     public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
 
     public class UnityEvent
@@ -72,6 +90,22 @@ namespace UnityEngine.Events
         {
             foreach (UnityAction call in listeners.ToArray())
                 call?.Invoke();
+        }
+    }
+
+    public class UnityEvent<T0>
+    {
+        readonly List<UnityAction<T0>> listeners = new List<UnityAction<T0>>();
+
+        public void AddListener(UnityAction<T0> call)
+        {
+            listeners.Add(call);
+        }
+
+        public void Invoke(T0 arg0)
+        {
+            foreach (UnityAction<T0> call in listeners.ToArray())
+                call?.Invoke(arg0);
         }
     }
 }

@@ -26,6 +26,11 @@ namespace UnityEngine
         }
     }
 
+    /// <summary>No physics runs here: a collider only marks its object.</summary>
+    public class Collider : Component
+    {
+    }
+
     public class Behaviour : Component
     {
         internal bool awoken;

@@ -59,6 +59,9 @@ namespace UnityEngine
                 System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(step.Exception.InnerException).Throw();
         }
 
+        /// <summary>How many times the world was cleared; the back-end stand-ins start afresh after one.</summary>
+        internal static int Resets { get; private set; }
+
         /// <summary>Where PlayerPrefs keep their file.</summary>
         public static string DataPath { get; private set; }
 
@@ -93,6 +96,9 @@ namespace UnityEngine
             activeScene = default(Scene);
             SceneManager.ClearEvents();
             Time.Reset();
+            Input.Reset();
+            Resets++;
+            Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
             DataPath = dataPath;
             PlayerPrefs.Load();
         }
@@ -132,6 +138,8 @@ namespace UnityEngine
             pendingScene = null;
             foreach (GameObject root in Roots().Where(g => !g.dontDestroyOnLoad).ToList())
                 DestroyNow(root);
+            if (activeScene.name != null)
+                SceneManager.RaiseSceneUnloaded(activeScene);
             activeScene = new Scene(scenes[index].Key, index);
             building = true;
             try

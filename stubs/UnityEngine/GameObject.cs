@@ -95,6 +95,11 @@ namespace UnityEngine
             return found;
         }
 
+        public T[] GetComponentsInChildren<T>()
+        {
+            return GetComponentsInChildren<T>(false);
+        }
+
         public T[] GetComponentsInChildren<T>(bool includeInactive)
         {
             return Engine.Tree(this)

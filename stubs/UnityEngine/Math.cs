@@ -166,6 +166,39 @@ namespace UnityEngine
             this.b = b;
             this.a = a;
         }
+
+        public static Color white
+        {
+            get { return new Color(1, 1, 1, 1); }
+        }
+
+        public static Color operator *(Color a, Color b)
+        {
+            return new Color(a.r * b.r, a.g * b.g, a.b * b.b, a.a * b.a);
+        }
+
+        public static Color Lerp(Color a, Color b, float t)
+        {
+            t = Mathf.Clamp01(t);
+            return new Color(a.r + (b.r - a.r) * t, a.g + (b.g - a.g) * t, a.b + (b.b - a.b) * t, a.a + (b.a - a.a) * t);
+        }
+    }
+
+    public static class ColorUtility
+    {
+        /// <summary>Reads "#RRGGBB" or "#RRGGBBAA"; on failure the colour is left default and false comes back.</summary>
+        public static bool TryParseHtmlString(string htmlString, out Color color)
+        {
+            color = default(Color);
+            string hex = htmlString == null ? "" : htmlString.TrimStart('#');
+            uint value;
+            if ((hex.Length != 6 && hex.Length != 8) || !uint.TryParse(hex, System.Globalization.NumberStyles.HexNumber, null, out value))
+                return false;
+            if (hex.Length == 6)
+                value = (value << 8) | 0xFF;
+            color = new Color((value >> 24) / 255f, ((value >> 16) & 0xFF) / 255f, ((value >> 8) & 0xFF) / 255f, (value & 0xFF) / 255f);
+            return true;
+        }
     }
 
     public static class Mathf
@@ -178,6 +211,26 @@ namespace UnityEngine
         public static float Clamp01(float value)
         {
             return Clamp(value, 0, 1);
+        }
+
+        public static int RoundToInt(float f)
+        {
+            return (int)Math.Round(f, MidpointRounding.ToEven);
+        }
+
+        public static int CeilToInt(float f)
+        {
+            return (int)Math.Ceiling(f);
+        }
+
+        public static float Sign(float f)
+        {
+            return f >= 0f ? 1f : -1f;
+        }
+
+        public static float Abs(float f)
+        {
+            return Math.Abs(f);
         }
     }
 }

@@ -15,6 +15,22 @@ namespace UnityEngine
             return coroutine;
         }
 
+        public void StopCoroutine(Coroutine routine)
+        {
+            if (routine != null)
+                routine.done = true;
+        }
+
+        /// <summary>Stops the coroutine that StartCoroutine was given this very enumerator for.</summary>
+        public void StopCoroutine(IEnumerator routine)
+        {
+            foreach (Coroutine c in Engine.coroutines)
+            {
+                if (c.owner == this && c.root == routine)
+                    c.done = true;
+            }
+        }
+
         public void Invoke(string methodName, float time)
         {
             Engine.invokes.Add(new Engine.PendingInvoke { target = this, method = methodName, time = Time.time + time });
@@ -23,6 +39,56 @@ namespace UnityEngine
 
     public class YieldInstruction
     {
+    }
+
+    /// <summary>A wait that lasts while keepWaiting is true, checked each frame.</summary>
+    public abstract class CustomYieldInstruction : IEnumerator
+    {
+        public abstract bool keepWaiting { get; }
+
+        public object Current
+        {
+            get { return null; }
+        }
+
+        public bool MoveNext()
+        {
+            return keepWaiting;
+        }
+
+        public void Reset()
+        {
+        }
+    }
+
+    public sealed class WaitUntil : CustomYieldInstruction
+    {
+        readonly System.Func<bool> predicate;
+
+        public WaitUntil(System.Func<bool> predicate)
+        {
+            this.predicate = predicate;
+        }
+
+        public override bool keepWaiting
+        {
+            get { return !predicate(); }
+        }
+    }
+
+    public sealed class WaitWhile : CustomYieldInstruction
+    {
+        readonly System.Func<bool> predicate;
+
+        public WaitWhile(System.Func<bool> predicate)
+        {
+            this.predicate = predicate;
+        }
+
+        public override bool keepWaiting
+        {
+            get { return predicate(); }
+        }
     }
 
     public sealed class WaitForSeconds : YieldInstruction
@@ -42,6 +108,7 @@ namespace UnityEngine
     public sealed class Coroutine : YieldInstruction
     {
         internal readonly MonoBehaviour owner;
+        internal readonly IEnumerator root;
         readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         float resumeAt;
         int steppedInFrame;
@@ -50,7 +117,14 @@ namespace UnityEngine
         internal Coroutine(MonoBehaviour owner, IEnumerator routine)
         {
             this.owner = owner;
+            root = routine;
             stack.Push(routine);
+        }
+
+        IEnumerator Wait()
+        {
+            while (!done)
+                yield return null;
         }
 
         internal bool Ready
@@ -77,6 +151,8 @@ namespace UnityEngine
                 }
                 if (yielded is WaitForSeconds wait)
                     resumeAt = Time.time + wait.seconds;
+                if (yielded is Coroutine inner)
+                    stack.Push(inner.Wait());
                 return;
             }
             done = true;

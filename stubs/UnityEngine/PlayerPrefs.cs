@@ -47,6 +47,29 @@ namespace UnityEngine
             return store.floats.TryGetValue(key, out float value) ? value : defaultValue;
         }
 
+        public static string GetString(string key, string defaultValue = "")
+        {
+            return store.strings.TryGetValue(key, out string value) ? value : defaultValue;
+        }
+
+        public static void SetInt(string key, int value)
+        {
+            store.ints[key] = value;
+            Save();
+        }
+
+        public static void SetFloat(string key, float value)
+        {
+            store.floats[key] = value;
+            Save();
+        }
+
+        public static void SetString(string key, string value)
+        {
+            store.strings[key] = value;
+            Save();
+        }
+
         public static void DeleteAll()
         {
             store = new Store();

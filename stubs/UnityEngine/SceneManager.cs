@@ -30,6 +30,7 @@ namespace UnityEngine.SceneManagement
     public static class SceneManager
     {
         public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
+        public static event UnityAction<Scene> sceneUnloaded;
 
         public static int sceneCountInBuildSettings
         {
@@ -60,9 +61,15 @@ namespace UnityEngine.SceneManagement
             sceneLoaded?.Invoke(scene, LoadSceneMode.Single);
         }
 
+        internal static void RaiseSceneUnloaded(Scene scene)
+        {
+            sceneUnloaded?.Invoke(scene);
+        }
+
         internal static void ClearEvents()
         {
             sceneLoaded = null;
+            sceneUnloaded = null;
         }
     }
 }

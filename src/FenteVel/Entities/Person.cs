@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using FenteVel.Entities;
 using System;
-using FenteVel.Entities.Support;
 
 namespace FenteVel.Entities {
     /// <summary>

@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using FenteVel.Entities.Support;
 
 namespace FenteVel.Entities {
     /// <summary>

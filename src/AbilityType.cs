@@ -1,0 +1,7 @@
+public enum AbilityType
+{
+    AMMOKIT,
+    EMP,
+    MEDIKIT,
+    CLAYMORE
+}

@@ -1,0 +1,9 @@
+public enum WeaponType
+{
+    ASSAULT_RIFLE,
+    HAND_GUN,
+    SMG,
+    SNIPER,
+    SHOTGUN,
+    REVOLVER
+}

@@ -1,0 +1,135 @@
+// Stand-in for the Facebook SDK for Unity (a sign-in service, not rebuilt): logging in succeeds
+// only for the account the host was given (--facebook ID,NAME,EMAIL), else it is cancelled. The
+// Graph API answers "me" from that account; the stand-in knows no friends.
+using System;
+using System.Collections.Generic;
+
+namespace Facebook.Unity
+{
+    public delegate void InitDelegate();
+    public delegate void HideUnityDelegate(bool isUnityShown);
+    public delegate void FacebookDelegate<T>(T result) where T : IResult;
+
+    public enum HttpMethod
+    {
+        GET,
+        POST,
+        DELETE
+    }
+
+    public interface IResult
+    {
+        string Error { get; }
+        IDictionary<string, object> ResultDictionary { get; }
+        bool Cancelled { get; }
+    }
+
+    public interface ILoginResult : IResult
+    {
+        AccessToken AccessToken { get; }
+    }
+
+    public interface IGraphResult : IResult
+    {
+    }
+
+    class Result : ILoginResult, IGraphResult
+    {
+        public string Error { get; set; }
+        public IDictionary<string, object> ResultDictionary { get; set; }
+        public bool Cancelled { get; set; }
+        public AccessToken AccessToken { get; set; }
+    }
+
+    public class AccessToken
+    {
+        public static AccessToken CurrentAccessToken { get; internal set; }
+        public string TokenString { get; internal set; }
+        public string UserId { get; internal set; }
+    }
+
+    public static class FB
+    {
+        static string[] account;
+        static readonly Dictionary<string, string[]> tokens = new Dictionary<string, string[]>();
+
+        public static bool IsInitialized { get; private set; }
+        public static bool IsLoggedIn { get { return AccessToken.CurrentAccessToken != null; } }
+        public static string GraphApiVersion { get { return "v3.1"; } }
+
+        /// <summary>The host's --facebook account: the one user who can log in; null for none.</summary>
+        public static void SetDeviceAccount(string id, string name, string email)
+        {
+            account = id == null ? null : new[] { id, name, email };
+            IsInitialized = false;
+            AccessToken.CurrentAccessToken = null;
+        }
+
+        /// <summary>The account (id, name, email) a token was issued for, as Facebook's server knows it.</summary>
+        internal static string[] AccountOf(string token)
+        {
+            string[] found;
+            return token != null && tokens.TryGetValue(token, out found) ? found : null;
+        }
+
+        public static void Init(InitDelegate onInitComplete, HideUnityDelegate onHideUnity = null)
+        {
+            IsInitialized = true;
+            if (onInitComplete != null)
+                onInitComplete();
+        }
+
+        public static void LogInWithReadPermissions(IEnumerable<string> permissions, FacebookDelegate<ILoginResult> callback)
+        {
+            Result result = new Result { ResultDictionary = new Dictionary<string, object>() };
+            if (account == null)
+            {
+                result.Cancelled = true;
+                result.ResultDictionary["cancelled"] = true;
+            }
+            else
+            {
+                string token = Guid.NewGuid().ToString("N");
+                tokens[token] = account;
+                AccessToken.CurrentAccessToken = new AccessToken { TokenString = token, UserId = account[0] };
+                result.AccessToken = AccessToken.CurrentAccessToken;
+                result.ResultDictionary["access_token"] = token;
+            }
+            UnityEngine.Engine.Post(() => callback(result));
+        }
+
+        public static void LogOut()
+        {
+            AccessToken.CurrentAccessToken = null;
+        }
+
+        /// <summary>The Graph API: "me" answers the logged-in account; a friends list is empty.</summary>
+        public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback, IDictionary<string, string> formData = null)
+        {
+            Result result = new Result { ResultDictionary = new Dictionary<string, object>() };
+            string[] user = AccessToken.CurrentAccessToken == null ? null : AccountOf(AccessToken.CurrentAccessToken.TokenString);
+            string path = query.TrimStart('/').Split('?')[0];
+            if (user == null)
+                result.Error = "An active access token must be used to query information about the current user.";
+            else if (path == "me")
+            {
+                result.ResultDictionary["id"] = user[0];
+                result.ResultDictionary["name"] = user[1];
+                result.ResultDictionary["email"] = user[2];
+            }
+            else if (path == "me/friends")
+                result.ResultDictionary["data"] = new List<object>();
+            else
+                result.Error = "Unknown path components: /" + path;
+            UnityEngine.Engine.Post(() => callback(result));
+        }
+    }
+
+    public static class Utilities
+    {
+        public static string ToStringNullOk(object obj)
+        {
+            return obj == null ? "null" : obj.ToString();
+        }
+    }
+}
