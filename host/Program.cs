@@ -3,13 +3,19 @@
 // What a scene held in the editor is built here: its objects and components, with the few
 // serialized values the code reads; the stand-in fills the other fields with blank objects.
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Linq.Expressions;
 using System.Reflection;
+using Facebook.Unity;
+using Firebase.Database;
+using startechplus.ble;
 using System.Text;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 public static class Program
@@ -25,10 +31,10 @@ public static class Program
         }
         if (game != "shooter" && game != "map")
         {
-            Console.Error.WriteLine("usage: Host shooter|map [--data DIR]");
+            Console.Error.WriteLine("usage: Host shooter|map [--data DIR] [--location LAT,LON] [--facebook ID,NAME,EMAIL] [--blaster NAME]");
             return 2;
         }
-        if (!Start(game, data ?? Path.Combine(Path.GetTempPath(), "game-data-" + Guid.NewGuid().ToString("N"))))
+        if (!Start(game, data ?? Path.Combine(Path.GetTempPath(), "game-data-" + Guid.NewGuid().ToString("N")), args))
             return 1;
         string line;
         while ((line = Console.ReadLine()) != null && Execute(line))
@@ -38,11 +44,20 @@ public static class Program
         return 0;
     }
 
-    /// <summary>Clears the world, registers the program's scenes and loads scene 0.</summary>
-    public static bool Start(string game, string dataPath)
+    /// <summary>
+    /// Clears the world, sets up the phone from the options (where it is, the Facebook account
+    /// it is logged into, the blaster in reach), registers the program's scenes and loads scene 0.
+    /// </summary>
+    public static bool Start(string game, string dataPath, params string[] options)
     {
         Directory.CreateDirectory(dataPath);
         Engine.Reset(dataPath);
+        string[] facebook = Option(options, "--facebook")?.Split(',', 3);
+        FB.SetDeviceAccount(facebook?[0], facebook?.ElementAtOrDefault(1), facebook?.ElementAtOrDefault(2));
+        Blaster.BlasterInReach(Option(options, "--blaster"));
+        AndroidBleBridge.SetRadio(true);
+        if (Option(options, "--location") != null)
+            Execute("location " + Option(options, "--location"));
         if (game == "shooter")
             RegisterShooterScenes();
         if (SceneManager.sceneCountInBuildSettings == 0)
@@ -52,6 +67,12 @@ public static class Program
         }
         Engine.LoadScene(0);
         return true;
+    }
+
+    static string Option(string[] options, string name)
+    {
+        int at = Array.IndexOf(options, name);
+        return at >= 0 && at + 1 < options.Length ? options[at + 1] : null;
     }
 
     /// <summary>Runs one command; false when it is "quit".</summary>
@@ -79,6 +100,27 @@ public static class Program
                 break;
             case "scene":
                 Console.Out.WriteLine(SceneManager.GetActiveScene().name);
+                break;
+            case "location":
+                float[] position = rest.Split(',').Select(v => float.Parse(v, CultureInfo.InvariantCulture)).ToArray();
+                Input.location.SetDevicePosition(position[0], position[1]);
+                break;
+            case "db":
+                string[] write = rest.Split(' ', 2);
+                Engine.RunOnMain(() => FirebaseDatabase.ServerWrite(write[0], write.Length > 1 ? write[1] : "null"));
+                Engine.Frame();
+                break;
+            case "blaster":
+                string[] notification = rest.Split(' ', 2);
+                byte[] bytes = System.Convert.FromHexString((notification.Length > 1 ? notification[1] : "").Replace(" ", ""));
+                Engine.RunOnMain(() => Blaster.Notify(notification[0], bytes));
+                Engine.Frame();
+                break;
+            case "internet":
+                Application.internetReachability = rest == "off" ? NetworkReachability.NotReachable : NetworkReachability.ReachableViaLocalAreaNetwork;
+                break;
+            case "bluetooth":
+                AndroidBleBridge.SetRadio(rest != "off");
                 break;
             case "quit":
                 return false;
@@ -113,7 +155,7 @@ public static class Program
         }
         int argCount = arg == null ? 0 : 1;
         MethodInfo method = target?.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
-            .Where(m => m.Name == names.Last() && m.GetParameters().Length >= argCount && m.GetParameters().Skip(argCount).All(p => p.IsOptional))
+            .Where(m => m.Name == names.Last() && m.GetParameters().Length >= argCount && m.GetParameters().Skip(argCount).All(p => p.IsOptional || typeof(Delegate).IsAssignableFrom(p.ParameterType)))
             .OrderBy(m => m.GetParameters().Length)
             .FirstOrDefault();
         if (method == null)
@@ -122,7 +164,7 @@ public static class Program
             return;
         }
         ParameterInfo[] parameters = method.GetParameters();
-        object[] values = parameters.Select((p, i) => i < argCount ? Convert(arg, p.ParameterType) : p.DefaultValue).ToArray();
+        object[] values = parameters.Select((p, i) => i < argCount ? Convert(arg, p.ParameterType) : p.HasDefaultValue ? p.DefaultValue : Nothing(p.ParameterType)).ToArray();
         try
         {
             Engine.RunOnMain(() => method.Invoke(target, values));
@@ -134,10 +176,22 @@ public static class Program
         Engine.Frame();
     }
 
+    /// <summary>A callback the caller leaves out: one that does nothing.</summary>
+    static Delegate Nothing(System.Type type)
+    {
+        ParameterExpression[] parameters = type.GetMethod("Invoke").GetParameters().Select(p => Expression.Parameter(p.ParameterType)).ToArray();
+        return Expression.Lambda(type, Expression.Empty(), parameters).Compile();
+    }
+
     static object Convert(string text, System.Type type)
     {
         if (type.IsEnum)
             return Enum.Parse(type, text);
+        if (type == typeof(PointerEventData))
+        {
+            float[] delta = text.Split(',').Select(v => float.Parse(v, CultureInfo.InvariantCulture)).ToArray();
+            return new PointerEventData { delta = new Vector2(delta[0], delta[1]) };
+        }
         return System.Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
     }
 
@@ -169,7 +223,7 @@ public static class Program
     {
         string[] components = go.GetComponentsInChildren<Component>(true)
             .Where(c => c.gameObject == go && !(c is Transform))
-            .Select(c => c is Text t ? "Text \"" + t.text + "\"" : c is Graphic g && g.color.a < 1 ? c.GetType().Name + " alpha " + g.color.a.ToString("F2", CultureInfo.InvariantCulture) : c.GetType().Name)
+            .Select(c => c is Text t ? "Text \"" + t.text + "\"" : c is InputField f ? "InputField \"" + f.text + "\"" : c is Graphic g && g.color.a < 1 ? c.GetType().Name + " alpha " + g.color.a.ToString("F2", CultureInfo.InvariantCulture) : c.GetType().Name)
             .ToArray();
         text.Append(new string(' ', depth * 2)).Append(go.name);
         if (components.Length > 0)
@@ -192,6 +246,13 @@ public static class Program
         return Make(name, parent).AddComponent<T>();
     }
 
+    /// <summary>Makes the text a page reads the text component of an input field, as typed text shows on screen.</summary>
+    static void Typed(params Text[] texts)
+    {
+        foreach (Text text in texts)
+            text.gameObject.AddComponent<InputField>().textComponent = text;
+    }
+
     /// <summary>The shooter's scenes, in build order.</summary>
     static void RegisterShooterScenes()
     {
@@ -204,10 +265,33 @@ public static class Program
         });
         Engine.RegisterScene(Global.FPSMainSceneName, () =>
         {
+            Make<GlobalGameManager>("GlobalGameManager").orientations = new[] { new SceneOrientation { sceneName = Global.FPSMainSceneName, orientation = ScreenOrientation.Portrait } };
             GameObject root = Make("UIRoot");
             root.tag = Global.uiRootTag;
             root.AddComponent<ClickSoundManager>();
-            Make<UILoginSelectionPage>("LoginSelectionPage", root).showOnStart = true;
+            Make<UILandingPage>("LandingPage", root).showOnStart = true;
+            Make<TacticalNoteUI>("TacticalUserWarning", root);
+            Make<UISignUpPage>("SignUpPage", root);
+            Make<UILoginSelectionPage>("LoginSelectionPage", root);
+            Make<UILoginPage>("LoginPage", root);
+            Make<UIUsernameRegistrationPage>("UsernamePage", root);
+            Typed(Make<UIResetPasswordProcedure>("ResetPasswordRequestPage", root).email);
+            UIResetPassword reset = Make<UIResetPassword>("ResetPasswordPage", root);
+            Typed(reset.newPassword, reset.newPasswordConfirmation);
+            GameObject menu = Make<Page>("MainMenu", root).gameObject;
+            Make<ProfileBar>("ProfileBar", menu);
+            UIOptionsPage options = Make<UIOptionsPage>("OptionPage", root);
+            options.soundVolume.maxValue = 100;
+            options.musicVolume.maxValue = 100;
+            foreach (MonoBehaviour swipe in new MonoBehaviour[] { Make<SoundSwipe>("BatterySaverSwipe", options.gameObject), Make<GraphicSettingsSwipe>("GraphicSettingsSwipe", options.gameObject) })
+            {
+                swipe.GetType().GetField("onTurningOn").SetValue(swipe, new List<EventDelegate> { new EventDelegate(options, "OnBatterySaverOn") });
+                swipe.GetType().GetField("onTurningOff").SetValue(swipe, new List<EventDelegate> { new EventDelegate(options, "OnBatterySaverOff") });
+            }
+            UIChangeMail changeMail = Make<UIChangeMail>("ChangeMailPage", root);
+            Typed(changeMail.newPassword, changeMail.newPasswordConfirmation);
+            Make<UIProfilePage>("ProfilePage", root);
+            Make<Page>("ProfileSettingsPage", root).gameObject.AddComponent<ProfileUpdateManager>();
             Make<UIAddInceptorPage>("AddInceptorPage", root);
             Make<UIPairingFailurePage>("PairingFailurePage", root);
             Make<UITakePicturePage>("TakePicturePage", root);

@@ -32,6 +32,15 @@ public class LocationManager : IZSingleton<LocationManager>
 
     private bool following;
 
+    /// <summary>
+    /// Once the location disclaimer has been accepted, the GPS starts whenever this is enabled.
+    /// </summary>
+    private void OnEnable()
+    {
+        if (PlayerPrefs.HasKey("GpsDisclaimerAccept"))
+            StartAllGpsServices();
+    }
+
     public void StartAllGpsServices()
     {
         Input.location.Start();

@@ -479,7 +479,7 @@ namespace Firebase.Auth
             Data.users.Add(record);
             Save();
             long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
-            JObject usersPrivate = new JObject { ["createdAt"] = now, ["isEmailVerified"] = false };
+            JObject usersPrivate = new JObject { ["createdAt"] = now, ["isEmailVerified"] = false, ["facebookConnected"] = false };
             if (record.email != null)
                 usersPrivate["email"] = record.email;
             Tree.Write(new[]

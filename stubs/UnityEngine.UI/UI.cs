@@ -9,9 +9,10 @@ namespace UnityEngine.UI
     {
         public Color color { get; set; } = new Color(1, 1, 1, 1);
 
+        /// <summary>A UI object's transform is a RectTransform.</summary>
         public RectTransform rectTransform
         {
-            get { return GetComponent<RectTransform>(); }
+            get { return gameObject.AddComponent<RectTransform>(); }
         }
     }
 
@@ -44,7 +45,7 @@ namespace UnityEngine.UI
     {
         string m_Text = "";
 
-        public Text textComponent;
+        public Text textComponent { get; set; }
 
         public string text
         {
@@ -60,50 +61,20 @@ namespace UnityEngine.UI
 
     public class Toggle : Selectable
     {
-        public class ToggleEvent : UnityEvent<bool>
-        {
-        }
-
-        bool m_IsOn;
-
-        public ToggleEvent onValueChanged { get; } = new ToggleEvent();
-
-        public bool isOn
-        {
-            get { return m_IsOn; }
-            set
-            {
-                if (m_IsOn == value)
-                    return;
-                m_IsOn = value;
-                onValueChanged.Invoke(value);
-            }
-        }
+        public bool isOn { get; set; }
     }
 
     public class Slider : Selectable
     {
-        public class SliderEvent : UnityEvent<float>
-        {
-        }
-
         float m_Value;
 
         public float minValue { get; set; }
-        public float maxValue { get; set; } = 100;
-        public SliderEvent onValueChanged { get; } = new SliderEvent();
+        public float maxValue { get; set; } = 1;
 
         public float value
         {
             get { return m_Value; }
-            set
-            {
-                float clamped = Mathf.Clamp(value, minValue, maxValue);
-                if (m_Value == clamped)
-                    return;
-                m_Value = clamped;
-                onValueChanged.Invoke(clamped);
-            }
+            set { m_Value = Mathf.Clamp(value, minValue, maxValue); }
         }
     }
 

@@ -92,20 +92,4 @@ namespace UnityEngine.Events
                 call?.Invoke();
         }
     }
-
-    public class UnityEvent<T0>
-    {
-        readonly List<UnityAction<T0>> listeners = new List<UnityAction<T0>>();
-
-        public void AddListener(UnityAction<T0> call)
-        {
-            listeners.Add(call);
-        }
-
-        public void Invoke(T0 arg0)
-        {
-            foreach (UnityAction<T0> call in listeners.ToArray())
-                call?.Invoke(arg0);
-        }
-    }
 }

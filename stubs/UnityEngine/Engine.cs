@@ -97,6 +97,7 @@ namespace UnityEngine
             SceneManager.ClearEvents();
             Time.Reset();
             Input.Reset();
+            Android.Permission.Reset();
             Resets++;
             Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
             DataPath = dataPath;

@@ -11,6 +11,11 @@ namespace UnityEngine.Android
 
         static readonly HashSet<string> granted = new HashSet<string>();
 
+        internal static void Reset()
+        {
+            granted.Clear();
+        }
+
         public static bool HasUserAuthorizedPermission(string permission)
         {
             return granted.Contains(permission);

@@ -10,6 +10,8 @@ namespace startechplus.ble
 {
     public class AndroidBleBridge : IBleBridge
     {
+        static Action<string> radioState;
+        static bool radioOn = true;
         Action<string, string> rssi;
         Action paired;
         Action unpaired;
@@ -19,12 +21,22 @@ namespace startechplus.ble
             Action<string> state, Action<string, string> rssi)
         {
             this.rssi = rssi;
+            radioState = state;
             Engine.Post(() =>
             {
-                state?.Invoke("Powered On");
+                state?.Invoke(radioOn ? "Powered On" : "Powered Off");
                 initialized?.Invoke();
             });
             return new BluetoothLeDevice();
+        }
+
+        /// <summary>The host's device input: the phone's Bluetooth is switched on or off.</summary>
+        public static void SetRadio(bool on)
+        {
+            radioOn = on;
+            Action<string> state = radioState;
+            if (state != null)
+                Engine.Post(() => state(on ? "Powered On" : "Powered Off"));
         }
 
         public void SubscribePairActions(Action paired, Action unpaired)

@@ -17,11 +17,11 @@ public class PageTests
     public void ShowPageSlidesTheCurrentPageOutAndTheNamedOneIn()
     {
         Session.StartInMain();
-        Assert.True(Page("LoginSelectionPage").activeSelf);
+        Assert.True(Page("LandingPage").activeSelf);
 
-        Session.Run("call UIRoot/LoginSelectionPage UILoginSelectionPage.ShowPage AddInceptorPage", "wait 0.5");
+        Session.Run("call UIRoot/LandingPage UILandingPage.ShowPage AddInceptorPage", "wait 0.5");
 
-        Assert.False(Page("LoginSelectionPage").activeSelf);
+        Assert.False(Page("LandingPage").activeSelf);
         Assert.True(Page("AddInceptorPage").activeSelf);
         Assert.Equal(0f, Page("AddInceptorPage").transform.localPosition.x);
     }
@@ -43,20 +43,20 @@ public class PageTests
         Assert.Same(manager, PageManager.Instance);
         Assert.True(Page("TakePicturePage").activeSelf);
         Session.Run("wait 0.5");
-        Assert.False(Page("LoginSelectionPage").activeSelf);
+        Assert.False(Page("LandingPage").activeSelf);
     }
 
     [Fact]
     public void SwitchWhileTheCurrentPageIsStillSlidingIsIgnored()
     {
         Session.StartInMain();
-        Session.Run("call UIRoot/LoginSelectionPage UILoginSelectionPage.ShowPage AddInceptorPage", "wait 0.5");
+        Session.Run("call UIRoot/LandingPage UILandingPage.ShowPage AddInceptorPage", "wait 0.5");
 
-        Session.Run("call UIRoot/AddInceptorPage UIAddInceptorPage.ShowPage LoginSelectionPage");
-        Session.Run("call UIRoot/LoginSelectionPage UILoginSelectionPage.ShowPage TakePicturePage");
+        Session.Run("call UIRoot/AddInceptorPage UIAddInceptorPage.ShowPage LandingPage");
+        Session.Run("call UIRoot/LandingPage UILandingPage.ShowPage TakePicturePage");
         Assert.False(Page("TakePicturePage").activeSelf);
 
-        Session.Run("wait 0.5", "call UIRoot/LoginSelectionPage UILoginSelectionPage.ShowPage TakePicturePage");
+        Session.Run("wait 0.5", "call UIRoot/LandingPage UILandingPage.ShowPage TakePicturePage");
         Assert.True(Page("TakePicturePage").activeSelf);
     }
 }

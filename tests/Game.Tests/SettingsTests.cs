@@ -1,0 +1,51 @@
+using UnityEngine;
+using Xunit;
+
+public class SettingsTests
+{
+    [Fact]
+    public void OptionsSetSoundVolumesBatterySaverAndTheFacebookButton()
+    {
+        Session.SignedUp("ann@x.io", "secret12", "ann");
+        Session.Run("call UIRoot/MainMenu/ProfileBar ProfileBar.OnSettingsPressed", "wait 1");
+
+        string log = Session.Run("call UIRoot/OptionPage UIOptionsPage.OnSoundOffToggle",
+            "call UIRoot/OptionPage/soundVolume Slider.set_value 40", "call UIRoot/OptionPage UIOptionsPage.OnSoundVolumeValueChanged");
+        Assert.Equal(0, PlayerPrefs.GetInt("Sound"));
+        Assert.Equal(40f, PlayerPrefs.GetFloat("SFX"));
+        Assert.Contains("AkSoundEngine.SetRTPCValue Volume 0", log);
+        Assert.Contains("AkSoundEngine.SetRTPCValue VolumeSFX 40", log);
+
+        Session.Run("call UIRoot/OptionPage/GraphicSettingsSwipe GraphicSettingsSwipe.OnDrag 5,0", "wait 0.5");
+        Assert.Equal(60, Application.targetFrameRate);
+        Assert.Equal(0, PlayerPrefs.GetInt("BatterySave"));
+        Session.Run("call UIRoot/OptionPage/GraphicSettingsSwipe GraphicSettingsSwipe.OnDrag -5,0", "wait 0.5");
+        Assert.Equal(30, Application.targetFrameRate);
+        Assert.Equal(1, PlayerPrefs.GetInt("BatterySave"));
+
+        Assert.True(Session.Shown("UIRoot/OptionPage/facebookButton"));
+        Session.Run("db usersPrivate/" + Auth.Instance.UserId + "/facebookConnected true", "call PageManager PageManager.ShowPage MainMenu", "wait 1",
+            "call PageManager PageManager.ShowPage OptionPage", "wait 1");
+        Assert.False(Session.Shown("UIRoot/OptionPage/facebookButton"));
+    }
+
+    [Fact]
+    public void BackgroundChecksShowTheConnectionAndBluetoothPopups()
+    {
+        Session.SignedUp("ann@x.io", "secret12", "ann");
+        Assert.True(GlobalGameManager.goodConnection);
+
+        Session.Run("internet off", "wait 6");
+        Assert.Equal("ConnectionCheck", Session.Text("PopupManager/messageBox/title"));
+        Assert.False(GlobalGameManager.goodConnection);
+        Session.Run("internet on", "wait 6");
+        Assert.False(Session.Shown("PopupManager/messageBox"));
+        Assert.True(GlobalGameManager.goodConnection);
+
+        Session.Run("bluetooth off", "wait 1");
+        Assert.Equal("BLUETOOTH ISSUE", Session.Text("PopupManager/messageBox/title"));
+        Assert.Equal("IGNORE", Session.Text("PopupManager/messageBox/buttonContainer/ButtonPrefab(Clone)"));
+        Session.Run("call PopupManager/messageBox/buttonContainer/ButtonPrefab(Clone) Button.onClick.Invoke", "wait 1");
+        Assert.False(Session.Shown("PopupManager/messageBox"));
+    }
+}
