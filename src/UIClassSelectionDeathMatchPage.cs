@@ -32,7 +32,7 @@ public class UIClassSelectionDeathMatchPage : UIPage
 	{
 		// Marks the match rules as changed so they are rebuilt before the next match.
 		GlobalGameManager.areMatchRulesDirty = true;
-		ShowPage("MainPage", Global.FPSMainSceneName);
+		ShowPage("MainMenu", Global.FPSMainSceneName);
 	}
 
 	/// <summary>

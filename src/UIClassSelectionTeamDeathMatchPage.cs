@@ -178,7 +178,7 @@ public class UIClassSelectionTeamDeathMatchPage : UIPage
 	{
 		// Flags the match rules for rebuild before returning to the main page.
 		GlobalGameManager.areMatchRulesDirty = true;
-		ShowPage("MainPage", Global.FPSMainSceneName);
+		ShowPage("MainMenu", Global.FPSMainSceneName);
 	}
 
 	/// <summary>

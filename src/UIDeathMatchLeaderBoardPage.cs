@@ -6,7 +6,7 @@ public class UIDeathMatchLeaderBoardPage : UIPage
 	public void OnExitButtonPressed()
 	{
 		GlobalGameManager.areMatchRulesDirty = true;
-		ShowPage("MainPage", Global.FPSMainSceneName);
+		ShowPage("MainMenu", Global.FPSMainSceneName);
 	}
 
 	public void OnRestartButtonPressed()

@@ -78,7 +78,7 @@ public class UIIndoorMatchSelectionPage : Page
 	{
 		if (once)
 		{
-			this.ShowPage("OptionsPage");
+			this.ShowPage("OptionPage");
 		}
 	}
 

@@ -102,7 +102,7 @@ public class UIOutdoorMatchSelectionPage : Page
 
 	public void OnOptionButtonPressed()
 	{
-		ShowPage("OptionsPage");
+		ShowPage("OptionPage");
 	}
 
     public void OnSwitchRespawnEliminationPressed()

@@ -10,7 +10,7 @@ public class UITeamDeathMatchLeaderBoardPage : UIPage
         // Exit and new game mark the rules dirty so they get rebuilt. Restart keeps the current
         // rules.
         GlobalGameManager.areMatchRulesDirty = true;
-        ShowPage("MainPage", Global.FPSMainSceneName);
+        ShowPage("MainMenu", Global.FPSMainSceneName);
     }
 
     public void OnRestartButtonPressed()
