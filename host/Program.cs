@@ -31,7 +31,7 @@ public static class Program
         }
         if (game != "shooter" && game != "map")
         {
-            Console.Error.WriteLine("usage: Host shooter|map [--data DIR] [--location LAT,LON] [--facebook ID,NAME,EMAIL] [--blaster NAME]");
+            Console.Error.WriteLine("usage: Host shooter|map [--data DIR] [--location LAT,LON] [--facebook ID,NAME,EMAIL] [--blaster NAME] [--camera IMAGE]");
             return 2;
         }
         if (!Start(game, data ?? Path.Combine(Path.GetTempPath(), "game-data-" + Guid.NewGuid().ToString("N")), args))
@@ -56,6 +56,7 @@ public static class Program
         FB.SetDeviceAccount(facebook?[0], facebook?.ElementAtOrDefault(1), facebook?.ElementAtOrDefault(2));
         Blaster.BlasterInReach(Option(options, "--blaster"));
         AndroidBleBridge.SetRadio(true);
+        WebCamTexture.SetDeviceImage(Option(options, "--camera"));
         if (Option(options, "--location") != null)
             Execute("location " + Option(options, "--location"));
         if (game == "shooter")
@@ -280,6 +281,22 @@ public static class Program
             Typed(reset.newPassword, reset.newPasswordConfirmation);
             GameObject menu = Make<Page>("MainMenu", root).gameObject;
             Make<ProfileBar>("ProfileBar", menu);
+            menu.AddComponent<TabManager>();
+            UIFightPage fight = Make<UIFightPage>("FightTab", menu);
+            fight.isFirstSelected = true;
+            fight.buyNowBanner.AddComponent<BuyNowLinker>();
+            for (int i = 1; i <= 5; i++)
+                Make<Image>("Cell" + i, fight.batteryManager.cellContainer);
+            Make<UIInceptorSettingsPage>("InceptorSettingsPage", root);
+            Make<UISinglePlayer>("SinglePlayerPage", root);
+            UIScanQRCodePage scan = Make<UIScanQRCodePage>("ScanQRCodePage", root);
+            scan.decoder.onScanSuccess.AddListener(scan.OnScanSuccess);
+            scan.decoder.onScanFailure.AddListener(scan.OnScanFailure);
+            Make<UIScanQRCodeFailurePage>("ScanQRCodeFailurePage", root);
+            Make<UIPairingInProgressPage>("PairingInProgressPage", root);
+            Make<UIPairingSuccessPage>("PairingSuccessPage", root);
+            Make<UIShareQRCodePage>("ShareQRCode", root);
+            Make<UISellQRCodePage>("SellQRCode", root);
             UIOptionsPage options = Make<UIOptionsPage>("OptionPage", root);
             options.soundVolume.maxValue = 100;
             options.musicVolume.maxValue = 100;

@@ -21,14 +21,14 @@ public class BuyNowLinker : MonoBehaviour
         path[3] = "banner_url";
         // The path is config/localization/<system language>/banner_url; an empty value or a failed
         // read retries with English in the same slot.
-        IZSingleton<DataConnection>.Instance.ReadValueAs(path, (res, value) =>
+        IZSingleton<DataConnection>.Instance.ReadValueAs<string>(path, (res, value) =>
         {
             if (res)
             {
                 if (string.IsNullOrEmpty(value))
                 {
                     path[2] = "English";
-                    IZSingleton<DataConnection>.Instance.ReadValueAs(path, (_res, _value) =>
+                    IZSingleton<DataConnection>.Instance.ReadValueAs<string>(path, (_res, _value) =>
                     {
                         if (_res)
                         {
@@ -49,7 +49,7 @@ public class BuyNowLinker : MonoBehaviour
             else
             {
                 path[2] = "English";
-                IZSingleton<DataConnection>.Instance.ReadValueAs(path, (_res, _value) =>
+                IZSingleton<DataConnection>.Instance.ReadValueAs<string>(path, (_res, _value) =>
                 {
                     if (_res)
                     {

@@ -17,7 +17,6 @@ using static DataEntities;
 
 using DG.Tweening;
 
-using UnityUtils;
 
 public class GlobalGameManager : IZSingleton<GlobalGameManager>
 {
@@ -351,7 +350,7 @@ public class GlobalGameManager : IZSingleton<GlobalGameManager>
 
     public void GetCurrentUserName(Action<bool, string> callback)
     {
-        Debug.Log("GetCurrentUserName root: " + UnityUtils.Utilities.GetPath(DataConnection.DbRoot));
+        Debug.Log("GetCurrentUserName root: " + Utilities.GetPath(DataConnection.DbRoot));
         Debug.Log("GetCurrentUserName usersPublic: " + Global.usersPublic);
         Debug.Log("GetCurrentUserName UserId: " + Auth.Instance.UserId);
 

@@ -65,7 +65,7 @@ public class InceptorManagerv2 : IZSingleton<InceptorManagerv2>
             config[3] = (byte)configData.DeathCount;
             config[4] = (byte)configData.Life;
 
-            configData = new InceptorConfigData(config[0], config[1], config[2], config[3], config[4]);
+            configData = new InceptorConfigData(config[0], config[1], config[2], config[4], config[3]);
 
             IZSingleton<BleManagerv2>.Instance.WriteCharacteristic
             (config, BleCharacteristics.CONFIG,
@@ -92,7 +92,7 @@ public class InceptorManagerv2 : IZSingleton<InceptorManagerv2>
 
         // Caches the clamped values, not the raw arguments, so later resends and partial updates
         // reuse what was actually sent.
-        configData = new InceptorConfigData(config[0], config[1], config[2], config[3], config[4]);
+        configData = new InceptorConfigData(config[0], config[1], config[2], config[4], config[3]);
 
         IZSingleton<BleManagerv2>.Instance.WriteCharacteristic
         (config, BleCharacteristics.CONFIG,

@@ -27,6 +27,8 @@ public class LocationManager : IZSingleton<LocationManager>
     public static Coordinates CenterWorldCoordinates = new Coordinates(0, 0);
 
     public GPSStatus gpsStatus = GPSStatus.Stopped;
+    public Coordinates playerLocation = new Coordinates(0, 0);
+    public int zoomLevel = Global.zoomLevel;
     public Action<Coordinates> onOriginSet;
     public Action<Coordinates> onPlayerLocationChanged;
 
@@ -66,6 +68,7 @@ public class LocationManager : IZSingleton<LocationManager>
                 bool moved = data.latitude != last.latitude || data.longitude != last.longitude;
                 last = data;
                 Coordinates location = new Coordinates(data.latitude, data.longitude);
+                playerLocation = location;
                 if (!IsOriginSet)
                 {
                     IsOriginSet = true;

@@ -15,6 +15,7 @@ public class Player : IZSingleton<Player>
     }
 
     public PlayerData playerData = new PlayerData();
+    public bool hasInceptor;
 
     /// <summary>
     /// Seconds WaitFacebookConnected waits for the server to mark the account as linked.
@@ -33,6 +34,7 @@ public class Player : IZSingleton<Player>
             }
             DataEntities.UserPublic user = JsonUtility.FromJson<DataEntities.UserPublic>(json);
             playerData.username = user.username;
+            hasInceptor = user.hasInceptor;
             if (success != null)
                 success();
         });

@@ -10,7 +10,6 @@ using UnityEngine;
 using static DataEntities;
 using UnityEngine.SceneManagement;
 using UnityEngine.Analytics;
-using UnityUtils;
 
 /// <summary>
 /// Single match-data connection. It subscribes to nearby tiles for invites, hands out game and

@@ -1,20 +1,17 @@
 using Firebase.Database;
 
-namespace UnityUtils
+public static class Utilities
 {
-    public static class Utilities
+    /// <summary>
+    /// The path of a database reference from the root, such as "/usersPublic/uid".
+    /// </summary>
+    public static string GetPath(this DatabaseReference reference)
     {
-        /// <summary>
-        /// The path of a database reference from the root, such as "/usersPublic/uid".
-        /// </summary>
-        public static string GetPath(this DatabaseReference reference)
+        string path = "";
+        for (DatabaseReference node = reference; node != null && node.Key != null; node = node.Parent)
         {
-            string path = "";
-            for (DatabaseReference node = reference; node != null && node.Key != null; node = node.Parent)
-            {
-                path = "/" + node.Key + path;
-            }
-            return path.Length > 0 ? path : "/";
+            path = "/" + node.Key + path;
         }
+        return path.Length > 0 ? path : "/";
     }
 }

@@ -430,6 +430,7 @@ namespace Firebase.Database
                     if (l.active && writes.Any(w => Related(w.Key, l.query.path)))
                         Notify(l);
                 }
+                Functions.AfterWrite(writes);
             }
         }
 

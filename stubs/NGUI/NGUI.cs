@@ -23,6 +23,10 @@ public class EventDelegate
     }
 }
 
+public class UIButton : MonoBehaviour
+{
+}
+
 public class UILabel : MonoBehaviour
 {
     public string text { get; set; } = "";

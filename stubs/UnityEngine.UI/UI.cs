@@ -1,5 +1,6 @@
 // Stand-in for uGUI (UnityEngine.UI): the components hold their values and run their events; no
 // drawing.
+using System.Collections.Generic;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 
@@ -43,39 +44,104 @@ namespace UnityEngine.UI
     /// <summary>Typed text shows in its text component, as on screen.</summary>
     public class InputField : Selectable
     {
+        public class OnChangeEvent : UnityEvent<string>
+        {
+        }
+
         string m_Text = "";
 
         public Text textComponent { get; set; }
+        public OnChangeEvent onValueChanged { get; } = new OnChangeEvent();
 
         public string text
         {
             get { return m_Text; }
             set
             {
-                m_Text = value ?? "";
+                string changed = value ?? "";
+                if (m_Text == changed)
+                    return;
+                m_Text = changed;
                 if (textComponent != null)
                     textComponent.text = m_Text;
+                onValueChanged.Invoke(m_Text);
             }
         }
     }
 
     public class Toggle : Selectable
     {
-        public bool isOn { get; set; }
+        public class ToggleEvent : UnityEvent<bool>
+        {
+        }
+
+        bool m_IsOn;
+
+        public ToggleEvent onValueChanged { get; } = new ToggleEvent();
+
+        /// <summary>A change tells the listeners, as a tap on the toggle does.</summary>
+        public bool isOn
+        {
+            get { return m_IsOn; }
+            set
+            {
+                if (m_IsOn == value)
+                    return;
+                m_IsOn = value;
+                onValueChanged.Invoke(value);
+            }
+        }
     }
 
     public class Slider : Selectable
     {
+        public class SliderEvent : UnityEvent<float>
+        {
+        }
+
         float m_Value;
 
         public float minValue { get; set; }
         public float maxValue { get; set; } = 1;
+        public SliderEvent onValueChanged { get; } = new SliderEvent();
 
+        /// <summary>A change tells the listeners, as a drag of the handle does.</summary>
         public float value
         {
             get { return m_Value; }
-            set { m_Value = Mathf.Clamp(value, minValue, maxValue); }
+            set
+            {
+                float clamped = Mathf.Clamp(value, minValue, maxValue);
+                if (m_Value == clamped)
+                    return;
+                m_Value = clamped;
+                onValueChanged.Invoke(clamped);
+            }
         }
+    }
+
+    public class Dropdown : Selectable
+    {
+        readonly List<string> options = new List<string>();
+
+        public int value { get; set; }
+
+        /// <summary>Shows the chosen option.</summary>
+        public Text captionText;
+
+        public void ClearOptions()
+        {
+            options.Clear();
+        }
+
+        public void AddOptions(List<string> options)
+        {
+            this.options.AddRange(options);
+        }
+    }
+
+    public class RawImage : Graphic
+    {
     }
 
     public class Button : Selectable

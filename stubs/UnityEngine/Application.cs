@@ -10,6 +10,11 @@ namespace UnityEngine
         Android = 11
     }
 
+    public enum SystemLanguage
+    {
+        English = 10
+    }
+
     public enum NetworkReachability
     {
         NotReachable,
@@ -24,6 +29,8 @@ namespace UnityEngine
         public static int targetFrameRate { get; set; } = -1;
 
         public static RuntimePlatform platform { get; } = RuntimePlatform.Android;
+
+        public static SystemLanguage systemLanguage { get; } = SystemLanguage.English;
 
         /// <summary>The device's network, which the host sets.</summary>
         public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
@@ -65,6 +72,8 @@ namespace UnityEngine
         public static float batteryLevel { get; set; } = 1f;
 
         public static string operatingSystem { get; } = "Android OS 9 / API-28";
+
+        public static bool supportsGyroscope { get; } = true;
     }
 
     public enum KeyCode

@@ -11,7 +11,14 @@ namespace UnityEngine
 
     public class Material : Object
     {
+        readonly Dictionary<string, Color> colors = new Dictionary<string, Color>();
+
         public bool enableInstancing { get; set; }
+
+        public void SetColor(string name, Color value)
+        {
+            colors[name] = value;
+        }
     }
 
     [Serializable]
@@ -90,6 +97,22 @@ namespace UnityEngine.Events
         {
             foreach (UnityAction call in listeners.ToArray())
                 call?.Invoke();
+        }
+    }
+
+    public class UnityEvent<T0>
+    {
+        readonly List<UnityAction<T0>> listeners = new List<UnityAction<T0>>();
+
+        public void AddListener(UnityAction<T0> call)
+        {
+            listeners.Add(call);
+        }
+
+        public void Invoke(T0 arg0)
+        {
+            foreach (UnityAction<T0> call in listeners.ToArray())
+                call?.Invoke(arg0);
         }
     }
 }

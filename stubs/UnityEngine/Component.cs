@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine.Component, Behaviour, Transform and RectTransform: components live on
 // a GameObject; transforms make the hierarchy and do the position math.
+using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -23,6 +24,25 @@ namespace UnityEngine
         public T GetComponent<T>()
         {
             return gameObject.GetComponent<T>();
+        }
+
+        public T GetComponentInChildren<T>()
+        {
+            return gameObject.GetComponentInChildren<T>();
+        }
+
+        /// <summary>The component on this object or the nearest parent that has one (active ones only).</summary>
+        public T GetComponentInParent<T>()
+        {
+            for (Transform t = transform; t != null; t = t.parent)
+            {
+                if (!t.gameObject.activeInHierarchy)
+                    continue;
+                T found = t.gameObject.components.Where(c => !c.destroyed).OfType<T>().FirstOrDefault();
+                if (found != null)
+                    return found;
+            }
+            return default(T);
         }
     }
 
@@ -56,8 +76,14 @@ namespace UnityEngine
         }
     }
 
-    public class Transform : Component
+    public class Transform : Component, IEnumerable
     {
+        /// <summary>The children, as foreach over a transform gives them.</summary>
+        public IEnumerator GetEnumerator()
+        {
+            return children.ToList().GetEnumerator();
+        }
+
         internal readonly List<Transform> children = new List<Transform>();
         Transform m_Parent;
 

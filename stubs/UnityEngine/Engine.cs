@@ -25,6 +25,7 @@ namespace UnityEngine
             public MonoBehaviour target;
             public string method;
             public float time;
+            public float repeatRate;
         }
 
         static readonly List<GameObject> objects = new List<GameObject>();
@@ -187,7 +188,7 @@ namespace UnityEngine
             return live.SelectMany(g => g.components).Where(c => !c.destroyed && type.IsInstanceOfType(c)).Cast<Object>();
         }
 
-        internal static Component AddComponent(GameObject go, Type type, bool asked)
+        internal static Component AddComponent(GameObject go, Type type, bool asked, int depth = 0)
         {
             if (typeof(Transform).IsAssignableFrom(type))
             {
@@ -203,7 +204,7 @@ namespace UnityEngine
             Component component = (Component)Activator.CreateInstance(type, true);
             go.Attach(component);
             if (building || asked)
-                FillPlaceholders(component, 0);
+                FillPlaceholders(component, depth);
             if (!building && !go.asset)
                 Awaken(component);
             return component;
@@ -232,10 +233,7 @@ namespace UnityEngine
                     if (type == typeof(GameObject))
                         value = child;
                     else
-                    {
-                        value = child.AddComponent(type);
-                        FillPlaceholders((Component)value, depth + 1);
-                    }
+                        value = AddComponent(child, type, false, depth + 1);
                 }
                 else if (type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
                 {
@@ -484,8 +482,11 @@ namespace UnityEngine
             foreach (PendingInvoke due in invokes.Where(i => i.time <= Time.time + 0.0001f).ToList())
             {
                 invokes.Remove(due);
-                if (due.target != null)
-                    Send(due.target, due.method);
+                if (due.target == null)
+                    continue;
+                Send(due.target, due.method);
+                if (due.repeatRate > 0)
+                    invokes.Add(new PendingInvoke { target = due.target, method = due.method, time = due.time + due.repeatRate, repeatRate = due.repeatRate });
             }
             foreach (Coroutine c in coroutines.ToList())
             {

@@ -35,6 +35,13 @@ namespace UnityEngine
             get { return m_Active; }
         }
 
+        /// <summary>Unity's old name of activeSelf and SetActive.</summary>
+        public bool active
+        {
+            get { return m_Active; }
+            set { SetActive(value); }
+        }
+
         public bool activeInHierarchy
         {
             get

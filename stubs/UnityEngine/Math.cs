@@ -1,4 +1,4 @@
-// Stand-in for Unity's math types (Vector2, Vector3, Quaternion, Color, Mathf): the real math,
+// Stand-in for Unity's math types (Vector2, Vector3, Quaternion, Color, Color32, Mathf): the real math,
 // for the members the scripts use.
 using System;
 
@@ -172,6 +172,16 @@ namespace UnityEngine
             get { return new Color(1, 1, 1, 1); }
         }
 
+        public static Color red
+        {
+            get { return new Color(1, 0, 0, 1); }
+        }
+
+        public static Color yellow
+        {
+            get { return new Color(1, 0.92156863f, 0.015686275f, 1); }
+        }
+
         public static Color operator *(Color a, Color b)
         {
             return new Color(a.r * b.r, a.g * b.g, a.b * b.b, a.a * b.a);
@@ -181,6 +191,38 @@ namespace UnityEngine
         {
             t = Mathf.Clamp01(t);
             return new Color(a.r + (b.r - a.r) * t, a.g + (b.g - a.g) * t, a.b + (b.b - a.b) * t, a.a + (b.a - a.a) * t);
+        }
+    }
+
+    /// <summary>A colour as four bytes (0-255), the form pixels take in SetPixels32/GetPixels32.</summary>
+    public struct Color32
+    {
+        public byte r;
+        public byte g;
+        public byte b;
+        public byte a;
+
+        public Color32(byte r, byte g, byte b, byte a)
+        {
+            this.r = r;
+            this.g = g;
+            this.b = b;
+            this.a = a;
+        }
+
+        public static implicit operator Color(Color32 c)
+        {
+            return new Color(c.r / 255f, c.g / 255f, c.b / 255f, c.a / 255f);
+        }
+
+        public static implicit operator Color32(Color c)
+        {
+            return new Color32(ToByte(c.r), ToByte(c.g), ToByte(c.b), ToByte(c.a));
+        }
+
+        static byte ToByte(float f)
+        {
+            return (byte)Mathf.RoundToInt(Mathf.Clamp01(f) * 255f);
         }
     }
 

@@ -35,6 +35,11 @@ namespace UnityEngine
         {
             Engine.invokes.Add(new Engine.PendingInvoke { target = this, method = methodName, time = Time.time + time });
         }
+
+        public void InvokeRepeating(string methodName, float time, float repeatRate)
+        {
+            Engine.invokes.Add(new Engine.PendingInvoke { target = this, method = methodName, time = Time.time + time, repeatRate = repeatRate });
+        }
     }
 
     public class YieldInstruction

@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine's Texture2D, Sprite and Rect: a texture keeps its pixels (decoded by
-// StbImageSharp), a sprite shows a part of one. No drawing.
+// StbImageSharp, or set as Color32), a sprite shows a part of one. No drawing.
 using StbImageSharp;
 
 namespace UnityEngine
@@ -37,6 +37,29 @@ namespace UnityEngine
             this.width = width;
             this.height = height;
             pixels = new Color[width * height];
+        }
+
+        /// <summary>Sets every pixel, row by row from the bottom row; the array must hold width × height colours.</summary>
+        public void SetPixels32(Color32[] colors)
+        {
+            if (colors == null || colors.Length < pixels.Length)
+                throw new System.ArgumentException("SetPixels32 called with invalid number of pixels in the array");
+            for (int i = 0; i < pixels.Length; i++)
+                pixels[i] = colors[i];
+        }
+
+        /// <summary>Every pixel, row by row from the bottom row.</summary>
+        public Color32[] GetPixels32()
+        {
+            Color32[] colors = new Color32[pixels.Length];
+            for (int i = 0; i < pixels.Length; i++)
+                colors[i] = pixels[i];
+            return colors;
+        }
+
+        /// <summary>Uploads the pixels to the graphics card in Unity; here they are already in place.</summary>
+        public void Apply()
+        {
         }
     }
 

@@ -10,6 +10,12 @@ namespace UnityEngine
             get { return (float)now; }
         }
 
+        /// <summary>The same clock: the stand-in never pauses.</summary>
+        public static float realtimeSinceStartup
+        {
+            get { return (float)now; }
+        }
+
         public static float deltaTime { get; private set; }
 
         internal static int frame { get; private set; }

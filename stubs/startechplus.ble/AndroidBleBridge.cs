@@ -1,5 +1,6 @@
 // Stand-in for the native BLE plugin startechplus.ble (a device, not rebuilt): the Android bridge,
-// the radio the app uses on a phone. Bluetooth is on; it scans, connects, bonds, writes, reads and
+// the radio the app uses on a phone. Bluetooth is on unless the host turns it off (then start-up
+// fails); it scans, connects, bonds, writes, reads and
 // subscribes to the simulated Blaster when the host has put one in reach. Callbacks come in a
 // later frame on the main thread (Engine.Post); ids are full lower-case UUIDs, as Android gives.
 using System;
@@ -25,7 +26,10 @@ namespace startechplus.ble
             Engine.Post(() =>
             {
                 state?.Invoke(radioOn ? "Powered On" : "Powered Off");
-                initialized?.Invoke();
+                if (radioOn)
+                    initialized?.Invoke();
+                else
+                    error?.Invoke("Bluetooth is turned off");
             });
             return new BluetoothLeDevice();
         }
