@@ -51,7 +51,9 @@ public static class Program
     public static bool Start(string game, string dataPath, params string[] options)
     {
         Directory.CreateDirectory(dataPath);
+        Blaster.BlasterInReach(null);
         Engine.Reset(dataPath);
+        ResetStatics();
         string[] facebook = Option(options, "--facebook")?.Split(',', 3);
         FB.SetDeviceAccount(facebook?[0], facebook?.ElementAtOrDefault(1), facebook?.ElementAtOrDefault(2));
         Blaster.BlasterInReach(Option(options, "--blaster"));
@@ -68,6 +70,25 @@ public static class Program
         }
         Engine.LoadScene(0);
         return true;
+    }
+
+    static Dictionary<FieldInfo, object> freshStatics;
+
+    /// <summary>
+    /// Puts the scripts' static fields back to the values they had before the first start, as a
+    /// new process of the app has them (a test starts the app many times in one process).
+    /// </summary>
+    static void ResetStatics()
+    {
+        IEnumerable<FieldInfo> fields = typeof(Global).Assembly.GetTypes()
+            .Where(t => !t.ContainsGenericParameters)
+            .SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+            .Where(f => !f.IsLiteral && !f.IsInitOnly);
+        if (freshStatics == null)
+            freshStatics = fields.ToDictionary(f => f, f => f.GetValue(null));
+        else
+            foreach (KeyValuePair<FieldInfo, object> field in freshStatics)
+                field.Key.SetValue(null, field.Value);
     }
 
     static string Option(string[] options, string name)

@@ -365,15 +365,16 @@ public class BleManagerv2 : IZSingleton<BleManagerv2>
                     }
                 }
 
-                // The disconnected event fires only when a connection had been made.
-                if (isCurrentDeviceConnected && BleDeviceDisconnected != null)
+                // The disconnected event fires only when a connection had been made. The state is
+                // cleared first, so a handler that reconnects is not refused as still connected.
+                bool wasConnected = isCurrentDeviceConnected;
+                isCurrentDeviceConnected = false;
+                currentDevice = null;
+                if (wasConnected && BleDeviceDisconnected != null)
                 {
                     Debug.Log("[BleManagerV2] calling BleDeviceDisconnected");
                     this.BleDeviceDisconnected(this, EventArgs.Empty);
                 }
-
-                isCurrentDeviceConnected = false;
-                currentDevice = null;
             });
     }
 

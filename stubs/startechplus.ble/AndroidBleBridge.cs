@@ -125,7 +125,7 @@ namespace startechplus.ble
         public void DisconnectFromPeripheralWithIdentifier(string peripheralId)
         {
             if (IsBlaster(peripheralId))
-                Blaster.Drop();
+                Blaster.Drop(true);
         }
 
         public void PairToDevice(string peripheralId)

@@ -145,14 +145,15 @@ namespace startechplus.ble
         }
 
         /// <summary>Ends the link (made or being made), telling the app in the next frame.</summary>
-        internal static void Drop()
+        /// <summary>Ends the link; the app hears of it only when it did not ask for it.</summary>
+        internal static void Drop(bool asked = false)
         {
             link++;
             connected = false;
             subscribed.Clear();
             Action<string, string> disconnected = onDisconnected;
             onDisconnected = null;
-            if (disconnected == null)
+            if (disconnected == null || asked)
                 return;
             string id = PeripheralId;
             string name = Name;

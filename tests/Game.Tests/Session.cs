@@ -80,6 +80,17 @@ static class Session
         });
     }
 
+    /// <summary>Runs the project's code on the main thread, then a frame, returning what it printed.</summary>
+    public static string Call(Action action)
+    {
+        return Capture(() =>
+        {
+            Engine.RunOnMain(action);
+            Engine.Frame();
+            Engine.Frame();
+        });
+    }
+
     static string Capture(Action action)
     {
         TextWriter console = Console.Out;

@@ -1,0 +1,163 @@
+using System.IO;
+using System.Linq;
+using Newtonsoft.Json.Linq;
+using startechplus.ble;
+using UnityEngine;
+using Xunit;
+using ZXing;
+
+public class BlasterTests
+{
+    static readonly string QrImage = Path.Combine(System.AppContext.BaseDirectory, "data", "inceptor-qr.png");
+    static readonly string NoCodeImage = Path.Combine(System.AppContext.BaseDirectory, "data", "no-code.png");
+
+    /// <summary>A first start up to the anonymous session, then the add-blaster page's scan.</summary>
+    static string ScanFromAnonymousStart(params string[] options)
+    {
+        return Session.StartInMain(null, options) + Session.Run("call GlobalGameManager GlobalGameManager.HidedisclaimerGPS", "wait 8",
+            "call PageManager PageManager.ShowPage AddInceptorPage", "wait 1", "call UIRoot/AddInceptorPage UIAddInceptorPage.OnScanQRCodeButtonPressed");
+    }
+
+    /// <summary>A signed-up user whose blaster has connected and been secured.</summary>
+    static string Secured()
+    {
+        return Session.SignedUp("ann@x.io", "secret12", "ann", "--location", "45.0,9.0", "--blaster", "Inceptor-7") + Session.Run("wait 10");
+    }
+
+    [Fact]
+    public void PairingByQrCodeConnectsToTheBlasterInReach()
+    {
+        string log = ScanFromAnonymousStart("--blaster", "Inceptor-7", "--camera", QrImage);
+        log += Session.Run("wait 2");
+        Assert.Contains("[FIOQRDecodeTest] code read: INCEPTOR-0001", log);
+        Assert.Equal(1, PlayerPrefs.GetInt("CanUseInceptor"));
+
+        log += Session.Run("wait 8");
+        Assert.Contains("BLE write PAIR 00", log);
+        Assert.True(Blaster.Bonded);
+        Assert.Equal(Blaster.PeripheralId, PlayerPrefs.GetString("currentInceptor"));
+        Assert.True(Session.Shown("UIRoot/MainMenu"));
+    }
+
+    [Fact]
+    public void PairingFailsWithoutACodeOrWithoutBluetooth()
+    {
+        ScanFromAnonymousStart("--blaster", "Inceptor-7", "--camera", NoCodeImage);
+        Session.Run("wait 5");
+        Assert.True(Session.Shown("UIRoot/ScanQRCodePage"));
+        Session.Run("wait 7");
+        Assert.True(Session.Shown("UIRoot/ScanQRCodeFailurePage"));
+        Assert.False(PlayerPrefs.HasKey("CanUseInceptor"));
+
+        Session.StartInMain(null, "--blaster", "Inceptor-7", "--camera", QrImage);
+        Session.Run("bluetooth off", "call GlobalGameManager GlobalGameManager.HidedisclaimerGPS", "wait 8",
+            "call PageManager PageManager.ShowPage AddInceptorPage", "wait 1", "call UIRoot/AddInceptorPage UIAddInceptorPage.OnScanQRCodeButtonPressed", "wait 4");
+        Assert.True(Session.Shown("UIRoot/PairingFailurePage"));
+        Assert.False(Blaster.Bonded);
+    }
+
+    [Fact]
+    public void SignedInUserConnectsSubscribesHitsAndReconnectsAfterADrop()
+    {
+        string log = Secured();
+        Assert.Contains("[BleManagerV2] calling BleDeviceSecured", log);
+        Assert.Contains("BLE write LED", log);
+        Assert.True(IZSingleton<InceptorManagerv2>.Instance.IsInceptorReady);
+        Assert.Equal("INC", ((string)Session.Database()["usersPrivate"][Auth.Instance.UserId]["activation"]["serial"]).Substring(0, 3));
+
+        byte[] hit = null;
+        IZSingleton<InceptorManagerv2>.Instance.OnHitInceptor += (peripheral, service, characteristic, data) => hit = data;
+        Session.Run("blaster hit 070502", "wait 0.5");
+        Assert.Equal(new byte[] { 7, 5, 2 }, hit);
+
+        Engine.RunOnMain(() => Blaster.BlasterInReach(null));
+        log = Session.Run("wait 2");
+        Assert.Contains("[GlobalGameManager] OnInceptorDisconnected", log);
+        Engine.RunOnMain(() => Blaster.BlasterInReach("Inceptor-7"));
+        log = Session.Run("wait 15");
+        Assert.Contains("[BleManagerv2] OnDiscoverServicesCompleted", log);
+        Assert.True(IZSingleton<InceptorManagerv2>.Instance.IsInceptorReady);
+    }
+
+    [Fact]
+    public void CommandsWriteTheBytesTheAppComposesAndAResentConfigKeepsLifeAndDeaths()
+    {
+        Secured();
+        InceptorManagerv2 inceptor = IZSingleton<InceptorManagerv2>.Instance;
+        string log = Session.Call(() => inceptor.Config(1, 70, 5, 3, 100, () => { }));
+        Assert.Contains("BLE write CONFIG 01" + "3F" + "01" + "03" + "64", log);
+        log = Session.Call(() => inceptor.Config(() => { }));
+        Assert.Contains("BLE write CONFIG 013F010364", log);
+        Assert.Equal(100, inceptor.ConfigData.Life);
+        Assert.Equal(3, inceptor.ConfigData.DeathCount);
+
+        log = Session.Call(() => inceptor.Play(() => { }));
+        Assert.Contains("BLE write PLAY 01", log);
+
+        int battery = -1;
+        string serial = null;
+        Engine.RunOnMain(() =>
+        {
+            inceptor.ReadBatteryLevel(level => battery = level);
+            inceptor.ReadSerial(s => serial = s);
+        });
+        Session.Run("wait 0.5");
+        Assert.Equal(Blaster.BatteryLevel, battery);
+        Assert.Equal(Blaster.SerialNumber, serial);
+    }
+
+    [Fact]
+    public void BlasterSettingsForgetTheBlasterAfterConfirming()
+    {
+        Secured();
+        Session.Run("call PageManager PageManager.ShowPage InceptorSettingsPage", "wait 1", "call UIRoot/InceptorSettingsPage UIInceptorSettingsPage.OnResetInceptorPressed");
+        Assert.Equal("Forget Inceptor", Session.Text("PopupManager/messageBox/title"));
+
+        Session.Run("call PopupManager/messageBox/buttonContainer/ButtonPrefab(Clone) Button.onClick.Invoke", "wait 1");
+        Assert.False(Blaster.Bonded);
+        Assert.False(IZSingleton<BleManagerv2>.Instance.isConnected);
+        Assert.Equal("", PlayerPrefs.GetString("currentInceptor"));
+    }
+
+    [Fact]
+    public void HomeTabShowsTheBatteryAndRefusesQuickMatchUntilTheBlasterIsReady()
+    {
+        Session.SignedUp("ann@x.io", "secret12", "ann", "--location", "45.0,9.0");
+        Session.Run("call UIRoot/MainMenu/FightTab UIFightPage.OnQuickMatchButtonPressed", "wait 1");
+        Assert.Equal("Connecting Inceptor", Session.Text("UIRoot/NotificationBar/uiText"));
+
+        Session.Run("call UIRoot/MainMenu/FightTab UIFightPage.OnOptionsButtonPressed", "wait 1");
+        Assert.True(Session.Shown("UIRoot/OptionPage"));
+
+        Secured();
+        Session.Run("wait 12");
+        int cells = Enumerable.Range(1, 5).Count(i => Session.Shown("UIRoot/MainMenu/FightTab/batteryManager/cellContainer/Cell" + i));
+        Assert.Equal(4, cells);
+    }
+
+    [Fact]
+    public void ShareAndSellPagesDrawTheCodesTheBackEndAnswers()
+    {
+        Secured();
+        string uid = Auth.Instance.UserId;
+        Session.Run("call PageManager PageManager.ShowPage ShareQRCode", "wait 1", "call UIRoot/ShareQRCode UIShareQRCodePage.AskQRCode", "wait 1");
+        string dayCode = (string)Session.Database()["shareQrcode"][uid]["response"]["qrCodeDay"];
+        Assert.Equal(dayCode, Decode(GameObject.Find("UIRoot/ShareQRCode/frameQRSprite").GetComponent<UnityEngine.UI.Image>().sprite.texture));
+
+        Session.Run("call PageManager PageManager.ShowPage SellQRCode", "wait 1", "call UIRoot/SellQRCode UISellQRCodePage.AskQRCode", "wait 1");
+        string sellCode = (string)Session.Database()["sellQrcode"][uid]["qrcode"];
+        Assert.Equal(sellCode, Decode(GameObject.Find("UIRoot/SellQRCode/frameQRSprite").GetComponent<UnityEngine.UI.Image>().sprite.texture));
+
+        Session.Run("db sellQrcode/" + uid + "/qrcode null", "wait 1");
+        Assert.False(IZSingleton<BleManagerv2>.Instance.isConnected);
+        Assert.True(Session.Shown("UIRoot/MainMenu"));
+    }
+
+    static string Decode(Texture2D texture)
+    {
+        Color32[] pixels = texture.GetPixels32();
+        byte[] rgb = pixels.SelectMany(p => new[] { p.r, p.g, p.b }).ToArray();
+        Result result = new BarcodeReaderGeneric().Decode(new RGBLuminanceSource(rgb, texture.width, texture.height, RGBLuminanceSource.BitmapFormat.RGB24));
+        return result == null ? null : result.Text;
+    }
+}
