@@ -344,5 +344,30 @@ public static class Program
         {
             Make("UIRoot").tag = Global.uiRootTag;
         });
+        Engine.RegisterScene(Global.InceptorConfigurationSceneName, () =>
+        {
+            InceptorTestManager bench = Make<InceptorTestManager>("InceptorTestManager");
+            bench.filters = Enumerable.Range(0, 6).Select(i => Make<Dropdown>("Filter" + i, bench.gameObject)).ToArray();
+            for (int i = 0; i < 16; i++)
+                Make<Text>("Text", Make<Button>("Key" + i, bench.keys.gameObject).gameObject);
+            bench.bytesToWrite = Enumerable.Range(0, 8).Select(i => Make<Text>("Byte" + i, bench.gameObject)).ToArray();
+            bench.hitNotified.gameObject.AddComponent<RawImage>();
+            bench.sghNotified.gameObject.AddComponent<RawImage>();
+            foreach (composeString.configType type in new[] { composeString.configType.CONFIG, composeString.configType.SHOOT })
+            {
+                composeString compose = Make<composeString>(type + "Composer");
+                compose.configuration = type;
+                UnityEngine.Object.DestroyImmediate(compose.inceptor.gameObject);
+                compose.inceptor = bench;
+                compose.bytes = new byte[5];
+                compose.inputs = Enumerable.Range(0, 5).Select(i => Make<InputField>("Input" + i, compose.gameObject)).ToArray();
+            }
+            presetsSetup presets = Make<presetsSetup>("Presets");
+            presets.inputs = GameObject.Find("CONFIGComposer").GetComponent<composeString>().inputs;
+            presets.preset = new[] { new presetsSetup.setup { pid = 1, gid = 1, tid = 0 }, new presetsSetup.setup { pid = 2, gid = 1, tid = 1 } };
+            Make<Slider>("LogSwitch").gameObject.AddComponent<toggleMessagesLog>();
+            Make<Button>("ShootButton").gameObject.AddComponent<buttonVisibility>().enableIfConnected = true;
+            Make<InceptorStats>("Stats");
+        });
     }
 }

@@ -332,7 +332,7 @@ namespace UnityEngine
                 toDestroy.Add(obj);
         }
 
-        static void DestroyNow(Object obj)
+        internal static void DestroyNow(Object obj)
         {
             if (obj == null)
                 return;

@@ -53,6 +53,12 @@ namespace UnityEngine
             Engine.Destroy(obj);
         }
 
+        /// <summary>Destroys at once, not at the end of the frame.</summary>
+        public static void DestroyImmediate(Object obj)
+        {
+            Engine.DestroyNow(obj);
+        }
+
         public static void DontDestroyOnLoad(Object target)
         {
             GameObject go = target as GameObject ?? (target as Component)?.gameObject;

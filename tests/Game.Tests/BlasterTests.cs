@@ -160,4 +160,28 @@ public class BlasterTests
         Result result = new BarcodeReaderGeneric().Decode(new RGBLuminanceSource(rgb, texture.width, texture.height, RGBLuminanceSource.BitmapFormat.RGB24));
         return result == null ? null : result.Text;
     }
+
+    [Fact]
+    public void TestBenchConnectsConfiguresShootsAndLogsHits()
+    {
+        Session.Start(null, "--blaster", "Inceptor-7");
+        Engine.RunOnMain(() => UnityEngine.SceneManagement.SceneManager.LoadScene(Global.InceptorConfigurationSceneName));
+        Session.Run("wait 1", "call InceptorTestManager InceptorTestManager.Connect", "wait 8");
+        Assert.Contains("inceptor connected " + Blaster.PeripheralId, Session.Text("InceptorTestManager/debugLogger"));
+
+        Session.Run("type CONFIGComposer/Input0 7", "type CONFIGComposer/Input1 2", "type CONFIGComposer/Input2 1", "type CONFIGComposer/Input3 0", "type CONFIGComposer/Input4 100");
+        Assert.Equal("07:02:01:00:64", GameObject.Find("CONFIGComposer/results").GetComponent<UnityEngine.UI.InputField>().text);
+        string log = Session.Run("call InceptorTestManager InceptorTestManager.ConfigNewUI", "wait 0.5");
+        Assert.Contains("BLE write CONFIG 0702010064", log);
+
+        log = Session.Run("call InceptorTestManager/keys/Key1 Button.onClick.Invoke", "call InceptorTestManager/keys/Key2 Button.onClick.Invoke");
+        Assert.Equal("12", Session.Text("InceptorTestManager/Byte0"));
+        foreach (string key in new[] { "Key0", "Key5", "Key0", "Key1", "Key0", "Key1" })
+            Session.Run("call InceptorTestManager/keys/" + key + " Button.onClick.Invoke");
+        log = Session.Run("call InceptorTestManager InceptorTestManager.Shoot", "wait 0.5");
+        Assert.Contains("BLE write SHOOT 12050101", log);
+
+        Session.Run("blaster hit 0102030405060708", "wait 0.5");
+        Assert.Contains("-> 1  2  3  4  5  6  7  8", Session.Text("InceptorTestManager/dataHitsLogger"));
+    }
 }
