@@ -117,6 +117,11 @@ public class BlasterTests
         Assert.False(Blaster.Bonded);
         Assert.False(IZSingleton<BleManagerv2>.Instance.isConnected);
         Assert.Equal("", PlayerPrefs.GetString("currentInceptor"));
+
+        Session.Run("call UIRoot/InceptorSettingsPage UIInceptorSettingsPage.OnReconnectionPressed", "wait 10");
+        Assert.True(IZSingleton<InceptorManagerv2>.Instance.IsInceptorReady);
+        Session.Run("call UIRoot/InceptorSettingsPage UIInceptorSettingsPage.OnShareQRCodePressed", "wait 1");
+        Assert.True(Session.Shown("UIRoot/ShareQRCode"));
     }
 
     [Fact]
@@ -128,6 +133,11 @@ public class BlasterTests
 
         Session.Run("call UIRoot/MainMenu/FightTab UIFightPage.OnOptionsButtonPressed", "wait 1");
         Assert.True(Session.Shown("UIRoot/OptionPage"));
+
+        Session.Run("db config/localization/English/banner_url \"https://shop.test/buy\"");
+        Session.Restart("--location", "45.0,9.0");
+        string log = Session.Run("wait 25", "call UIRoot/MainMenu/FightTab/buyNowBanner BuyNowLinker.OnBuyNowClick");
+        Assert.Contains("Application.OpenURL https://shop.test/buy", log);
 
         Secured();
         Session.Run("wait 12");
