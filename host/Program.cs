@@ -31,7 +31,7 @@ public static class Program
         }
         if (game != "shooter" && game != "map")
         {
-            Console.Error.WriteLine("usage: Host shooter|map [--data DIR] [--location LAT,LON] [--facebook ID,NAME,EMAIL] [--blaster NAME] [--camera IMAGE]");
+            Console.Error.WriteLine("usage: Host shooter|map [--data DIR] [--location LAT,LON] [--facebook ID,NAME,EMAIL] [--blaster NAME] [--camera IMAGE] [--gallery IMAGE]");
             return 2;
         }
         if (!Start(game, data ?? Path.Combine(Path.GetTempPath(), "game-data-" + Guid.NewGuid().ToString("N")), args))
@@ -59,6 +59,7 @@ public static class Program
         Blaster.BlasterInReach(Option(options, "--blaster"));
         AndroidBleBridge.SetRadio(true);
         WebCamTexture.SetDeviceImage(Option(options, "--camera"));
+        imagePicker.SetGalleryImage(Option(options, "--gallery"));
         if (Option(options, "--location") != null)
             Execute("location " + Option(options, "--location"));
         if (game == "shooter")
@@ -275,6 +276,26 @@ public static class Program
             text.gameObject.AddComponent<InputField>().textComponent = text;
     }
 
+    /// <summary>Gives each list of UI objects a script holds count blank ones (one a class, a star, a friend).</summary>
+    static void Lists(Component owner, int count)
+    {
+        foreach (FieldInfo field in owner.GetType().GetFields().Where(f => f.FieldType.IsArray && typeof(Component).IsAssignableFrom(f.FieldType.GetElementType())))
+        {
+            Array items = Array.CreateInstance(field.FieldType.GetElementType(), count);
+            for (int i = 0; i < count; i++)
+                items.SetValue(Make(field.Name + i, owner.gameObject).AddComponent(field.FieldType.GetElementType()), i);
+            field.SetValue(owner, items);
+        }
+    }
+
+    /// <summary>Points a scene field at another object of the scene, in place of its blank one.</summary>
+    static void Replace(Component owner, string field, Component value)
+    {
+        FieldInfo info = owner.GetType().GetField(field);
+        UnityEngine.Object.DestroyImmediate(((Component)info.GetValue(owner)).gameObject);
+        info.SetValue(owner, value);
+    }
+
     /// <summary>The shooter's scenes, in build order.</summary>
     static void RegisterShooterScenes()
     {
@@ -302,9 +323,24 @@ public static class Program
             Typed(reset.newPassword, reset.newPasswordConfirmation);
             GameObject menu = Make<Page>("MainMenu", root).gameObject;
             Make<ProfileBar>("ProfileBar", menu);
-            menu.AddComponent<TabManager>();
+            TabManager tabs = menu.AddComponent<TabManager>();
+            Make<Text>("Text", tabs.highlight.gameObject);
             UIFightPage fight = Make<UIFightPage>("FightTab", menu);
             fight.isFirstSelected = true;
+            Tab[] menuTabs = { fight, Make<UILeaderboard>("LeaderboardTab", menu), Make<UINearbyUsers>("NearbyTab", menu) };
+            for (int i = 0; i < menuTabs.Length; i++)
+            {
+                menuTabs[i].tabName = menuTabs[i].name.Replace("Tab", "").ToUpperInvariant();
+                Button button = Make<Button>(menuTabs[i].name + "Button", menu);
+                TabButton tabButton = button.gameObject.AddComponent<TabButton>();
+                tabButton.index = i;
+                NavigationButton navigation = button.gameObject.AddComponent<NavigationButton>();
+                Replace(navigation, "LinkedPage", menu.GetComponent<Page>());
+                button.gameObject.AddComponent<Animator>();
+                button.onClick.AddListener(tabButton.OnPressed);
+                button.onClick.AddListener(navigation.ActivateMe);
+                Replace(menuTabs[i], "button", button);
+            }
             fight.buyNowBanner.AddComponent<BuyNowLinker>();
             for (int i = 1; i <= 5; i++)
                 Make<Image>("Cell" + i, fight.batteryManager.cellContainer);
@@ -333,12 +369,20 @@ public static class Program
             Make<UIAddInceptorPage>("AddInceptorPage", root);
             Make<UIPairingFailurePage>("PairingFailurePage", root);
             Make<UITakePicturePage>("TakePicturePage", root);
+            UICropImagePage crop = Make<UICropImagePage>("CropImagePage", root);
+            crop.cropimageHandler.resultImage = crop.resultImage;
+            Replace(Make<UIProfilePictureSelectionPage>("ProfilePictureSelectionPage", root), "cropImageHandler", crop.cropimageHandler);
+            Replace(Make<UISubmitImagePage>("SubmitImagePage", root), "resultImage", crop.resultImage);
             Make<UIVXNotificationHandler>("NotificationBar", root);
             Make<PageManager>("PageManager");
             PopupManager popups = Make<PopupManager>("PopupManager");
             popups.customPopups = new[] { "DisclaimerLocation", "DisclaimerReckless" }.Select(n => Make(n, popups.gameObject)).ToList();
             popups.customPopups.ForEach(p => p.SetActive(false));
             Make<SoundManager>("SoundManager");
+            foreach (ClassStatsPanelManager classStats in root.GetComponentsInChildren<ClassStatsPanelManager>(true))
+                Lists(classStats, 4);
+            foreach (PlayerStatsPanelManager playerStats in root.GetComponentsInChildren<PlayerStatsPanelManager>(true))
+                Lists(playerStats, 5);
         });
         Engine.RegisterScene(Global.FPSMatchConfigurationSceneName, () =>
         {

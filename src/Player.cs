@@ -41,6 +41,21 @@ public class Player : IZSingleton<Player>
     }
 
     /// <summary>
+    /// Uploads the photo as the user's thumbnail and stores its address in the user's usersPublic
+    /// record.
+    /// </summary>
+    public void UploadNewPhoto(Texture2D photo)
+    {
+        Auth.Instance.UploadPhoto(photo.EncodeToJPG(), url =>
+        {
+            DataConnection.Instance.SetValue(url, new string[] { Global.usersPublic, Auth.Instance.UserId, "thumbnail" });
+        }, error =>
+        {
+            Debug.Log("[Player] photo upload failed: " + error);
+        });
+    }
+
+    /// <summary>
     /// Reads the user's Facebook profile through the Graph API.
     /// </summary>
     public void LoadFacebookData(Action success, Action<string> failure)

@@ -1,16 +1,24 @@
+using System.Collections;
 using UnityEngine;
 
 /// <summary>
-/// The tabs of a page (its child Tab objects, in order): one shows at a time.
+/// The tabs of a page (its child Tab objects, in order): one shows at a time, and the highlight
+/// moves to its button.
 /// </summary>
 public class TabManager : MonoBehaviour
 {
-    public Tab currentTab;
+    public TabHighlight highlight;
+
+    public Tab currentTab { get; private set; }
 
     private Tab[] tabs;
 
-    private void Start()
+    /// <summary>
+    /// Shows the first selected tab one frame after start, when the highlight has its text.
+    /// </summary>
+    private IEnumerator Start()
     {
+        yield return null;
         tabs = gameObject.GetComponentsInChildren<Tab>(true);
         for (int i = 0; i < tabs.Length; i++)
         {
@@ -40,5 +48,7 @@ public class TabManager : MonoBehaviour
         currentTab.isCurrentTable = true;
         currentTab.gameObject.SetActive(true);
         currentTab.OnShow();
+        if (highlight != null && currentTab.button != null)
+            highlight.CallSelector(currentTab.button.transform, currentTab.tabName);
     }
 }

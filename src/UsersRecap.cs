@@ -1,4 +1,4 @@
-using DataEntities;
+using static DataEntities;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;

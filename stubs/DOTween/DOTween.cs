@@ -47,6 +47,11 @@ namespace DG.Tweening
 
     public class Tweener : Tween
     {
+        /// <summary>Stops the tween where it is, without its OnComplete.</summary>
+        public void Kill()
+        {
+            complete = true;
+        }
     }
 
     public static class DOTween
@@ -117,6 +122,15 @@ namespace DG.Tweening
 
     public static class ShortcutExtensions
     {
+        public static Tweener DOColor(this UnityEngine.UI.Graphic target, Color endValue, float duration)
+        {
+            Color startValue = default(Color);
+            Tweener tween = new Tweener { duration = duration, target = target };
+            tween.begin = () => startValue = target.color;
+            tween.apply = t => target.color = Color.Lerp(startValue, endValue, t);
+            return DOTween.Add(tween);
+        }
+
         public static Tweener DOLocalMoveX(this Transform target, float endValue, float duration)
         {
             float startValue = 0;

@@ -1,5 +1,6 @@
 // Stand-in for the back end's database functions (a game's server, not rebuilt): what the server
-// answers when the app writes a request the app then waits for.
+// answers when the app writes a request the app then waits for (share and sell codes, the users
+// near a position).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -30,6 +31,8 @@ namespace Firebase.Database
                         })
                     });
                 }
+                if (path.Length == 2 && path[0] == "nearbyUsers")
+                    AnswerNearby(path[1]);
                 // sellQrcode/{uid}/ask: the code that hands the blaster over.
                 if (path.Length == 3 && path[0] == "sellQrcode" && path[2] == "ask")
                 {
@@ -40,6 +43,33 @@ namespace Firebase.Database
                     });
                 }
             }
+        }
+
+        /// <summary>nearbyUsers/{uid} = {latitude, longitude, radius}: the other users whose
+        /// usersPrivate lastLocation lies within radius km, nearest first, as {uid: km}.</summary>
+        static void AnswerNearby(string uid)
+        {
+            JToken ask = Tree.ReadAt(new[] { "nearbyUsers", uid });
+            JObject users = Tree.ReadAt(new[] { "usersPrivate" }) as JObject;
+            if (ask == null || users == null)
+                return;
+            double latitude = (double)ask["latitude"], longitude = (double)ask["longitude"], radius = (double)ask["radius"];
+            JObject results = new JObject();
+            foreach (var near in users.Properties()
+                .Where(u => u.Name != uid && u.Value["lastLocation"] is JObject)
+                .Select(u => new { u.Name, km = Kilometres(latitude, longitude, (double)u.Value["lastLocation"]["latitude"], (double)u.Value["lastLocation"]["longitude"]) })
+                .Where(u => u.km <= radius)
+                .OrderBy(u => u.km))
+                results[near.Name] = Math.Round(near.km, 3);
+            Tree.Write(new[] { "nearbyUsers", uid, "results" }, results);
+        }
+
+        /// <summary>The great-circle distance (haversine, earth radius 6371 km).</summary>
+        static double Kilometres(double lat1, double lon1, double lat2, double lon2)
+        {
+            double dLat = (lat2 - lat1) * Math.PI / 180, dLon = (lon2 - lon1) * Math.PI / 180;
+            double a = Math.Sin(dLat / 2) * Math.Sin(dLat / 2) + Math.Cos(lat1 * Math.PI / 180) * Math.Cos(lat2 * Math.PI / 180) * Math.Sin(dLon / 2) * Math.Sin(dLon / 2);
+            return 6371 * 2 * Math.Atan2(Math.Sqrt(a), Math.Sqrt(1 - a));
         }
 
         static string NewCode()

@@ -3,6 +3,7 @@
 using System.Collections.Generic;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
+using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
@@ -39,6 +40,11 @@ namespace UnityEngine.UI
     public class Selectable : UIBehaviour
     {
         public bool interactable { get; set; } = true;
+
+        /// <summary>No event system runs here: selecting has nothing to change.</summary>
+        public void Select()
+        {
+        }
     }
 
     /// <summary>Typed text shows in its text component, as on screen.</summary>
@@ -117,6 +123,20 @@ namespace UnityEngine.UI
                 m_Value = clamped;
                 onValueChanged.Invoke(clamped);
             }
+        }
+    }
+
+    /// <summary>A scroll view: its horizontal position, from 0 (left) to 1 (right).</summary>
+    public class ScrollRect : UIBehaviour
+    {
+        public float horizontalNormalizedPosition { get; set; }
+
+        public virtual void OnBeginDrag(PointerEventData eventData)
+        {
+        }
+
+        public virtual void OnEndDrag(PointerEventData eventData)
+        {
         }
     }
 

@@ -40,6 +40,14 @@ namespace UnityEngine
             triggers.Remove(name);
         }
 
+        public void SetBool(string name, bool value)
+        {
+            if (value)
+                triggers.Add(name);
+            else
+                triggers.Remove(name);
+        }
+
         /// <summary>No controller plays here: the state has no name.</summary>
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {
@@ -91,6 +99,11 @@ namespace UnityEngine.Events
         public void AddListener(UnityAction call)
         {
             listeners.Add(call);
+        }
+
+        public void RemoveAllListeners()
+        {
+            listeners.Clear();
         }
 
         public void Invoke()

@@ -112,6 +112,11 @@ namespace UnityEngine
             get { return m_Parent == null ? this : m_Parent.root; }
         }
 
+        public void SetParent(Transform newParent)
+        {
+            SetParent(newParent, true);
+        }
+
         public void SetParent(Transform newParent, bool worldPositionStays)
         {
             Vector3 world = position;

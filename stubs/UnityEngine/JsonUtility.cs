@@ -63,9 +63,33 @@ namespace UnityEngine
             return obj == null ? "" : JsonConvert.SerializeObject(obj, settings);
         }
 
+        /// <summary>
+        /// Null or empty JSON gives no object. As Unity's serializer never leaves a field of a
+        /// [Serializable] class null, a missing one gets an empty object (a few levels deep).
+        /// </summary>
         public static T FromJson<T>(string json)
         {
-            return JsonConvert.DeserializeObject<T>(json, settings);
+            if (string.IsNullOrEmpty(json))
+                return default(T);
+            T result = JsonConvert.DeserializeObject<T>(json, settings);
+            FillEmpty(result, 7);
+            return result;
+        }
+
+        static void FillEmpty(object target, int depth)
+        {
+            if (target == null || depth == 0)
+                return;
+            foreach (FieldInfo f in target.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+            {
+                Type type = f.FieldType;
+                if (!(f.IsPublic || f.IsDefined(typeof(SerializeField))) || f.IsNotSerialized || !type.IsClass || type == typeof(string)
+                    || typeof(Object).IsAssignableFrom(type) || typeof(IEnumerable).IsAssignableFrom(type) || !type.IsDefined(typeof(SerializableAttribute), false))
+                    continue;
+                if (f.GetValue(target) == null)
+                    f.SetValue(target, type.GetConstructor(Type.EmptyTypes) != null ? Activator.CreateInstance(type) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type));
+                FillEmpty(f.GetValue(target), depth - 1);
+            }
         }
     }
 }

@@ -159,6 +159,10 @@ namespace UnityEngine
         public float b;
         public float a;
 
+        public Color(float r, float g, float b) : this(r, g, b, 1f)
+        {
+        }
+
         public Color(float r, float g, float b, float a)
         {
             this.r = r;
@@ -253,6 +257,11 @@ namespace UnityEngine
         public static float Clamp01(float value)
         {
             return Clamp(value, 0, 1);
+        }
+
+        public static int Min(int a, int b)
+        {
+            return a < b ? a : b;
         }
 
         public static int RoundToInt(float f)

@@ -80,5 +80,10 @@ namespace UnityEngine
         {
             return Engine.FindObjectsOfType(typeof(T)).OfType<T>().FirstOrDefault();
         }
+
+        public static T[] FindObjectsOfType<T>() where T : Object
+        {
+            return Engine.FindObjectsOfType(typeof(T)).OfType<T>().ToArray();
+        }
     }
 }

@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine's Texture2D, Sprite and Rect: a texture keeps its pixels (decoded by
-// StbImageSharp, or set as Color32), a sprite shows a part of one. No drawing.
+// StbImageSharp, or set as Color32; JPEG files written by StbImageWriteSharp), a sprite shows a
+// part of one. No drawing.
 using StbImageSharp;
 
 namespace UnityEngine
@@ -32,11 +33,27 @@ namespace UnityEngine
             Resize(width, height);
         }
 
-        internal void Resize(int width, int height)
+        /// <summary>A new size; the pixels start blank.</summary>
+        public bool Resize(int width, int height)
         {
             this.width = width;
             this.height = height;
             pixels = new Color[width * height];
+            return true;
+        }
+
+        /// <summary>A block of pixels, row by row from its bottom row.</summary>
+        public Color[] GetPixels(int x, int y, int blockWidth, int blockHeight)
+        {
+            Color[] block = new Color[blockWidth * blockHeight];
+            for (int row = 0; row < blockHeight; row++)
+                System.Array.Copy(pixels, (y + row) * width + x, block, row * blockWidth, blockWidth);
+            return block;
+        }
+
+        public void SetPixels(Color[] colors)
+        {
+            System.Array.Copy(colors, pixels, pixels.Length);
         }
 
         /// <summary>Sets every pixel, row by row from the bottom row; the array must hold width × height colours.</summary>
@@ -65,6 +82,29 @@ namespace UnityEngine
 
     public static class ImageConversion
     {
+        /// <summary>The texture as a JPEG file (StbImageWriteSharp encodes it).</summary>
+        public static byte[] EncodeToJPG(this Texture2D tex)
+        {
+            byte[] rgba = new byte[tex.width * tex.height * 4];
+            for (int y = 0; y < tex.height; y++)
+            {
+                for (int x = 0; x < tex.width; x++)
+                {
+                    Color32 c = tex.pixels[(tex.height - 1 - y) * tex.width + x];
+                    int i = (y * tex.width + x) * 4;
+                    rgba[i] = c.r;
+                    rgba[i + 1] = c.g;
+                    rgba[i + 2] = c.b;
+                    rgba[i + 3] = c.a;
+                }
+            }
+            using (System.IO.MemoryStream jpg = new System.IO.MemoryStream())
+            {
+                new StbImageWriteSharp.ImageWriter().WriteJpg(rgba, tex.width, tex.height, StbImageWriteSharp.ColorComponents.RedGreenBlueAlpha, jpg, 90);
+                return jpg.ToArray();
+            }
+        }
+
         /// <summary>Replaces the texture's size and pixels with a PNG or JPEG image; false when it can't be read.</summary>
         public static bool LoadImage(this Texture2D tex, byte[] data)
         {
