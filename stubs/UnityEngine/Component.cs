@@ -55,6 +55,7 @@ namespace UnityEngine
     {
         internal bool awoken;
         internal bool started;
+        internal bool onEnabled;
         bool m_Enabled = true;
 
         public bool enabled
@@ -65,8 +66,10 @@ namespace UnityEngine
                 if (m_Enabled == value)
                     return;
                 m_Enabled = value;
-                if (awoken && gameObject.activeInHierarchy)
-                    Engine.Send(this, value ? "OnEnable" : "OnDisable");
+                if (awoken && gameObject.activeInHierarchy && value)
+                    Engine.Enable(this);
+                else if (!value)
+                    Engine.Disable(this);
             }
         }
 

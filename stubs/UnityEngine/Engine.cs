@@ -266,7 +266,22 @@ namespace UnityEngine
             behaviour.awoken = true;
             Send(behaviour, "Awake");
             if (!behaviour.destroyed && behaviour.enabled && component.gameObject.activeInHierarchy)
-                Send(behaviour, "OnEnable");
+                Enable(behaviour);
+        }
+
+        internal static void Enable(Behaviour b)
+        {
+            b.onEnabled = true;
+            Send(b, "OnEnable");
+        }
+
+        /// <summary>OnDisable, only for a script whose OnEnable ran, as in Unity.</summary>
+        internal static void Disable(Behaviour b)
+        {
+            if (!b.onEnabled)
+                return;
+            b.onEnabled = false;
+            Send(b, "OnDisable");
         }
 
         internal static void ActiveChanged(GameObject go, bool nowActive)
@@ -278,11 +293,11 @@ namespace UnityEngine
                     if (!b.awoken)
                         Awaken(b);
                     else if (b.enabled)
-                        Send(b, "OnEnable");
+                        Enable(b);
                 }
                 else if (b.awoken && b.enabled)
                 {
-                    Send(b, "OnDisable");
+                    Disable(b);
                     coroutines.RemoveAll(c => c.owner == b);
                 }
             }
@@ -364,8 +379,7 @@ namespace UnityEngine
             Behaviour b = c as Behaviour;
             if (b != null && b.awoken)
             {
-                if (b.enabled && c.gameObject.activeInHierarchy)
-                    Send(b, "OnDisable");
+                Disable(b);
                 Send(b, "OnDestroy");
             }
             coroutines.RemoveAll(x => x.owner == c);
