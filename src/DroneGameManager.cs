@@ -1,7 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using DataEntities;
+using static DataEntities;
 using FenteVel.Entities;
 using Firebase.Auth;
 using UnityEngine;

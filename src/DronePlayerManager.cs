@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using FenteVel.Entities;
-using MapboxMaze;
 using UnityEngine;
 
 /// <summary>
@@ -148,7 +147,7 @@ public class DronePlayerManager : MonoBehaviour
         int index = 0;
         foreach (KeyValuePair<WeaponType, DataEntities.WeaponData> pair in inventory)
         {
-            GameObject weapon = Instantiate(Resources.Load("Weapons/" + pair.Key.GetWeponName())) as GameObject;
+            GameObject weapon = Instantiate(Resources.Load("Weapons/" + EnumsUtility.GetWeponName(pair.Key))) as GameObject;
             this.weaponManagers[index] = weapon.GetComponent<WeaponManager>();
             this.weaponManagers[index].updateWeaponStats(pair.Value);
             // Parented to the game camera so the weapon moves with the view.

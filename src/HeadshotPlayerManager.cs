@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using FenteVel.Entities;
-using Mapbox.Unity.Ar;
 using UnityEngine;
 
 public class HeadshotPlayerManager : MonoBehaviour

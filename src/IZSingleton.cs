@@ -33,6 +33,7 @@ public class IZSingleton<T> : MonoBehaviour where T : IZSingleton<T>
             }
             return instance;
         }
+        set { instance = value; }
     }
 
     public static void SetSingletonInstance(T singleton)

@@ -43,9 +43,18 @@ public class LocationManager : IZSingleton<LocationManager>
             StartAllGpsServices();
     }
 
+    /// <summary>
+    /// The compass heading, degrees from north.
+    /// </summary>
+    public float Heading
+    {
+        get { return Input.compass.trueHeading; }
+    }
+
     public void StartAllGpsServices()
     {
         Input.location.Start();
+        Input.compass.enabled = true;
         if (!following)
         {
             following = true;

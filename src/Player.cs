@@ -12,6 +12,7 @@ public class Player : IZSingleton<Player>
     public class PlayerData
     {
         public string username;
+        public string thumbnailAddress;
     }
 
     public PlayerData playerData = new PlayerData();
@@ -34,6 +35,7 @@ public class Player : IZSingleton<Player>
             }
             DataEntities.UserPublic user = JsonUtility.FromJson<DataEntities.UserPublic>(json);
             playerData.username = user.username;
+            playerData.thumbnailAddress = user.thumbnail;
             hasInceptor = user.hasInceptor;
             if (success != null)
                 success();

@@ -2,12 +2,11 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
-using DataEntities;
+using static DataEntities;
 using Mapbox.Utils;
 using Mapbox.Unity.Location;
 using FenteVel.Entities;
 using DG.Tweening;
-using Mapbox.Json;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 

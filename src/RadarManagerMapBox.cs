@@ -1,4 +1,4 @@
-using DataEntities;
+using static DataEntities;
 using Drasania.Map;
 using FenteVel.Entities;
 using Mapbox.Unity.Map;

@@ -1,9 +1,7 @@
 using System;
 using UnityEngine;
 using UnityEngine.UI;
-using MyLambda;
 using UnityEngine.SceneManagement;
-using MyClass;
 
 public class UIOutdoorMatchSelectionPage : Page
 {

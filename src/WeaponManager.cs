@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using DataEntities;
+using static DataEntities;
 using DG.Tweening;
 using Firebase;
 using Firebase.RemoteConfig;

@@ -1,5 +1,5 @@
-// Stand-in for UnityEngine.Application, Screen, SystemInfo, Input and XR settings: values the
-// host sets. The app runs as on an Android phone.
+// Stand-in for UnityEngine.Application, Screen, SystemInfo, Input, QualitySettings, Handheld and
+// XR settings: values the host sets. The app runs as on an Android phone (a 1080x1920 screen).
 namespace UnityEngine
 {
     public enum RuntimePlatform
@@ -7,7 +7,8 @@ namespace UnityEngine
         OSXEditor = 0,
         WindowsEditor = 7,
         IPhonePlayer = 8,
-        Android = 11
+        Android = 11,
+        LinuxEditor = 16
     }
 
     public enum SystemLanguage
@@ -29,6 +30,12 @@ namespace UnityEngine
         public static int targetFrameRate { get; set; } = -1;
 
         public static RuntimePlatform platform { get; } = RuntimePlatform.Android;
+
+        /// <summary>A player on the phone, not the editor.</summary>
+        public static bool isEditor
+        {
+            get { return false; }
+        }
 
         public static SystemLanguage systemLanguage { get; } = SystemLanguage.English;
 
@@ -61,6 +68,8 @@ namespace UnityEngine
     {
         public static int width { get; } = 1080;
 
+        public static int height { get; } = 1920;
+
         public static ScreenOrientation orientation { get; set; } = ScreenOrientation.Portrait;
 
         public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
@@ -78,12 +87,44 @@ namespace UnityEngine
 
     public enum KeyCode
     {
-        Space = 32
+        Return = 13,
+        Space = 32,
+        Alpha4 = 52,
+        Alpha5 = 53,
+        Alpha6 = 54,
+        Alpha7 = 55,
+        I = 105,
+        J = 106,
+        K = 107,
+        L = 108,
+        M = 109,
+        O = 111,
+        P = 112,
+        U = 117,
+        Y = 121,
+        LeftShift = 304,
+        LeftControl = 306
+    }
+
+    public enum TouchPhase
+    {
+        Began,
+        Moved,
+        Stationary,
+        Ended,
+        Canceled
     }
 
     public struct Touch
     {
         public Vector2 position { get; set; }
+        public TouchPhase phase { get; set; }
+    }
+
+    /// <summary>The phone's gyroscope: the app sets how often it is sampled.</summary>
+    public class Gyroscope
+    {
+        public float updateInterval { get; set; } = 0.0167f;
     }
 
     public enum LocationServiceStatus
@@ -137,9 +178,24 @@ namespace UnityEngine
         }
     }
 
+    /// <summary>The phone's compass: it points north (heading 0).</summary>
+    public class Compass
+    {
+        public bool enabled { get; set; }
+        public float trueHeading { get; internal set; }
+    }
+
     public static class Input
     {
         public static LocationService location { get; private set; } = new LocationService();
+        public static Compass compass { get; private set; } = new Compass();
+        public static Gyroscope gyro { get; private set; } = new Gyroscope();
+
+        /// <summary>The host has no mouse: the pointer stays at the screen's corner.</summary>
+        public static Vector3 mousePosition
+        {
+            get { return Vector3.zero; }
+        }
 
         /// <summary>The host has no touch screen: no finger is ever down.</summary>
         public static Touch[] touches { get; } = new Touch[0];
@@ -152,12 +208,31 @@ namespace UnityEngine
         internal static void Reset()
         {
             location = new LocationService();
+            compass = new Compass();
+            gyro = new Gyroscope();
         }
 
         /// <summary>The host has no keyboard: no key is ever pressed.</summary>
         public static bool GetKeyDown(KeyCode key)
         {
             return false;
+        }
+    }
+}
+
+namespace UnityEngine
+{
+    public static class QualitySettings
+    {
+        public static int vSyncCount { get; set; } = 1;
+    }
+
+    /// <summary>The phone's vibration: printed.</summary>
+    public static class Handheld
+    {
+        public static void Vibrate()
+        {
+            Debug.Log("Handheld.Vibrate");
         }
     }
 }

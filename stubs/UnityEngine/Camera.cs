@@ -1,10 +1,87 @@
-// Stand-in for Unity's WebCamTexture (the phone's camera as a texture): while it plays, its frames
-// are the image the host names with --camera (decoded by ImageConversion.LoadImage), or black when
-// no picture is in front of the camera.
+// Stand-in for Unity's Camera (a perspective camera at its transform, looking down its z axis over
+// the whole screen: the math of its screen and world points, no drawing) and WebCamTexture (the
+// phone's camera as a texture): while it plays, its frames are the image the host names with
+// --camera (decoded by ImageConversion.LoadImage), or black when no picture is in front of the
+// camera.
+using System;
 using System.IO;
 
 namespace UnityEngine
 {
+    public class Camera : Behaviour
+    {
+        /// <summary>The vertical field of view, in degrees.</summary>
+        public float fieldOfView { get; set; } = 60f;
+        public float nearClipPlane { get; set; } = 0.3f;
+        public float farClipPlane { get; set; } = 1000f;
+        /// <summary>Half the view's height when the camera is orthographic (kept; this camera draws nothing).</summary>
+        public float orthographicSize { get; set; } = 5f;
+        /// <summary>Null: the camera draws to the screen.</summary>
+        public RenderTexture targetTexture { get; set; }
+
+        public Rect pixelRect
+        {
+            get { return new Rect(0, 0, Screen.width, Screen.height); }
+        }
+
+        public int pixelWidth
+        {
+            get { return Screen.width; }
+        }
+
+        public int pixelHeight
+        {
+            get { return Screen.height; }
+        }
+
+        float aspect
+        {
+            get { return (float)pixelWidth / pixelHeight; }
+        }
+
+        float HalfHeightAt(float distance)
+        {
+            return distance * (float)Math.Tan(fieldOfView * Math.PI / 360.0);
+        }
+
+        /// <summary>
+        /// A screen point (pixels from the bottom left; z is the distance in front of the camera)
+        /// in the world.
+        /// </summary>
+        public Vector3 ScreenToWorldPoint(Vector3 position)
+        {
+            float halfHeight = HalfHeightAt(position.z);
+            float halfWidth = halfHeight * aspect;
+            Vector3 local = new Vector3((position.x / pixelWidth * 2 - 1) * halfWidth, (position.y / pixelHeight * 2 - 1) * halfHeight, position.z);
+            return transform.position + transform.rotation * local;
+        }
+
+        /// <summary>A world point on the screen: pixels from the bottom left, z its distance in front of the camera.</summary>
+        public Vector3 WorldToScreenPoint(Vector3 position)
+        {
+            Vector3 local = Quaternion.Inverse(transform.rotation) * (position - transform.position);
+            float halfHeight = HalfHeightAt(local.z);
+            if (halfHeight == 0)
+                return new Vector3(pixelWidth / 2f, pixelHeight / 2f, local.z);
+            float halfWidth = halfHeight * aspect;
+            return new Vector3((local.x / halfWidth + 1) / 2 * pixelWidth, (local.y / halfHeight + 1) / 2 * pixelHeight, local.z);
+        }
+
+        /// <summary>The ray from the near plane through a screen point.</summary>
+        public Ray ScreenPointToRay(Vector3 position)
+        {
+            Vector3 near = ScreenToWorldPoint(new Vector3(position.x, position.y, nearClipPlane));
+            return new Ray(near, near - transform.position);
+        }
+
+        /// <summary>Whether a world point is in the camera's view, between its near and far planes.</summary>
+        internal bool Sees(Vector3 position)
+        {
+            Vector3 screen = WorldToScreenPoint(position);
+            return screen.z >= nearClipPlane && screen.z <= farClipPlane && screen.x >= 0 && screen.x <= pixelWidth && screen.y >= 0 && screen.y <= pixelHeight;
+        }
+    }
+
     public class WebCamTexture : Object
     {
         /// <summary>Unity's size for a camera texture that has no frame yet.</summary>
@@ -23,7 +100,7 @@ namespace UnityEngine
         }
 
         /// <summary>The camera's frame, read from the device image the first time it is asked for.</summary>
-        static Texture2D DeviceFrame()
+        internal static Texture2D DeviceFrame()
         {
             if (deviceFrame != null)
                 return deviceFrame;

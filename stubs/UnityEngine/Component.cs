@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.Component, Behaviour, Transform and RectTransform: components live on
-// a GameObject; transforms make the hierarchy and do the position math.
+// a GameObject; transforms make the hierarchy and do the position, rotation and scale math.
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
@@ -31,6 +31,11 @@ namespace UnityEngine
             return gameObject.GetComponentInChildren<T>();
         }
 
+        public T[] GetComponentsInChildren<T>()
+        {
+            return gameObject.GetComponentsInChildren<T>();
+        }
+
         /// <summary>The component on this object or the nearest parent that has one (active ones only).</summary>
         public T GetComponentInParent<T>()
         {
@@ -44,11 +49,6 @@ namespace UnityEngine
             }
             return default(T);
         }
-    }
-
-    /// <summary>No physics runs here: a collider only marks its object.</summary>
-    public class Collider : Component
-    {
     }
 
     public class Behaviour : Component
@@ -92,7 +92,33 @@ namespace UnityEngine
 
         public Vector3 localPosition { get; set; }
 
-        internal Quaternion localRotation = Quaternion.identity;
+        public Quaternion localRotation { get; set; } = Quaternion.identity;
+
+        public Vector3 localScale { get; set; } = Vector3.one;
+
+        public Vector3 localEulerAngles
+        {
+            get { return localRotation.eulerAngles; }
+            set { localRotation = Quaternion.Euler(value); }
+        }
+
+        public Vector3 eulerAngles
+        {
+            get { return rotation.eulerAngles; }
+            set { rotation = Quaternion.Euler(value); }
+        }
+
+        /// <summary>The object's z axis in the world.</summary>
+        public Vector3 forward
+        {
+            get { return worldRotation * Vector3.forward; }
+        }
+
+        public Quaternion rotation
+        {
+            get { return worldRotation; }
+            set { localRotation = m_Parent == null ? value : Quaternion.Inverse(m_Parent.worldRotation) * value; }
+        }
 
         internal Quaternion worldRotation
         {
@@ -101,13 +127,35 @@ namespace UnityEngine
 
         public Vector3 position
         {
-            get { return m_Parent == null ? localPosition : m_Parent.position + m_Parent.worldRotation * localPosition; }
-            set { localPosition = m_Parent == null ? value : Quaternion.Inverse(m_Parent.worldRotation) * (value - m_Parent.position); }
+            get { return m_Parent == null ? localPosition : m_Parent.TransformPoint(localPosition); }
+            set { localPosition = m_Parent == null ? value : m_Parent.InverseTransformPoint(value); }
         }
 
+        /// <summary>A point in this object's space (scaled, rotated, moved up the hierarchy) in the world.</summary>
+        public Vector3 TransformPoint(Vector3 point)
+        {
+            Vector3 inParent = localPosition + localRotation * Vector3.Scale(localScale, point);
+            return m_Parent == null ? inParent : m_Parent.TransformPoint(inParent);
+        }
+
+        /// <summary>A world point in this object's space; an axis scaled to 0 gives 0.</summary>
+        public Vector3 InverseTransformPoint(Vector3 point)
+        {
+            Vector3 inParent = m_Parent == null ? point : m_Parent.InverseTransformPoint(point);
+            Vector3 p = Quaternion.Inverse(localRotation) * (inParent - localPosition);
+            return new Vector3(Divide(p.x, localScale.x), Divide(p.y, localScale.y), Divide(p.z, localScale.z));
+        }
+
+        static float Divide(float a, float b)
+        {
+            return b == 0 ? 0 : a / b;
+        }
+
+        /// <summary>Setting it keeps the world position and rotation, as SetParent(parent) does.</summary>
         public Transform parent
         {
             get { return m_Parent; }
+            set { SetParent(value); }
         }
 
         public Transform root
@@ -123,11 +171,15 @@ namespace UnityEngine
         public void SetParent(Transform newParent, bool worldPositionStays)
         {
             Vector3 world = position;
+            Quaternion worldTurn = worldRotation;
             m_Parent?.children.Remove(this);
             m_Parent = newParent;
             m_Parent?.children.Add(this);
             if (worldPositionStays)
+            {
                 position = world;
+                rotation = worldTurn;
+            }
         }
 
         public void Rotate(Vector3 eulers)
@@ -135,10 +187,37 @@ namespace UnityEngine
             localRotation = localRotation * Quaternion.Euler(eulers.x, eulers.y, eulers.z);
         }
 
+        /// <summary>Turns the object about the world axis through point, by angle degrees.</summary>
+        public void RotateAround(Vector3 point, Vector3 axis, float angle)
+        {
+            Quaternion turn = Quaternion.AngleAxis(angle, axis);
+            position = point + turn * (position - point);
+            rotation = turn * worldRotation;
+        }
+
+        /// <summary>Turns the object's z axis toward the point, its y axis as near worldUp as it goes.</summary>
+        public void LookAt(Vector3 worldPosition, Vector3 worldUp)
+        {
+            Vector3 direction = worldPosition - position;
+            if (direction != Vector3.zero)
+                rotation = Quaternion.LookRotation(direction, worldUp);
+        }
+
+        public void LookAt(Transform target, Vector3 worldUp)
+        {
+            LookAt(target.position, worldUp);
+        }
+
+        public void LookAt(Transform target)
+        {
+            LookAt(target.position, Vector3.up);
+        }
+
         internal void CopyFrom(Transform other)
         {
             localPosition = other.localPosition;
             localRotation = other.localRotation;
+            localScale = other.localScale;
             foreach (Transform child in other.children.ToList())
                 child.SetParent(this, false);
             if (other.m_Parent != null)

@@ -25,6 +25,31 @@ namespace UnityEngine
             Write("Error: ", message);
         }
 
+        /// <summary>A release build: not a development build.</summary>
+        public static bool isDebugBuild
+        {
+            get { return false; }
+        }
+
+        public static void LogException(Exception exception)
+        {
+            Write("Error: ", exception.GetType().Name + ": " + exception.Message);
+        }
+
+        public static void LogException(Exception exception, Object context)
+        {
+            LogException(exception);
+        }
+
+        /// <summary>Lines are drawn in the editor's scene view only: nothing to draw here.</summary>
+        public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration)
+        {
+        }
+
+        public static void DrawRay(Vector3 start, Vector3 dir, Color color)
+        {
+        }
+
         static void Write(string kind, object message)
         {
             Console.Out.WriteLine(kind + (message ?? "Null").ToString().Replace('\n', ' ').Replace("\r", ""));

@@ -30,6 +30,7 @@ namespace UnityEngine
 
         static readonly List<GameObject> objects = new List<GameObject>();
         static readonly List<Object> toDestroy = new List<Object>();
+        static readonly List<KeyValuePair<Object, float>> timedDestroy = new List<KeyValuePair<Object, float>>();
         internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
         internal static readonly List<PendingInvoke> invokes = new List<PendingInvoke>();
         static readonly Dictionary<string, Object> resources = new Dictionary<string, Object>();
@@ -88,6 +89,7 @@ namespace UnityEngine
                 c.destroyed = true;
             objects.Clear();
             toDestroy.Clear();
+            timedDestroy.Clear();
             coroutines.Clear();
             invokes.Clear();
             resources.Clear();
@@ -99,6 +101,7 @@ namespace UnityEngine
             Time.Reset();
             Input.Reset();
             Android.Permission.Reset();
+            NativeCameraPlugin.Reset();
             Resets++;
             Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
             DataPath = dataPath;
@@ -142,7 +145,9 @@ namespace UnityEngine
                 DestroyNow(root);
             if (activeScene.name != null)
                 SceneManager.RaiseSceneUnloaded(activeScene);
+            Scene previous = activeScene;
             activeScene = new Scene(scenes[index].Key, index);
+            Time.LevelLoaded();
             building = true;
             try
             {
@@ -157,6 +162,7 @@ namespace UnityEngine
                 foreach (Component c in go.components.ToList())
                     Awaken(c);
             }
+            SceneManager.RaiseActiveSceneChanged(previous, activeScene);
             SceneManager.RaiseSceneLoaded(activeScene);
         }
 
@@ -200,6 +206,14 @@ namespace UnityEngine
                 go.transform = replacement;
                 go.Attach(replacement);
                 return replacement;
+            }
+            foreach (RequireComponent required in type.GetCustomAttributes(typeof(RequireComponent), true))
+            {
+                foreach (Type needed in new[] { required.m_Type0, required.m_Type1 })
+                {
+                    if (needed != null && !needed.IsAbstract && !go.components.Any(c => !c.destroyed && needed.IsInstanceOfType(c)))
+                        AddComponent(go, needed, asked, depth);
+                }
             }
             Component component = (Component)Activator.CreateInstance(type, true);
             go.Attach(component);
@@ -347,6 +361,13 @@ namespace UnityEngine
                 toDestroy.Add(obj);
         }
 
+        /// <summary>Destroy(obj, t): at the end of the frame t seconds from now.</summary>
+        internal static void DestroyLater(Object obj, float delay)
+        {
+            if (obj != null)
+                timedDestroy.Add(new KeyValuePair<Object, float>(obj, Time.time + delay));
+        }
+
         internal static void DestroyNow(Object obj)
         {
             if (obj == null)
@@ -416,6 +437,8 @@ namespace UnityEngine
                 copy.SetActive(false);
             copy.transform.localPosition = source.transform.localPosition;
             copy.transform.localRotation = source.transform.localRotation;
+            copy.transform.localScale = source.transform.localScale;
+            copy.layer = source.layer;
             map[source.transform] = copy.transform;
             foreach (Component c in source.components.Where(c => !(c is Transform)))
             {
@@ -519,6 +542,11 @@ namespace UnityEngine
             }
             coroutines.RemoveAll(c => c.done);
             SendToLive(live, "LateUpdate");
+            foreach (KeyValuePair<Object, float> due in timedDestroy.Where(d => d.Value <= Time.time + 0.0001f).ToList())
+            {
+                timedDestroy.Remove(due);
+                Destroy(due.Key);
+            }
             foreach (Object o in toDestroy.ToList())
                 DestroyNow(o);
             toDestroy.Clear();

@@ -28,7 +28,16 @@ namespace UnityEngine
 
         public Transform transform { get; internal set; }
 
+        /// <summary>The object itself.</summary>
+        public GameObject gameObject
+        {
+            get { return this; }
+        }
+
         public string tag { get; set; } = "Untagged";
+
+        /// <summary>The object's layer (0 to 31), which raycasts filter by.</summary>
+        public int layer { get; set; }
 
         public bool activeSelf
         {
@@ -145,6 +154,11 @@ namespace UnityEngine
         public static GameObject FindGameObjectWithTag(string tag)
         {
             return Engine.Roots().SelectMany(Engine.Tree).FirstOrDefault(g => g.tag == tag && g.activeInHierarchy);
+        }
+
+        public static GameObject FindWithTag(string tag)
+        {
+            return FindGameObjectWithTag(tag);
         }
     }
 }

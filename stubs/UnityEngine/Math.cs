@@ -1,5 +1,5 @@
-// Stand-in for Unity's math types (Vector2, Vector3, Quaternion, Color, Color32, Mathf): the real math,
-// for the members the scripts use.
+// Stand-in for Unity's math types (Vector2, Vector3, Vector4, Quaternion, Color, Color32, Mathf,
+// Random): the real math, for the members the scripts use.
 using System;
 
 namespace UnityEngine
@@ -55,10 +55,100 @@ namespace UnityEngine
             this.z = z;
         }
 
+        public static Vector3 zero
+        {
+            get { return new Vector3(0, 0, 0); }
+        }
+
+        public static Vector3 one
+        {
+            get { return new Vector3(1, 1, 1); }
+        }
+
+        public static Vector3 up
+        {
+            get { return new Vector3(0, 1, 0); }
+        }
+
+        public static Vector3 right
+        {
+            get { return new Vector3(1, 0, 0); }
+        }
+
+        public static Vector3 forward
+        {
+            get { return new Vector3(0, 0, 1); }
+        }
+
+        public float sqrMagnitude
+        {
+            get { return x * x + y * y + z * z; }
+        }
+
+        public float magnitude
+        {
+            get { return (float)Math.Sqrt(sqrMagnitude); }
+        }
+
+        /// <summary>The vector with length 1; a vector too short to have a direction gives zero.</summary>
+        public Vector3 normalized
+        {
+            get
+            {
+                float m = magnitude;
+                return m > 1e-5f ? this / m : zero;
+            }
+        }
+
         public static Vector3 Lerp(Vector3 a, Vector3 b, float t)
         {
             t = Mathf.Clamp01(t);
             return a + (b - a) * t;
+        }
+
+        public static float Distance(Vector3 a, Vector3 b)
+        {
+            return (a - b).magnitude;
+        }
+
+        public static float Dot(Vector3 a, Vector3 b)
+        {
+            return a.x * b.x + a.y * b.y + a.z * b.z;
+        }
+
+        public static Vector3 Cross(Vector3 a, Vector3 b)
+        {
+            return new Vector3(a.y * b.z - a.z * b.y, a.z * b.x - a.x * b.z, a.x * b.y - a.y * b.x);
+        }
+
+        /// <summary>The angle between two directions in degrees, 0 to 180.</summary>
+        public static float Angle(Vector3 from, Vector3 to)
+        {
+            float denominator = (float)Math.Sqrt(from.sqrMagnitude * to.sqrMagnitude);
+            if (denominator < 1e-15f)
+                return 0f;
+            float cos = Mathf.Clamp(Dot(from, to) / denominator, -1f, 1f);
+            return (float)(Math.Acos(cos) * 180 / Math.PI);
+        }
+
+        public static Vector3 Scale(Vector3 a, Vector3 b)
+        {
+            return new Vector3(a.x * b.x, a.y * b.y, a.z * b.z);
+        }
+
+        public static Vector3 operator *(float d, Vector3 a)
+        {
+            return a * d;
+        }
+
+        public static Vector3 operator /(Vector3 a, float d)
+        {
+            return new Vector3(a.x / d, a.y / d, a.z / d);
+        }
+
+        public static Vector3 operator -(Vector3 a)
+        {
+            return new Vector3(-a.x, -a.y, -a.z);
         }
 
         public static Vector3 operator +(Vector3 a, Vector3 b)
@@ -98,6 +188,33 @@ namespace UnityEngine
         }
     }
 
+    /// <summary>Four floats; a colour converts to one (r, g, b, a) and back.</summary>
+    public struct Vector4
+    {
+        public float x;
+        public float y;
+        public float z;
+        public float w;
+
+        public Vector4(float x, float y, float z, float w)
+        {
+            this.x = x;
+            this.y = y;
+            this.z = z;
+            this.w = w;
+        }
+
+        public static implicit operator Vector4(Color c)
+        {
+            return new Vector4(c.r, c.g, c.b, c.a);
+        }
+
+        public static implicit operator Color(Vector4 v)
+        {
+            return new Color(v.x, v.y, v.z, v.w);
+        }
+    }
+
     public struct Quaternion
     {
         public float x;
@@ -124,11 +241,79 @@ namespace UnityEngine
             return Axis(0, 1, 0, y) * Axis(1, 0, 0, x) * Axis(0, 0, 1, z);
         }
 
+        /// <summary>The rotation as Euler angles in Unity's order, each from 0 to 360 degrees.</summary>
+        public Vector3 eulerAngles
+        {
+            get
+            {
+                double sinX = Math.Max(-1, Math.Min(1, 2 * (w * x - y * z)));
+                double ex = Math.Asin(sinX);
+                double ey = Math.Atan2(2 * (w * y + x * z), 1 - 2 * (x * x + y * y));
+                double ez = Math.Atan2(2 * (w * z + x * y), 1 - 2 * (x * x + z * z));
+                return new Vector3(Degrees(ex), Degrees(ey), Degrees(ez));
+            }
+            set { this = Euler(value.x, value.y, value.z); }
+        }
+
+        static float Degrees(double radians)
+        {
+            double d = radians * 180 / Math.PI % 360;
+            return (float)(d < 0 ? d + 360 : d);
+        }
+
         static Quaternion Axis(float ax, float ay, float az, float degrees)
         {
             double half = degrees * Math.PI / 360.0;
             float s = (float)Math.Sin(half);
             return new Quaternion(ax * s, ay * s, az * s, (float)Math.Cos(half));
+        }
+
+        public static Quaternion Euler(Vector3 euler)
+        {
+            return Euler(euler.x, euler.y, euler.z);
+        }
+
+        /// <summary>A rotation of angle degrees about axis.</summary>
+        public static Quaternion AngleAxis(float angle, Vector3 axis)
+        {
+            Vector3 n = axis.normalized;
+            return Axis(n.x, n.y, n.z, angle);
+        }
+
+        /// <summary>
+        /// The rotation that turns the z axis to forward and keeps the y axis as close to upwards
+        /// as it can.
+        /// </summary>
+        public static Quaternion LookRotation(Vector3 forward, Vector3 upwards)
+        {
+            Vector3 f = forward.normalized;
+            if (f == Vector3.zero)
+                return identity;
+            Vector3 r = Vector3.Cross(upwards, f).normalized;
+            if (r == Vector3.zero)
+                r = Vector3.Cross(Math.Abs(f.y) < 0.99f ? Vector3.up : Vector3.right, f).normalized;
+            Vector3 u = Vector3.Cross(f, r);
+            float m00 = r.x, m01 = u.x, m02 = f.x;
+            float m10 = r.y, m11 = u.y, m12 = f.y;
+            float m20 = r.z, m21 = u.z, m22 = f.z;
+            float trace = m00 + m11 + m22;
+            if (trace > 0)
+            {
+                float s = (float)Math.Sqrt(trace + 1) * 2;
+                return new Quaternion((m21 - m12) / s, (m02 - m20) / s, (m10 - m01) / s, 0.25f * s);
+            }
+            if (m00 > m11 && m00 > m22)
+            {
+                float s = (float)Math.Sqrt(1 + m00 - m11 - m22) * 2;
+                return new Quaternion(0.25f * s, (m01 + m10) / s, (m02 + m20) / s, (m21 - m12) / s);
+            }
+            if (m11 > m22)
+            {
+                float s = (float)Math.Sqrt(1 + m11 - m00 - m22) * 2;
+                return new Quaternion((m01 + m10) / s, 0.25f * s, (m12 + m21) / s, (m02 - m20) / s);
+            }
+            float t = (float)Math.Sqrt(1 + m22 - m00 - m11) * 2;
+            return new Quaternion((m02 + m20) / t, (m12 + m21) / t, 0.25f * t, (m10 - m01) / t);
         }
 
         public static Quaternion Inverse(Quaternion q)
@@ -179,6 +364,21 @@ namespace UnityEngine
         public static Color red
         {
             get { return new Color(1, 0, 0, 1); }
+        }
+
+        public static Color green
+        {
+            get { return new Color(0, 1, 0, 1); }
+        }
+
+        public static Color black
+        {
+            get { return new Color(0, 0, 0, 1); }
+        }
+
+        public static Color clear
+        {
+            get { return new Color(0, 0, 0, 0); }
         }
 
         public static Color yellow
@@ -249,9 +449,50 @@ namespace UnityEngine
 
     public static class Mathf
     {
+        public const float PI = (float)Math.PI;
+        public const float Deg2Rad = PI / 180f;
+        public const float Rad2Deg = 180f / PI;
+        public const float Infinity = float.PositiveInfinity;
+
         public static float Clamp(float value, float min, float max)
         {
             return value < min ? min : value > max ? max : value;
+        }
+
+        public static int Clamp(int value, int min, int max)
+        {
+            return value < min ? min : value > max ? max : value;
+        }
+
+        public static float Sin(float f)
+        {
+            return (float)Math.Sin(f);
+        }
+
+        public static float Cos(float f)
+        {
+            return (float)Math.Cos(f);
+        }
+
+        public static float Atan2(float y, float x)
+        {
+            return (float)Math.Atan2(y, x);
+        }
+
+        public static float Pow(float f, float p)
+        {
+            return (float)Math.Pow(f, p);
+        }
+
+        public static float Lerp(float a, float b, float t)
+        {
+            return a + (b - a) * Clamp01(t);
+        }
+
+        /// <summary>Where value lies between a and b, from 0 to 1; 0 when a and b are the same.</summary>
+        public static float InverseLerp(float a, float b, float value)
+        {
+            return a != b ? Clamp01((value - a) / (b - a)) : 0f;
         }
 
         public static float Clamp01(float value)
@@ -282,6 +523,27 @@ namespace UnityEngine
         public static float Abs(float f)
         {
             return Math.Abs(f);
+        }
+    }
+
+    /// <summary>Unity's random numbers: a float range includes its maximum, an int range does not.</summary>
+    public static class Random
+    {
+        static readonly System.Random generator = new System.Random();
+
+        public static float value
+        {
+            get { return (float)generator.NextDouble(); }
+        }
+
+        public static float Range(float min, float max)
+        {
+            return min + (max - min) * (float)generator.NextDouble();
+        }
+
+        public static int Range(int min, int max)
+        {
+            return max <= min ? min : generator.Next(min, max);
         }
     }
 }

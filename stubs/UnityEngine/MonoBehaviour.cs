@@ -31,6 +31,21 @@ namespace UnityEngine
             }
         }
 
+        public void StopAllCoroutines()
+        {
+            foreach (Coroutine c in Engine.coroutines)
+            {
+                if (c.owner == this)
+                    c.done = true;
+            }
+        }
+
+        /// <summary>Debug.Log, as a script's print does.</summary>
+        public static void print(object message)
+        {
+            Debug.Log(message);
+        }
+
         public void Invoke(string methodName, float time)
         {
             Engine.invokes.Add(new Engine.PendingInvoke { target = this, method = methodName, time = Time.time + time });

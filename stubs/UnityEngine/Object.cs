@@ -53,6 +53,12 @@ namespace UnityEngine
             Engine.Destroy(obj);
         }
 
+        /// <summary>Destroys t seconds from now.</summary>
+        public static void Destroy(Object obj, float t)
+        {
+            Engine.DestroyLater(obj, t);
+        }
+
         /// <summary>Destroys at once, not at the end of the frame.</summary>
         public static void DestroyImmediate(Object obj)
         {
@@ -74,6 +80,16 @@ namespace UnityEngine
         public static T Instantiate<T>(T original, Transform parent) where T : Object
         {
             return (T)Engine.Instantiate(original, parent);
+        }
+
+        /// <summary>A copy placed at position, turned to rotation, at the scene's root.</summary>
+        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
+        {
+            T copy = (T)Engine.Instantiate(original, null);
+            Transform t = copy is GameObject go ? go.transform : ((Component)(Object)copy).transform;
+            t.position = position;
+            t.rotation = rotation;
+            return copy;
         }
 
         public static T FindObjectOfType<T>() where T : Object

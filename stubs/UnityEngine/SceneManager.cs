@@ -31,6 +31,7 @@ namespace UnityEngine.SceneManagement
     {
         public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
         public static event UnityAction<Scene> sceneUnloaded;
+        public static event UnityAction<Scene, Scene> activeSceneChanged;
 
         public static int sceneCountInBuildSettings
         {
@@ -61,6 +62,11 @@ namespace UnityEngine.SceneManagement
             sceneLoaded?.Invoke(scene, LoadSceneMode.Single);
         }
 
+        internal static void RaiseActiveSceneChanged(Scene previous, Scene next)
+        {
+            activeSceneChanged?.Invoke(previous, next);
+        }
+
         internal static void RaiseSceneUnloaded(Scene scene)
         {
             sceneUnloaded?.Invoke(scene);
@@ -70,6 +76,7 @@ namespace UnityEngine.SceneManagement
         {
             sceneLoaded = null;
             sceneUnloaded = null;
+            activeSceneChanged = null;
         }
     }
 }

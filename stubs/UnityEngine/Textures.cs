@@ -1,6 +1,7 @@
-// Stand-in for UnityEngine's Texture2D, Sprite and Rect: a texture keeps its pixels (decoded by
-// StbImageSharp, or set as Color32; JPEG files written by StbImageWriteSharp), a sprite shows a
-// part of one. No drawing.
+// Stand-in for UnityEngine's Texture, Texture2D, RenderTexture, Sprite and Rect: a texture keeps
+// its pixels (decoded by StbImageSharp, or set as Color32; JPEG files written by
+// StbImageWriteSharp; an external texture copies those of the native texture it wraps), a sprite
+// shows a part of one. No drawing.
 using StbImageSharp;
 
 namespace UnityEngine
@@ -21,7 +22,21 @@ namespace UnityEngine
         }
     }
 
-    public class Texture2D : Object
+    public enum TextureFormat
+    {
+        RGBA32 = 4
+    }
+
+    public class Texture : Object
+    {
+    }
+
+    /// <summary>A texture a camera draws into; nothing is drawn here.</summary>
+    public class RenderTexture : Texture
+    {
+    }
+
+    public class Texture2D : Texture
     {
         internal Color[] pixels;
 
@@ -31,6 +46,25 @@ namespace UnityEngine
         public Texture2D(int width, int height)
         {
             Resize(width, height);
+        }
+
+        /// <summary>
+        /// A texture over a native one (a plugin's): its pixels are the native texture's, as the
+        /// plugin stand-in that made it holds them.
+        /// </summary>
+        public static Texture2D CreateExternalTexture(int width, int height, TextureFormat format, bool mipChain, bool linear, System.IntPtr nativeTex)
+        {
+            Texture2D texture = new Texture2D(width, height);
+            texture.UpdateExternalTexture(nativeTex);
+            return texture;
+        }
+
+        /// <summary>Points the texture at another native texture and takes its pixels.</summary>
+        public void UpdateExternalTexture(System.IntPtr nativeTex)
+        {
+            Color32[] frame = NativeCameraPlugin.Pixels(nativeTex.ToInt32(), width, height);
+            if (frame != null)
+                SetPixels32(frame);
         }
 
         /// <summary>A new size; the pixels start blank.</summary>

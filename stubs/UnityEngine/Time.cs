@@ -4,6 +4,7 @@ namespace UnityEngine
     public static class Time
     {
         static double now;
+        static double levelLoadedAt;
 
         public static float time
         {
@@ -18,6 +19,17 @@ namespace UnityEngine
 
         public static float deltaTime { get; private set; }
 
+        /// <summary>Seconds since the active scene was loaded.</summary>
+        public static float timeSinceLevelLoad
+        {
+            get { return (float)(now - levelLoadedAt); }
+        }
+
+        internal static void LevelLoaded()
+        {
+            levelLoadedAt = now;
+        }
+
         internal static int frame { get; private set; }
 
         internal static void Advance(float step)
@@ -30,6 +42,7 @@ namespace UnityEngine
         internal static void Reset()
         {
             now = 0;
+            levelLoadedAt = 0;
             deltaTime = 0;
             frame = 0;
         }

@@ -1,5 +1,6 @@
-// Stand-in for the Wwise sound engine (AkSoundEngine): plays nothing; each event and RTPC value is
-// logged as a line.
+// Stand-in for the Wwise sound engine (AkSoundEngine and its Unity components AkGameObj and
+// AkAudioListener): plays nothing; each event, switch and RTPC value is logged as a line; a game
+// object keeps the listeners it is heard by.
 using UnityEngine;
 
 public static class AkSoundEngine
@@ -13,6 +14,11 @@ public static class AkSoundEngine
     public static void SetRTPCValue(string rtpcName, float value)
     {
         Debug.Log("AkSoundEngine.SetRTPCValue " + rtpcName + " " + value);
+    }
+
+    public static void SetSwitch(string switchGroup, string switchState, GameObject gameObject)
+    {
+        Debug.Log("AkSoundEngine.SetSwitch " + switchGroup + " " + switchState + " on " + (gameObject == null ? "null" : gameObject.name));
     }
 
     public static void StopAll()
@@ -29,4 +35,21 @@ public static class AkSoundEngine
     {
         Debug.Log("AkSoundEngine.WakeupFromSuspend");
     }
+}
+
+/// <summary>A game object that sounds are posted on.</summary>
+public class AkGameObj : MonoBehaviour
+{
+    readonly System.Collections.Generic.List<AkAudioListener> listeners = new System.Collections.Generic.List<AkAudioListener>();
+
+    public void AddListener(AkAudioListener listener)
+    {
+        if (!listeners.Contains(listener))
+            listeners.Add(listener);
+    }
+}
+
+/// <summary>Where sounds are heard from (usually on the camera).</summary>
+public class AkAudioListener : MonoBehaviour
+{
 }

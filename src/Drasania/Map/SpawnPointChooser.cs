@@ -5,7 +5,6 @@ using Mapbox.Unity.Utilities;
 using Mapbox.Unity.Map;
 using System.Collections.Generic;
 using Mapbox.Utils;
-using Mapbox.Unity.MeshGeneration.Data;
 
 namespace Drasania.Map {
     /// <summary>

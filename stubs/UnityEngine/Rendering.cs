@@ -1,0 +1,112 @@
+// Stand-in for Unity's renderers (Renderer, MeshRenderer, SkinnedMeshRenderer, SpriteRenderer,
+// LineRenderer), ParticleSystem and GL: they hold what the scripts set and draw nothing. A renderer
+// is visible while its object is active and in front of an enabled camera; a plugin's render event
+// runs at once, on the main thread (there is no render thread here).
+using System;
+using System.Collections.Generic;
+using System.Runtime.InteropServices;
+
+namespace UnityEngine
+{
+    public class Renderer : Component
+    {
+        Material m_Material;
+
+        public bool enabled { get; set; } = true;
+
+        /// <summary>The renderer's own material (a blank one until set).</summary>
+        public Material material
+        {
+            get { return m_Material ?? (m_Material = new Material { name = gameObject.name + " (Instance)" }); }
+            set { m_Material = value; }
+        }
+
+        public Material sharedMaterial
+        {
+            get { return material; }
+            set { material = value; }
+        }
+
+        public Material[] sharedMaterials
+        {
+            get { return new[] { sharedMaterial }; }
+        }
+
+        /// <summary>In view of an enabled camera (its object's position, for the renderer's bounds).</summary>
+        public bool isVisible
+        {
+            get
+            {
+                if (!enabled || !gameObject.activeInHierarchy)
+                    return false;
+                foreach (Camera camera in Object.FindObjectsOfType<Camera>())
+                {
+                    if (camera.enabled && camera.Sees(transform.position))
+                        return true;
+                }
+                return false;
+            }
+        }
+    }
+
+    public class MeshRenderer : Renderer
+    {
+    }
+
+    public class SkinnedMeshRenderer : Renderer
+    {
+    }
+
+    public class SpriteRenderer : Renderer
+    {
+        public Sprite sprite { get; set; }
+        public Color color { get; set; } = Color.white;
+    }
+
+    /// <summary>A line through its points (two at the start, at the origin), in its object's space.</summary>
+    public class LineRenderer : Renderer
+    {
+        readonly List<Vector3> positions = new List<Vector3> { Vector3.zero, Vector3.zero };
+
+        public float widthMultiplier { get; set; } = 1f;
+
+        public Vector3 GetPosition(int index)
+        {
+            return positions[index];
+        }
+
+        public void SetPosition(int index, Vector3 position)
+        {
+            positions[index] = position;
+        }
+    }
+
+    public class ParticleSystem : Component
+    {
+        public bool isPlaying { get; private set; }
+
+        public void Play()
+        {
+            isPlaying = true;
+        }
+
+        public void Stop()
+        {
+            isPlaying = false;
+        }
+    }
+
+    public static class GL
+    {
+        [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
+        delegate void RenderingEvent(int eventId);
+
+        /// <summary>Calls a native plugin's render event (void f(int eventId)) with eventID.</summary>
+        public static void IssuePluginEvent(IntPtr callback, int eventID)
+        {
+            if (callback == IntPtr.Zero)
+                return;
+            Marshal.GetDelegateForFunctionPointer<RenderingEvent>(callback)(eventID);
+        }
+    }
+}
