@@ -11,6 +11,7 @@ using System.Linq.Expressions;
 using System.Reflection;
 using Facebook.Unity;
 using Firebase.Database;
+using Mapbox.Unity.Location;
 using startechplus.ble;
 using System.Text;
 using UnityEngine;
@@ -289,10 +290,11 @@ public static class Program
     }
 
     /// <summary>Points a scene field at another object of the scene, in place of its blank one.</summary>
-    static void Replace(Component owner, string field, Component value)
+    static void Replace(Component owner, string field, UnityEngine.Object value)
     {
         FieldInfo info = owner.GetType().GetField(field);
-        UnityEngine.Object.DestroyImmediate(((Component)info.GetValue(owner)).gameObject);
+        object blank = info.GetValue(owner);
+        UnityEngine.Object.DestroyImmediate(blank is Component c ? c.gameObject : (GameObject)blank);
         info.SetValue(owner, value);
     }
 
@@ -308,7 +310,6 @@ public static class Program
         });
         Engine.RegisterScene(Global.FPSMainSceneName, () =>
         {
-            Make<GlobalGameManager>("GlobalGameManager").orientations = new[] { new SceneOrientation { sceneName = Global.FPSMainSceneName, orientation = ScreenOrientation.Portrait } };
             GameObject root = Make("UIRoot");
             root.tag = Global.uiRootTag;
             root.AddComponent<ClickSoundManager>();
@@ -344,6 +345,10 @@ public static class Program
             fight.buyNowBanner.AddComponent<BuyNowLinker>();
             for (int i = 1; i <= 5; i++)
                 Make<Image>("Cell" + i, fight.batteryManager.cellContainer);
+            UIQuickMatchPage quickMatch = Make<UIQuickMatchPage>("QuickMatchPage", root);
+            toggleOnMatchReserved reserved = Make<toggleOnMatchReserved>("ReservedBy", quickMatch.gameObject);
+            reserved.visibleIfReserved = new[] { Make("ReservedNotice", reserved.gameObject) };
+            reserved.visibleIfNotReserved = new[] { Make("CreateMatchButton", reserved.gameObject) };
             Make<UIInceptorSettingsPage>("InceptorSettingsPage", root);
             Make<UISinglePlayer>("SinglePlayerPage", root);
             UIScanQRCodePage scan = Make<UIScanQRCodePage>("ScanQRCodePage", root);
@@ -375,6 +380,11 @@ public static class Program
             Replace(Make<UISubmitImagePage>("SubmitImagePage", root), "resultImage", crop.resultImage);
             Make<UIVXNotificationHandler>("NotificationBar", root);
             Make<PageManager>("PageManager");
+            // The match back end's connection, kept across scenes like the managers made on demand,
+            // with its invitation popup asset.
+            QuickMatchDataConnection matches = Make<QuickMatchDataConnection>("QuickMatchDataConnection");
+            matches.invitationPopUp = new PopupComposer("INVITATION", "", false, new List<PopUpButton> { new PopUpButton("JOIN", null), new PopUpButton("REFUSE", null) });
+            UnityEngine.Object.DontDestroyOnLoad(matches.gameObject);
             PopupManager popups = Make<PopupManager>("PopupManager");
             popups.customPopups = new[] { "DisclaimerLocation", "DisclaimerReckless" }.Select(n => Make(n, popups.gameObject)).ToList();
             popups.customPopups.ForEach(p => p.SetActive(false));
@@ -385,6 +395,28 @@ public static class Program
                 Lists(playerStats, 5);
         });
         Engine.RegisterScene(Global.FPSMatchConfigurationSceneName, () =>
+        {
+            GameObject root = Make("UIRoot");
+            root.tag = Global.uiRootTag;
+            RadarManagerMapBox radar = Make<RadarManagerMapBox>("RadarManagerMapBox");
+            radar.mapMode = RadarManagerMapBox.MapMode.BigMapHostConfig;
+            radar.respawnPointMovable = true;
+            radar.map.gameObject.SetActive(false);
+            DeviceLocationProvider provider = Make<DeviceLocationProvider>("LocationProvider");
+            provider.gameObject.SetActive(false);
+            UIIndoorOutdoorSelectionPage place = Make<UIIndoorOutdoorSelectionPage>("IndoorOutdoorSelectionPage", root);
+            Replace(place, "map", radar.map.gameObject);
+            Replace(place, "MapBoxLocationProvider", provider.gameObject);
+            UIIndoorMatchSelectionPage indoor = Make<UIIndoorMatchSelectionPage>("IndoorMatchSelectionPage", root);
+            indoor.slider.onReleased.Add(new EventDelegate(indoor, "OnSwitchRespawnEliminationPressed"));
+            UIOutdoorMatchSelectionPage outdoor = Make<UIOutdoorMatchSelectionPage>("OutdoorMatchSelectionPage", root);
+            Replace(outdoor, "radarManager", radar.gameObject);
+            outdoor.slider.onReleased.Add(new EventDelegate(outdoor, "OnSwitchRespawnEliminationPressed"));
+            Replace(Make<UITeamSelectionPage>("TeamSelectionPage", root), "radarManager", radar);
+            Replace(Make<UIRespawnPointSelectionPage>("RespawnPointSelectionPage", root), "map", radar.map.gameObject);
+            Make<PopupManager>("PopupManager");
+        });
+        Engine.RegisterScene(Global.FPSLobbyConfigurationSceneName, () =>
         {
             Make("UIRoot").tag = Global.uiRootTag;
         });

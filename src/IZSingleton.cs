@@ -4,7 +4,8 @@ using UnityEngine;
 /// <summary>
 /// Base of the app's managers: one instance of T at a time, reached through Instance. A missing
 /// instance is found in the scene or made, from the Resources prefab that [Prefab] names, else on
-/// a new GameObject. A second instance destroys itself.
+/// a new GameObject; a made one lasts across scene loads, a scene's own one only if isPersistent.
+/// A second instance destroys itself.
 /// </summary>
 public class IZSingleton<T> : MonoBehaviour where T : IZSingleton<T>
 {
@@ -28,6 +29,7 @@ public class IZSingleton<T> : MonoBehaviour where T : IZSingleton<T>
                 PrefabAttribute prefab = typeof(T).GetCustomAttribute<PrefabAttribute>(true);
                 GameObject source = prefab != null ? Resources.Load<GameObject>(prefab.Name) : null;
                 GameObject go = source != null ? Instantiate(source) : new GameObject(typeof(T).Name);
+                DontDestroyOnLoad(go);
                 T made = go.GetComponent<T>();
                 instance = made != null ? made : go.AddComponent<T>();
             }

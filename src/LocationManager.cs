@@ -51,6 +51,14 @@ public class LocationManager : IZSingleton<LocationManager>
         get { return Input.compass.trueHeading; }
     }
 
+    /// <summary>
+    /// Asks the GPS for fixes of a metre (true) or of ten metres (false).
+    /// </summary>
+    public void highAccuracy(bool high)
+    {
+        Input.location.Start(high ? 1f : 10f, high ? 1f : 10f);
+    }
+
     public void StartAllGpsServices()
     {
         Input.location.Start();

@@ -82,7 +82,7 @@ public class Page : MonoBehaviour {
 
 	/// <summary>
 	/// An empty scene name switches page within this scene; any other name fades out over one
-	/// second and then loads that scene.
+	/// second, loads that scene and opens the named page there, as PageManager does.
 	/// </summary>
 	public void ShowPage(string nextPageName= "",string targetSceneName="")
 	{
@@ -92,10 +92,7 @@ public class Page : MonoBehaviour {
 			return;
 		}
 
-		FadeManager.Instance.FadeOut(()=> 
-		{	
-			SceneManager.LoadScene(targetSceneName);
-		},1);
+		PageManager.Instance.ShowPage(nextPageName, targetSceneName);
 	}
 
 	/// <summary>

@@ -170,6 +170,12 @@ namespace UnityEngine
             started = true;
         }
 
+        /// <summary>Starts with a wanted accuracy and update distance, in metres; the fix here is what the host gives.</summary>
+        public void Start(float desiredAccuracyInMeters, float updateDistanceInMeters)
+        {
+            Start();
+        }
+
         /// <summary>The host's device input: where the phone is now.</summary>
         public void SetDevicePosition(float latitude, float longitude)
         {

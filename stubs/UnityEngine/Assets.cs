@@ -18,6 +18,15 @@ namespace UnityEngine
 
         public Shader shader { get; set; }
 
+        public Material()
+        {
+        }
+
+        public Material(Shader shader)
+        {
+            this.shader = shader;
+        }
+
         public Texture mainTexture { get; set; }
 
         public Vector2 mainTextureOffset { get; set; }
@@ -44,6 +53,11 @@ namespace UnityEngine
 
     public class Shader : Object
     {
+        /// <summary>No shaders are compiled here: a named one is a blank shader of that name.</summary>
+        public static Shader Find(string name)
+        {
+            return new Shader { name = name };
+        }
     }
 
     [Serializable]

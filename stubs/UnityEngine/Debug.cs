@@ -50,6 +50,10 @@ namespace UnityEngine
         {
         }
 
+        public static void DrawRay(Vector3 start, Vector3 dir)
+        {
+        }
+
         static void Write(string kind, object message)
         {
             Console.Out.WriteLine(kind + (message ?? "Null").ToString().Replace('\n', ' ').Replace("\r", ""));

@@ -8,6 +8,16 @@ using UnityEngine.SceneManagement;
 
 namespace UnityEngine
 {
+    public enum PrimitiveType
+    {
+        Sphere,
+        Capsule,
+        Cylinder,
+        Cube,
+        Plane,
+        Quad
+    }
+
     public sealed class GameObject : Object
     {
         internal readonly List<Component> components = new List<Component>();
@@ -27,6 +37,14 @@ namespace UnityEngine
         }
 
         public Transform transform { get; internal set; }
+
+        /// <summary>A plain primitive: an object with a mesh renderer (no mesh is drawn here).</summary>
+        public static GameObject CreatePrimitive(PrimitiveType type)
+        {
+            GameObject primitive = new GameObject(type.ToString());
+            primitive.AddComponent<MeshRenderer>();
+            return primitive;
+        }
 
         /// <summary>The object itself.</summary>
         public GameObject gameObject

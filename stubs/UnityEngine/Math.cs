@@ -70,6 +70,11 @@ namespace UnityEngine
             get { return new Vector3(0, 1, 0); }
         }
 
+        public static Vector3 down
+        {
+            get { return new Vector3(0, -1, 0); }
+        }
+
         public static Vector3 right
         {
             get { return new Vector3(1, 0, 0); }

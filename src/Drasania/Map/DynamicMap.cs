@@ -3,7 +3,6 @@ using System;
 
 using Mapbox.Unity;
 using Mapbox.Unity.Location;
-using Mapbox.Unity.MeshGeneration.Factories;
 using Mapbox.Unity.Utilities;
 using Mapbox.Utils;
 using Mapbox.Map;
