@@ -413,7 +413,9 @@ public static class Program
             Replace(outdoor, "radarManager", radar.gameObject);
             outdoor.slider.onReleased.Add(new EventDelegate(outdoor, "OnSwitchRespawnEliminationPressed"));
             Replace(Make<UITeamSelectionPage>("TeamSelectionPage", root), "radarManager", radar);
-            Replace(Make<UIRespawnPointSelectionPage>("RespawnPointSelectionPage", root), "map", radar.map.gameObject);
+            UIRespawnPointSelectionPage respawn = Make<UIRespawnPointSelectionPage>("RespawnPointSelectionPage", root);
+            Replace(respawn, "map", radar.map.gameObject);
+            respawn.respawnPointPopup = new PopupComposer("RESPAWN POINT", "", false, new List<PopUpButton> { new PopUpButton("YES", null), new PopUpButton("NO", null) });
             Make<PopupManager>("PopupManager");
         });
         Engine.RegisterScene(Global.FPSLobbyConfigurationSceneName, () =>

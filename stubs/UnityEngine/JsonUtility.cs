@@ -15,6 +15,19 @@ namespace UnityEngine
     {
         sealed class UnityFields : DefaultContractResolver
         {
+            /// <summary>As Unity's serializer, an object is made without its constructors when it has no parameterless one.</summary>
+            protected override JsonObjectContract CreateObjectContract(Type objectType)
+            {
+                JsonObjectContract contract = base.CreateObjectContract(objectType);
+                if (objectType.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) == null)
+                {
+                    contract.CreatorParameters.Clear();
+                    contract.OverrideCreator = null;
+                    contract.DefaultCreator = () => System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(objectType);
+                }
+                return contract;
+            }
+
             protected override IList<JsonProperty> CreateProperties(Type type, MemberSerialization memberSerialization)
             {
                 return type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)

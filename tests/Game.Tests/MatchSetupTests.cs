@@ -1,3 +1,4 @@
+using System.Linq;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
@@ -103,6 +104,31 @@ public class MatchSetupTests
 
         Session.Run("call PopupManager/messageBox/buttonContainer/ButtonPrefab(Clone) Button.onClick.Invoke", "wait 3");
         Assert.Equal(3, GlobalGameManager.matchRules.gameID);
+        Assert.Equal(Global.FPSLobbyConfigurationSceneName, Session.Run("scene").Trim());
+    }
+
+    [Fact]
+    public void OutdoorTeamDeathmatchTakesATeamAndRespawnPointsBeforeTheLobby()
+    {
+        Ready();
+        Session.Run("call UIRoot/MainMenu/FightTab UIFightPage.OnQuickMatchButtonPressed", "wait 1",
+            "call UIRoot/QuickMatchPage UIQuickMatchPage.OnCreateMatchButtonPressed", "wait 3",
+            "call UIRoot/IndoorOutdoorSelectionPage UIIndoorOutdoorSelectionPage.OnOutdoorButtonPressed", "wait 2",
+            "call UIRoot/OutdoorMatchSelectionPage/slider MatchTypeSwipe.OnDrag 5,0", "wait 1",
+            "call UIRoot/OutdoorMatchSelectionPage UIOutdoorMatchSelectionPage.OnTeamDeathMatchButtonPressed", "wait 1",
+            "call UIRoot/TeamSelectionPage UITeamSelectionPage.OnHumanButtonPressed", "wait 3");
+        Assert.Equal(Team.HUMAN, GlobalGameManager.playerTeamForCurrentMatch);
+        Assert.Equal(MatchType.TEAM_DEATHMATCH_RESPAWN, GlobalGameManager.matchRules.matchType);
+        Assert.True(Session.Shown("UIRoot/RespawnPointSelectionPage"));
+
+        Session.Run("call RadarManagerMapBox RadarManagerMapBox.CreateDefaultRespawnPoints", "wait 1");
+        Assert.Equal(2, GlobalGameManager.matchRules.respawnPoints.Count);
+        Assert.All(GlobalGameManager.matchRules.respawnPoints, p => Assert.InRange(Coordinates.DistanceInMeters(new Coordinates(45.0, 9.0), p), 1, 100));
+
+        Session.Run("call UIRoot/RespawnPointSelectionPage UIRespawnPointSelectionPage.OnRespawnPointConfirmation", "wait 0.5");
+        Assert.Equal("RESPAWN POINT", Session.Text("PopupManager/messageBox/title"));
+        Session.Run("call PopupManager/messageBox/buttonContainer/ButtonPrefab(Clone) Button.onClick.Invoke", "wait 4");
+        Assert.Equal(2, Match()["games"]["gameID-1"]["matchRules"]["respawnPoints"].Count());
         Assert.Equal(Global.FPSLobbyConfigurationSceneName, Session.Run("scene").Trim());
     }
 }
