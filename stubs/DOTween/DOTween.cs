@@ -276,6 +276,19 @@ namespace DG.Tweening
         }
 
         /// <summary>Turns the local rotation to the Euler angles; Fast takes the shortest way.</summary>
+        public static Tweener DOScaleZ(this Transform target, float endValue, float duration)
+        {
+            float startValue = 0;
+            Tweener tween = new Tweener { duration = duration, target = target };
+            tween.begin = () => startValue = target.localScale.z;
+            tween.apply = t =>
+            {
+                Vector3 s = target.localScale;
+                target.localScale = new Vector3(s.x, s.y, startValue + (endValue - startValue) * t);
+            };
+            return DOTween.Add(tween);
+        }
+
         public static Tweener DOLocalRotate(this Transform target, Vector3 endValue, float duration, RotateMode mode = RotateMode.Fast)
         {
             Quaternion startValue = Quaternion.identity;

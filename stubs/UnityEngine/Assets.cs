@@ -61,8 +61,18 @@ namespace UnityEngine
     }
 
     [Serializable]
+    public enum WrapMode
+    {
+        Default = 0,
+        Once = 1,
+        Loop = 2,
+        PingPong = 4,
+        ClampForever = 8
+    }
+
     public class AnimationCurve
     {
+        public WrapMode postWrapMode { get; set; }
     }
 
     public class Animator : Behaviour

@@ -10,6 +10,12 @@ namespace UnityEngine
     {
         public GameObject gameObject { get; internal set; }
 
+        public string tag
+        {
+            get { return gameObject.tag; }
+            set { gameObject.tag = value; }
+        }
+
         public Transform transform
         {
             get { return gameObject.transform; }
@@ -108,6 +114,12 @@ namespace UnityEngine
             set { rotation = Quaternion.Euler(value); }
         }
 
+        /// <summary>The object's y axis in the world.</summary>
+        public Vector3 up
+        {
+            get { return worldRotation * Vector3.up; }
+        }
+
         /// <summary>The object's z axis in the world.</summary>
         public Vector3 forward
         {
@@ -185,6 +197,12 @@ namespace UnityEngine
         public void Rotate(Vector3 eulers)
         {
             localRotation = localRotation * Quaternion.Euler(eulers.x, eulers.y, eulers.z);
+        }
+
+        /// <summary>Turns the object about its own axis by angle degrees.</summary>
+        public void Rotate(Vector3 axis, float angle)
+        {
+            localRotation = localRotation * Quaternion.AngleAxis(angle, axis);
         }
 
         /// <summary>Turns the object about the world axis through point, by angle degrees.</summary>

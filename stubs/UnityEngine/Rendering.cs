@@ -83,7 +83,26 @@ namespace UnityEngine
 
     public class ParticleSystem : Component
     {
+        /// <summary>A view of the system's emission, as Unity's module structs are.</summary>
+        public struct EmissionModule
+        {
+            internal ParticleSystem system;
+
+            public bool enabled
+            {
+                get { return system.emitting; }
+                set { system.emitting = value; }
+            }
+        }
+
+        internal bool emitting = true;
+
         public bool isPlaying { get; private set; }
+
+        public EmissionModule emission
+        {
+            get { return new EmissionModule { system = this }; }
+        }
 
         public void Play()
         {

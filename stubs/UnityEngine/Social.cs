@@ -31,6 +31,12 @@ namespace UnityEngine
             get { return user; }
         }
 
+        /// <summary>The platform's leaderboards: the user is not signed in, so nothing opens.</summary>
+        public static void ShowLeaderboardUI()
+        {
+            Debug.Log("Social.ShowLeaderboardUI: not signed in");
+        }
+
         public static void ReportScore(long score, string board, Action<bool> callback)
         {
             Debug.Log("Social.ReportScore " + score + " to " + board + ": not signed in");
