@@ -418,6 +418,27 @@ public static class Program
             respawn.respawnPointPopup = new PopupComposer("RESPAWN POINT", "", false, new List<PopUpButton> { new PopUpButton("YES", null), new PopUpButton("NO", null) });
             Make<PopupManager>("PopupManager");
         });
+        Engine.RegisterScene(Global.DroneTutorial, () =>
+        {
+            GameObject root = Make("UIRoot");
+            root.tag = Global.uiRootTag;
+            Make<UIDroneTutorialPage>("DroneTutorial", root);
+        });
+        Engine.RegisterScene(Global.DroneScene, () =>
+        {
+            Camera camera = Make<Camera>("GameCamera");
+            camera.tag = "PlayerCamera";
+            Make("Player").tag = "Player";
+            DroneGameManager drones = Make<DroneGameManager>("DroneGameManager");
+            drones.dronesPrefabs = Enumerable.Range(0, 5).Select(i => Resources.Load<GameObject>("Drones/Drone" + i)).ToArray();
+            Make<IngameHud>("IngameHud");
+        });
+        Engine.RegisterScene(Global.DroneResult, () =>
+        {
+            GameObject root = Make("UIRoot");
+            root.tag = Global.uiRootTag;
+            Make<UIDroneResultPage>("DroneResultPage", root).showOnStart = true;
+        });
         Engine.RegisterScene(Global.FPSLobbyConfigurationSceneName, () =>
         {
             Make("UIRoot").tag = Global.uiRootTag;
