@@ -277,15 +277,26 @@ public static class Program
             text.gameObject.AddComponent<InputField>().textComponent = text;
     }
 
-    /// <summary>Gives each list of UI objects a script holds count blank ones (one a class, a star, a friend).</summary>
+    /// <summary>
+    /// Gives each list a script holds of scene objects or assets count blank ones (one a class, a
+    /// star, a friend, a digit...), as the scene's lists held.
+    /// </summary>
     static void Lists(Component owner, int count)
     {
-        foreach (FieldInfo field in owner.GetType().GetFields().Where(f => f.FieldType.IsArray && typeof(Component).IsAssignableFrom(f.FieldType.GetElementType())))
+        foreach (FieldInfo field in owner.GetType().GetFields())
         {
-            Array items = Array.CreateInstance(field.FieldType.GetElementType(), count);
+            bool array = field.FieldType.IsArray;
+            System.Type item = array ? field.FieldType.GetElementType() : field.FieldType.IsGenericType && field.FieldType.GetGenericTypeDefinition() == typeof(List<>) ? field.FieldType.GetGenericArguments()[0] : null;
+            if (item == null || !typeof(UnityEngine.Object).IsAssignableFrom(item))
+                continue;
+            Array items = Array.CreateInstance(item, count);
             for (int i = 0; i < count; i++)
-                items.SetValue(Make(field.Name + i, owner.gameObject).AddComponent(field.FieldType.GetElementType()), i);
-            field.SetValue(owner, items);
+            {
+                GameObject holder = typeof(Component).IsAssignableFrom(item) || item == typeof(GameObject) ? Make(field.Name + i, owner.gameObject) : null;
+                UnityEngine.Object value = holder == null ? (UnityEngine.Object)Activator.CreateInstance(item) : item == typeof(GameObject) ? (UnityEngine.Object)holder : holder.AddComponent(item);
+                items.SetValue(value, i);
+            }
+            field.SetValue(owner, array ? (object)items : Activator.CreateInstance(field.FieldType, items));
         }
     }
 
@@ -431,7 +442,17 @@ public static class Program
             Make("Player").tag = "Player";
             DroneGameManager drones = Make<DroneGameManager>("DroneGameManager");
             drones.dronesPrefabs = Enumerable.Range(0, 5).Select(i => Resources.Load<GameObject>("Drones/Drone" + i)).ToArray();
-            Make<IngameHud>("IngameHud");
+            drones.collisionMask = ~0;
+            foreach (GameObject prefab in drones.dronesPrefabs)
+            {
+                DroneAIManager ai = prefab.AddComponent<DroneAIManager>();
+                ai.drone.gameObject.AddComponent<SkinnedMeshRenderer>();
+                ai.drone.gameObject.AddComponent<SphereCollider>();
+                Replace(ai.drone.gameObject.AddComponent<DroneEventCaster>(), "droneAiManager", ai);
+            }
+            IngameHud hud = Make<IngameHud>("IngameHud");
+            Lists(hud.countdownHud, 10);
+            Lists(Make<WaveHud>("WaveHud", hud.gameObject), 10);
         });
         Engine.RegisterScene(Global.DroneResult, () =>
         {
