@@ -21,7 +21,6 @@ namespace Facebook.Unity
     {
         string Error { get; }
         IDictionary<string, object> ResultDictionary { get; }
-        bool Cancelled { get; }
     }
 
     public interface ILoginResult : IResult
@@ -37,7 +36,6 @@ namespace Facebook.Unity
     {
         public string Error { get; set; }
         public IDictionary<string, object> ResultDictionary { get; set; }
-        public bool Cancelled { get; set; }
         public AccessToken AccessToken { get; set; }
     }
 
@@ -84,7 +82,6 @@ namespace Facebook.Unity
             Result result = new Result { ResultDictionary = new Dictionary<string, object>() };
             if (account == null)
             {
-                result.Cancelled = true;
                 result.ResultDictionary["cancelled"] = true;
             }
             else

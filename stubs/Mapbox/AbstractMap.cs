@@ -138,15 +138,6 @@ namespace Mapbox.Unity.Map
             return Root.position + Root.rotation * local;
         }
 
-        /// <summary>A world position as (latitude, longitude): the inverse of GeoToWorldPosition.</summary>
-        public Vector2d WorldToGeoPosition(Vector3 realworldPoint)
-        {
-            Vector3 local = Quaternion.Inverse(Root.rotation) * (realworldPoint - Root.position);
-            return Conversions.MetersToLatLon(new Vector2d(
-                (double)local.x / worldRelativeScale + centerMercator.x,
-                (double)local.z / worldRelativeScale + centerMercator.y));
-        }
-
         void Start()
         {
             InitializeAtDevice();

@@ -150,11 +150,6 @@ namespace UnityEngine
         bool started;
         LocationInfo position;
 
-        public bool isEnabledByUser
-        {
-            get { return hasPosition; }
-        }
-
         public LocationServiceStatus status
         {
             get { return !started ? LocationServiceStatus.Stopped : hasPosition ? LocationServiceStatus.Running : LocationServiceStatus.Failed; }
