@@ -140,6 +140,10 @@ public static class Program
                 Engine.RunOnMain(() => Blaster.Notify(notification[0], bytes));
                 Engine.Frame();
                 break;
+            case "swipe":
+                string[] swipe = rest.Split(' ', 2);
+                Swipe(swipe[0], float.Parse(swipe[1], CultureInfo.InvariantCulture));
+                break;
             case "internet":
                 Application.internetReachability = rest == "off" ? NetworkReachability.NotReachable : NetworkReachability.ReachableViaLocalAreaNetwork;
                 break;
@@ -217,6 +221,37 @@ public static class Program
             return new PointerEventData { delta = new Vector2(delta[0], delta[1]) };
         }
         return System.Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
+    }
+
+    /// <summary>What a finger swiping DX pixels across the object at PATH does: it goes down on
+    /// the object, moves over two frames and is lifted.</summary>
+    static void Swipe(string path, float dx)
+    {
+        GameObject go = GameObject.Find(path);
+        if (go == null)
+        {
+            Console.Out.WriteLine("swipe: no active " + path);
+            return;
+        }
+        Input.SetDeviceTouch(Vector2.zero);
+        Message(go, "OnMouseDown");
+        Engine.Frame();
+        Input.SetDeviceTouch(new Vector2(dx, 0));
+        Engine.Frame();
+        Message(go, "OnMouseUp");
+        Input.SetDeviceTouch(null);
+        Engine.Frame();
+    }
+
+    /// <summary>Unity's touch message to the scripts of the object under the finger.</summary>
+    static void Message(GameObject go, string name)
+    {
+        foreach (MonoBehaviour script in go.GetComponentsInChildren<MonoBehaviour>(true).Where(c => c.gameObject == go))
+        {
+            MethodInfo method = script.GetType().GetMethod(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, System.Type.EmptyTypes, null);
+            if (method != null)
+                Engine.RunOnMain(() => method.Invoke(script, null));
+        }
     }
 
     /// <summary>What typing into the input field at PATH does.</summary>
@@ -307,6 +342,37 @@ public static class Program
         object blank = info.GetValue(owner);
         UnityEngine.Object.DestroyImmediate(blank is Component c ? c.gameObject : (GameObject)blank);
         info.SetValue(owner, value);
+    }
+
+    /// <summary>
+    /// The weapon prefabs: each with its WeaponManager and an animator whose controller starts
+    /// idle and moves on from the aim intro, reload, spawn and switch clips as the weapon's
+    /// controller asset does.
+    /// </summary>
+    static void Weapons()
+    {
+        foreach (WeaponType type in Enum.GetValues(typeof(WeaponType)))
+        {
+            GameObject prefab = Resources.Load<GameObject>("Weapons/" + EnumsUtility.GetWeponName(type));
+            prefab.GetComponent<WeaponManager>();
+            RuntimeAnimatorController controller = prefab.GetComponent<Animator>().runtimeAnimatorController;
+            controller.defaultState = "Idle";
+            foreach (string[] exit in new[] { new[] { "AimIntro", "AimLoop" }, new[] { "NoAmmo", "AimLoop" }, new[] { "Reload", "Idle" }, new[] { "AimOutro", "Idle" }, new[] { "Spawn", "Idle" }, new[] { "Switch", "Idle" }, new[] { "Reset", "Idle" } })
+                controller.exits[exit[0]] = exit[1];
+        }
+    }
+
+    /// <summary>The HUD's buttons, wired to the HUD's handlers of a press and a release.</summary>
+    static void HudControls(IngameHud hud)
+    {
+        foreach (KeyValuePair<HudButton, string> button in new Dictionary<HudButton, string> { { hud.shootButton, "Shoot" }, { hud.reloading, "Reload" }, { hud.ability, "Ability" }, { hud.radarButton, "Radar" } })
+        {
+            button.Key.isEnable = true;
+            button.Key.onClick.Add(new EventDelegate(hud, "On" + button.Value + "Pressed"));
+            button.Key.onReleased.Add(new EventDelegate(hud, "On" + button.Value + "Released"));
+        }
+        hud.weaponAnimator.isEnable = true;
+        hud.weaponAnimator.onReleased.Add(new EventDelegate(hud, "OnWeaponChanged"));
     }
 
     /// <summary>The shooter's scenes, in build order.</summary>
@@ -450,8 +516,10 @@ public static class Program
                 ai.drone.gameObject.AddComponent<SphereCollider>();
                 Replace(ai.drone.gameObject.AddComponent<DroneEventCaster>(), "droneAiManager", ai);
             }
+            Weapons();
             IngameHud hud = Make<IngameHud>("IngameHud");
             Lists(hud.countdownHud, 10);
+            Replace(hud, "cameraPreview", Make<NativeCameraHandler>("NativeCameraHandler").cameraPreview);
             Lists(Make<WaveHud>("WaveHud", hud.gameObject), 10);
         });
         Engine.RegisterScene(Global.DroneResult, () =>
@@ -462,7 +530,47 @@ public static class Program
         });
         Engine.RegisterScene(Global.FPSLobbyConfigurationSceneName, () =>
         {
-            Make("UIRoot").tag = Global.uiRootTag;
+            GameObject root = Make("UIRoot");
+            root.tag = Global.uiRootTag;
+            ClassSelectionManager lobby = Make<ClassSelectionManager>("ClassSelection", root);
+            UiBtn[] classes = new[] { "Assault", "Sniper", "Medic", "Engineer" }.Select(name => Make<UiBtn>(name, lobby.gameObject)).ToArray();
+            foreach (UiBtn button in classes)
+            {
+                button.isEnable = true;
+                button.onClick.Add(new EventDelegate(lobby, "On" + button.name + "Selected"));
+            }
+            TeamSwipe teams = lobby.switchteamButton.AddComponent<TeamSwipe>();
+            teams.isEnable = true;
+            teams.onReleased.Add(new EventDelegate(lobby, "SwitchTeam"));
+            teams.onReleased.Add(new EventDelegate(classes[0], "AskChange"));
+            Replace(lobby, "teamSelector", teams);
+            foreach (TeamManager roster in new[] { lobby.humanListManager, lobby.evolvedListManager })
+                Lists(roster.userPrefab.GetComponent<LobbyUser>(), 5);
+        });
+        Engine.RegisterScene(Global.FPSQuickMatchSceneName, () =>
+        {
+            Make<Camera>("GameCamera").tag = "PlayerCamera";
+            Weapons();
+            IngameHud hud = Make<IngameHud>("IngameHud");
+            Lists(hud.countdownHud, 10);
+            HudControls(hud);
+            Replace(hud, "cameraPreview", Make<NativeCameraHandler>("NativeCameraHandler").cameraPreview);
+        });
+        Engine.RegisterScene(Global.leaderboardsSceneName, () =>
+        {
+            FFAMatchResultManager results = Make<FFAMatchResultManager>("FFAMatchResultManager");
+            Lists(results, 5);
+            Lists(results.PersonPrefab.GetComponent<LeaderboardUser>(), 2);
+        });
+        Engine.RegisterScene(Global.teamLeaderboardsSceneName, () =>
+        {
+            TDMatchResultManager results = Make<TDMatchResultManager>("TDMatchResultManager");
+            Lists(results, 5);
+            Lists(results.HumanPrefabs.GetComponent<LeaderboardUser>(), 2);
+            Lists(results.EvolvedPrefab.GetComponent<LeaderboardUser>(), 2);
+        });
+        Engine.RegisterScene(Global.FPSResetScene, () =>
+        {
         });
         Engine.RegisterScene(Global.InceptorConfigurationSceneName, () =>
         {

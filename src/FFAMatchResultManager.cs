@@ -6,7 +6,6 @@ using UnityEngine;
 using UnityEngine.SocialPlatforms;
 using UnityEngine.UI;
 using Firebase.Auth;
-using DG.Tweening.Plugins.Options;
 
 /// <summary>
 /// Builds the post-match screen for a free-for-all game: the main player's stats, the win, defeat

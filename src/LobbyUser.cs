@@ -1,7 +1,6 @@
 using DG.Tweening;
 using DG.Tweening.Core;
 using FenteVel.Entities;
-using I2.Loc;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;

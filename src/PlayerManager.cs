@@ -335,7 +335,7 @@ public class PlayerManager : MonoBehaviour
 
         // Location updates under one metre are dropped, so GPS jitter does not push a write to the
         // shared match record on every fix.
-        if (mainPlayer.coordinates.DistanceInMetersFromPoint(temp) >= 1)
+        if (mainPlayer.coordinates == null || mainPlayer.coordinates.DistanceInMetersFromPoint(temp) >= 1)
         {
             mainPlayer.coordinates = temp;
             Debug.Log(Time.timeSinceLevelLoad + " location update");

@@ -1,12 +1,23 @@
+using UnityEngine;
 using UnityEngine.SceneManagement;
 
 /// <summary>
-/// Leaves a match: the reset scene clears the match's managers and goes back to the menu.
+/// Leaves a match: the match's manager goes, the reset scene loads, and from there the menu.
 /// </summary>
 public static class ResetManagerIZ
 {
     public static void ResetGame()
     {
+        GameManager match = Object.FindObjectOfType<GameManager>();
+        if (match != null)
+            Object.Destroy(match.gameObject);
+        SceneManager.sceneLoaded += BackToMain;
         SceneManager.LoadScene(Global.FPSResetScene);
+    }
+
+    private static void BackToMain(Scene scene, LoadSceneMode mode)
+    {
+        SceneManager.sceneLoaded -= BackToMain;
+        SceneManager.LoadScene(Global.FPSMainSceneName);
     }
 }

@@ -51,7 +51,7 @@ public class UsersRecap : MonoBehaviour
     /// <summary>
     /// Key is the zero-based leaderboard position, so key 0 is shown as rank 1.
     /// </summary>
-    public void InitUsersRecap(KeyValuePair<int, LeaderboardUser> newUser)
+    public void InitUsersRecap(KeyValuePair<int, DataEntities.LeaderboardUser> newUser)
     {
         userEnt = new UserEnt();
         userEnt.name = newUser.Value.username;

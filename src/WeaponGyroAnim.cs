@@ -1,8 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using DG.Tweening;
-using TapQrManager.Drone;
-using TapQrManager.Headshot;
 using UnityEngine;
 
 

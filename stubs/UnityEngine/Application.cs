@@ -121,10 +121,13 @@ namespace UnityEngine
         public TouchPhase phase { get; set; }
     }
 
-    /// <summary>The phone's gyroscope: the app sets how often it is sampled.</summary>
+    /// <summary>The phone's gyroscope: the app sets how often it is sampled; the phone is held
+    /// still, so its attitude stays the same.</summary>
     public class Gyroscope
     {
         public float updateInterval { get; set; } = 0.0167f;
+        public bool enabled { get; set; }
+        public Quaternion attitude { get; internal set; } = Quaternion.identity;
     }
 
     public enum LocationServiceStatus
@@ -192,14 +195,26 @@ namespace UnityEngine
         public static Compass compass { get; private set; } = new Compass();
         public static Gyroscope gyro { get; private set; } = new Gyroscope();
 
+        /// <summary>The phone lies still, face up: only gravity pulls, along -z.</summary>
+        public static Vector3 acceleration
+        {
+            get { return new Vector3(0, 0, -1); }
+        }
+
         /// <summary>The host has no mouse: the pointer stays at the screen's corner.</summary>
         public static Vector3 mousePosition
         {
             get { return Vector3.zero; }
         }
 
-        /// <summary>The host has no touch screen: no finger is ever down.</summary>
-        public static Touch[] touches { get; } = new Touch[0];
+        /// <summary>The fingers on the screen: none, or the one the host's swipe moves.</summary>
+        public static Touch[] touches { get; private set; } = new Touch[0];
+
+        /// <summary>The host's device input: a finger down at position, or lifted (null).</summary>
+        public static void SetDeviceTouch(Vector2? position)
+        {
+            touches = position == null ? new Touch[0] : new[] { new Touch { position = position.Value, phase = TouchPhase.Moved } };
+        }
 
         public static Touch GetTouch(int index)
         {
@@ -211,6 +226,7 @@ namespace UnityEngine
             location = new LocationService();
             compass = new Compass();
             gyro = new Gyroscope();
+            touches = new Touch[0];
         }
 
         /// <summary>The host has no keyboard: no key is ever pressed.</summary>

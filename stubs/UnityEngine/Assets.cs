@@ -1,6 +1,7 @@
 // Stand-ins for Unity's asset and inspector types the scripts name: ScriptableObject, Material,
 // Shader, AnimationCurve, Animator (keeps its parameters; plays no animation: a state it is told to
-// play becomes its current state), its controller and clips, LayerMask and the attributes.
+// play becomes its current state, and moves on when its clip's time is up as the controller says),
+// its controller and clips, LayerMask and the attributes.
 using System;
 using System.Collections.Generic;
 
@@ -13,6 +14,8 @@ namespace UnityEngine
     public class Material : Object
     {
         readonly Dictionary<string, Color> colors = new Dictionary<string, Color>();
+        readonly Dictionary<string, float> floats = new Dictionary<string, float>();
+        readonly Dictionary<string, Vector2> offsets = new Dictionary<string, Vector2>();
 
         public bool enableInstancing { get; set; }
 
@@ -41,6 +44,16 @@ namespace UnityEngine
         public void SetColor(string name, Color value)
         {
             colors[name] = value;
+        }
+
+        public void SetFloat(string name, float value)
+        {
+            floats[name] = value;
+        }
+
+        public void SetTextureOffset(string name, Vector2 value)
+        {
+            offsets[name] = value;
         }
 
         /// <summary>A colour property; white when it was never set.</summary>
@@ -80,9 +93,19 @@ namespace UnityEngine
         internal readonly HashSet<string> triggers = new HashSet<string>();
         readonly Dictionary<string, float> numbers = new Dictionary<string, float>();
         int currentState;
+        float enteredAt;
+        bool started;
 
-        /// <summary>No controller asset is here: a blank one, with no clips.</summary>
-        public RuntimeAnimatorController runtimeAnimatorController { get; set; } = new RuntimeAnimatorController();
+        [SerializeField]
+        RuntimeAnimatorController m_Controller = new RuntimeAnimatorController();
+
+        /// <summary>No controller asset is here: a blank one with no clips, unless the host's scene
+        /// gives it states.</summary>
+        public RuntimeAnimatorController runtimeAnimatorController
+        {
+            get { return m_Controller; }
+            set { m_Controller = value; }
+        }
 
         /// <summary>Unity's hash of a state or parameter name (CRC-32 of its text).</summary>
         public static int StringToHash(string name)
@@ -112,15 +135,35 @@ namespace UnityEngine
             numbers[name] = value;
         }
 
-        /// <summary>The state becomes the current one at once: no clip plays to move on from it.</summary>
+        /// <summary>The state becomes the current one at once; when its clip ends it moves on to
+        /// the state the controller names (no clip is drawn).</summary>
         public void Play(int stateNameHash)
         {
             currentState = stateNameHash;
+            enteredAt = Time.time;
+            started = true;
         }
 
         public void CrossFade(int stateHashName, float normalizedTransitionDuration)
         {
-            currentState = stateHashName;
+            Play(stateHashName);
+        }
+
+        int CurrentState()
+        {
+            RuntimeAnimatorController controller = runtimeAnimatorController;
+            if (!started && controller.defaultState != null)
+                Play(StringToHash(controller.defaultState));
+            foreach (KeyValuePair<string, string> exit in controller.exits)
+            {
+                if (StringToHash(exit.Key) == currentState && Time.time - enteredAt >= controller.clipLength)
+                {
+                    currentState = StringToHash(exit.Value);
+                    enteredAt += controller.clipLength;
+                    return CurrentState();
+                }
+            }
+            return currentState;
         }
 
         public void SetTrigger(string name)
@@ -141,10 +184,11 @@ namespace UnityEngine
                 triggers.Remove(name);
         }
 
-        /// <summary>The state last played; before any, a state with no name (hash 0).</summary>
+        /// <summary>The state last played or moved on to; before any, the controller's default
+        /// state or a state with no name (hash 0).</summary>
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {
-            return new AnimatorStateInfo(currentState);
+            return new AnimatorStateInfo(CurrentState());
         }
     }
 
@@ -171,6 +215,15 @@ namespace UnityEngine
     public class RuntimeAnimatorController : Object
     {
         public AnimationClip[] animationClips { get; } = new AnimationClip[0];
+
+        /// <summary>The state an animator starts in (none: a state with no name).</summary>
+        public string defaultState { get; set; }
+
+        /// <summary>States whose clip moves on to another state when it ends, by name.</summary>
+        public Dictionary<string, string> exits { get; } = new Dictionary<string, string>();
+
+        /// <summary>How long each clip plays, in seconds.</summary>
+        public float clipLength { get; set; } = 0.3f;
     }
 
     public class AnimationClip : Object

@@ -6,6 +6,13 @@ using System.Linq;
 
 namespace UnityEngine
 {
+    /// <summary>Whose axes a rotation is about: the world's or the object's own.</summary>
+    public enum Space
+    {
+        World,
+        Self
+    }
+
     public class Component : Object
     {
         public GameObject gameObject { get; internal set; }
@@ -124,6 +131,7 @@ namespace UnityEngine
         public Vector3 forward
         {
             get { return worldRotation * Vector3.forward; }
+            set { rotation = Quaternion.LookRotation(value, Vector3.up); }
         }
 
         public Quaternion rotation
@@ -197,6 +205,16 @@ namespace UnityEngine
         public void Rotate(Vector3 eulers)
         {
             localRotation = localRotation * Quaternion.Euler(eulers.x, eulers.y, eulers.z);
+        }
+
+        /// <summary>Turns the object by Euler angles about its own axes or the world's.</summary>
+        public void Rotate(float xAngle, float yAngle, float zAngle, Space relativeTo)
+        {
+            Quaternion turn = Quaternion.Euler(xAngle, yAngle, zAngle);
+            if (relativeTo == Space.Self)
+                localRotation = localRotation * turn;
+            else
+                rotation = turn * worldRotation;
         }
 
         /// <summary>Turns the object about its own axis by angle degrees.</summary>

@@ -157,7 +157,7 @@ namespace UnityEngine
             {
                 building = false;
             }
-            foreach (GameObject go in objects.Where(g => g.sceneOf.Equals(activeScene)).ToList())
+            foreach (GameObject go in objects.Where(g => g.sceneOf.Equals(activeScene) && !g.transform.root.gameObject.asset).ToList())
             {
                 foreach (Component c in go.components.ToList())
                     Awaken(c);

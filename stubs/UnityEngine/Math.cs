@@ -391,6 +391,11 @@ namespace UnityEngine
             get { return new Color(1, 0.92156863f, 0.015686275f, 1); }
         }
 
+        public static Color operator +(Color a, Color b)
+        {
+            return new Color(a.r + b.r, a.g + b.g, a.b + b.b, a.a + b.a);
+        }
+
         public static Color operator *(Color a, Color b)
         {
             return new Color(a.r * b.r, a.g * b.g, a.b * b.b, a.a * b.a);
@@ -528,6 +533,31 @@ namespace UnityEngine
         public static float Abs(float f)
         {
             return Math.Abs(f);
+        }
+
+        public static int Abs(int value)
+        {
+            return Math.Abs(value);
+        }
+
+        /// <summary>Moves current toward target as a critically damped spring that takes about
+        /// smoothTime seconds; velocity carries the spring's speed between calls.</summary>
+        public static float SmoothDamp(float current, float target, ref float currentVelocity, float smoothTime)
+        {
+            smoothTime = Math.Max(0.0001f, smoothTime);
+            float omega = 2f / smoothTime;
+            float x = omega * Time.deltaTime;
+            float decay = 1f / (1f + x + 0.48f * x * x + 0.235f * x * x * x);
+            float change = current - target;
+            float temp = (currentVelocity + omega * change) * Time.deltaTime;
+            currentVelocity = (currentVelocity - omega * temp) * decay;
+            float result = target + (change + temp) * decay;
+            if ((target - current > 0f) == (result > target))
+            {
+                result = target;
+                currentVelocity = 0f;
+            }
+            return result;
         }
     }
 

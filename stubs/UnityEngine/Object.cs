@@ -92,6 +92,15 @@ namespace UnityEngine
             return copy;
         }
 
+        /// <summary>A copy under parent, placed at position, turned to rotation.</summary>
+        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
+        {
+            T copy = Instantiate(original, position, rotation);
+            Transform t = copy is GameObject go ? go.transform : ((Component)(Object)copy).transform;
+            t.SetParent(parent, true);
+            return copy;
+        }
+
         public static T FindObjectOfType<T>() where T : Object
         {
             return Engine.FindObjectsOfType(typeof(T)).OfType<T>().FirstOrDefault();

@@ -37,6 +37,11 @@ namespace UnityEngine
         /// <summary>Every layer but "Ignore Raycast" (2).</summary>
         public const int DefaultRaycastLayers = ~(1 << 2);
 
+        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo)
+        {
+            return Raycast(new Ray(origin, direction), out hitInfo);
+        }
+
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
         {
             hitInfo = default(RaycastHit);

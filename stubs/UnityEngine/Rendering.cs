@@ -95,7 +95,25 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>A view of the system's main settings.</summary>
+        public struct MainModule
+        {
+            internal ParticleSystem system;
+
+            public Color startColor
+            {
+                get { return system.color; }
+                set { system.color = value; }
+            }
+        }
+
         internal bool emitting = true;
+        internal Color color = Color.white;
+
+        public MainModule main
+        {
+            get { return new MainModule { system = this }; }
+        }
 
         public bool isPlaying { get; private set; }
 
