@@ -555,6 +555,13 @@ public static class Program
             Lists(hud.countdownHud, 10);
             HudControls(hud);
             Replace(hud, "cameraPreview", Make<NativeCameraHandler>("NativeCameraHandler").cameraPreview);
+            PopupManager popups = Make<PopupManager>("PopupManager");
+            InGameProfileMenu profile = Make<InGameProfileMenu>("ProfileMenu", popups.gameObject);
+            Lists(profile, 8);
+            Replace(hud, "ProfileMenu", profile.gameObject);
+            profile.QuitPopup = Make("QuitPopup", popups.gameObject);
+            popups.customPopups = new List<GameObject> { profile.gameObject, profile.QuitPopup };
+            popups.customPopups.ForEach(p => p.SetActive(false));
         });
         Engine.RegisterScene(Global.leaderboardsSceneName, () =>
         {

@@ -1,0 +1,100 @@
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+public class MatchTests
+{
+    static readonly string Game = "matches/" + new Coordinates(45.0, 9.0).TilePath(17) + "/games/gameID-1";
+
+    /// <summary>A signed-up user with a blaster who creates an indoor deathmatch and is in its lobby.</summary>
+    static void InLobby()
+    {
+        Session.SignedUp("ann@x.io", "secret12", "ann", "--location", "45.0,9.0", "--blaster", "Inceptor-7");
+        Session.Run("wait 10", "call UIRoot/MainMenu/FightTab UIFightPage.OnQuickMatchButtonPressed", "wait 1",
+            "call UIRoot/QuickMatchPage UIQuickMatchPage.OnCreateMatchButtonPressed", "wait 3",
+            "call UIRoot/IndoorOutdoorSelectionPage UIIndoorOutdoorSelectionPage.OnIndoorButtonPressed", "wait 1",
+            "call UIRoot/IndoorMatchSelectionPage UIIndoorMatchSelectionPage.OnDeathMatchButtonPressed", "wait 3");
+    }
+
+    /// <summary>The lobby with bob, a medic of the evolved team, then the match after the countdown.</summary>
+    static string InMatch()
+    {
+        InLobby();
+        return Session.Run("db " + Game + "/players/playerID-2 {\"id\":2,\"username\":\"bob\",\"team\":1,\"playerClassType\":2,\"life\":100,\"armor\":10,\"maxLife\":100,\"maxArmor\":10}",
+            "wait 45");
+    }
+
+    static JToken Player(int id)
+    {
+        return Session.Database().SelectToken(Game.Replace('/', '.') + ".players.playerID-" + id);
+    }
+
+    [Fact]
+    public void LobbyTakesAPlayerIdSetsClassAndTeamListsThePlayersAndStartsTheMatch()
+    {
+        InLobby();
+        Assert.Equal(1, (int)Session.Database().SelectToken(Game.Replace('/', '.') + ".playerIDs"));
+        Assert.Equal("ann", (string)Player(1)["username"]);
+
+        Session.Run("call UIRoot/ClassSelection/Sniper UiBtn.OnMouseDown", "wait 0.5", "swipe UIRoot/ClassSelection/switchteamButton 200", "wait 1",
+            "db " + Game + "/players/playerID-2 {\"id\":2,\"username\":\"bob\",\"team\":1,\"playerClassType\":2}", "wait 2");
+        Assert.Equal((int)PlayerClassType.SNIPER, (int)Player(1)["playerClassType"]);
+        Assert.Equal((int)Team.EVOLVED, (int)Player(1)["team"]);
+        Assert.Equal("02", Session.Text("UIRoot/ClassSelection/evolvedListManager/Total"));
+        Assert.Equal("01", Session.Text("UIRoot/ClassSelection/evolvedListManager/medic"));
+        Assert.Contains("bob", Session.Run("tree"));
+
+        Session.Run("wait 30");
+        Assert.Equal(Global.FPSQuickMatchSceneName, Session.Run("scene").Trim());
+    }
+
+    [Fact]
+    public void MatchConfiguresTheBlasterShootsAndTakesHitsOnArmourThenLife()
+    {
+        string log = InMatch();
+        Assert.Contains("BLE write CONFIG 0101000064", log);
+        Assert.Contains("BLE write PLAY 01", log);
+        Assert.Equal("030", Session.Text("IngameHud/currentAmmo"));
+
+        log = Session.Run("call IngameHud/shootButton HudButton.OnMouseDown", "wait 2", "call IngameHud/shootButton HudButton.OnMouseUp", "wait 1");
+        Assert.Contains("BLE write SHOOT", log);
+        Assert.NotNull(Player(1)["lastShootAt"]);
+        Assert.True(int.Parse(Session.Text("IngameHud/currentAmmo")) < 30);
+
+        // Bob's blaster hits ann's: 60 life left of 100 and 10 armour.
+        Session.Run("blaster hit 02010100003c", "wait 1");
+        Assert.Equal("060", Session.Text("IngameHud/health"));
+        Assert.Equal("000", Session.Text("IngameHud/armor"));
+        Assert.Equal(60, (int)Player(1)["life"]);
+
+        Session.Run("blaster hit 020101000100", "wait 1");
+        Assert.Equal(1, (int)Player(1)["deathCount"]);
+        Assert.True(GameManager.playerManager.isMainPlayerDead);
+    }
+
+    [Fact]
+    public void EliminationEndsWithTheResultsByScoreAndOkGoesBackToMain()
+    {
+        InMatch();
+        Session.Run("blaster hit 020101000100", "wait 1", "db " + Game + "/players/playerID-2/score 30", "wait 6");
+        Assert.Equal(Global.leaderboardsSceneName, Session.Run("scene").Trim());
+        Assert.Equal("bob", Session.Text("FFAMatchResultManager/ParentScoreboards/PersonPrefab(Clone)/gamerTag"));
+        Assert.Equal("01", Session.Text("FFAMatchResultManager/ParentScoreboards/PersonPrefab(Clone)/rank"));
+        Assert.True(Session.Shown("FFAMatchResultManager/DefeatBadge"));
+
+        Session.Run("call FFAMatchResultManager FFAMatchResultManager.OnOkPressed", "wait 3");
+        Assert.Equal(Global.FPSMainSceneName, Session.Run("scene").Trim());
+    }
+
+    [Fact]
+    public void LeavingTheMatchRemovesThePlayerAndOpensMain()
+    {
+        InMatch();
+        Session.Run("call IngameHud IngameHud.ShowProfileMenu", "wait 0.5");
+        Assert.Equal("ann", Session.Text("PopupManager/ProfileMenu/userName"));
+
+        string log = Session.Run("call PopupManager/ProfileMenu InGameProfileMenu.OnLeaveMatchPressed", "call PopupManager/ProfileMenu InGameProfileMenu.QuitMatch", "wait 4");
+        Assert.Contains("BLE write PLAY 00", log);
+        Assert.Null(Player(1));
+        Assert.Equal(Global.FPSMainSceneName, Session.Run("scene").Trim());
+    }
+}
