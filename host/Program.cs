@@ -249,8 +249,15 @@ public static class Program
         foreach (MonoBehaviour script in go.GetComponentsInChildren<MonoBehaviour>(true).Where(c => c.gameObject == go))
         {
             MethodInfo method = script.GetType().GetMethod(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, System.Type.EmptyTypes, null);
-            if (method != null)
-                Engine.RunOnMain(() => method.Invoke(script, null));
+            try
+            {
+                if (method != null)
+                    Engine.RunOnMain(() => method.Invoke(script, null));
+            }
+            catch (TargetInvocationException e)
+            {
+                Engine.LogException(e.InnerException);
+            }
         }
     }
 
@@ -346,7 +353,7 @@ public static class Program
 
     /// <summary>
     /// The weapon prefabs: each with its WeaponManager and an animator whose controller starts
-    /// idle and moves on from the aim intro, reload, spawn and switch clips as the weapon's
+    /// idle and moves on from the aim intro, shoot, reload, spawn and switch clips as the weapon's
     /// controller asset does.
     /// </summary>
     static void Weapons()
@@ -357,7 +364,7 @@ public static class Program
             prefab.GetComponent<WeaponManager>();
             RuntimeAnimatorController controller = prefab.GetComponent<Animator>().runtimeAnimatorController;
             controller.defaultState = "Idle";
-            foreach (string[] exit in new[] { new[] { "AimIntro", "AimLoop" }, new[] { "NoAmmo", "AimLoop" }, new[] { "Reload", "Idle" }, new[] { "AimOutro", "Idle" }, new[] { "Spawn", "Idle" }, new[] { "Switch", "Idle" }, new[] { "Reset", "Idle" } })
+            foreach (string[] exit in new[] { new[] { "AimIntro", "AimLoop" }, new[] { "Shoot", "AimLoop" }, new[] { "NoAmmo", "AimLoop" }, new[] { "Reload", "Idle" }, new[] { "AimOutro", "Idle" }, new[] { "Spawn", "Idle" }, new[] { "Switch", "Idle" }, new[] { "Reset", "Idle" } })
                 controller.exits[exit[0]] = exit[1];
         }
     }
@@ -372,6 +379,8 @@ public static class Program
             button.Key.onReleased.Add(new EventDelegate(hud, "On" + button.Value + "Released"));
         }
         hud.weaponAnimator.isEnable = true;
+        Lists(hud.weaponAnimator, 6);
+        hud.weaponAnimator.gameObject.AddComponent<Animator>();
         hud.weaponAnimator.onReleased.Add(new EventDelegate(hud, "OnWeaponChanged"));
     }
 

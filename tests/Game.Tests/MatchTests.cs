@@ -48,7 +48,7 @@ public class MatchTests
     }
 
     [Fact]
-    public void MatchConfiguresTheBlasterShootsAndTakesHitsOnArmourThenLife()
+    public void MatchConfiguresTheBlasterShootsSwitchesWeaponAndTakesHitsOnArmourThenLife()
     {
         string log = InMatch();
         Assert.Contains("BLE write CONFIG 0101000064", log);
@@ -59,6 +59,10 @@ public class MatchTests
         Assert.Contains("BLE write SHOOT", log);
         Assert.NotNull(Player(1)["lastShootAt"]);
         Assert.True(int.Parse(Session.Text("IngameHud/currentAmmo")) < 30);
+
+        Session.Run("swipe IngameHud/weaponAnimator 200", "wait 1");
+        Assert.True(Session.Shown("GameCamera/HandGun(Clone)"));
+        Assert.Equal("015", Session.Text("IngameHud/currentAmmo"));
 
         // Bob's blaster hits ann's: 60 life left of 100 and 10 armour.
         Session.Run("blaster hit 02010100003c", "wait 1");
@@ -83,6 +87,24 @@ public class MatchTests
 
         Session.Run("call FFAMatchResultManager FFAMatchResultManager.OnOkPressed", "wait 3");
         Assert.Equal(Global.FPSMainSceneName, Session.Run("scene").Trim());
+    }
+
+    [Fact]
+    public void TeamEliminationGivesTheTeamResultsToTheTeamLeftAlive()
+    {
+        Session.SignedUp("ann@x.io", "secret12", "ann", "--location", "45.0,9.0", "--blaster", "Inceptor-7");
+        Session.Run("wait 10", "call UIRoot/MainMenu/FightTab UIFightPage.OnQuickMatchButtonPressed", "wait 1",
+            "call UIRoot/QuickMatchPage UIQuickMatchPage.OnCreateMatchButtonPressed", "wait 3",
+            "call UIRoot/IndoorOutdoorSelectionPage UIIndoorOutdoorSelectionPage.OnIndoorButtonPressed", "wait 1",
+            "call UIRoot/IndoorMatchSelectionPage UIIndoorMatchSelectionPage.OnTeamDeathMatchButtonPressed", "wait 1",
+            "call UIRoot/TeamSelectionPage UITeamSelectionPage.OnHumanButtonPressed", "wait 3",
+            "db " + Game + "/players/playerID-2 {\"id\":2,\"username\":\"bob\",\"team\":1,\"life\":100,\"armor\":10}", "wait 45",
+            "blaster hit 020101000100", "wait 1", "db " + Game + "/players/playerID-2/score 30", "wait 6");
+        Assert.Equal(Global.teamLeaderboardsSceneName, Session.Run("scene").Trim());
+        Assert.Equal("ann", Session.Text("TDMatchResultManager/HumanScoreBoard/HumanPrefabs(Clone)/gamerTag"));
+        Assert.Equal("bob", Session.Text("TDMatchResultManager/EvolvedScoreBoard/EvolvedPrefab(Clone)/gamerTag"));
+        Assert.True(Session.Shown("TDMatchResultManager/defeatBadge"));
+        Assert.False(Session.Shown("TDMatchResultManager/victoryBadge"));
     }
 
     [Fact]
