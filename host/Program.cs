@@ -378,6 +378,7 @@ public static class Program
             button.Key.onClick.Add(new EventDelegate(hud, "On" + button.Value + "Pressed"));
             button.Key.onReleased.Add(new EventDelegate(hud, "On" + button.Value + "Released"));
         }
+        hud.respawnButton.AddComponent<HudButton>().onClick.Add(new EventDelegate(hud, "RespawnButton"));
         hud.weaponAnimator.isEnable = true;
         Lists(hud.weaponAnimator, 6);
         hud.weaponAnimator.gameObject.AddComponent<Animator>();
@@ -495,9 +496,11 @@ public static class Program
             Replace(place, "MapBoxLocationProvider", provider.gameObject);
             UIIndoorMatchSelectionPage indoor = Make<UIIndoorMatchSelectionPage>("IndoorMatchSelectionPage", root);
             indoor.slider.onReleased.Add(new EventDelegate(indoor, "OnSwitchRespawnEliminationPressed"));
+            indoor.slider.isEnable = true;
             UIOutdoorMatchSelectionPage outdoor = Make<UIOutdoorMatchSelectionPage>("OutdoorMatchSelectionPage", root);
             Replace(outdoor, "radarManager", radar.gameObject);
             outdoor.slider.onReleased.Add(new EventDelegate(outdoor, "OnSwitchRespawnEliminationPressed"));
+            outdoor.slider.isEnable = true;
             Replace(Make<UITeamSelectionPage>("TeamSelectionPage", root), "radarManager", radar);
             UIRespawnPointSelectionPage respawn = Make<UIRespawnPointSelectionPage>("RespawnPointSelectionPage", root);
             Replace(respawn, "map", radar.map.gameObject);
@@ -564,6 +567,7 @@ public static class Program
             Lists(hud.countdownHud, 10);
             HudControls(hud);
             Replace(hud, "cameraPreview", Make<NativeCameraHandler>("NativeCameraHandler").cameraPreview);
+            Make<BonusScoreNotificationController>("BonusScoreNotification");
             PopupManager popups = Make<PopupManager>("PopupManager");
             InGameProfileMenu profile = Make<InGameProfileMenu>("ProfileMenu", popups.gameObject);
             Lists(profile, 8);

@@ -5,20 +5,24 @@ public class MatchTests
 {
     static readonly string Game = "matches/" + new Coordinates(45.0, 9.0).TilePath(17) + "/games/gameID-1";
 
-    /// <summary>A signed-up user with a blaster who creates an indoor deathmatch and is in its lobby.</summary>
-    static void InLobby()
+    /// <summary>
+    /// A signed-up user with a blaster who creates an indoor deathmatch (elimination, or respawn
+    /// when the slider is swiped) and is in its lobby.
+    /// </summary>
+    static void InLobby(bool respawn = false)
     {
         Session.SignedUp("ann@x.io", "secret12", "ann", "--location", "45.0,9.0", "--blaster", "Inceptor-7");
         Session.Run("wait 10", "call UIRoot/MainMenu/FightTab UIFightPage.OnQuickMatchButtonPressed", "wait 1",
             "call UIRoot/QuickMatchPage UIQuickMatchPage.OnCreateMatchButtonPressed", "wait 3",
             "call UIRoot/IndoorOutdoorSelectionPage UIIndoorOutdoorSelectionPage.OnIndoorButtonPressed", "wait 1",
+            respawn ? "swipe UIRoot/IndoorMatchSelectionPage/slider 200" : "wait 0", "wait 1",
             "call UIRoot/IndoorMatchSelectionPage UIIndoorMatchSelectionPage.OnDeathMatchButtonPressed", "wait 3");
     }
 
     /// <summary>The lobby with bob, a medic of the evolved team, then the match after the countdown.</summary>
-    static string InMatch()
+    static string InMatch(bool respawn = false)
     {
-        InLobby();
+        InLobby(respawn);
         return Session.Run("db " + Game + "/players/playerID-2 {\"id\":2,\"username\":\"bob\",\"team\":1,\"playerClassType\":2,\"life\":100,\"armor\":10,\"maxLife\":100,\"maxArmor\":10}",
             "wait 45");
     }
@@ -87,6 +91,38 @@ public class MatchTests
 
         Session.Run("call FFAMatchResultManager FFAMatchResultManager.OnOkPressed", "wait 3");
         Assert.Equal(Global.FPSMainSceneName, Session.Run("scene").Trim());
+    }
+
+    [Fact]
+    public void InARespawnMatchTheRevengeButtonBringsThePlayerBack()
+    {
+        InMatch(true);
+        Session.Run("blaster hit 020101000100", "wait 5");
+        Assert.Equal("GO TO A SAFE POINT AND PRESS REVENGE TO RESPAWN", Session.Text("IngameHud/eliminatedHUD/Front"));
+
+        string log = Session.Run("call IngameHud/respawnButton HudButton.OnMouseDown", "wait 12");
+        Assert.Contains("BLE write CONFIG 0101000164", log);
+        Assert.Equal("100", Session.Text("IngameHud/health"));
+        Assert.Equal(100, (int)Player(1)["life"]);
+        Assert.False(GameManager.playerManager.isMainPlayerDead);
+    }
+
+    [Fact]
+    public void AKillGivesFirstBloodAndTheKillFeedAndWinsTheEliminationMatch()
+    {
+        InMatch();
+        Session.Run("db " + Game + "/notificationHit/h1 {\"data\":[1,2,1,1,1,0,110]}", "wait 0.5");
+        // First Blood, Brutal Kill (110 damage) and the elimination: 15 each.
+        Assert.Equal(45, (int)Player(1)["score"]);
+        Assert.Equal(1, (int)Player(1)["killCount"]);
+        Assert.Equal("FIRST BLOOD", Session.Text("BonusScoreNotification/title"));
+        Assert.Contains("KillNotificationCX", Session.Run("tree"));
+
+        Session.Run("db " + Game + "/players/playerID-2/life 0", "wait 6");
+        Assert.Equal(Global.leaderboardsSceneName, Session.Run("scene").Trim());
+        Assert.Equal("ann", Session.Text("FFAMatchResultManager/ParentScoreboards/PersonPrefab(Clone)/gamerTag"));
+        Assert.True(Session.Shown("FFAMatchResultManager/VictoryBadge"));
+        Assert.False(Session.Shown("FFAMatchResultManager/DefeatBadge"));
     }
 
     [Fact]
