@@ -562,7 +562,15 @@ public static class Program
         Engine.RegisterScene(Global.FPSQuickMatchSceneName, () =>
         {
             Make<Camera>("GameCamera").tag = "PlayerCamera";
+            Make("Player").tag = "Player";
             Weapons();
+            foreach (AbilityType type in Enum.GetValues(typeof(AbilityType)))
+                Resources.Load<GameObject>("Abilities/" + EnumsUtility.GetAbilityPrefabName(type)).GetComponent<AbilityManager>();
+            RadarManagerMapBox radar = Make<RadarManagerMapBox>("RadarManagerMapBox");
+            radar.mapMode = RadarManagerMapBox.MapMode.BigMapInGame;
+            radar.colors = new[] { new Color(0, 0, 1, 1), new Color(1, 0, 0, 1) };
+            radar.RADAROtherPlayersPrefab.AddComponent<SpriteRenderer>();
+            Make<DeviceLocationProvider>("LocationProvider");
             IngameHud hud = Make<IngameHud>("IngameHud");
             Lists(hud.countdownHud, 10);
             HudControls(hud);

@@ -189,7 +189,7 @@ public class GameManager : IZSingleton<GameManager>
     }
 
     /// <summary>
-    /// The match scene: the class's weapons, the blaster's config and its hits, the pre-match
+    /// The match scene: the class's weapons and ability, the blaster's config and its hits, the pre-match
     /// countdown, then PLAYING until matchDuration is over.
     /// </summary>
     private IEnumerator StartMatch()
@@ -199,6 +199,7 @@ public class GameManager : IZSingleton<GameManager>
         playerManager.setupPlayerWeaponInventory(fpsDefaults.playerWeapons
             .Where(w => w.WeaponType == playerClass.primaryWeapon || w.WeaponType == playerClass.secondaryWeapon)
             .ToDictionary(w => w.WeaponType));
+        playerManager.setupPlayerAbilityInventory(fpsDefaults.playerAbility.Where(a => a.abilityType == playerClass.primaryAbility).ToDictionary(a => a.abilityType));
         Person player = playerManager.MainPlayer;
         InceptorManagerv2 blaster = IZSingleton<InceptorManagerv2>.Instance;
         blaster.OnHitInceptor = OnBlasterHit;
@@ -257,7 +258,8 @@ public class GameManager : IZSingleton<GameManager>
     }
 
     /// <summary>
-    /// The four classes, each with its primary weapon and the hand gun, and the weapons' stats.
+    /// The four classes, each with its primary weapon and the hand gun and its ability, and the
+    /// weapons' and abilities' stats.
     /// </summary>
     private void createDefaultEntities()
     {
@@ -274,6 +276,7 @@ public class GameManager : IZSingleton<GameManager>
             playerClass.playerClassName = type.ToString();
             playerClass.primaryWeapon = type == PlayerClassType.ENGINEER ? WeaponType.SHOTGUN : type == PlayerClassType.MEDIC ? WeaponType.SMG : type == PlayerClassType.SNIPER ? WeaponType.SNIPER : WeaponType.ASSAULT_RIFLE;
             playerClass.secondaryWeapon = WeaponType.HAND_GUN;
+            playerClass.primaryAbility = type == PlayerClassType.ENGINEER ? AbilityType.EMP : type == PlayerClassType.MEDIC ? AbilityType.MEDIKIT : type == PlayerClassType.SNIPER ? AbilityType.CLAYMORE : AbilityType.AMMOKIT;
             fpsDefaults.playerClasses.Add(playerClass);
         }
         // Name, type, damage, LED intensity, magazine, most ammo.
@@ -285,6 +288,15 @@ public class GameManager : IZSingleton<GameManager>
             new object[] { "SMG", WeaponType.SMG, 1, 8, 60, 300 },
             new object[] { "Hand Gun", WeaponType.HAND_GUN, 2, 8, 15, 150 },
         };
+        // Type, seconds on the ground, reach in metres, value (life, damage), cool-down in seconds.
+        object[][] abilities =
+        {
+            new object[] { AbilityType.AMMOKIT, 60, 3f, 1, 30 },
+            new object[] { AbilityType.MEDIKIT, 60, 3f, 50, 30 },
+            new object[] { AbilityType.CLAYMORE, 60, 3f, 100, 30 },
+            new object[] { AbilityType.EMP, 60, 5f, 0, 30 },
+        };
+        fpsDefaults.playerAbility = abilities.Select(a => new PlayerAbility { abilityType = (AbilityType)a[0], abilityName = a[0].ToString(), duration = (int)a[1], radius = (float)a[2], value = (int)a[3], coolDown = (int)a[4] }).ToList();
         fpsDefaults.playerWeapons = weapons.Select(w => new WeaponData { WeaponName = (string)w[0], WeaponType = (WeaponType)w[1], Damage = (int)w[2], LedIntensity = (int)w[3], MagazineCapacity = (int)w[4], MaxAmmoCount = (int)w[5] }).ToList();
     }
 

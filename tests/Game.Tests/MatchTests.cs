@@ -5,16 +5,22 @@ public class MatchTests
 {
     static readonly string Game = "matches/" + new Coordinates(45.0, 9.0).TilePath(17) + "/games/gameID-1";
 
+    /// <summary>A signed-up user at 45,9 with a blaster, creating a match: its place is asked.</summary>
+    static void CreatingAMatch()
+    {
+        Session.SignedUp("ann@x.io", "secret12", "ann", "--location", "45.0,9.0", "--blaster", "Inceptor-7");
+        Session.Run("wait 10", "call UIRoot/MainMenu/FightTab UIFightPage.OnQuickMatchButtonPressed", "wait 1",
+            "call UIRoot/QuickMatchPage UIQuickMatchPage.OnCreateMatchButtonPressed", "wait 3");
+    }
+
     /// <summary>
     /// A signed-up user with a blaster who creates an indoor deathmatch (elimination, or respawn
     /// when the slider is swiped) and is in its lobby.
     /// </summary>
     static void InLobby(bool respawn = false)
     {
-        Session.SignedUp("ann@x.io", "secret12", "ann", "--location", "45.0,9.0", "--blaster", "Inceptor-7");
-        Session.Run("wait 10", "call UIRoot/MainMenu/FightTab UIFightPage.OnQuickMatchButtonPressed", "wait 1",
-            "call UIRoot/QuickMatchPage UIQuickMatchPage.OnCreateMatchButtonPressed", "wait 3",
-            "call UIRoot/IndoorOutdoorSelectionPage UIIndoorOutdoorSelectionPage.OnIndoorButtonPressed", "wait 1",
+        CreatingAMatch();
+        Session.Run("call UIRoot/IndoorOutdoorSelectionPage UIIndoorOutdoorSelectionPage.OnIndoorButtonPressed", "wait 1",
             respawn ? "swipe UIRoot/IndoorMatchSelectionPage/slider 200" : "wait 0", "wait 1",
             "call UIRoot/IndoorMatchSelectionPage UIIndoorMatchSelectionPage.OnDeathMatchButtonPressed", "wait 3");
     }
@@ -25,6 +31,24 @@ public class MatchTests
         InLobby(respawn);
         return Session.Run("db " + Game + "/players/playerID-2 {\"id\":2,\"username\":\"bob\",\"team\":1,\"playerClassType\":2,\"life\":100,\"armor\":10,\"maxLife\":100,\"maxArmor\":10}",
             "wait 45");
+    }
+
+    /// <summary>
+    /// An outdoor team deathmatch with respawn points: ann of the humans at 45,9 and bob of the
+    /// evolved 20 m north, in the match after the lobby.
+    /// </summary>
+    static void InOutdoorMatch()
+    {
+        CreatingAMatch();
+        Session.Run("call UIRoot/IndoorOutdoorSelectionPage UIIndoorOutdoorSelectionPage.OnOutdoorButtonPressed", "wait 2",
+            "call UIRoot/OutdoorMatchSelectionPage/slider MatchTypeSwipe.OnDrag 5,0", "wait 1",
+            "call UIRoot/OutdoorMatchSelectionPage UIOutdoorMatchSelectionPage.OnTeamDeathMatchButtonPressed", "wait 1",
+            "call UIRoot/TeamSelectionPage UITeamSelectionPage.OnHumanButtonPressed", "wait 3",
+            "call RadarManagerMapBox RadarManagerMapBox.CreateDefaultRespawnPoints", "wait 1",
+            "call UIRoot/RespawnPointSelectionPage UIRespawnPointSelectionPage.OnRespawnPointConfirmation", "wait 0.5",
+            "call PopupManager/messageBox/buttonContainer/ButtonPrefab(Clone) Button.onClick.Invoke", "wait 4",
+            "db " + Game + "/players/playerID-2 {\"id\":2,\"username\":\"bob\",\"team\":1,\"life\":100,\"armor\":10,\"coordinates\":{\"latitude\":45.0002,\"longitude\":9.0}}",
+            "wait 45", "location 45.00001,9.0", "wait 2");
     }
 
     static JToken Player(int id)
@@ -128,10 +152,8 @@ public class MatchTests
     [Fact]
     public void TeamEliminationGivesTheTeamResultsToTheTeamLeftAlive()
     {
-        Session.SignedUp("ann@x.io", "secret12", "ann", "--location", "45.0,9.0", "--blaster", "Inceptor-7");
-        Session.Run("wait 10", "call UIRoot/MainMenu/FightTab UIFightPage.OnQuickMatchButtonPressed", "wait 1",
-            "call UIRoot/QuickMatchPage UIQuickMatchPage.OnCreateMatchButtonPressed", "wait 3",
-            "call UIRoot/IndoorOutdoorSelectionPage UIIndoorOutdoorSelectionPage.OnIndoorButtonPressed", "wait 1",
+        CreatingAMatch();
+        Session.Run("call UIRoot/IndoorOutdoorSelectionPage UIIndoorOutdoorSelectionPage.OnIndoorButtonPressed", "wait 1",
             "call UIRoot/IndoorMatchSelectionPage UIIndoorMatchSelectionPage.OnTeamDeathMatchButtonPressed", "wait 1",
             "call UIRoot/TeamSelectionPage UITeamSelectionPage.OnHumanButtonPressed", "wait 3",
             "db " + Game + "/players/playerID-2 {\"id\":2,\"username\":\"bob\",\"team\":1,\"life\":100,\"armor\":10}", "wait 45",
@@ -141,6 +163,38 @@ public class MatchTests
         Assert.Equal("bob", Session.Text("TDMatchResultManager/EvolvedScoreBoard/EvolvedPrefab(Clone)/gamerTag"));
         Assert.True(Session.Shown("TDMatchResultManager/defeatBadge"));
         Assert.False(Session.Shown("TDMatchResultManager/victoryBadge"));
+    }
+
+    [Fact]
+    public void ADroppedAmmoKitIsPublishedAndPickedUpAndAnEnemyClaymoreHits()
+    {
+        InOutdoorMatch();
+        string log = Session.Run("call IngameHud/ability HudButton.OnMouseDown", "call IngameHud/ability HudButton.OnMouseUp", "wait 3");
+        JProperty drop = (JProperty)Session.Database().SelectToken(Game.Replace('/', '.') + ".notificationAbilityDrop").First;
+        Assert.Equal((int)AbilityType.AMMOKIT, (int)drop.Value["abilityType"]);
+        Assert.Equal(1, (int)drop.Value["ownerID"]);
+        Assert.Contains("[ABILITY] manageAmmoKitEffects", log);
+        Assert.Contains("ammoCratePrefab(Clone)", Session.Run("tree"));
+
+        Session.Run("db " + Game + "/notificationAbilityDrop/c1 {\"id\":\"c1\",\"abilityType\":3,\"abilityName\":\"CLAYMORE\",\"ownerID\":2,\"radius\":3,\"value\":100,\"duration\":60,\"spawnTime\":" + DataConnection.ServerTimestamp + ",\"location\":{\"latitude\":45.00001,\"longitude\":9.0}}", "wait 2");
+        Assert.Equal(0, (int)Player(1)["armor"]);
+        Assert.Equal(10, (int)Player(1)["life"]);
+    }
+
+    [Fact]
+    public void TheRadarShowsAnEnemyForAWhileAfterShootingAndTheMapOpensAndCloses()
+    {
+        InOutdoorMatch();
+        Session.Run("db " + Game + "/players/playerID-2/lastShootAt " + DataConnection.ServerTimestamp, "wait 0.5");
+        Assert.True(Session.Shown("RadarManagerMapBox/playersContainer/player_Name_bob_Id_2"));
+        Assert.Contains("enemyPrefab(Clone)", Session.Run("tree"));
+        Session.Run("db " + Game + "/players/playerID-2/lastShootAt " + (DataConnection.ServerTimestamp - 3000), "wait 0.5");
+        Assert.False(Session.Shown("RadarManagerMapBox/playersContainer/player_Name_bob_Id_2"));
+
+        Session.Run("call IngameHud/radarButton HudButton.OnMouseDown", "wait 1");
+        Assert.True(Session.Shown("IngameHud/mapCapera"));
+        Session.Run("call IngameHud/radarButton HudButton.OnMouseUp", "wait 1");
+        Assert.False(Session.Shown("IngameHud/mapCapera"));
     }
 
     [Fact]
