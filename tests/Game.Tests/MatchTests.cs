@@ -76,7 +76,7 @@ public class MatchTests
     }
 
     [Fact]
-    public void MatchConfiguresTheBlasterShootsSwitchesWeaponAndTakesHitsOnArmourThenLife()
+    public void MatchConfiguresTheBlasterShootsReloadsSwitchesWeaponAndTakesHitsOnArmourThenLife()
     {
         string log = InMatch();
         Assert.Contains("BLE write CONFIG 0101000064", log);
@@ -87,6 +87,10 @@ public class MatchTests
         Assert.Contains("BLE write SHOOT", log);
         Assert.NotNull(Player(1)["lastShootAt"]);
         Assert.True(int.Parse(Session.Text("IngameHud/currentAmmo")) < 30);
+        Assert.StartsWith("09:", Session.Text("IngameHud/timer"));
+
+        Session.Run("call IngameHud/reloading HudButton.OnMouseDown", "call IngameHud/reloading HudButton.OnMouseUp", "wait 2");
+        Assert.Equal("030", Session.Text("IngameHud/currentAmmo"));
 
         Session.Run("swipe IngameHud/weaponAnimator 200", "wait 1");
         Assert.True(Session.Shown("GameCamera/HandGun(Clone)"));
