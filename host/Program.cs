@@ -531,6 +531,7 @@ public static class Program
             Weapons();
             IngameHud hud = Make<IngameHud>("IngameHud");
             Lists(hud.countdownHud, 10);
+            HudControls(hud);
             Replace(hud, "cameraPreview", Make<NativeCameraHandler>("NativeCameraHandler").cameraPreview);
             Lists(Make<WaveHud>("WaveHud", hud.gameObject), 10);
         });
