@@ -13,6 +13,11 @@ public class Player : IZSingleton<Player>
     {
         public string username;
         public string thumbnailAddress;
+        public Sprite thumbnail;
+        public int coins;
+        public int energyCores;
+        public int iridiumCores;
+        public bool debugMode;
     }
 
     public PlayerData playerData = new PlayerData();

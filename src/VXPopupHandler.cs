@@ -202,7 +202,7 @@ public class VXPopupHandler : MonoBehaviour
                 gameObject.name = popupTag;
                 popupDictionary.Add(gameObject.name, gameObject.GetComponent<popupBehaviour>());
                 // Each created popup signals PopupOpen once, and Hide pairs it with PopupClose.
-                IZSingleton<BGMManager>.Instance.PopupOpen();
+                IZSingleton<SoundManager>.Instance.PopupOpen();
             }
             else
             {
@@ -213,7 +213,7 @@ public class VXPopupHandler : MonoBehaviour
                 gameObject.transform.localPosition -= (Vector3.forward * (popupPanelDepth + priority)) * 0.001f;
                 gameObject.name = popupTag;
                 popupDictionary.Add(gameObject.name, gameObject.GetComponent<popupBehaviour>());
-                IZSingleton<BGMManager>.Instance.PopupOpen();
+                IZSingleton<SoundManager>.Instance.PopupOpen();
             }
 
             // Only one popup is shown at a time. If any other popup is already showing, the new
@@ -264,7 +264,7 @@ public class VXPopupHandler : MonoBehaviour
             popupDictionary[popupTag].OnHide += onHideHandler;
             popupDictionary[popupTag].HidePopup();
             // This is called right away, while removal waits until the popup raises OnHide.
-            IZSingleton<BGMManager>.Instance.PopupClose();
+            IZSingleton<SoundManager>.Instance.PopupClose();
         }
     }
     #endregion public functions

@@ -22,6 +22,7 @@ namespace UnityEngine.UI
     {
         public Sprite sprite { get; set; }
         public float fillAmount { get; set; } = 1f;
+        public Material material { get; set; } = new Material();
     }
 
     /// <summary>No layout runs here: a rebuild has nothing to do.</summary>
@@ -130,6 +131,9 @@ namespace UnityEngine.UI
     public class ScrollRect : UIBehaviour
     {
         public float horizontalNormalizedPosition { get; set; }
+
+        /// <summary>How far the content is scrolled: 1 at the top, 0 at the bottom.</summary>
+        public float verticalNormalizedPosition { get; set; } = 1f;
 
         public virtual void OnBeginDrag(PointerEventData eventData)
         {

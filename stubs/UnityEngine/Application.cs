@@ -42,6 +42,29 @@ namespace UnityEngine
         /// <summary>The device's network, which the host sets.</summary>
         public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
 
+        public static bool isPlaying
+        {
+            get { return true; }
+        }
+
+        /// <summary>The app asks to close: printed (the host's `quit` ends it).</summary>
+        public static void Quit()
+        {
+            Debug.Log("Application.Quit");
+        }
+
+        /// <summary>The old name of SceneManager.LoadScene.</summary>
+        public static void LoadLevel(string name)
+        {
+            SceneManagement.SceneManager.LoadScene(name);
+        }
+
+        /// <summary>Nothing is drawn, so there is no picture to save: the request is printed.</summary>
+        public static void CaptureScreenshot(string filename, int superSize)
+        {
+            Debug.Log("Application.CaptureScreenshot " + filename + " x" + superSize);
+        }
+
         /// <summary>The browser is not rebuilt: the URL is printed.</summary>
         public static void OpenURL(string url)
         {

@@ -38,9 +38,41 @@ namespace UnityEngine
             set { SetColor("_Color", value); }
         }
 
+        readonly Dictionary<string, object> properties = new Dictionary<string, object>();
+
         public void SetColor(string name, Color value)
         {
             colors[name] = value;
+        }
+
+        public void SetColor(int nameID, Color value)
+        {
+            SetColor(Shader.NameOf(nameID), value);
+        }
+
+        public Color GetColor(int nameID)
+        {
+            return GetColor(Shader.NameOf(nameID));
+        }
+
+        public void SetFloat(string name, float value)
+        {
+            properties[name] = value;
+        }
+
+        public void SetTexture(string name, Texture value)
+        {
+            properties[name] = value;
+        }
+
+        public void SetTextureOffset(string name, Vector2 value)
+        {
+            properties[name + "_ST.offset"] = value;
+        }
+
+        public void SetTextureScale(string name, Vector2 value)
+        {
+            properties[name + "_ST.scale"] = value;
         }
 
         /// <summary>A colour property; white when it was never set.</summary>
@@ -58,6 +90,27 @@ namespace UnityEngine
         {
             return new Shader { name = name };
         }
+
+        static readonly List<string> propertyNames = new List<string>();
+        static readonly Dictionary<string, float> globalFloats = new Dictionary<string, float>();
+
+        /// <summary>A number for a property name, the same each time it is asked for.</summary>
+        public static int PropertyToID(string name)
+        {
+            if (!propertyNames.Contains(name))
+                propertyNames.Add(name);
+            return propertyNames.IndexOf(name);
+        }
+
+        internal static string NameOf(int id)
+        {
+            return propertyNames[id];
+        }
+
+        public static void SetGlobalFloat(string name, float value)
+        {
+            globalFloats[name] = value;
+        }
     }
 
     [Serializable]
@@ -70,9 +123,47 @@ namespace UnityEngine
         ClampForever = 8
     }
 
+    public struct Keyframe
+    {
+        public float time { get; set; }
+        public float value { get; set; }
+
+        public Keyframe(float time, float value)
+        {
+            this.time = time;
+            this.value = value;
+        }
+    }
+
+    /// <summary>A curve through its keys, straight between them and flat past the ends.</summary>
     public class AnimationCurve
     {
         public WrapMode postWrapMode { get; set; }
+
+        public Keyframe[] keys { get; set; } = new Keyframe[0];
+
+        public AnimationCurve()
+        {
+        }
+
+        public AnimationCurve(params Keyframe[] keys)
+        {
+            this.keys = keys;
+        }
+
+        public float Evaluate(float time)
+        {
+            if (keys.Length == 0)
+                return 0f;
+            if (time <= keys[0].time)
+                return keys[0].value;
+            for (int i = 1; i < keys.Length; i++)
+            {
+                if (time <= keys[i].time)
+                    return Mathf.Lerp(keys[i - 1].value, keys[i].value, Mathf.InverseLerp(keys[i - 1].time, keys[i].time, time));
+            }
+            return keys[keys.Length - 1].value;
+        }
     }
 
     public class Animator : Behaviour
@@ -217,7 +308,7 @@ namespace UnityEngine
     {
     }
 
-    [AttributeUsage(AttributeTargets.Field)]
+    [AttributeUsage(AttributeTargets.Field | AttributeTargets.Event)]
     public sealed class HideInInspector : Attribute
     {
     }
@@ -230,6 +321,30 @@ namespace UnityEngine
         public HeaderAttribute(string header)
         {
             this.header = header;
+        }
+    }
+
+    /// <summary>Base of the attributes that change how a field shows in the inspector.</summary>
+    [AttributeUsage(AttributeTargets.Field)]
+    public abstract class PropertyAttribute : Attribute
+    {
+    }
+
+    /// <summary>Where a script is listed in the editor's component menu.</summary>
+    [AttributeUsage(AttributeTargets.Class)]
+    public sealed class AddComponentMenu : Attribute
+    {
+        public AddComponentMenu(string menuName)
+        {
+        }
+    }
+
+    /// <summary>A method the editor lists in the component's context menu.</summary>
+    [AttributeUsage(AttributeTargets.Method, AllowMultiple = true)]
+    public sealed class ContextMenu : Attribute
+    {
+        public ContextMenu(string itemName)
+        {
         }
     }
 
@@ -321,6 +436,22 @@ namespace UnityEngine.Events
         {
             foreach (UnityAction<T0> call in listeners.ToArray())
                 call?.Invoke(arg0);
+        }
+    }
+
+    public class UnityEvent<T0, T1>
+    {
+        readonly List<UnityAction<T0, T1>> listeners = new List<UnityAction<T0, T1>>();
+
+        public void AddListener(UnityAction<T0, T1> call)
+        {
+            listeners.Add(call);
+        }
+
+        public void Invoke(T0 arg0, T1 arg1)
+        {
+            foreach (UnityAction<T0, T1> call in listeners.ToArray())
+                call?.Invoke(arg0, arg1);
         }
     }
 }

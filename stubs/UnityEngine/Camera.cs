@@ -8,8 +8,40 @@ using System.IO;
 
 namespace UnityEngine
 {
+    public enum DepthTextureMode
+    {
+        None = 0,
+        Depth = 1
+    }
+
     public class Camera : Behaviour
     {
+        /// <summary>The enabled camera tagged MainCamera.</summary>
+        public static Camera main
+        {
+            get
+            {
+                GameObject go = GameObject.FindGameObjectWithTag("MainCamera");
+                return go == null ? null : go.GetComponent<Camera>();
+            }
+        }
+
+        public DepthTextureMode depthTextureMode { get; set; }
+
+        /// <summary>The shader the camera draws with in place of the objects' own ones (kept; nothing is drawn).</summary>
+        public void SetReplacementShader(Shader shader, string replacementTag)
+        {
+            replacementShader = shader;
+        }
+
+        Shader replacementShader;
+
+        /// <summary>A world point in the view: 0 to 1 from the bottom left, z its distance in front of the camera.</summary>
+        public Vector3 WorldToViewportPoint(Vector3 position)
+        {
+            Vector3 screen = WorldToScreenPoint(position);
+            return new Vector3(screen.x / pixelWidth, screen.y / pixelHeight, screen.z);
+        }
         /// <summary>The vertical field of view, in degrees.</summary>
         public float fieldOfView { get; set; } = 60f;
         public float nearClipPlane { get; set; } = 0.3f;
@@ -34,7 +66,8 @@ namespace UnityEngine
             get { return Screen.height; }
         }
 
-        float aspect
+        /// <summary>The view's width over its height.</summary>
+        public float aspect
         {
             get { return (float)pixelWidth / pixelHeight; }
         }

@@ -32,6 +32,11 @@ namespace UnityEngine
             return gameObject.GetComponent<T>();
         }
 
+        public T[] GetComponents<T>()
+        {
+            return gameObject.GetComponents<T>();
+        }
+
         public T GetComponentInChildren<T>()
         {
             return gameObject.GetComponentInChildren<T>();
@@ -158,6 +163,19 @@ namespace UnityEngine
             return new Vector3(Divide(p.x, localScale.x), Divide(p.y, localScale.y), Divide(p.z, localScale.z));
         }
 
+        /// <summary>The matrix that takes world points (w 1) and directions (w 0) into this object's space.</summary>
+        public Matrix4x4 worldToLocalMatrix
+        {
+            get
+            {
+                Vector3 origin = InverseTransformPoint(Vector3.zero);
+                Vector3 x = InverseTransformPoint(new Vector3(1, 0, 0)) - origin;
+                Vector3 y = InverseTransformPoint(new Vector3(0, 1, 0)) - origin;
+                Vector3 z = InverseTransformPoint(new Vector3(0, 0, 1)) - origin;
+                return new Matrix4x4(x, y, z, new Vector4(origin.x, origin.y, origin.z, 1f));
+            }
+        }
+
         static float Divide(float a, float b)
         {
             return b == 0 ? 0 : a / b;
@@ -173,6 +191,33 @@ namespace UnityEngine
         public Transform root
         {
             get { return m_Parent == null ? this : m_Parent.root; }
+        }
+
+        public int childCount
+        {
+            get { return children.Count; }
+        }
+
+        public Transform GetChild(int index)
+        {
+            return children[index];
+        }
+
+        public int GetSiblingIndex()
+        {
+            return m_Parent == null ? 0 : m_Parent.children.IndexOf(this);
+        }
+
+        public void SetAsFirstSibling()
+        {
+            m_Parent?.children.Remove(this);
+            m_Parent?.children.Insert(0, this);
+        }
+
+        public void SetAsLastSibling()
+        {
+            m_Parent?.children.Remove(this);
+            m_Parent?.children.Add(this);
         }
 
         public void SetParent(Transform newParent)
@@ -250,5 +295,7 @@ namespace UnityEngine
     public class RectTransform : Transform
     {
         public Vector2 sizeDelta { get; set; }
+        public Vector2 offsetMin { get; set; }
+        public Vector2 offsetMax { get; set; }
     }
 }

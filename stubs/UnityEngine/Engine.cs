@@ -1,6 +1,7 @@
 // The stand-in's player loop (Unity's own part, not rebuilt): it keeps the live objects, sends
 // the MonoBehaviour messages, runs frames in a fixed time step, loads the host's scenes at the end
-// of a frame and fills a built object's empty serialized fields with blank placeholders.
+// of a frame and fills a built object's empty serialized fields with blank placeholders (and its
+// UnityEvents with empty ones).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -236,6 +237,8 @@ namespace UnityEngine
             foreach (FieldInfo field in SerializedFields(component.GetType()))
             {
                 Type type = field.FieldType;
+                if (IsUnityEvent(type) && field.GetValue(component) == null)
+                    field.SetValue(component, Activator.CreateInstance(type));
                 if (!typeof(Object).IsAssignableFrom(type) || type.IsAbstract || field.GetValue(component) as Object != null)
                     continue;
                 Object value;
@@ -258,6 +261,17 @@ namespace UnityEngine
                     continue;
                 field.SetValue(component, value);
             }
+        }
+
+        /// <summary>An event the inspector wires (UnityEvent or a subclass): Unity's serializer never leaves one null.</summary>
+        static bool IsUnityEvent(Type type)
+        {
+            for (Type t = type; t != null; t = t.BaseType)
+            {
+                if (t.Namespace == "UnityEngine.Events" && t.Name.StartsWith("UnityEvent"))
+                    return true;
+            }
+            return false;
         }
 
         static IEnumerable<FieldInfo> SerializedFields(Type type)

@@ -57,6 +57,9 @@ namespace UnityEngine
         /// <summary>The object's layer (0 to 31), which raycasts filter by.</summary>
         public int layer { get; set; }
 
+        /// <summary>How the editor shows and saves the object (kept).</summary>
+        public HideFlags hideFlags { get; set; }
+
         public bool activeSelf
         {
             get { return m_Active; }
@@ -119,6 +122,11 @@ namespace UnityEngine
             if (found == null && placeholder && typeof(Component).IsAssignableFrom(type) && !type.IsAbstract)
                 found = Engine.AddComponent(this, type, true);
             return found;
+        }
+
+        public T[] GetComponents<T>()
+        {
+            return components.Where(c => !c.destroyed).OfType<T>().ToArray();
         }
 
         public T GetComponentInChildren<T>()

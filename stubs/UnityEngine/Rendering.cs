@@ -53,6 +53,38 @@ namespace UnityEngine
     {
     }
 
+    /// <summary>A mesh's vertices, triangles, uvs and colours, held.</summary>
+    public class Mesh : Object
+    {
+        public Vector3[] vertices { get; set; } = new Vector3[0];
+        public int[] triangles { get; set; } = new int[0];
+        public Vector2[] uv { get; set; } = new Vector2[0];
+        public Color[] colors { get; set; } = new Color[0];
+
+        public int vertexCount
+        {
+            get { return vertices.Length; }
+        }
+    }
+
+    /// <summary>The mesh of an object (an empty one until set); mesh and sharedMesh are the same here.</summary>
+    public class MeshFilter : Component
+    {
+        Mesh m_Mesh;
+
+        public Mesh mesh
+        {
+            get { return m_Mesh ?? (m_Mesh = new Mesh()); }
+            set { m_Mesh = value; }
+        }
+
+        public Mesh sharedMesh
+        {
+            get { return mesh; }
+            set { mesh = value; }
+        }
+    }
+
     public class SkinnedMeshRenderer : Renderer
     {
     }
@@ -78,6 +110,12 @@ namespace UnityEngine
         public void SetPosition(int index, Vector3 position)
         {
             positions[index] = position;
+        }
+
+        public void SetPositions(Vector3[] points)
+        {
+            positions.Clear();
+            positions.AddRange(points);
         }
     }
 
@@ -126,6 +164,48 @@ namespace UnityEngine
             if (callback == IntPtr.Zero)
                 return;
             Marshal.GetDelegateForFunctionPointer<RenderingEvent>(callback)(eventID);
+        }
+    }
+}
+
+namespace UnityEngine
+{
+    [System.Flags]
+    public enum HideFlags
+    {
+        None = 0,
+        HideAndDontSave = 61
+    }
+
+    /// <summary>Copies between render textures with a material's shader; nothing is drawn here, so the target keeps what it had.</summary>
+    public static class Graphics
+    {
+        public static void Blit(RenderTexture source, RenderTexture dest, Material mat)
+        {
+        }
+    }
+
+    /// <summary>
+    /// Unity's immediate-mode GUI, drawn in OnGUI: nothing is drawn and the host has no touch
+    /// screen, so a button is never pressed.
+    /// </summary>
+    public static class GUI
+    {
+        public static bool Button(Rect position, string text)
+        {
+            return false;
+        }
+
+        public static void Label(Rect position, string text)
+        {
+        }
+    }
+
+    public static class GUILayout
+    {
+        public static bool Button(string text)
+        {
+            return false;
         }
     }
 }
