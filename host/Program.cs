@@ -11,6 +11,7 @@ using System.Linq.Expressions;
 using System.Reflection;
 using Facebook.Unity;
 using Firebase.Database;
+using GooglePlayGames;
 using Mapbox.Unity.Location;
 using startechplus.ble;
 using System.Text;
@@ -32,7 +33,7 @@ public static class Program
         }
         if (game != "shooter" && game != "map")
         {
-            Console.Error.WriteLine("usage: Host shooter|map [--data DIR] [--location LAT,LON] [--facebook ID,NAME,EMAIL] [--blaster NAME] [--camera IMAGE] [--gallery IMAGE]");
+            Console.Error.WriteLine("usage: Host shooter|map [--data DIR] [--location LAT,LON] [--facebook ID,NAME,EMAIL] [--blaster NAME] [--camera IMAGE] [--gallery IMAGE] [--capture]");
             return 2;
         }
         if (!Start(game, data ?? Path.Combine(Path.GetTempPath(), "game-data-" + Guid.NewGuid().ToString("N")), args))
@@ -61,6 +62,7 @@ public static class Program
         AndroidBleBridge.SetRadio(true);
         WebCamTexture.SetDeviceImage(Option(options, "--camera"));
         imagePicker.SetGalleryImage(Option(options, "--gallery"));
+        PlayGamesPlatform.SetCaptureSupport(options.Contains("--capture"));
         if (Option(options, "--location") != null)
             Execute("location " + Option(options, "--location"));
         if (game == "shooter")
@@ -145,6 +147,11 @@ public static class Program
                 break;
             case "bluetooth":
                 AndroidBleBridge.SetRadio(rest != "off");
+                break;
+            case "capture":
+                if (PlayGamesPlatform.Instance == null || !PlayGamesPlatform.Instance.Video.Tap(rest))
+                    Console.Out.WriteLine("capture: the capture overlay has no " + rest + " button now");
+                Engine.Frame();
                 break;
             case "quit":
                 return false;
@@ -300,6 +307,20 @@ public static class Program
         }
     }
 
+    /// <summary>
+    /// A page of the older NGUI system, hidden at the start; its play tween shows it (switching it on
+    /// first) and switches it off once it has faded out, as the scene set it.
+    /// </summary>
+    static T OldPage<T>(string name, GameObject root) where T : UIPage
+    {
+        T page = Make<T>(name, root);
+        page.tweenedControl.showOnStart = false;
+        page.tweenedControl.playTween.ifDisabledOnPlay = AnimationOrTween.EnableCondition.EnableThenPlay;
+        page.tweenedControl.playTween.disableWhenFinished = AnimationOrTween.DisableCondition.DisableAfterReverse;
+        page.GetComponent<TweenAlpha>().from = 0f;
+        return page;
+    }
+
     /// <summary>Points a scene field at another object of the scene, in place of its blank one.</summary>
     static void Replace(Component owner, string field, UnityEngine.Object value)
     {
@@ -378,6 +399,15 @@ public static class Program
                 swipe.GetType().GetField("onTurningOn").SetValue(swipe, new List<EventDelegate> { new EventDelegate(options, "OnBatterySaverOn") });
                 swipe.GetType().GetField("onTurningOff").SetValue(swipe, new List<EventDelegate> { new EventDelegate(options, "OnBatterySaverOff") });
             }
+            Make<FollowLinker>("FollowLinker", options.gameObject);
+            Make<UrlLinkOpener>("ForumButton", options.gameObject).URL = "https://forum.game.example/";
+            Make<UrlLinkOpener>("DiscordButton", options.gameObject).URL = "https://discord.gg/example";
+            Make<UrlLinkOpener>("TermsButton", options.gameObject).URL = "https://www.game.example/termsofuse.html";
+            Make<Page>("CreditsPage", root).gameObject.AddComponent<CreditsManager>();
+            Make<RecordButton>("RecordButton", menu);
+            Make<InvitesManager>("InviteButton", menuTabs[2].gameObject);
+            OldPage<UIScanQRCodeSuccessPage>("ScanQRCodeSuccessPage", root);
+            OldPage<UIOutdoorInfoPage>("OutdoorInfoPage", root);
             UIChangeMail changeMail = Make<UIChangeMail>("ChangeMailPage", root);
             Typed(changeMail.newPassword, changeMail.newPasswordConfirmation);
             Make<UIProfilePage>("ProfilePage", root);
@@ -391,6 +421,8 @@ public static class Program
             Replace(Make<UISubmitImagePage>("SubmitImagePage", root), "resultImage", crop.resultImage);
             Make<UIVXNotificationHandler>("NotificationBar", root);
             Make<PageManager>("PageManager");
+            Make<GameUIManager>("GameUIManager");
+            Make<RecorderHandler>("RecorderHandler");
             // The match back end's connection, kept across scenes like the managers made on demand,
             // with its invitation popup asset.
             QuickMatchDataConnection matches = Make<QuickMatchDataConnection>("QuickMatchDataConnection");

@@ -1,0 +1,51 @@
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+public class ExtrasTests
+{
+    [Fact]
+    public void SocialForumDiscordAndTermsButtonsOpenTheirPages()
+    {
+        Session.SignedUp("ann@x.io", "secret12", "ann");
+        Session.Run("call UIRoot/MainMenu/ProfileBar ProfileBar.OnSettingsPressed", "wait 1");
+
+        string log = Session.Run("call UIRoot/OptionPage/FollowLinker FollowLinker.OnInstagramPressed",
+            "call UIRoot/OptionPage/DiscordButton UrlLinkOpener.OnClickOpenURL", "call UIRoot/OptionPage/TermsButton UrlLinkOpener.OnClickOpenURL");
+
+        Assert.Contains("Application.OpenURL https://www.instagram.com/examplegame/", log);
+        Assert.Contains("Application.OpenURL https://discord.gg/example", log);
+        Assert.Contains("Application.OpenURL https://www.game.example/termsofuse.html", log);
+    }
+
+    [Fact]
+    public void CreditsScrollFromTheTopWhenShownAndStopOnTap()
+    {
+        Session.SignedUp("ann@x.io", "secret12", "ann");
+        Session.Run("call PageManager PageManager.ShowPage CreditsPage", "wait 0.3");
+        ScrollRect scroll = GameObject.Find("UIRoot/CreditsPage").GetComponent<CreditsManager>().scroll;
+        float shown = scroll.verticalNormalizedPosition;
+        Assert.InRange(shown, 0.5f, 0.95f);
+
+        Session.Run("call UIRoot/CreditsPage CreditsManager.StopScrollRoutine");
+        float stopped = scroll.verticalNormalizedPosition;
+        Session.Run("wait 0.5");
+        Assert.Equal(stopped, scroll.verticalNormalizedPosition);
+    }
+
+    [Fact]
+    public void RecordButtonRemovesItselfWithoutCaptureElseRecordsThroughTheOverlay()
+    {
+        Session.SignedUp("ann@x.io", "secret12", "ann");
+        Assert.False(Session.Shown("UIRoot/MainMenu/RecordButton"));
+
+        Session.SignedUp("ann@x.io", "secret12", "ann", "--capture");
+        Session.Run("call UIRoot/MainMenu/RecordButton RecordButton.OnRecPressed", "capture record", "wait 1");
+        Assert.True(RecorderHandler.recording());
+        Assert.True(Session.Shown("UIRoot/MainMenu/RecordButton/img"));
+
+        Session.Run("capture stop", "wait 1");
+        Assert.False(RecorderHandler.recording());
+        Assert.False(Session.Shown("UIRoot/MainMenu/RecordButton/img"));
+    }
+}
