@@ -419,7 +419,8 @@ public static class Program
             crop.cropimageHandler.resultImage = crop.resultImage;
             Replace(Make<UIProfilePictureSelectionPage>("ProfilePictureSelectionPage", root), "cropImageHandler", crop.cropimageHandler);
             Replace(Make<UISubmitImagePage>("SubmitImagePage", root), "resultImage", crop.resultImage);
-            Make<UIVXNotificationHandler>("NotificationBar", root);
+            UIVXNotificationHandler bar = Make<UIVXNotificationHandler>("NotificationBar", root);
+            bar.HidePosition.localPosition = new Vector3(0, 200, 0);
             Make<PageManager>("PageManager");
             Make<GameUIManager>("GameUIManager");
             Make<RecorderHandler>("RecorderHandler");

@@ -8,9 +8,8 @@ public class ExtrasTests
     public void SocialForumDiscordAndTermsButtonsOpenTheirPages()
     {
         Session.SignedUp("ann@x.io", "secret12", "ann");
-        Session.Run("call UIRoot/MainMenu/ProfileBar ProfileBar.OnSettingsPressed", "wait 1");
-
-        string log = Session.Run("call UIRoot/OptionPage/FollowLinker FollowLinker.OnInstagramPressed",
+        string log = Session.Run("call UIRoot/MainMenu/ProfileBar ProfileBar.OnSettingsPressed", "wait 1",
+            "call UIRoot/OptionPage/FollowLinker FollowLinker.OnInstagramPressed",
             "call UIRoot/OptionPage/DiscordButton UrlLinkOpener.OnClickOpenURL", "call UIRoot/OptionPage/TermsButton UrlLinkOpener.OnClickOpenURL");
 
         Assert.Contains("Application.OpenURL https://www.instagram.com/examplegame/", log);
@@ -47,5 +46,43 @@ public class ExtrasTests
         Session.Run("capture stop", "wait 1");
         Assert.False(RecorderHandler.recording());
         Assert.False(Session.Shown("UIRoot/MainMenu/RecordButton/img"));
+    }
+
+    [Fact]
+    public void InviteSharesTheConfiguredHtmlTextAndDeepLink()
+    {
+        Session.SignedUp("ann@x.io", "secret12", "ann");
+        Session.Run("db config/invites {\"titleText\":\"Join me\",\"htmlText\":\"<b>Play</b> now\",\"deepLinkUrl\":\"https://invite.test/ann\"}");
+        Session.Restart();
+
+        string log = Session.Run("wait 25", "call UIRoot/MainMenu/NearbyTabButton Button.onClick.Invoke",
+            "call UIRoot/MainMenu/NearbyTab/InviteButton InvitesManager.SendInvite");
+
+        Assert.Contains("NativeShare.Share subject \"Join me\" body \"<b>Play</b> now\" url https://invite.test/ann", log);
+        Assert.Contains("Analytics event sharing_action {nativeshare: share", log);
+    }
+
+    [Fact]
+    public void NotificationSlidesInForItsDurationThenOut()
+    {
+        Session.StartInMain();
+        UIVXNotificationHandler bar = IZSingleton<UIVXNotificationHandler>.Instance;
+        Assert.Equal(bar.HidePosition.localPosition, bar.parent.localPosition);
+
+        Session.Call(() => bar.ShowNotification("gps", "GPS signal lost", IconNotification.None, 2f));
+        Session.Run("wait 1.5");
+        Assert.Equal(bar.ShowPosition.localPosition, bar.parent.localPosition);
+        Assert.Equal("GPS signal lost", bar.uiText.text);
+        Assert.Equal(1f, bar.uiText.color.a);
+
+        Session.Run("wait 2");
+        Assert.Equal(bar.HidePosition.localPosition, bar.parent.localPosition);
+        Assert.Equal(0f, bar.uiText.color.a);
+
+        Session.Call(() => bar.ShowNotification("ble", "Connecting", IconNotification.None, -1));
+        Session.Run("wait 1.5");
+        Session.Call(() => bar.HideNotification("ble"));
+        Session.Run("wait 1.5");
+        Assert.Equal(bar.HidePosition.localPosition, bar.parent.localPosition);
     }
 }
