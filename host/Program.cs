@@ -321,6 +321,20 @@ public static class Program
         return page;
     }
 
+    /// <summary>A popup prefab (from Resources/Popups) with its script.</summary>
+    static GameObject Popup<T>(string name) where T : Component
+    {
+        GameObject prefab = Resources.Load<GameObject>("Popups/" + name);
+        prefab.AddComponent<T>();
+        return prefab;
+    }
+
+    /// <summary>Sets a serialized field the scene held that the script keeps private.</summary>
+    static void Set(Component owner, string field, object value)
+    {
+        owner.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(owner, value);
+    }
+
     /// <summary>Points a scene field at another object of the scene, in place of its blank one.</summary>
     static void Replace(Component owner, string field, UnityEngine.Object value)
     {
@@ -433,6 +447,19 @@ public static class Program
             popups.customPopups = new[] { "DisclaimerLocation", "DisclaimerReckless" }.Select(n => Make(n, popups.gameObject)).ToList();
             popups.customPopups.ForEach(p => p.SetActive(false));
             Make<SoundManager>("SoundManager");
+            // The older popup systems: both open their popups in the tagged popup panel.
+            GameObject popupPanel = Make<UIPanel>("PopupPanel", root).gameObject;
+            popupPanel.tag = Global.uiPopupPanelTag;
+            GameObject[] nguiPopups = { Popup<UITextPopup>("TextPopup"), Popup<UITextAndButtonsPopup>("TextAndButtonsPopup") };
+            UIPopupHandler nguiHandler = Make<UIPopupHandler>("UIPopupHandler");
+            Set(nguiHandler, "m_VerticalPopupPrefabs", nguiPopups);
+            Set(nguiHandler, "m_HorizontalPopupPrefabs", nguiPopups);
+            popupBehaviour message = Popup<popupBehaviour>("MessagePopup").GetComponent<popupBehaviour>();
+            Make<Text>("Text", message.Button1.gameObject);
+            Make<Text>("Text", message.Button2.gameObject);
+            VXPopupHandler vxHandler = Make<VXPopupHandler>("VXPopupHandler");
+            Set(vxHandler, "m_VerticalPopupPrefabs", new[] { message.gameObject });
+            Set(vxHandler, "m_HorizontalPopupPrefabs", new[] { message.gameObject });
             foreach (ClassStatsPanelManager classStats in root.GetComponentsInChildren<ClassStatsPanelManager>(true))
                 Lists(classStats, 4);
             foreach (PlayerStatsPanelManager playerStats in root.GetComponentsInChildren<PlayerStatsPanelManager>(true))

@@ -175,7 +175,7 @@ public class VXPopupHandler : MonoBehaviour
 
     public virtual void Show(string popupTag, string popupPrefabName, int priority, params object[] parameters)
     {
-        if (!verticalPopupPrefabDictionary.ContainsKey(popupPrefabName) && horizontalPopupPrefabDictionary.ContainsKey(popupPrefabName))
+        if (!verticalPopupPrefabDictionary.ContainsKey(popupPrefabName) && !horizontalPopupPrefabDictionary.ContainsKey(popupPrefabName))
         {
             Debug.LogError("UI Popup handler: wrong popup prefab name: " + popupPrefabName);
             return;

@@ -70,7 +70,7 @@ public class popupBehaviour : MonoBehaviour
         // set one button 
         if (parameters.Length > 3)
         {
-            Button1.GetComponentInChildren<Text>().text = parameters[3].ToString();
+            Button1.GetComponentInChildren<Text>(true).text = parameters[3].ToString();
             Button1.gameObject.SetActive(true);
             UnityAction action = delegate
             {
@@ -87,7 +87,7 @@ public class popupBehaviour : MonoBehaviour
         // set two button 
         if (parameters.Length > 5)
         {
-            Button2.GetComponentInChildren<Text>().text = parameters[5].ToString();
+            Button2.GetComponentInChildren<Text>(true).text = parameters[5].ToString();
             popUpType = PopUpType.TwoButtons;
             UnityAction action = delegate
             {

@@ -7,7 +7,7 @@ using UnityEngine;
 
 public class UIPlayTween : MonoBehaviour
 {
-    public GameObject tweenTarget;
+    public GameObject tweenTarget { get; set; }
     public EnableCondition ifDisabledOnPlay = EnableCondition.DoNothing;
     public DisableCondition disableWhenFinished = DisableCondition.DoNotDisable;
     public List<EventDelegate> onFinished = new List<EventDelegate>();

@@ -42,6 +42,11 @@ namespace UnityEngine
             return gameObject.GetComponentInChildren<T>();
         }
 
+        public T GetComponentInChildren<T>(bool includeInactive)
+        {
+            return gameObject.GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
+        }
+
         public T[] GetComponentsInChildren<T>()
         {
             return gameObject.GetComponentsInChildren<T>();

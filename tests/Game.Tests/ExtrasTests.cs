@@ -86,3 +86,76 @@ public class ExtrasTests
         Assert.Equal(bar.HidePosition.localPosition, bar.parent.localPosition);
     }
 }
+public class OldPageTests
+{
+    [Fact]
+    public void OlderPagesNavigateForwardBackAndAcrossASceneLoad()
+    {
+        Session.StartInMain();
+        Assert.False(Session.Shown("UIRoot/ScanQRCodeSuccessPage"));
+        Session.Call(() => GameUIManager.pages["ScanQRCodeSuccessPage"].show = true);
+        Session.Run("wait 1.2");
+        Assert.True(Session.Shown("UIRoot/ScanQRCodeSuccessPage"));
+
+        Session.Run("call UIRoot/ScanQRCodeSuccessPage UIScanQRCodeSuccessPage.ShowPage OutdoorInfoPage", "wait 2.5");
+        Assert.False(Session.Shown("UIRoot/ScanQRCodeSuccessPage"));
+        Assert.True(Session.Shown("UIRoot/OutdoorInfoPage"));
+
+        Session.Run("call UIRoot/OutdoorInfoPage UIOutdoorInfoPage.OnBackButtonPressed", "wait 2.5");
+        Assert.True(Session.Shown("UIRoot/ScanQRCodeSuccessPage"));
+        Assert.False(Session.Shown("UIRoot/OutdoorInfoPage"));
+
+        UIPage page = GameObject.Find("UIRoot/ScanQRCodeSuccessPage").GetComponent<UIPage>();
+        Session.Call(() => typeof(UIPage).GetMethod("ShowPage", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(page, new object[] { "OutdoorInfoPage", Global.FPSMainSceneName }));
+        Session.Run("wait 4");
+        Assert.True(Session.Shown("UIRoot/OutdoorInfoPage"));
+        Assert.Equal(string.Empty, GameUIManager.temporaryTargetPageName);
+    }
+}
+
+public class OldPopupTests
+{
+    const string Panel = "UIRoot/PopupPanel/";
+
+    [Fact]
+    public void NguiPopupsShowTheirTextAndButtonsAndGoOnceFadedOut()
+    {
+        Session.StartInMain();
+        UIPopupHandler popups = Object.FindObjectOfType<UIPopupHandler>();
+        bool yes = false;
+        Session.Call(() => popups.Show("ask", "TextAndButtonsPopup", 2, "Pair the blaster?", "YES", (System.Action)(() => yes = true), "NO", (System.Action)(() => { }), true));
+        Session.Call(() => popups.Show("note", "TextPopup", 1, "Saved"));
+        Assert.Equal("Pair the blaster?", GameObject.Find(Panel + "ask/label").GetComponent<UILabel>().text);
+        Assert.True(Session.Shown(Panel + "ask/buttonSecond"));
+        Assert.Equal(2, GameObject.Find(Panel + "ask").GetComponent<UIPanel>().depth);
+        Assert.Equal("Saved", GameObject.Find(Panel + "note/label").GetComponent<UILabel>().text);
+
+        Session.Run("call " + Panel + "ask/buttonFirst UIButton.OnClick");
+        Assert.True(yes);
+
+        Session.Call(() => popups.Hide("ask"));
+        Assert.True(Session.Shown(Panel + "ask"));
+        Session.Run("wait 1.5");
+        Assert.False(Session.Shown(Panel + "ask"));
+        Assert.True(Session.Shown(Panel + "note"));
+    }
+
+    [Fact]
+    public void VxPopupsShowOneAtATimeAndTheNextWhenOneIsHidden()
+    {
+        Session.StartInMain();
+        VXPopupHandler popups = Object.FindObjectOfType<VXPopupHandler>();
+        string log = Session.Call(() => popups.Show("x", "NoSuchPopup", 0, null, "T", "M"));
+        Assert.Contains("wrong popup prefab name: NoSuchPopup", log);
+
+        Session.Call(() => popups.Show("first", "MessagePopup", 5, null, "FIRST", "one"));
+        Session.Call(() => popups.Show("second", "MessagePopup", 5, null, "SECOND", "two", "OK", (System.Action)(() => { })));
+        Assert.Equal("FIRST", Session.Text(Panel + "first/titleText"));
+        Assert.False(Session.Shown(Panel + "second"));
+
+        Session.Call(() => popups.Hide("first"));
+        Assert.False(Session.Shown(Panel + "first"));
+        Assert.Equal("SECOND", Session.Text(Panel + "second/titleText"));
+        Assert.Equal("OK", Session.Text(Panel + "second/Button1/Text"));
+    }
+}
