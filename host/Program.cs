@@ -344,6 +344,8 @@ public static class Program
         info.SetValue(owner, value);
     }
 
+    public const string RecyclingListScene = "RecyclingListExample";
+
     /// <summary>The shooter's scenes, in build order.</summary>
     static void RegisterShooterScenes()
     {
@@ -548,6 +550,22 @@ public static class Program
             Make<Slider>("LogSwitch").gameObject.AddComponent<toggleMessagesLog>();
             Make<Button>("ShootButton").gameObject.AddComponent<buttonVisibility>().enableIfConnected = true;
             Make<InceptorStats>("Stats");
+        });
+        // The Gamelogic folder's example of the recycling list: no code loads it, so only a test does.
+        Engine.RegisterScene(RecyclingListScene, () =>
+        {
+            GameObject scrollView = Make<UIScrollView>("ScrollView").gameObject;
+            scrollView.GetComponent<UIScrollView>().movement = UIScrollView.Movement.Vertical;
+            scrollView.AddComponent<UIPanel>();
+            Gamelogic.UIGridExtension grid = Make<Gamelogic.UIGridExtension>("Grid", scrollView);
+            grid.arrangement = UIGrid.Arrangement.Vertical;
+            Gamelogic.UIGridController controller = grid.GetComponent<Gamelogic.UIGridController>();
+            controller.gridItems = 5;
+            Replace(controller, "prefabItem", Resources.Load<GameObject>("TestItem").AddComponent<Gamelogic.TestItem>());
+            Replace(controller, "fatherPanel", scrollView);
+            Gamelogic.TestManager manager = Make<Gamelogic.TestManager>("TestManager");
+            Replace(manager, "uiGridExtension", grid);
+            manager.testItem = 20;
         });
     }
 }

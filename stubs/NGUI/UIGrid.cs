@@ -1,5 +1,5 @@
-// Stand-in for NGUI's UIGrid: lays its active children out in cells, in sibling order, then
-// switches itself off until the next reposition.
+// Stand-in for NGUI's UIGrid: lays its active children out in cells, in sibling order, when it
+// starts and in each Update it runs, then switches itself off.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -16,7 +16,6 @@ public class UIGrid : MonoBehaviour
     public int maxPerLine;
     public float cellWidth = 200f;
     public float cellHeight = 200f;
-    public bool repositionNow;
 
     protected virtual void Start()
     {
@@ -26,11 +25,7 @@ public class UIGrid : MonoBehaviour
 
     protected virtual void Update()
     {
-        if (repositionNow)
-        {
-            repositionNow = false;
-            Reposition();
-        }
+        Reposition();
         enabled = false;
     }
 

@@ -1,3 +1,5 @@
+using System.Linq;
+using UnityEngine.SceneManagement;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -157,5 +159,33 @@ public class OldPopupTests
         Assert.False(Session.Shown(Panel + "first"));
         Assert.Equal("SECOND", Session.Text(Panel + "second/titleText"));
         Assert.Equal("OK", Session.Text(Panel + "second/Button1/Text"));
+    }
+}
+
+public class RecyclingListTests
+{
+    static string[] Shown()
+    {
+        Transform grid = GameObject.Find("ScrollView/Grid").transform;
+        return Enumerable.Range(0, grid.childCount).Select(i => grid.GetChild(i).GetComponent<Gamelogic.TestItem>().teamName.text).ToArray();
+    }
+
+    [Fact]
+    public void ItemsAreRecycledAsTheListScrolls()
+    {
+        Session.Start();
+        Session.Run("wait 1");
+        Session.Call(() => SceneManager.LoadScene(Program.RecyclingListScene));
+        Assert.Equal(new[] { "0", "1", "2", "3", "4", "5", "6" }, Shown());
+
+        UIScrollView view = Object.FindObjectOfType<UIScrollView>();
+        Session.Call(() => view.MoveRelative(new Vector3(0, 450, 0)));
+        Assert.Equal(new[] { "1", "2", "3", "4", "5", "6", "7" }, Shown());
+        Session.Call(() => view.MoveRelative(new Vector3(0, 450, 0)));
+        Session.Run("wait 1");
+        Assert.Equal(new[] { "3", "4", "5", "6", "7", "8", "9" }, Shown());
+        Session.Call(() => view.MoveRelative(new Vector3(0, -450, 0)));
+        Session.Run("wait 1");
+        Assert.Equal(new[] { "2", "3", "4", "5", "6", "7", "8" }, Shown());
     }
 }
