@@ -502,6 +502,13 @@ public static class Program
             Camera camera = Make<Camera>("GameCamera");
             camera.tag = "PlayerCamera";
             Make("Player").tag = "Player";
+            // The camera feed's background camera and the frame-rate watchdog that switches it off in low power.
+            Make<Camera>("CameraBackground");
+            perfTest perf = Make<perfTest>("perfTest");
+            perf.renderers = new List<SkinnedMeshRenderer>();
+            perf.toHide = new GameObject[0];
+            perf.campionaturaValue = 1;
+            perf.graceTime = 3;
             DroneGameManager drones = Make<DroneGameManager>("DroneGameManager");
             drones.dronesPrefabs = Enumerable.Range(0, 5).Select(i => Resources.Load<GameObject>("Drones/Drone" + i)).ToArray();
             drones.collisionMask = ~0;

@@ -14,10 +14,10 @@ namespace UnityEngine
 
         public bool enabled { get; set; } = true;
 
-        /// <summary>The renderer's own material (a blank one until set).</summary>
+        /// <summary>The renderer's own material (a blank one with the standard shader until set).</summary>
         public Material material
         {
-            get { return m_Material ?? (m_Material = new Material { name = gameObject.name + " (Instance)" }); }
+            get { return m_Material ?? (m_Material = new Material(Shader.Find("Standard")) { name = gameObject.name + " (Instance)" }); }
             set { m_Material = value; }
         }
 

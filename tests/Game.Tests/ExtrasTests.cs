@@ -189,3 +189,27 @@ public class RecyclingListTests
         Assert.Equal(new[] { "2", "3", "4", "5", "6", "7", "8" }, Shown());
     }
 }
+
+public class DebugToolTests
+{
+    [Fact]
+    public void FrameRateWatchdogSwitchesToLowPowerBelowItsWarningAndBack()
+    {
+        Session.SignedUp("ann@x.io", "secret12", "ann");
+        Session.Run("call UIRoot/MainMenu/FightTab UIFightPage.OnSinglePlayerPressed", "wait 3", "call UIRoot/DroneTutorial UIDroneTutorialPage.OnBeginPressed", "wait 3");
+        perfTest perf = Object.FindObjectOfType<perfTest>();
+        Camera background = GameObject.Find("CameraBackground").GetComponent<Camera>();
+        Session.Run("wait 4");
+        Assert.Equal(perfTest.perfLevel.normal, perf._perfLevel);
+
+        perf.lowFPSWarning = 40;
+        Assert.Contains("SWAPPING MATERIAL", Session.Run("wait 2"));
+        Assert.Equal(perfTest.perfLevel.low, perf._perfLevel);
+        Assert.False(background.enabled);
+
+        perf.lowFPSWarning = 15;
+        Session.Run("wait 2");
+        Assert.Equal(perfTest.perfLevel.normal, perf._perfLevel);
+        Assert.True(background.enabled);
+    }
+}
