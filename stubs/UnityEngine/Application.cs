@@ -173,6 +173,12 @@ namespace UnityEngine
         bool started;
         LocationInfo position;
 
+        /// <summary>The phone's location setting: on when the host gives a position.</summary>
+        public bool isEnabledByUser
+        {
+            get { return hasPosition; }
+        }
+
         public LocationServiceStatus status
         {
             get { return !started ? LocationServiceStatus.Stopped : hasPosition ? LocationServiceStatus.Running : LocationServiceStatus.Failed; }
