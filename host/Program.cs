@@ -11,6 +11,7 @@ using System.Linq.Expressions;
 using System.Reflection;
 using Facebook.Unity;
 using Firebase.Database;
+using GooglePlayGames;
 using Mapbox.Unity.Location;
 using startechplus.ble;
 using System.Text;
@@ -32,7 +33,7 @@ public static class Program
         }
         if (game != "shooter" && game != "map")
         {
-            Console.Error.WriteLine("usage: Host shooter|map [--data DIR] [--location LAT,LON] [--facebook ID,NAME,EMAIL] [--blaster NAME] [--camera IMAGE] [--gallery IMAGE]");
+            Console.Error.WriteLine("usage: Host shooter|map [--data DIR] [--location LAT,LON] [--facebook ID,NAME,EMAIL] [--blaster NAME] [--camera IMAGE] [--gallery IMAGE] [--capture]");
             return 2;
         }
         if (!Start(game, data ?? Path.Combine(Path.GetTempPath(), "game-data-" + Guid.NewGuid().ToString("N")), args))
@@ -61,6 +62,7 @@ public static class Program
         AndroidBleBridge.SetRadio(true);
         WebCamTexture.SetDeviceImage(Option(options, "--camera"));
         imagePicker.SetGalleryImage(Option(options, "--gallery"));
+        PlayGamesPlatform.SetCaptureSupport(options.Contains("--capture"));
         if (Option(options, "--location") != null)
             Execute("location " + Option(options, "--location"));
         if (game == "shooter")
@@ -149,6 +151,11 @@ public static class Program
                 break;
             case "bluetooth":
                 AndroidBleBridge.SetRadio(rest != "off");
+                break;
+            case "capture":
+                if (PlayGamesPlatform.Instance == null || !PlayGamesPlatform.Instance.Video.Tap(rest))
+                    Console.Out.WriteLine("capture: the capture overlay has no " + rest + " button now");
+                Engine.Frame();
                 break;
             case "quit":
                 return false;
@@ -342,6 +349,34 @@ public static class Program
         }
     }
 
+    /// <summary>
+    /// A page of the older NGUI system, hidden at the start; its play tween shows it (switching it on
+    /// first) and switches it off once it has faded out, as the scene set it.
+    /// </summary>
+    static T OldPage<T>(string name, GameObject root) where T : UIPage
+    {
+        T page = Make<T>(name, root);
+        page.tweenedControl.showOnStart = false;
+        page.tweenedControl.playTween.ifDisabledOnPlay = AnimationOrTween.EnableCondition.EnableThenPlay;
+        page.tweenedControl.playTween.disableWhenFinished = AnimationOrTween.DisableCondition.DisableAfterReverse;
+        page.GetComponent<TweenAlpha>().from = 0f;
+        return page;
+    }
+
+    /// <summary>A popup prefab (from Resources/Popups) with its script.</summary>
+    static GameObject Popup<T>(string name) where T : Component
+    {
+        GameObject prefab = Resources.Load<GameObject>("Popups/" + name);
+        prefab.AddComponent<T>();
+        return prefab;
+    }
+
+    /// <summary>Sets a serialized field the scene held that the script keeps private.</summary>
+    static void Set(Component owner, string field, object value)
+    {
+        owner.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(owner, value);
+    }
+
     /// <summary>Points a scene field at another object of the scene, in place of its blank one.</summary>
     static void Replace(Component owner, string field, UnityEngine.Object value)
     {
@@ -384,6 +419,8 @@ public static class Program
         hud.weaponAnimator.gameObject.AddComponent<Animator>();
         hud.weaponAnimator.onReleased.Add(new EventDelegate(hud, "OnWeaponChanged"));
     }
+
+    public const string RecyclingListScene = "RecyclingListExample";
 
     /// <summary>The shooter's scenes, in build order.</summary>
     static void RegisterShooterScenes()
@@ -454,6 +491,15 @@ public static class Program
                 swipe.GetType().GetField("onTurningOn").SetValue(swipe, new List<EventDelegate> { new EventDelegate(options, "OnBatterySaverOn") });
                 swipe.GetType().GetField("onTurningOff").SetValue(swipe, new List<EventDelegate> { new EventDelegate(options, "OnBatterySaverOff") });
             }
+            Make<FollowLinker>("FollowLinker", options.gameObject);
+            Make<UrlLinkOpener>("ForumButton", options.gameObject).URL = "https://forum.game.example/";
+            Make<UrlLinkOpener>("DiscordButton", options.gameObject).URL = "https://discord.gg/example";
+            Make<UrlLinkOpener>("TermsButton", options.gameObject).URL = "https://www.game.example/termsofuse.html";
+            Make<Page>("CreditsPage", root).gameObject.AddComponent<CreditsManager>();
+            Make<RecordButton>("RecordButton", menu);
+            Make<InvitesManager>("InviteButton", menuTabs[2].gameObject);
+            OldPage<UIScanQRCodeSuccessPage>("ScanQRCodeSuccessPage", root);
+            OldPage<UIOutdoorInfoPage>("OutdoorInfoPage", root);
             UIChangeMail changeMail = Make<UIChangeMail>("ChangeMailPage", root);
             Typed(changeMail.newPassword, changeMail.newPasswordConfirmation);
             Make<UIProfilePage>("ProfilePage", root);
@@ -465,8 +511,11 @@ public static class Program
             crop.cropimageHandler.resultImage = crop.resultImage;
             Replace(Make<UIProfilePictureSelectionPage>("ProfilePictureSelectionPage", root), "cropImageHandler", crop.cropimageHandler);
             Replace(Make<UISubmitImagePage>("SubmitImagePage", root), "resultImage", crop.resultImage);
-            Make<UIVXNotificationHandler>("NotificationBar", root);
+            UIVXNotificationHandler bar = Make<UIVXNotificationHandler>("NotificationBar", root);
+            bar.HidePosition.localPosition = new Vector3(0, 200, 0);
             Make<PageManager>("PageManager");
+            Make<GameUIManager>("GameUIManager");
+            Make<RecorderHandler>("RecorderHandler");
             // The match back end's connection, kept across scenes like the managers made on demand,
             // with its invitation popup asset.
             QuickMatchDataConnection matches = Make<QuickMatchDataConnection>("QuickMatchDataConnection");
@@ -476,6 +525,19 @@ public static class Program
             popups.customPopups = new[] { "DisclaimerLocation", "DisclaimerReckless" }.Select(n => Make(n, popups.gameObject)).ToList();
             popups.customPopups.ForEach(p => p.SetActive(false));
             Make<SoundManager>("SoundManager");
+            // The older popup systems: both open their popups in the tagged popup panel.
+            GameObject popupPanel = Make<UIPanel>("PopupPanel", root).gameObject;
+            popupPanel.tag = Global.uiPopupPanelTag;
+            GameObject[] nguiPopups = { Popup<UITextPopup>("TextPopup"), Popup<UITextAndButtonsPopup>("TextAndButtonsPopup") };
+            UIPopupHandler nguiHandler = Make<UIPopupHandler>("UIPopupHandler");
+            Set(nguiHandler, "m_VerticalPopupPrefabs", nguiPopups);
+            Set(nguiHandler, "m_HorizontalPopupPrefabs", nguiPopups);
+            popupBehaviour message = Popup<popupBehaviour>("MessagePopup").GetComponent<popupBehaviour>();
+            Make<Text>("Text", message.Button1.gameObject);
+            Make<Text>("Text", message.Button2.gameObject);
+            VXPopupHandler vxHandler = Make<VXPopupHandler>("VXPopupHandler");
+            Set(vxHandler, "m_VerticalPopupPrefabs", new[] { message.gameObject });
+            Set(vxHandler, "m_HorizontalPopupPrefabs", new[] { message.gameObject });
             foreach (ClassStatsPanelManager classStats in root.GetComponentsInChildren<ClassStatsPanelManager>(true))
                 Lists(classStats, 4);
             foreach (PlayerStatsPanelManager playerStats in root.GetComponentsInChildren<PlayerStatsPanelManager>(true))
@@ -518,6 +580,13 @@ public static class Program
             Camera camera = Make<Camera>("GameCamera");
             camera.tag = "PlayerCamera";
             Make("Player").tag = "Player";
+            // The camera feed's background camera and the frame-rate watchdog that switches it off in low power.
+            Make<Camera>("CameraBackground");
+            perfTest perf = Make<perfTest>("perfTest");
+            perf.renderers = new List<SkinnedMeshRenderer>();
+            perf.toHide = new GameObject[0];
+            perf.campionaturaValue = 1;
+            perf.graceTime = 3;
             DroneGameManager drones = Make<DroneGameManager>("DroneGameManager");
             drones.dronesPrefabs = Enumerable.Range(0, 5).Select(i => Resources.Load<GameObject>("Drones/Drone" + i)).ToArray();
             drones.collisionMask = ~0;
@@ -625,6 +694,22 @@ public static class Program
             Make<Slider>("LogSwitch").gameObject.AddComponent<toggleMessagesLog>();
             Make<Button>("ShootButton").gameObject.AddComponent<buttonVisibility>().enableIfConnected = true;
             Make<InceptorStats>("Stats");
+        });
+        // The Gamelogic folder's example of the recycling list: no code loads it, so only a test does.
+        Engine.RegisterScene(RecyclingListScene, () =>
+        {
+            GameObject scrollView = Make<UIScrollView>("ScrollView").gameObject;
+            scrollView.GetComponent<UIScrollView>().movement = UIScrollView.Movement.Vertical;
+            scrollView.AddComponent<UIPanel>();
+            Gamelogic.UIGridExtension grid = Make<Gamelogic.UIGridExtension>("Grid", scrollView);
+            grid.arrangement = UIGrid.Arrangement.Vertical;
+            Gamelogic.UIGridController controller = grid.GetComponent<Gamelogic.UIGridController>();
+            controller.gridItems = 5;
+            Replace(controller, "prefabItem", Resources.Load<GameObject>("TestItem").AddComponent<Gamelogic.TestItem>());
+            Replace(controller, "fatherPanel", scrollView);
+            Gamelogic.TestManager manager = Make<Gamelogic.TestManager>("TestManager");
+            Replace(manager, "uiGridExtension", grid);
+            manager.testItem = 20;
         });
     }
 }
