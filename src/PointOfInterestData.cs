@@ -1,6 +1,5 @@
 using System;
 using SimpleJSON;
-using Pathfinding;
 using DrasaNia;
 using UnityEngine;
 using Random = UnityEngine.Random;

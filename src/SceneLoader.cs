@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using DrasaNia;
-using DrasaNia.Managers;
 
 public class SceneLoader : MonoBehaviour
 {
@@ -23,7 +22,7 @@ public class SceneLoader : MonoBehaviour
         }
         else
         {
-            GUIManager.debugPanel.SetActive(sceneLock.EnableDebug);
+            Managers.GUIManager.debugPanel.SetActive(sceneLock.EnableDebug);
         }
     }
 }

@@ -1,8 +1,6 @@
 using UnityEngine;
-using Pathfinding.Serialization.JsonFx;
 
 using DrasaNia;
-using DrasaNia.Managers;
 
 public class ScratchPad : GameBehaviour
 {

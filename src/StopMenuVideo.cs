@@ -1,6 +1,5 @@
 using UnityEngine;
 using DrasaNia;
-using DrasaNia.MainMenuManagers;
 
 /// <summary>
 /// Tells the main menu once the menu video has reached its end state.

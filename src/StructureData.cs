@@ -1,5 +1,4 @@
 using System;
-using Pathfinding;
 using SimpleJSON;
 using DrasaNia;
 using UnityEngine;

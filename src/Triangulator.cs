@@ -7,7 +7,7 @@ using System.Collections.Generic;
 /// </summary>
 public static class Triangulator 
 {
-    public static List<int> Triangulate(List<Vector2> points)
+    public static List<int> Triangulate(this List<Vector2> points)
     {
         List<int> indices = new List<int>();
  

@@ -1,4 +1,3 @@
-using DrasaNia.Managers;
 
 namespace DrasaNia
 {
@@ -8,10 +7,10 @@ namespace DrasaNia
     /// </summary>
     public class FIOGameObject
     {
-        public static GameManager GameManager { get { return Managers.Managers.GameManager; } }
-        public static GUIManager GUIManager { get { return Managers.Managers.GUIManager; } }
-        public static AudioManager AudioManager { get { return Managers.Managers.AudioManager; } }
-        public static WWWManager WWWManager { get { return Managers.Managers.WWWManager; } }
-        public static Game Game { get { return Managers.Managers.Game; } }
+        public static GameManager GameManager { get { return Managers.GameManager; } }
+        public static GUIManager GUIManager { get { return Managers.GUIManager; } }
+        public static AudioManager AudioManager { get { return Managers.AudioManager; } }
+        public static WWWManager WWWManager { get { return Managers.WWWManager; } }
+        public static Game Game { get { return Managers.Game; } }
     }
 }

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using DrasaNia.Managers;
 
 namespace DrasaNia
 {
@@ -21,8 +20,8 @@ namespace DrasaNia
         /// </summary>
         private static readonly Dictionary<Faction, UnityEngine.Color> FactionColorMap = new Dictionary<Faction, UnityEngine.Color>
         {
-            { Faction.Human, GUIManager.humanFactionColor },
-            { Faction.Evolved, GUIManager.evolvedFactionColor }
+            { Faction.Human, Managers.GUIManager.humanFactionColor },
+            { Faction.Evolved, Managers.GUIManager.evolvedFactionColor }
         };
 
         /// <summary>
@@ -35,8 +34,8 @@ namespace DrasaNia
 
         private static readonly Dictionary<Faction, UnityEngine.Texture> FactionPlayerIcon = new Dictionary<Faction, UnityEngine.Texture>
         {
-            { Faction.Human, GUIManager.humanPlayerICon },
-            { Faction.Evolved, GUIManager.evolvedPlayerIcon }
+            { Faction.Human, Managers.GUIManager.humanPlayerICon },
+            { Faction.Evolved, Managers.GUIManager.evolvedPlayerIcon }
         };
 
         public static UnityEngine.Texture PlayerIcon(this Faction faction)
@@ -46,8 +45,8 @@ namespace DrasaNia
 
         private static readonly Dictionary<Faction, UnityEngine.Sprite> FactionIconMap = new Dictionary<Faction, UnityEngine.Sprite>
         {
-            { Faction.Human, GUIManager.humanFactionIcon },
-            { Faction.Evolved, GUIManager.evolvedFactionIcon }
+            { Faction.Human, Managers.GUIManager.humanFactionIcon },
+            { Faction.Evolved, Managers.GUIManager.evolvedFactionIcon }
         };
 
         public static UnityEngine.Sprite FactionIcon(this Faction faction)
@@ -59,7 +58,7 @@ namespace DrasaNia
         /// Matching is case-sensitive, and any other value, including null, throws
         /// ArgumentException.
         /// </summary>
-        public static Faction ParseFaction(string factionName)
+        public static Faction ParseFaction(this string factionName)
         {
             if (factionName == Faction.Human.ToParameterString())
             {

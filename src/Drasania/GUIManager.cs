@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using DrasaNia.Events;
 using Gamelogic;
 using UnityEngine;
 
@@ -96,13 +95,13 @@ namespace DrasaNia
             new PopupMenuItem<Area>("Build", addPOIName, PopupButtonPosition.BottomRight,
                 area => GUIManager.ShowPoiSelectionPanel(area)),
             new PopupMenuItem<Area>("Harvest", harvestIconName, PopupButtonPosition.BottomLeft,
-                area => WWWManager.TransferBaseToPlayer(area.id))
+                area => WWWManager.TransferBaseToPlayer(area.id, false))
         };
 
         readonly PopupSettings<Area> harvestAreaPopup = new PopupSettings<Area>
         {
             new PopupMenuItem<Area>("Harvest", harvestIconName, PopupButtonPosition.BottomLeft,
-                area => WWWManager.TransferBaseToPlayer(area.id))
+                area => WWWManager.TransferBaseToPlayer(area.id, false))
         };
 
         readonly PopupSettings<Area> claimAreaPopup = new PopupSettings<Area>
@@ -137,7 +136,7 @@ namespace DrasaNia
         readonly PopupSettings<Area> infoAreaAndBlockRaidPopup = new PopupSettings<Area>
         {
             new PopupMenuItem<Area>("Harvest", harvestIconName, PopupButtonPosition.BottomLeft,
-                area => WWWManager.TransferBaseToPlayer(area.id)),
+                area => WWWManager.TransferBaseToPlayer(area.id, false)),
             new PopupMenuItem<Area>("Block Raid", raidIconName, PopupButtonPosition.BottomRight,
                 area => WWWManager.BlockRaid(area.id))
         };
@@ -165,7 +164,7 @@ namespace DrasaNia
             new PopupMenuItem<BuildingData>("Info", infoIconName, PopupButtonPosition.TopRight,
                 p => GUIManager.ShowBuildingInfo(p)),
             new PopupMenuItem<BuildingData>("Harvest", harvestIconName, PopupButtonPosition.BottomLeft,
-                p => WWWManager.HarvestPOI(p.areaId, p.id)),
+                p => WWWManager.HarvestPOI(p.areaId, p.id, false)),
             new PopupMenuItem<BuildingData>("Upgrade", upgradeIconName, PopupButtonPosition.TopLeft,
                 p => GUIManager.ShowBuildingUpgrade(p))
         };
@@ -181,7 +180,7 @@ namespace DrasaNia
             new PopupMenuItem<BuildingData>("Info", infoIconName, PopupButtonPosition.TopRight,
                 p => GUIManager.ShowBankInfo(p)),
             new PopupMenuItem<BuildingData>("Transfer to Bank", saveToBankIconName, PopupButtonPosition.BottomRight,
-                p => WWWManager.TransferMoneyPlayerToBank(p.areaId, p.id)),
+                p => WWWManager.TransferMoneyPlayerToBank(p.areaId, p.id, false)),
             new PopupMenuItem<BuildingData>("Upgrade", upgradeIconName, PopupButtonPosition.TopLeft,
                 p => GUIManager.ShowBuildingUpgrade(p))
         };

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using BestHTTP.SocketIO;
 using System.Linq;
 using Gamelogic;
 

@@ -36,6 +36,10 @@ namespace DrasaNia
         {
             get { return Managers.PubnubManager; }
         }
+        public static MainMenuManager MainMenuManager
+        {
+            get { return MainMenuManagers.MainMenuManager; }
+        }
 
         /// <summary>
         /// No-op callbacks for APIs that require an action.

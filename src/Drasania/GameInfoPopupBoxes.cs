@@ -1,4 +1,3 @@
-using Pathfinding;
 using DrasaNia;
 using UnityEngine;
 

@@ -1,5 +1,4 @@
 using Gamelogic;
-using MyExtensions;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using DrasaNia.Logic;
 using UnityEngine;
 using Console = DrasaNia.Console;
 

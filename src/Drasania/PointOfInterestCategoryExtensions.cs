@@ -115,7 +115,7 @@ namespace DrasaNia {
 		/// Names with more than one word get spaced display text; any other value uses the enum
 		/// name, and Other shows as "Unknown".
 		/// </summary>
-		public static string getPointOfInterestSubCategoryName(PointOfInterestSubCategory category){
+		public static string getPointOfInterestSubCategoryName(this PointOfInterestSubCategory category){
 			switch (category) {
 			case PointOfInterestSubCategory.RentalCar:
 				return "Car Rental";

@@ -7,7 +7,6 @@ using System.Collections.Generic;
 using System.Linq;
 using PubNubMessaging.Core;
 using SimpleJSON;
-using FullInspector;
 using Facebook.Unity;
 using VoxelBusters.NativePlugins;
 using UniRx;
@@ -374,6 +373,11 @@ namespace DrasaNia
         public void PublishToTrackingChannel(string territoryID, PubnubTrackingData trackingData)
         {
             PublishToChannel(TrackingChannelFromTerritory(territoryID), trackingData.ToJSONString());
+        }
+
+        public void PublishToPlayerChannel(string playerID, PubnubTrackingData trackingData)
+        {
+            PublishToChannel(playerID, trackingData.ToJSONString());
         }
 
         public void PublishToAreaOwnerChannel(PubnubAreaOwnerData areaOwnerData)

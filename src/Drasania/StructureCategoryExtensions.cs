@@ -52,7 +52,7 @@ namespace DrasaNia
         /// <summary>
         /// Display name for the UI; any category without a case returns "Unknown".
         /// </summary>
-        public static string getStructureCategoryName(StructureCategory category)
+        public static string getStructureCategoryName(this StructureCategory category)
         {
             switch (category)
             {

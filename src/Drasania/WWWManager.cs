@@ -2,7 +2,6 @@ using BestHTTP;
 using Gamelogic;
 using Gamelogic.Diagnostics;
 using Gamelogic.Grids;
-using MainMenuManagers;
 using System;
 using System.Collections;
 using System.Collections.Generic;

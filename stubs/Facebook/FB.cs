@@ -25,11 +25,13 @@ namespace Facebook.Unity
 
     public interface ILoginResult : IResult
     {
+        bool Cancelled { get; }
         AccessToken AccessToken { get; }
     }
 
     public interface IGraphResult : IResult
     {
+        string RawResult { get; }
     }
 
     class Result : ILoginResult, IGraphResult
@@ -37,6 +39,8 @@ namespace Facebook.Unity
         public string Error { get; set; }
         public IDictionary<string, object> ResultDictionary { get; set; }
         public AccessToken AccessToken { get; set; }
+        public bool Cancelled { get { return ResultDictionary.ContainsKey("cancelled"); } }
+        public string RawResult { get { return Newtonsoft.Json.JsonConvert.SerializeObject(ResultDictionary); } }
     }
 
     public class AccessToken
@@ -68,6 +72,11 @@ namespace Facebook.Unity
         {
             string[] found;
             return token != null && tokens.TryGetValue(token, out found) ? found : null;
+        }
+
+        public static void Init(string appId, string clientToken, InitDelegate onInitComplete)
+        {
+            Init(onInitComplete);
         }
 
         public static void Init(InitDelegate onInitComplete, HideUnityDelegate onHideUnity = null)

@@ -25,9 +25,12 @@ public class EventDelegate
 
 public class UIButton : MonoBehaviour
 {
+    public bool isEnabled = true;
+    public Color defaultColor = Color.white;
+    public Color disabledColor = new Color(0.5f, 0.5f, 0.5f, 1f);
 }
 
-public class UILabel : MonoBehaviour
+public class UILabel : UIWidget
 {
     public string text { get; set; } = "";
 }

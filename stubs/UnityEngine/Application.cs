@@ -27,6 +27,26 @@ namespace UnityEngine
     {
         public static string version { get; } = "1.0";
 
+        /// <summary>True once the app asked to close; the host stops then.</summary>
+        public static bool quitRequested { get; internal set; }
+
+        public static void Quit()
+        {
+            Debug.Log("Application.Quit");
+            quitRequested = true;
+        }
+
+        public static void LoadLevel(string name)
+        {
+            SceneManagement.SceneManager.LoadScene(name);
+        }
+
+        /// <summary>The app's own folder on the device: the --data folder.</summary>
+        public static string persistentDataPath
+        {
+            get { return Engine.DataPath; }
+        }
+
         public static int targetFrameRate { get; set; } = -1;
 
         public static RuntimePlatform platform { get; } = RuntimePlatform.Android;
@@ -83,10 +103,23 @@ namespace UnityEngine
         public static string operatingSystem { get; } = "Android OS 9 / API-28";
 
         public static bool supportsGyroscope { get; } = true;
+
+        /// <summary>The phone's id, made once for its --data folder.</summary>
+        public static string deviceUniqueIdentifier
+        {
+            get
+            {
+                string path = System.IO.Path.Combine(Engine.DataPath, "device-id");
+                if (!System.IO.File.Exists(path))
+                    System.IO.File.WriteAllText(path, System.Guid.NewGuid().ToString("N"));
+                return System.IO.File.ReadAllText(path);
+            }
+        }
     }
 
     public enum KeyCode
     {
+        Escape = 27,
         Return = 13,
         Space = 32,
         Alpha4 = 52,
@@ -213,10 +246,19 @@ namespace UnityEngine
             gyro = new Gyroscope();
         }
 
-        /// <summary>The host has no keyboard: no key is ever pressed.</summary>
+        public static bool multiTouchEnabled { get; set; } = true;
+
+        public static int touchCount
+        {
+            get { return touches.Length; }
+        }
+
+        /// <summary>The key the host pressed in this frame (its key command), if any.</summary>
+        public static KeyCode? pressedKey;
+
         public static bool GetKeyDown(KeyCode key)
         {
-            return false;
+            return pressedKey == key;
         }
     }
 }

@@ -8,6 +8,10 @@ namespace UnityEngine
 {
     public class ScriptableObject : Object
     {
+        public static T CreateInstance<T>() where T : ScriptableObject, new()
+        {
+            return new T();
+        }
     }
 
     public class Material : Object
@@ -58,6 +62,14 @@ namespace UnityEngine
         {
             return new Shader { name = name };
         }
+
+        /// <summary>A value every shader reads; kept, as nothing is drawn.</summary>
+        public static void SetGlobalFloat(string name, float value)
+        {
+            globals[name] = value;
+        }
+
+        static readonly System.Collections.Generic.Dictionary<string, float> globals = new System.Collections.Generic.Dictionary<string, float>();
     }
 
     [Serializable]

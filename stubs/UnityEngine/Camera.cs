@@ -5,11 +5,18 @@
 // camera.
 using System;
 using System.IO;
+using System.Linq;
 
 namespace UnityEngine
 {
     public class Camera : Behaviour
     {
+        /// <summary>The first enabled camera tagged MainCamera.</summary>
+        public static Camera main
+        {
+            get { return Object.FindObjectsOfType<Camera>().FirstOrDefault(c => c.isActiveAndEnabled && c.gameObject.tag == "MainCamera"); }
+        }
+
         /// <summary>The vertical field of view, in degrees.</summary>
         public float fieldOfView { get; set; } = 60f;
         public float nearClipPlane { get; set; } = 0.3f;

@@ -37,6 +37,11 @@ namespace UnityEngine
             return gameObject.GetComponentInChildren<T>();
         }
 
+        public T[] GetComponentsInChildren<T>(bool includeInactive)
+        {
+            return gameObject.GetComponentsInChildren<T>(includeInactive);
+        }
+
         public T[] GetComponentsInChildren<T>()
         {
             return gameObject.GetComponentsInChildren<T>();
@@ -94,6 +99,11 @@ namespace UnityEngine
         }
 
         internal readonly List<Transform> children = new List<Transform>();
+
+        public Transform GetChild(int index)
+        {
+            return children[index];
+        }
         Transform m_Parent;
 
         public Vector3 localPosition { get; set; }
@@ -224,6 +234,11 @@ namespace UnityEngine
         public void LookAt(Transform target, Vector3 worldUp)
         {
             LookAt(target.position, worldUp);
+        }
+
+        public void LookAt(Vector3 worldPosition)
+        {
+            LookAt(worldPosition, Vector3.up);
         }
 
         public void LookAt(Transform target)

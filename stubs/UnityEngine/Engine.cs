@@ -104,6 +104,8 @@ namespace UnityEngine
             NativeCameraPlugin.Reset();
             Resets++;
             Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+            Application.quitRequested = false;
+            Input.pressedKey = null;
             DataPath = dataPath;
             PlayerPrefs.Load();
         }

@@ -36,7 +36,16 @@ namespace UnityEngine
             Engine.Register(this);
         }
 
+        /// <summary>A new object with the given components.</summary>
+        public GameObject(string name, params System.Type[] components) : this(name)
+        {
+            foreach (System.Type type in components)
+                AddComponent(type);
+        }
+
         public Transform transform { get; internal set; }
+
+        public bool isStatic { get; set; }
 
         /// <summary>A plain primitive: an object with a mesh renderer (no mesh is drawn here).</summary>
         public static GameObject CreatePrimitive(PrimitiveType type)

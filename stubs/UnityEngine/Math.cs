@@ -20,6 +20,41 @@ namespace UnityEngine
             get { return new Vector2(0, 0); }
         }
 
+        public float magnitude
+        {
+            get { return (float)Math.Sqrt(x * x + y * y); }
+        }
+
+        public Vector2 normalized
+        {
+            get { float m = magnitude; return m > 1e-5f ? new Vector2(x / m, y / m) : zero; }
+        }
+
+        public static implicit operator Vector3(Vector2 v)
+        {
+            return new Vector3(v.x, v.y, 0);
+        }
+
+        public static Vector2 operator +(Vector2 a, Vector2 b)
+        {
+            return new Vector2(a.x + b.x, a.y + b.y);
+        }
+
+        public static Vector2 operator -(Vector2 a, Vector2 b)
+        {
+            return new Vector2(a.x - b.x, a.y - b.y);
+        }
+
+        public static Vector2 operator -(Vector2 a)
+        {
+            return new Vector2(-a.x, -a.y);
+        }
+
+        public static Vector2 operator /(Vector2 a, float d)
+        {
+            return new Vector2(a.x / d, a.y / d);
+        }
+
         public static bool operator ==(Vector2 a, Vector2 b)
         {
             float dx = a.x - b.x, dy = a.y - b.y;
@@ -73,6 +108,28 @@ namespace UnityEngine
         public static Vector3 down
         {
             get { return new Vector3(0, -1, 0); }
+        }
+
+        public static Vector3 left
+        {
+            get { return new Vector3(-1, 0, 0); }
+        }
+
+        public static Vector3 back
+        {
+            get { return new Vector3(0, 0, -1); }
+        }
+
+        /// <summary>current turned towards target by at most maxRadiansDelta, its length moved by at most maxMagnitudeDelta.</summary>
+        public static Vector3 RotateTowards(Vector3 current, Vector3 target, float maxRadiansDelta, float maxMagnitudeDelta)
+        {
+            float a = current.magnitude, b = target.magnitude;
+            float angle = (float)Math.Acos(Math.Clamp(Dot(current.normalized, target.normalized), -1f, 1f));
+            float t = angle <= 1e-6f ? 1f : Math.Min(1f, maxRadiansDelta / angle);
+            Vector3 axis = Cross(current, target).normalized;
+            Vector3 dir = axis.magnitude < 1e-6f ? target.normalized : (Quaternion.AngleAxis(angle * t * Mathf.Rad2Deg, axis) * current.normalized);
+            float length = a + Math.Clamp(b - a, -maxMagnitudeDelta, maxMagnitudeDelta);
+            return dir * length;
         }
 
         public static Vector3 right
@@ -289,6 +346,11 @@ namespace UnityEngine
         /// The rotation that turns the z axis to forward and keeps the y axis as close to upwards
         /// as it can.
         /// </summary>
+        public static Quaternion LookRotation(Vector3 forward)
+        {
+            return LookRotation(forward, Vector3.up);
+        }
+
         public static Quaternion LookRotation(Vector3 forward, Vector3 upwards)
         {
             Vector3 f = forward.normalized;
@@ -458,6 +520,16 @@ namespace UnityEngine
         public const float Deg2Rad = PI / 180f;
         public const float Rad2Deg = 180f / PI;
         public const float Infinity = float.PositiveInfinity;
+        public static readonly float Epsilon = float.Epsilon;
+
+        public static float Max(float a, float b) { return Math.Max(a, b); }
+        public static float Sqrt(float f) { return (float)Math.Sqrt(f); }
+        public static float Log(float f) { return (float)Math.Log(f); }
+        public static float Exp(float f) { return (float)Math.Exp(f); }
+        public static float Tan(float f) { return (float)Math.Tan(f); }
+        public static float Atan(float f) { return (float)Math.Atan(f); }
+        public static float Floor(float f) { return (float)Math.Floor(f); }
+        public static int FloorToInt(float f) { return (int)Math.Floor(f); }
 
         public static float Clamp(float value, float min, float max)
         {

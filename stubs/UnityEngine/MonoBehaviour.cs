@@ -111,6 +111,16 @@ namespace UnityEngine
         }
     }
 
+    /// <summary>Waits until the frame's end: the routine goes on in the next frame.</summary>
+    public sealed class WaitForEndOfFrame : YieldInstruction
+    {
+    }
+
+    /// <summary>A scene load under way; it takes effect at the end of the frame.</summary>
+    public sealed class AsyncOperation : YieldInstruction
+    {
+    }
+
     public sealed class WaitForSeconds : YieldInstruction
     {
         internal readonly float seconds;

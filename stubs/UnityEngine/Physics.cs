@@ -150,7 +150,11 @@ namespace UnityEngine
     }
 
     /// <summary>A 2D collider: marks the touch area of a HUD element; no 2D physics runs here.</summary>
-    public class BoxCollider2D : Behaviour
+    public class Collider2D : Behaviour
+    {
+    }
+
+    public class BoxCollider2D : Collider2D
     {
     }
 }

@@ -70,6 +70,14 @@ namespace UnityEngine
             Save();
         }
 
+        public static void DeleteKey(string key)
+        {
+            store.ints.Remove(key);
+            store.floats.Remove(key);
+            store.strings.Remove(key);
+            Save();
+        }
+
         public static void DeleteAll()
         {
             store = new Store();

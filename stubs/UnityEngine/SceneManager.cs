@@ -57,6 +57,12 @@ namespace UnityEngine.SceneManagement
                 Engine.RequestScene(index);
         }
 
+        public static AsyncOperation LoadSceneAsync(string sceneName)
+        {
+            LoadScene(sceneName);
+            return new AsyncOperation();
+        }
+
         internal static void RaiseSceneLoaded(Scene scene)
         {
             sceneLoaded?.Invoke(scene, LoadSceneMode.Single);

@@ -20,6 +20,25 @@ namespace UnityEngine
             this.width = width;
             this.height = height;
         }
+
+        public Rect(Vector2 position, Vector2 size) : this(position.x, position.y, size.x, size.y)
+        {
+        }
+
+        public Vector2 position
+        {
+            get { return new Vector2(x, y); }
+        }
+
+        public Vector2 size
+        {
+            get { return new Vector2(width, height); }
+        }
+
+        public float xMin { get { return x; } }
+        public float yMin { get { return y; } }
+        public float xMax { get { return x + width; } }
+        public float yMax { get { return y + height; } }
     }
 
     public enum TextureFormat

@@ -1,0 +1,10 @@
+namespace DrasaNia
+{
+    // The geometry of a map feature.
+    public enum GeometricType
+    {
+        None,
+        Polygon,
+        Line
+    }
+}

@@ -1,0 +1,9 @@
+namespace DrasaNia
+{
+    // What the Menu scene shows: the options or the login.
+    public enum MainMenuMode
+    {
+        Options,
+        Login
+    }
+}

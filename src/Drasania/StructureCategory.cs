@@ -1,0 +1,14 @@
+namespace DrasaNia
+{
+    // The kinds of structure a player builds.
+    public enum StructureCategory
+    {
+        SolarPanel,
+        CryptoMiner,
+        Vault,
+        Warehouse,
+        Armory,
+        EMP,
+        Other
+    }
+}

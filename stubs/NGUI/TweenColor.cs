@@ -1,0 +1,15 @@
+// Stand-in for NGUI's TweenColor: turns a widget's colour from one to another.
+using UnityEngine;
+
+public class TweenColor : UITweener
+{
+    public Color from = Color.white;
+    public Color to = Color.white;
+
+    protected override void Play(bool forward)
+    {
+        UIWidget widget = GetComponent<UIWidget>();
+        if (widget != null)
+            widget.color = forward ? to : from;
+    }
+}
