@@ -38,7 +38,7 @@ public static class Program
         if (!Start(game, data ?? Path.Combine(Path.GetTempPath(), "game-data-" + Guid.NewGuid().ToString("N")), args))
             return 1;
         string line;
-        while ((line = Console.ReadLine()) != null && Execute(line))
+        while (!Application.quitRequested && (line = Console.ReadLine()) != null && Execute(line))
         {
         }
         Engine.Quit();
@@ -65,6 +65,8 @@ public static class Program
             Execute("location " + Option(options, "--location"));
         if (game == "shooter")
             RegisterShooterScenes();
+        else
+            RegisterMapScenes();
         if (SceneManager.sceneCountInBuildSettings == 0)
         {
             Console.Error.WriteLine(game + ": no scenes are in the build yet");
@@ -146,6 +148,14 @@ public static class Program
             case "bluetooth":
                 AndroidBleBridge.SetRadio(rest != "off");
                 break;
+            case "http":
+                Http(rest);
+                return true;
+            case "key":
+                Input.pressedKey = (KeyCode)Enum.Parse(typeof(KeyCode), rest);
+                Engine.Frame();
+                Input.pressedKey = null;
+                return true;
             case "quit":
                 return false;
             default:
@@ -247,7 +257,7 @@ public static class Program
     {
         string[] components = go.GetComponentsInChildren<Component>(true)
             .Where(c => c.gameObject == go && !(c is Transform))
-            .Select(c => c is Text t ? "Text \"" + t.text + "\"" : c is InputField f ? "InputField \"" + f.text + "\"" : c is Graphic g && g.color.a < 1 ? c.GetType().Name + " alpha " + g.color.a.ToString("F2", CultureInfo.InvariantCulture) : c.GetType().Name)
+            .Select(c => c is UILabel l ? "UILabel \"" + l.text + "\"" : c is UIInput u ? "UIInput \"" + u.value + "\"" : c is Text t ? "Text \"" + t.text + "\"" : c is InputField f ? "InputField \"" + f.text + "\"" : c is Graphic g && g.color.a < 1 ? c.GetType().Name + " alpha " + g.color.a.ToString("F2", CultureInfo.InvariantCulture) : c.GetType().Name)
             .ToArray();
         text.Append(new string(' ', depth * 2)).Append(go.name);
         if (components.Length > 0)
@@ -489,5 +499,64 @@ public static class Program
             Make<Button>("ShootButton").gameObject.AddComponent<buttonVisibility>().enableIfConnected = true;
             Make<InceptorStats>("Stats");
         });
+    }
+
+    /// <summary>
+    /// The map game's scenes, in build order: Menu (the menu video, the options, the sign-in
+    /// panel, the message box) and Main (the UI under GUIManager, then the Managers hub with the
+    /// game's managers and the map's navigation). Its REST server answers at its host.
+    /// </summary>
+    static void RegisterMapScenes()
+    {
+        MapGameServer.Register();
+        Engine.RegisterScene(DrasaNia.GameManager.MenuSceneFile, () =>
+        {
+            DrasaNia.MainMenuManager menu = Make<DrasaNia.MainMenuManager>("MainMenu", Make("UIRoot"));
+            menu.video.gameObject.AddComponent<StopMenuVideo>();
+            menu.loginMenuOptions.transform.SetParent(menu.menuOptions.transform, false);
+            foreach (GameObject hidden in new[] { menu.loadingWindow, menu.messageBox.gameObject, menu.emailPrompt.gameObject })
+                hidden.SetActive(false);
+            DrasaNia.MainMenuManagers managers = Make<DrasaNia.MainMenuManagers>("MainMenuManagers");
+            Replace(managers, "mainMenuManager", menu);
+            Replace(managers, "wwwManager", Make<DrasaNia.WWWManager>("WWWManager"));
+        });
+        Engine.RegisterScene(DrasaNia.GameManager.MainSceneFile, () =>
+        {
+            DrasaNia.GUIManager gui = Make<DrasaNia.GUIManager>("GUI", Make("UIRoot"));
+            foreach (Component panel in new Component[] { gui.messageBox, gui.signIn, gui.signup, gui.nicknamePanel, gui.joinTeamPanel, gui.createTeamPanel, gui.inviteFriendsPanel, gui.chatPanel, gui.poiSelectionPanel, gui.popupMenu, gui.gameInfoPopupBoxes, gui.upgradePopupBoxes, gui.gameInfoSmallPopupBoxes })
+                panel.gameObject.SetActive(false);
+            foreach (GameObject panel in new[] { gui.factionSelection, gui.hud, gui.debugPanel, gui.loadingScreen })
+                panel.SetActive(false);
+            DrasaNia.Managers managers = Make<DrasaNia.Managers>("Managers");
+            Replace(managers, "guiManager", gui);
+            Make<DrasaNia.MeshBuildingGenerator>("MeshBuildingGenerator");
+            managers.gameManager.debugSettings = new DrasaNia.GameManager.DebugSettings();
+            managers.game.settings = new DrasaNia.GameSettings();
+            managers.gameManager.mapNav.gameObject.AddComponent<GeoToUnityMap>();
+            managers.gameManager.mapNav.cam.gameObject.AddComponent<Camera>();
+            foreach (SetVertexColors colors in UnityEngine.Object.FindObjectsOfType<SetVertexColors>())
+                colors.gameObject.AddComponent<MeshFilter>();
+        });
+    }
+
+    /// <summary>
+    /// Another client's request to a stand-in server (a second player signing up): "METHOD URL
+    /// [name=value&amp;...]"; the answer is printed.
+    /// </summary>
+    static void Http(string text)
+    {
+        string[] parts = text.Split(' ', 3);
+        WebRequest request = new WebRequest { Method = parts[0], Uri = new Uri(parts[1]) };
+        foreach (string pair in parts.Length > 2 ? parts[2].Split('&') : new string[0])
+            request.Fields[Uri.UnescapeDataString(pair.Split('=', 2)[0])] = Uri.UnescapeDataString(pair.Split('=', 2)[1]);
+        try
+        {
+            WebResponse response = WebHosts.Send(request, true);
+            Console.Out.WriteLine("http: " + response.StatusCode + " " + response.Body);
+        }
+        catch (System.Net.WebException e)
+        {
+            Console.Out.WriteLine("http: " + e.Message);
+        }
     }
 }

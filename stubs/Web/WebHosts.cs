@@ -34,8 +34,11 @@ public static class WebHosts
         servers[host] = server;
     }
 
-    /// <summary>The server's answer; throws as an unreachable host does when no server has the host.</summary>
-    public static WebResponse Send(WebRequest request)
+    /// <summary>
+    /// The server's answer; throws as an unreachable host does when no server has the host. Another
+    /// client (not the app) keeps no cookies.
+    /// </summary>
+    public static WebResponse Send(WebRequest request, bool otherClient = false)
     {
         if (resets != UnityEngine.Engine.Resets)
         {
@@ -45,6 +48,8 @@ public static class WebHosts
         Func<WebRequest, WebResponse> server;
         if (!servers.TryGetValue(request.Uri.Host, out server))
             throw new WebException("No such host is known. (" + request.Uri.Host + ")", WebExceptionStatus.NameResolutionFailure);
+        if (otherClient)
+            return server(request);
         Dictionary<string, string> jar;
         if (!jars.TryGetValue(request.Uri.Host, out jar))
             jars[request.Uri.Host] = jar = new Dictionary<string, string>();
