@@ -527,6 +527,11 @@ public static class Program
                 panel.gameObject.SetActive(false);
             foreach (GameObject panel in new[] { gui.factionSelection, gui.hud, gui.debugPanel, gui.loadingScreen })
                 panel.SetActive(false);
+            foreach (MediaPlayerCtrl video in new[] { gui.videoManager.introVideo, gui.videoManager.tutorialVideo, gui.videoManager.backgroundVideo })
+            {
+                video.gameObject.AddComponent<StopVideo>();
+                video.gameObject.SetActive(false);
+            }
             DrasaNia.Managers managers = Make<DrasaNia.Managers>("Managers");
             Replace(managers, "guiManager", gui);
             Make<DrasaNia.MeshBuildingGenerator>("MeshBuildingGenerator");

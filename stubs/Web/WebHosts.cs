@@ -1,7 +1,7 @@
 // The network of the stand-ins: a request's host picks the in-process server that answers it
 // (the back ends' stand-ins register by host name); any other host is unreachable, as no real
-// network is reached from here. Cookies a server sets are kept per host and sent back, as an
-// HTTP client's cookie jar does.
+// network is reached from here; with the phone's internet off, none is. Cookies a server sets
+// are kept per host and sent back, as an HTTP client's cookie jar does.
 using System;
 using System.Collections.Generic;
 using System.Net;
@@ -46,6 +46,8 @@ public static class WebHosts
             resets = UnityEngine.Engine.Resets;
         }
         Func<WebRequest, WebResponse> server;
+        if (UnityEngine.Application.internetReachability == UnityEngine.NetworkReachability.NotReachable)
+            throw new WebException("Network is unreachable", WebExceptionStatus.ConnectFailure);
         if (!servers.TryGetValue(request.Uri.Host, out server))
             throw new WebException("No such host is known. (" + request.Uri.Host + ")", WebExceptionStatus.NameResolutionFailure);
         if (otherClient)
