@@ -16,8 +16,17 @@ static class Session
     /// <summary>The data folder of the last start.</summary>
     public static string Data { get; private set; }
 
+    static string game;
+
     public static string Start(string prefsJson = null, params string[] options)
     {
+        return StartGame("shooter", prefsJson, options);
+    }
+
+    /// <summary>Starts a program ("shooter" or "map") on a fresh data folder holding these preferences.</summary>
+    public static string StartGame(string program, string prefsJson, string[] options)
+    {
+        game = program;
         Data = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(Data);
         if (prefsJson != null)
@@ -28,7 +37,7 @@ static class Session
     /// <summary>Starts the app again on the last start's data, as a user opening it again.</summary>
     public static string Restart(params string[] options)
     {
-        return Capture(() => Assert.True(Program.Start("shooter", Data, options)));
+        return Capture(() => Assert.True(Program.Start(game, Data, options)));
     }
 
     /// <summary>Starts and waits past the splash screen's load of Main and its fade-in.</summary>
