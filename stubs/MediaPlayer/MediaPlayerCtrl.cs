@@ -8,12 +8,9 @@ public class MediaPlayerCtrl : MonoBehaviour
     public enum MEDIAPLAYER_STATE
     {
         NOT_READY,
-        READY,
-        END,
         PLAYING,
-        PAUSED,
-        STOPPED,
-        ERROR
+        END,
+        STOPPED
     }
 
     /// <summary>The video's length, in seconds.</summary>

@@ -14,17 +14,13 @@ namespace PubNubMessaging.Core
     {
         public enum Level
         {
-            Off,
-            Error,
-            Info,
-            Verbose
+            Off
         }
     }
 
     public enum ResponseType
     {
         Publish,
-        Subscribe,
         DetailedHistory,
         HereNow,
         Leave,
@@ -113,8 +109,7 @@ namespace PubNubMessaging.Core
             UnityEngine.Engine.Post(() => userCallback(new JArray(found, 0, timetoken, channel).ToString(Newtonsoft.Json.Formatting.None)));
         }
 
-        /// <summary>A message another client publishes (the host's publish command), or one the app publishes.</summary>
-        public static void Publish(string channel, JToken message)
+        static void Publish(string channel, JToken message)
         {
             if (!history.ContainsKey(channel))
                 history[channel] = new List<JToken>();

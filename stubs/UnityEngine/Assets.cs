@@ -63,13 +63,10 @@ namespace UnityEngine
             return new Shader { name = name };
         }
 
-        /// <summary>A value every shader reads; kept, as nothing is drawn.</summary>
+        /// <summary>A value every shader reads; nothing is drawn here.</summary>
         public static void SetGlobalFloat(string name, float value)
         {
-            globals[name] = value;
         }
-
-        static readonly System.Collections.Generic.Dictionary<string, float> globals = new System.Collections.Generic.Dictionary<string, float>();
     }
 
     [Serializable]

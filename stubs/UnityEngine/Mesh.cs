@@ -1,6 +1,5 @@
 // Stand-in for Unity's Mesh, MeshFilter, AudioSource and Tooltip: a mesh holds its vertices,
-// triangles, UVs and colours (nothing is drawn); an audio source plays nothing and says whether it
-// plays.
+// triangles, UVs and colours (nothing is drawn); an audio source plays nothing.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -77,16 +76,12 @@ namespace UnityEngine
 
     public class AudioSource : Behaviour
     {
-        public bool isPlaying { get; private set; }
-
         public void Play()
         {
-            isPlaying = true;
         }
 
         public void Stop()
         {
-            isPlaying = false;
         }
     }
 
