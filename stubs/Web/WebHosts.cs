@@ -35,8 +35,8 @@ public static class WebHosts
     }
 
     /// <summary>
-    /// The server's answer; throws as an unreachable host does when no server has the host. Another
-    /// client (not the app) keeps no cookies.
+    /// The server's answer; throws as an unreachable host does when no server has the host, or
+    /// when the phone's internet is off. Another client (not the phone) keeps no cookies.
     /// </summary>
     public static WebResponse Send(WebRequest request, bool otherClient = false)
     {
@@ -46,7 +46,7 @@ public static class WebHosts
             resets = UnityEngine.Engine.Resets;
         }
         Func<WebRequest, WebResponse> server;
-        if (UnityEngine.Application.internetReachability == UnityEngine.NetworkReachability.NotReachable)
+        if (!otherClient && UnityEngine.Application.internetReachability == UnityEngine.NetworkReachability.NotReachable)
             throw new WebException("Network is unreachable", WebExceptionStatus.ConnectFailure);
         if (!servers.TryGetValue(request.Uri.Host, out server))
             throw new WebException("No such host is known. (" + request.Uri.Host + ")", WebExceptionStatus.NameResolutionFailure);
