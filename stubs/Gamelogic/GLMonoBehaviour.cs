@@ -1,17 +1,16 @@
-// Stand-in for the Gamelogic Extensions library's GLMonoBehaviour: a MonoBehaviour with helpers.
-using UnityEngine;
-
+// Stand-in for the Gamelogic Extensions library's GLMonoBehaviour: a MonoBehaviour with a helper
+// that makes a copy of a prefab as a child of a given object.
 namespace Gamelogic
 {
-    public class GLMonoBehaviour : MonoBehaviour
+    public class GLMonoBehaviour : UnityEngine.MonoBehaviour
     {
-        /// <summary>A copy of the prefab as a child of root, placed at the root's origin.</summary>
-        public T Instantiate<T>(T prefab, GameObject root) where T : Component
+        /// <summary>A copy of prefab under parent, at the parent's origin with unit scale.</summary>
+        public static T Instantiate<T>(T prefab, UnityEngine.GameObject parent) where T : UnityEngine.Component
         {
-            T copy = Instantiate(prefab, root.transform);
-            copy.transform.localPosition = Vector3.zero;
-            copy.transform.localRotation = Quaternion.identity;
-            copy.transform.localScale = Vector3.one;
+            T copy = UnityEngine.Object.Instantiate(prefab, parent.transform);
+            copy.transform.localPosition = UnityEngine.Vector3.zero;
+            copy.transform.localRotation = UnityEngine.Quaternion.identity;
+            copy.transform.localScale = UnityEngine.Vector3.one;
             return copy;
         }
     }

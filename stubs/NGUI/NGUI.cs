@@ -65,6 +65,10 @@ public class EventDelegate
 
 public class UIButton : MonoBehaviour
 {
+    public bool isEnabled = true;
+    public Color defaultColor = Color.white;
+    public Color disabledColor = new Color(0.5f, 0.5f, 0.5f, 1f);
+
     public List<EventDelegate> onClick = new List<EventDelegate>();
 
     /// <summary>A tap on the button.</summary>

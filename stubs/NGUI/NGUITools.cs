@@ -36,4 +36,11 @@ public static class NGUITools
         if (obj != null)
             Object.Destroy(obj);
     }
+
+    /// <summary>Destroys the object's children.</summary>
+    public static void DestroyChildren(Transform t)
+    {
+        foreach (Transform child in t)
+            Object.Destroy(child.gameObject);
+    }
 }

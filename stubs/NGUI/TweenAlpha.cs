@@ -1,4 +1,4 @@
-// Stand-in for NGUI's TweenAlpha: tweens an alpha value (kept; nothing is drawn).
+// Stand-in for NGUI's TweenAlpha: fades an alpha value, and the widget's, between from and to.
 using UnityEngine;
 
 public class TweenAlpha : UITweener
@@ -11,5 +11,8 @@ public class TweenAlpha : UITweener
     protected override void OnUpdate(float t)
     {
         value = Mathf.Lerp(from, to, t);
+        UIWidget widget = GetComponent<UIWidget>();
+        if (widget != null)
+            widget.color = new Color(widget.color.r, widget.color.g, widget.color.b, value);
     }
 }

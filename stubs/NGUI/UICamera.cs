@@ -1,5 +1,6 @@
-// Stand-in for NGUI's UICamera: the last touch's positions and the input events; the host has no
-// touch screen, so the events are only raised by code that raises them.
+// Stand-in for NGUI's UICamera: the camera NGUI sends touches through: the last touch's positions
+// (lastWorldPosition: where it hit the world) and the input events; the host has no touch screen,
+// so the events are only raised by code that raises them.
 using UnityEngine;
 
 public class UICamera : MonoBehaviour

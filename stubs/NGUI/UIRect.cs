@@ -1,4 +1,5 @@
-// Stand-in for NGUI's UIRect: the base of widgets and panels, with anchors that hold their values.
+// Stand-in for NGUI's UIRect: the base of widgets and panels, with its four anchor points (a
+// target and an offset each). No layout is done.
 using UnityEngine;
 
 public abstract class UIRect : MonoBehaviour
@@ -7,6 +8,11 @@ public abstract class UIRect : MonoBehaviour
     {
         public Transform target;
         public float relative;
+        public int absolute;
+
+        public AnchorPoint()
+        {
+        }
 
         public AnchorPoint(float relative)
         {
@@ -14,13 +20,15 @@ public abstract class UIRect : MonoBehaviour
         }
     }
 
+    public AnchorPoint leftAnchor = new AnchorPoint();
+    public AnchorPoint rightAnchor = new AnchorPoint(1f);
+    public AnchorPoint bottomAnchor = new AnchorPoint();
     public AnchorPoint topAnchor = new AnchorPoint(1f);
-    public AnchorPoint bottomAnchor = new AnchorPoint(0f);
 
-    /// <summary>Anchors the rectangle's sides to the target.</summary>
+    /// <summary>Anchors the four sides to t, with no offsets.</summary>
     public void SetAnchor(Transform t)
     {
-        topAnchor.target = t;
-        bottomAnchor.target = t;
+        leftAnchor.target = rightAnchor.target = bottomAnchor.target = topAnchor.target = t;
+        leftAnchor.absolute = rightAnchor.absolute = bottomAnchor.absolute = topAnchor.absolute = 0;
     }
 }

@@ -48,6 +48,16 @@ public abstract class UITweener : MonoBehaviour
         Play(true);
     }
 
+    public void PlayReverse()
+    {
+        Play(false);
+    }
+
+    public void Play()
+    {
+        Play(true);
+    }
+
     void Update()
     {
         if (!playing)

@@ -1,4 +1,4 @@
-// Stand-in for NGUI's UIWidget: a rectangle with a size and a colour; nothing is drawn.
+// Stand-in for NGUI's UIWidget: a rectangle of the UI with a size and a colour; nothing is drawn.
 using UnityEngine;
 
 public class UIWidget : UIRect
@@ -18,6 +18,6 @@ public class UIWidget : UIRect
     {
         BoxCollider box = GetComponent<BoxCollider>();
         if (box != null)
-            box.size = new Vector3(width, height, 0f);
+            box.size = new Vector3(width, height, box.size.z);
     }
 }

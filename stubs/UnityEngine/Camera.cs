@@ -5,6 +5,7 @@
 // camera.
 using System;
 using System.IO;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -42,6 +43,7 @@ namespace UnityEngine
             Vector3 screen = WorldToScreenPoint(position);
             return new Vector3(screen.x / pixelWidth, screen.y / pixelHeight, screen.z);
         }
+
         /// <summary>The vertical field of view, in degrees.</summary>
         public float fieldOfView { get; set; } = 60f;
         public float nearClipPlane { get; set; } = 0.3f;

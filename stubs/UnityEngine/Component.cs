@@ -54,6 +54,11 @@ namespace UnityEngine
             return gameObject.GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
         }
 
+        public T[] GetComponentsInChildren<T>(bool includeInactive)
+        {
+            return gameObject.GetComponentsInChildren<T>(includeInactive);
+        }
+
         public T[] GetComponentsInChildren<T>()
         {
             return gameObject.GetComponentsInChildren<T>();
@@ -111,6 +116,7 @@ namespace UnityEngine
         }
 
         internal readonly List<Transform> children = new List<Transform>();
+
         Transform m_Parent;
 
         public Vector3 localPosition { get; set; }
@@ -292,6 +298,11 @@ namespace UnityEngine
         public void LookAt(Transform target, Vector3 worldUp)
         {
             LookAt(target.position, worldUp);
+        }
+
+        public void LookAt(Vector3 worldPosition)
+        {
+            LookAt(worldPosition, Vector3.up);
         }
 
         public void LookAt(Transform target)

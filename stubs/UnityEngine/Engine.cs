@@ -105,6 +105,8 @@ namespace UnityEngine
             NativeCameraPlugin.Reset();
             Resets++;
             Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+            Application.quitRequested = false;
+            Input.pressedKey = null;
             DataPath = dataPath;
             PlayerPrefs.Load();
         }

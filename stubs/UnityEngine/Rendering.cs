@@ -53,38 +53,6 @@ namespace UnityEngine
     {
     }
 
-    /// <summary>A mesh's vertices, triangles, uvs and colours, held.</summary>
-    public class Mesh : Object
-    {
-        public Vector3[] vertices { get; set; } = new Vector3[0];
-        public int[] triangles { get; set; } = new int[0];
-        public Vector2[] uv { get; set; } = new Vector2[0];
-        public Color[] colors { get; set; } = new Color[0];
-
-        public int vertexCount
-        {
-            get { return vertices.Length; }
-        }
-    }
-
-    /// <summary>The mesh of an object (an empty one until set); mesh and sharedMesh are the same here.</summary>
-    public class MeshFilter : Component
-    {
-        Mesh m_Mesh;
-
-        public Mesh mesh
-        {
-            get { return m_Mesh ?? (m_Mesh = new Mesh()); }
-            set { m_Mesh = value; }
-        }
-
-        public Mesh sharedMesh
-        {
-            get { return mesh; }
-            set { mesh = value; }
-        }
-    }
-
     public class SkinnedMeshRenderer : Renderer
     {
     }
