@@ -638,9 +638,23 @@ public static class Program
             Replace(lobby, "teamSelector", teams);
             foreach (TeamManager roster in new[] { lobby.humanListManager, lobby.evolvedListManager })
                 Lists(roster.userPrefab.GetComponent<LobbyUser>(), 5);
+            // The older NGUI lobby pages, which an invitation opens through GameUIManager.
+            foreach (UIPage page in new UIPage[] { OldPage<UIClassSelectionDeathMatchPage>("ClassSelectionDeathMatchPage", root), OldPage<UIClassSelectionTeamDeathMatchPage>("ClassSelectionTeamDeathMatchPage", root) })
+            {
+                Lists(page, 4);
+                foreach (GameObject overlay in (GameObject[])page.GetType().GetField("selectedOverlays").GetValue(page))
+                {
+                    overlay.AddComponent<UISprite>();
+                    overlay.AddComponent<TweenAlpha>();
+                }
+            }
         });
         Engine.RegisterScene(Global.FPSQuickMatchSceneName, () =>
         {
+            GameObject root = Make("UIRoot");
+            root.tag = Global.uiRootTag;
+            OldPage<UIDeathMatchLeaderBoardPage>("DeathMatchLeaderBoardPage", root);
+            OldPage<UITeamDeathMatchLeaderBoardPage>("TeamDeathMatchLeaderBoardPage", root);
             Make<Camera>("GameCamera").tag = "PlayerCamera";
             Make("Player").tag = "Player";
             Weapons();

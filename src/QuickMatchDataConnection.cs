@@ -1272,10 +1272,14 @@ public sealed class QuickMatchDataConnection : IZSingleton<QuickMatchDataConnect
 
         if(rules.matchType == MatchType.TEAM_DEATHMATCH_ELIMINATION || rules.matchType == MatchType.TEAM_DEATHMATCH_RESPAWN)
         {
-            PageManager.Instance.ShowPage("ClassSelectionTeamDeathMatchPage", Global.FPSLobbyConfigurationSceneName);
+            GameUIManager.previousPageName = string.Empty;
+            GameUIManager.temporaryTargetPageName = "ClassSelectionTeamDeathMatchPage";
+            SceneManager.LoadScene(Global.FPSLobbyConfigurationSceneName);
         }else if(rules.matchType == MatchType.DEATHMATCH_ELIMINATION || rules.matchType == MatchType.DEATHMATCH_RESPAWN)
         {
-            PageManager.Instance.ShowPage("ClassSelectionDeathMatchPage", Global.FPSLobbyConfigurationSceneName);
+            GameUIManager.previousPageName = string.Empty;
+            GameUIManager.temporaryTargetPageName = "ClassSelectionDeathMatchPage";
+            SceneManager.LoadScene(Global.FPSLobbyConfigurationSceneName);
         }
         if (InvitationRecievedNotification != null)
         {

@@ -1,5 +1,6 @@
 // Stand-in for NGUI's UITweener: once played, moves its factor from 0 to 1 (or back) over its
-// duration in the stand-in's time, applies it, then runs onFinished.
+// duration in the stand-in's time and applies it; a tween of style Once then runs onFinished, a
+// Loop starts over and a PingPong turns back.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -13,7 +14,15 @@ public abstract class UITweener : MonoBehaviour
         EaseInOut
     }
 
+    public enum Style
+    {
+        Once,
+        Loop,
+        PingPong
+    }
+
     public Method method = Method.Linear;
+    public Style style = Style.Once;
     public float duration = 1f;
     public List<EventDelegate> onFinished = new List<EventDelegate>();
 
@@ -67,8 +76,15 @@ public abstract class UITweener : MonoBehaviour
         Sample(factor);
         if (forward ? factor >= 1f : factor <= 0f)
         {
-            playing = false;
-            EventDelegate.Execute(onFinished);
+            if (style == Style.Loop)
+                factor = forward ? 0f : 1f;
+            else if (style == Style.PingPong)
+                forward = !forward;
+            else
+            {
+                playing = false;
+                EventDelegate.Execute(onFinished);
+            }
         }
     }
 

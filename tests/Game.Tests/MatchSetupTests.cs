@@ -90,7 +90,7 @@ public class MatchSetupTests
     }
 
     [Fact]
-    public void ANewNearbyGameByAnotherUserInvitesAndJoiningCopiesItsRules()
+    public void ANewNearbyGameByAnotherUserInvitesAndJoiningCopiesItsRulesAndOpensItsLobbyPage()
     {
         Ready();
         long now = DataConnection.ServerTimestamp;
@@ -105,6 +105,11 @@ public class MatchSetupTests
         Session.Run("call PopupManager/messageBox/buttonContainer/ButtonPrefab(Clone) Button.onClick.Invoke", "wait 3");
         Assert.Equal(3, GlobalGameManager.matchRules.gameID);
         Assert.Equal(Global.FPSLobbyConfigurationSceneName, Session.Run("scene").Trim());
+
+        // The older NGUI lobby page the invitation names opens in the lobby, and picks the class.
+        Assert.True(Session.Shown("UIRoot/ClassSelectionDeathMatchPage"));
+        Session.Run("call UIRoot/ClassSelectionDeathMatchPage UIClassSelectionDeathMatchPage.OnSniperPressed", "wait 1");
+        Assert.Equal(PlayerClassType.SNIPER, GameManager.Instance.selectedClassType);
     }
 
     [Fact]
