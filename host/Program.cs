@@ -144,6 +144,11 @@ public static class Program
                 Engine.RunOnMain(() => Blaster.Notify(notification[0], bytes));
                 Engine.Frame();
                 break;
+            case "aim":
+                aimed = rest == "off" ? null : GameObject.Find(rest);
+                if (rest != "off" && aimed == null)
+                    Console.Out.WriteLine("aim: no active " + rest);
+                break;
             case "swipe":
                 string[] swipe = rest.Split(' ', 2);
                 Swipe(swipe[0], float.Parse(swipe[1], CultureInfo.InvariantCulture));
@@ -180,7 +185,21 @@ public static class Program
     {
         int frames = (int)Math.Round(seconds / Engine.FrameTime);
         for (int i = 0; i < frames; i++)
+        {
+            Aim();
             Engine.Frame();
+        }
+    }
+
+    static GameObject aimed;
+
+    /// <summary>The phone turned toward the aimed object: the player's camera looks at it, each
+    /// frame, until it is gone.</summary>
+    static void Aim()
+    {
+        GameObject camera = aimed == null ? null : GameObject.FindWithTag("PlayerCamera");
+        if (camera != null)
+            camera.transform.LookAt(aimed.transform);
     }
 
     /// <summary>
@@ -414,6 +433,18 @@ public static class Program
         }
     }
 
+    /// <summary>A PopupManager with the HUD's in-match profile menu and its quit popup.</summary>
+    static void ProfileMenu(IngameHud hud)
+    {
+        PopupManager popups = Make<PopupManager>("PopupManager");
+        InGameProfileMenu profile = Make<InGameProfileMenu>("ProfileMenu", popups.gameObject);
+        Lists(profile, 8);
+        Replace(hud, "ProfileMenu", profile.gameObject);
+        profile.QuitPopup = Make("QuitPopup", popups.gameObject);
+        popups.customPopups = new List<GameObject> { profile.gameObject, profile.QuitPopup };
+        popups.customPopups.ForEach(p => p.SetActive(false));
+    }
+
     /// <summary>The HUD's buttons, wired to the HUD's handlers of a press and a release.</summary>
     static void HudControls(IngameHud hud)
     {
@@ -600,18 +631,31 @@ public static class Program
             DroneGameManager drones = Make<DroneGameManager>("DroneGameManager");
             drones.dronesPrefabs = Enumerable.Range(0, 5).Select(i => Resources.Load<GameObject>("Drones/Drone" + i)).ToArray();
             drones.collisionMask = ~0;
+            Lists(drones.waveResult, 6);
             foreach (GameObject prefab in drones.dronesPrefabs)
             {
                 DroneAIManager ai = prefab.AddComponent<DroneAIManager>();
+                Lists(ai, 3);
                 ai.drone.gameObject.AddComponent<SkinnedMeshRenderer>();
                 ai.drone.gameObject.AddComponent<SphereCollider>();
                 Replace(ai.drone.gameObject.AddComponent<DroneEventCaster>(), "droneAiManager", ai);
+                // The drone's animator: a state for each DroneState, the scan's end on the way to
+                // idle, and the clips' events to its DroneEventCaster.
+                RuntimeAnimatorController controller = ai.drone.gameObject.AddComponent<Animator>().runtimeAnimatorController;
+                controller.integerStates["DroneState"] = Enum.GetNames(typeof(DroneState));
+                controller.passes["Scan>Idle"] = "ScanEnd";
+                controller.exits["ScanEnd"] = "Idle";
+                foreach (string[] clip in new[] { new[] { "Scan", "StartScan" }, new[] { "ScanEnd", "EndScan" }, new[] { "Charge", "StartCharge" }, new[] { "Attack", "Shoot" } })
+                    controller.enterEvents[clip[0]] = clip[1];
+                controller.endEvents["Hit"] = "Hit";
+                controller.endEvents["Death"] = "Death";
             }
             Weapons();
             IngameHud hud = Make<IngameHud>("IngameHud");
             Lists(hud.countdownHud, 10);
             HudControls(hud);
             Replace(hud, "cameraPreview", Make<NativeCameraHandler>("NativeCameraHandler").cameraPreview);
+            ProfileMenu(hud);
             Lists(Make<WaveHud>("WaveHud", hud.gameObject), 10);
         });
         Engine.RegisterScene(Global.DroneResult, () =>
@@ -619,6 +663,7 @@ public static class Program
             GameObject root = Make("UIRoot");
             root.tag = Global.uiRootTag;
             Make<UIDroneResultPage>("DroneResultPage", root).showOnStart = true;
+            Make<UIDroneTutorialPage>("DroneTutorialPage", root);
         });
         Engine.RegisterScene(Global.FPSLobbyConfigurationSceneName, () =>
         {
@@ -670,13 +715,7 @@ public static class Program
             HudControls(hud);
             Replace(hud, "cameraPreview", Make<NativeCameraHandler>("NativeCameraHandler").cameraPreview);
             Make<BonusScoreNotificationController>("BonusScoreNotification");
-            PopupManager popups = Make<PopupManager>("PopupManager");
-            InGameProfileMenu profile = Make<InGameProfileMenu>("ProfileMenu", popups.gameObject);
-            Lists(profile, 8);
-            Replace(hud, "ProfileMenu", profile.gameObject);
-            profile.QuitPopup = Make("QuitPopup", popups.gameObject);
-            popups.customPopups = new List<GameObject> { profile.gameObject, profile.QuitPopup };
-            popups.customPopups.ForEach(p => p.SetActive(false));
+            ProfileMenu(hud);
         });
         Engine.RegisterScene(Global.leaderboardsSceneName, () =>
         {

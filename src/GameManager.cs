@@ -300,6 +300,27 @@ public class GameManager : IZSingleton<GameManager>
         fpsDefaults.playerWeapons = weapons.Select(w => new WeaponData { WeaponName = (string)w[0], WeaponType = (WeaponType)w[1], Damage = (int)w[2], LedIntensity = (int)w[3], MagazineCapacity = (int)w[4], MaxAmmoCount = (int)w[5] }).ToList();
     }
 
+    /// <summary>
+    /// A manager asked for outside a match (the HUD's eliminated message asks for one in the drone
+    /// and headshot scenes) goes with its scene, unless the lobby is next, so the next scenes don't
+    /// take it for a match.
+    /// </summary>
+    public override void OnAwake()
+    {
+        SceneManager.activeSceneChanged += LeaveWithoutMatch;
+    }
+
+    private void LeaveWithoutMatch(Scene previous, Scene next)
+    {
+        if (matchRules == null && next.name != Global.FPSLobbyConfigurationSceneName && this != null)
+            Destroy(gameObject);
+    }
+
+    private void OnDestroy()
+    {
+        SceneManager.activeSceneChanged -= LeaveWithoutMatch;
+    }
+
     public void printPlayerList()
     {
         string list = "";

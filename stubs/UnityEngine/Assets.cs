@@ -1,9 +1,11 @@
 // Stand-ins for Unity's asset and inspector types the scripts name: ScriptableObject, Material,
 // Shader, AnimationCurve, Animator (keeps its parameters; plays no animation: a state it is told to
-// play becomes its current state, and moves on when its clip's time is up as the controller says),
+// play becomes its current state, and moves on when its clip's time is up as the controller says;
+// the controller's states for a parameter's values and its animation events as the host gives them),
 // its controller and clips, LayerMask and the attributes.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -208,9 +210,19 @@ namespace UnityEngine
             return triggers.Contains(name);
         }
 
+        /// <summary>Where the controller plays a state for each value of the parameter, a new
+        /// value plays its state (through the state the controller puts between the two, if any).</summary>
         public void SetInteger(string name, int value)
         {
+            float old;
+            bool changed = !numbers.TryGetValue(name, out old) || old != value;
             numbers[name] = value;
+            string[] states;
+            if (!changed || !runtimeAnimatorController.integerStates.TryGetValue(name, out states) || value < 0 || value >= states.Length)
+                return;
+            string between;
+            string from = runtimeAnimatorController.NameOf(CurrentState());
+            Play(StringToHash(runtimeAnimatorController.passes.TryGetValue(from + ">" + states[value], out between) ? between : states[value]));
         }
 
         public void SetFloat(string name, float value)
@@ -225,6 +237,35 @@ namespace UnityEngine
             currentState = stateNameHash;
             enteredAt = Time.time;
             started = true;
+            clipEnded = false;
+            Event(runtimeAnimatorController.enterEvents);
+        }
+
+        bool clipEnded;
+
+        /// <summary>An animation event of the current state: the method of the scripts on this
+        /// object that the controller names.</summary>
+        void Event(Dictionary<string, string> events)
+        {
+            string method;
+            if (!events.TryGetValue(runtimeAnimatorController.NameOf(currentState) ?? "", out method))
+                return;
+            foreach (MonoBehaviour script in gameObject.GetComponents<MonoBehaviour>())
+            {
+                try
+                {
+                    script.GetType().GetMethod(method, System.Type.EmptyTypes)?.Invoke(script, null);
+                }
+                catch (System.Reflection.TargetInvocationException e)
+                {
+                    System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw();
+                }
+            }
+        }
+
+        void Update()
+        {
+            CurrentState();
         }
 
         public void CrossFade(int stateHashName, float normalizedTransitionDuration)
@@ -237,12 +278,16 @@ namespace UnityEngine
             RuntimeAnimatorController controller = runtimeAnimatorController;
             if (!started && controller.defaultState != null)
                 Play(StringToHash(controller.defaultState));
-            foreach (KeyValuePair<string, string> exit in controller.exits)
+            if (!clipEnded && Time.time - enteredAt >= controller.clipLength)
             {
-                if (StringToHash(exit.Key) == currentState && Time.time - enteredAt >= controller.clipLength)
+                clipEnded = true;
+                Event(controller.endEvents);
+                string next;
+                if (controller.exits.TryGetValue(controller.NameOf(currentState) ?? "", out next))
                 {
-                    currentState = StringToHash(exit.Value);
-                    enteredAt += controller.clipLength;
+                    float clipEnd = enteredAt + controller.clipLength;
+                    Play(StringToHash(next));
+                    enteredAt = clipEnd;
                     return CurrentState();
                 }
             }
@@ -307,6 +352,23 @@ namespace UnityEngine
 
         /// <summary>How long each clip plays, in seconds.</summary>
         public float clipLength { get; set; } = 0.3f;
+
+        /// <summary>Parameters whose value picks the state to play, by value.</summary>
+        public Dictionary<string, string[]> integerStates { get; } = new Dictionary<string, string[]>();
+
+        /// <summary>The state played on the way between two ("From>To"); its exit leads on.</summary>
+        public Dictionary<string, string> passes { get; } = new Dictionary<string, string>();
+
+        /// <summary>The animation events: a method called when a state starts, or when its clip ends.</summary>
+        public Dictionary<string, string> enterEvents { get; } = new Dictionary<string, string>();
+        public Dictionary<string, string> endEvents { get; } = new Dictionary<string, string>();
+
+        /// <summary>The name of a state the controller knows, from its hash.</summary>
+        internal string NameOf(int hash)
+        {
+            return new[] { defaultState }.Concat(exits.Keys).Concat(exits.Values).Concat(integerStates.Values.SelectMany(s => s)).Concat(passes.Values)
+                .FirstOrDefault(n => n != null && Animator.StringToHash(n) == hash);
+        }
     }
 
     public class AnimationClip : Object
