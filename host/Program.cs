@@ -33,7 +33,7 @@ public static class Program
         }
         if (game != "shooter" && game != "map")
         {
-            Console.Error.WriteLine("usage: Host shooter|map [--data DIR] [--location LAT,LON] [--facebook ID,NAME,EMAIL] [--blaster NAME] [--camera IMAGE] [--gallery IMAGE] [--capture]");
+            Console.Error.WriteLine("usage: Host shooter|map [--data DIR] [--location LAT,LON] [--facebook ID,NAME,EMAIL] [--blaster NAME] [--camera IMAGE] [--gallery IMAGE] [--capture] [--contacts \"NAME <EMAIL>;...\"]");
             return 2;
         }
         if (!Start(game, data ?? Path.Combine(Path.GetTempPath(), "game-data-" + Guid.NewGuid().ToString("N")), args))
@@ -63,6 +63,7 @@ public static class Program
         WebCamTexture.SetDeviceImage(Option(options, "--camera"));
         imagePicker.SetGalleryImage(Option(options, "--gallery"));
         PlayGamesPlatform.SetCaptureSupport(options.Contains("--capture"));
+        Contacts.SetDeviceContacts(Option(options, "--contacts"));
         if (Option(options, "--location") != null)
             Execute("location " + Option(options, "--location"));
         if (game == "shooter")
@@ -136,6 +137,11 @@ public static class Program
             case "db":
                 string[] write = rest.Split(' ', 2);
                 Engine.RunOnMain(() => FirebaseDatabase.ServerWrite(write[0], write.Length > 1 ? write[1] : "null"));
+                Engine.Frame();
+                break;
+            case "publish":
+                string[] message = rest.Split(' ', 2);
+                Engine.RunOnMain(() => PubNubMessaging.Core.Pubnub.Publish(message[0], Newtonsoft.Json.Linq.JToken.Parse(message[1])));
                 Engine.Frame();
                 break;
             case "blaster":
@@ -731,6 +737,7 @@ public static class Program
     static void RegisterMapScenes()
     {
         MapGameServer.Register();
+        PubNubMessaging.Core.Pubnub.Register();
         Engine.RegisterScene(DrasaNia.GameManager.MenuSceneFile, () =>
         {
             DrasaNia.MainMenuManager menu = Make<DrasaNia.MainMenuManager>("MainMenu", Make("UIRoot"));
@@ -763,7 +770,25 @@ public static class Program
             managers.gameManager.mapNav.cam.gameObject.AddComponent<Camera>();
             foreach (SetVertexColors colors in UnityEngine.Object.FindObjectsOfType<SetVertexColors>())
                 colors.gameObject.AddComponent<MeshFilter>();
+            MapLivePanels(gui);
         });
+    }
+
+    /// <summary>
+    /// The Main scene's team, invite and chat panels as the scene holds them: the panels with their
+    /// faction look, the team and contact rows with their sprite and label, the team avatars (none),
+    /// the national chat shown.
+    /// </summary>
+    static void MapLivePanels(DrasaNia.GUIManager gui)
+    {
+        foreach (Component panel in new Component[] { gui.signup, gui.joinTeamPanel, gui.createTeamPanel, gui.inviteFriendsPanel })
+            panel.gameObject.AddComponent<DrasaNia.FactionLookSetter>();
+        DrasaNia.TeamScrollList teams = gui.joinTeamPanel.teamScrollList;
+        Replace(teams, "teamListItemPrefab", Make<DrasaNia.TeamItem>("teamListItemPrefab", teams.gameObject));
+        teams.teamListItemPrefab.gameObject.AddComponent<UI2DSprite>();
+        gui.teamAvatars = new List<Sprite>();
+        gui.inviteFriendsPanel.contactListPanel.contactItemPrefab.gameObject.AddComponent<UILabel>();
+        gui.chatPanel.chatAreaController.ShowNational();
     }
 
     /// <summary>

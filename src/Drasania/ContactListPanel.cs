@@ -1,16 +1,26 @@
 using System.Collections.Generic;
-using System.Linq;
 
 namespace DrasaNia
 {
-	/// <summary>The invite panel's list of the phone's contacts, by name.</summary>
+	/// <summary>
+	/// The invite panel's list of the phone's contacts: a row a contact, named after it; picking
+	/// a row puts its e-mail into the invite panel's e-mail field.
+	/// </summary>
 	public class ContactListPanel : GameBehaviour
 	{
-		public UILabel list;
+		public UnityEngine.GameObject gridRoot;
+		public ListButton contactItemPrefab;
 
 		public void Init(IEnumerable<Contact> contacts)
 		{
-			list.text = string.Join("\n", contacts.Select(c => c.Name));
+			foreach (var contact in contacts)
+			{
+				var item = Instantiate(contactItemPrefab, gridRoot);
+				item.name = contact.Name;
+				item.GetComponent<UILabel>().text = contact.Name;
+				var email = contact.Email;
+				item.Init(() => GUIManager.inviteFriendsPanel.email.value = email);
+			}
 		}
 	}
 }

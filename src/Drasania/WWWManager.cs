@@ -156,11 +156,11 @@ namespace DrasaNia
 
 			void Handler(PlayerData playerData)
 			{
-				OnSignupSuccess(playerData);
-
 				// Login data is stored only after signup succeeds, so a failed signup leaves no
-				// saved credentials.
+				// saved credentials; it is stored before the auto-login that reads it.
 				GameManager.WriteLoginData(loginData);
+
+				OnSignupSuccess(playerData);
 			}
 
 			Post(MakeHandler(ParsePlayerFaction, Handler, ShowError), true, "user/signup",

@@ -3,8 +3,9 @@
 // map-server.json in the --data folder and answers, from that state, the calls of the account
 // part of the game: user/signup, user/login, user/loginFB (the Facebook account the token was
 // issued for, found by its e-mail), logout, user/me, user/chatChannels (the chat channels of the
-// 1°, 10° and 30° cells around a position) and user/forgotPassword (the mail is printed). A
-// session is a cookie. A failure answers a 4xx status with {"success":false,"error":"..."}.
+// 1°, 10° and 30° cells around a position) and user/forgotPassword (the mail is printed); teams
+// (near, join, create) and invites (user/invite, user/checkReferrerCode). A session is a cookie.
+// A failure answers a 4xx status with {"success":false,"error":"..."}.
 using System;
 using System.Globalization;
 using System.IO;
@@ -73,7 +74,85 @@ public static class MapGameServer
                 return Ok(new JObject { ["user"] = Public(me) });
             return Channels(Query(request, "lat"), Query(request, "lon"));
         }
+        WebResponse teams = TeamsAndInvites(state, me, request, path);
+        if (teams != null)
+            return teams;
         return Fail(404, "Not found");
+    }
+
+    /// <summary>
+    /// Teams and invites: GET team/near/{lat}/{lon}/{radius km}, POST team/join/{id}, POST
+    /// team/create (name, lat, lon: a team of the player's faction, the player its first member),
+    /// POST user/invite (emails: the mail with the player's referral code, its id, is printed),
+    /// POST user/checkReferrerCode (hash: the player whose code it is). A player is in one team.
+    /// </summary>
+    static WebResponse TeamsAndInvites(JObject state, JObject me, WebRequest request, string path)
+    {
+        string[] parts = path.Split('/');
+        string call = request.Method + " " + (parts.Length > 2 ? parts[0] + "/" + parts[1] : path);
+        if (call != "GET team/near" && call != "POST team/join" && call != "POST team/create" && call != "POST user/invite" && call != "POST user/checkReferrerCode")
+            return null;
+        if (call == "POST user/checkReferrerCode")
+        {
+            JObject referrer = Player(state, "_id", Field(request, "hash"));
+            return referrer == null ? Fail(404, "Unknown referral code") : Ok(new JObject { ["referrer"] = Public(referrer) });
+        }
+        if (me == null)
+            return Fail(401, "You are not logged in");
+        JArray all = (JArray)(state["teams"] ?? (state["teams"] = new JArray()));
+        if (call == "GET team/near" && parts.Length == 5)
+        {
+            double lat = Number(parts[2]), lon = Number(parts[3]), radius = Number(parts[4]);
+            return Ok(new JObject { ["teams"] = new JArray(all.Where(t => Kilometres(lat, lon, (double)t["lat"], (double)t["lon"]) <= radius)) });
+        }
+        if (call == "POST team/join" && parts.Length == 3)
+        {
+            JObject team = all.OfType<JObject>().FirstOrDefault(t => (string)t["_id"] == parts[2]);
+            if (team == null)
+                return Fail(404, "No such team");
+            if ((string)team["faction"] != (string)me["faction"])
+                return Fail(403, "This team is of the other faction");
+            return Ok(new JObject { ["team"] = Join(state, team, me) });
+        }
+        if (call == "POST team/create")
+        {
+            string name = Field(request, "name");
+            if (string.IsNullOrEmpty(name))
+                return Fail(400, "A team needs a name");
+            if (all.Any(t => (string)t["name"] == name))
+                return Fail(409, "This team name is already taken");
+            JObject team = new JObject { ["_id"] = Guid.NewGuid().ToString("N").Substring(0, 24), ["name"] = name, ["faction"] = me["faction"],
+                ["lat"] = Number(Field(request, "lat")), ["lon"] = Number(Field(request, "lon")), ["_teamMembers"] = new JArray() };
+            all.Add(team);
+            return Ok(new JObject { ["team"] = Join(state, team, me) });
+        }
+        if (call == "POST user/invite")
+        {
+            string[] emails = (Field(request, "emails") ?? "").Split(',').Select(e => e.Trim()).Where(e => e.Length > 0).ToArray();
+            if (emails.Length == 0 || emails.Any(e => !e.Contains("@")))
+                return Fail(400, "Invalid email");
+            foreach (string email in emails)
+                UnityEngine.Debug.Log("[map server] mail to " + email + ": " + me["username"] + " invites you to the game; referral code " + me["_id"]);
+            return Ok(new JObject());
+        }
+        return Fail(404, "Not found");
+    }
+
+    static JObject Join(JObject state, JObject team, JObject me)
+    {
+        foreach (JArray members in state["teams"].Select(t => (JArray)t["_teamMembers"]))
+            foreach (JToken member in members.Where(m => (string)m == (string)me["_id"]).ToList())
+                member.Remove();
+        ((JArray)team["_teamMembers"]).Add(me["_id"]);
+        Save(state);
+        return team;
+    }
+
+    static double Kilometres(double lat1, double lon1, double lat2, double lon2)
+    {
+        double dLat = (lat2 - lat1) * Math.PI / 180, dLon = (lon2 - lon1) * Math.PI / 180;
+        double a = Math.Pow(Math.Sin(dLat / 2), 2) + Math.Cos(lat1 * Math.PI / 180) * Math.Cos(lat2 * Math.PI / 180) * Math.Pow(Math.Sin(dLon / 2), 2);
+        return 6371 * 2 * Math.Asin(Math.Sqrt(a));
     }
 
     static WebResponse Signup(JObject state, WebRequest request)

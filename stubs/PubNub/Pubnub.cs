@@ -1,10 +1,13 @@
-// Stand-in for the PubNub SDK (3.x for Unity; a messaging service, not rebuilt): channels kept in
-// memory in this process. A subscriber is told of its connection and of each message published to
-// the channel after it (as [message, timetoken, channel]); the history answers the channel's last
-// messages (as [[messages], first, last]). Publishing goes through the service's REST address,
-// pubsub.pubnub.com, which this stand-in answers through WebHosts.
+// Stand-in for the PubNub SDK (3.x for Unity; a messaging service, not rebuilt). A subscriber is
+// told of its connection and of each message published to the channel after it (as [message,
+// timetoken, channel]), in this process; the history answers the channel's last messages (as
+// [[{"message":..,"timetoken":..}], first, last] when the time tokens are asked for). The messages
+// are kept in pubnub.json in the --data folder, so a second process sharing it finds them in the
+// history. Publishing goes through the service's REST address, pubsub.pubnub.com, which this
+// stand-in answers through WebHosts; its push address records the channels a device registers.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using Newtonsoft.Json.Linq;
 
@@ -62,32 +65,51 @@ namespace PubNubMessaging.Core
 
     public class Pubnub
     {
-        static readonly Dictionary<string, List<JToken>> history = new Dictionary<string, List<JToken>>();
-        static readonly Dictionary<string, List<Action<string>>> subscribers = new Dictionary<string, List<Action<string>>>();
-        static long timetoken;
+        const int Kept = 500;
+        static readonly List<KeyValuePair<string, Action<string>>> subscribers = new List<KeyValuePair<string, Action<string>>>();
+        static int resets = -1;
 
         public Pubnub(string publishKey, string subscribeKey)
         {
-            WebHosts.Register("pubsub.pubnub.com", Answer);
+            Register();
         }
 
         public string SessionUUID { get; set; }
         public LoggingMethod.Level PubnubLogLevel { get; set; }
         public bool EnableResumeOnReconnect { get; set; }
 
+        /// <summary>The service's REST address answers in-process.</summary>
+        public static void Register()
+        {
+            WebHosts.Register("pubsub.pubnub.com", Answer);
+        }
+
+        /// <summary>The subscriptions of an app started afresh are gone.</summary>
+        static List<KeyValuePair<string, Action<string>>> Subscribers
+        {
+            get
+            {
+                if (resets != UnityEngine.Engine.Resets)
+                {
+                    subscribers.Clear();
+                    resets = UnityEngine.Engine.Resets;
+                }
+                return subscribers;
+            }
+        }
+
         /// <summary>Subscribes to one channel, or to several separated by commas.</summary>
         public void Subscribe<T>(string channel, Action<string> userCallback, Action<string> connectCallback, Action<PubnubClientError> errorCallback)
         {
             foreach (string name in channel.Split(',').Where(c => c.Length > 0))
             {
-                if (!subscribers.ContainsKey(name))
-                    subscribers[name] = new List<Action<string>>();
-                if (subscribers[name].Contains(userCallback))
+                KeyValuePair<string, Action<string>> subscription = new KeyValuePair<string, Action<string>>(name, userCallback);
+                if (Subscribers.Any(s => s.Key == name))
                 {
                     UnityEngine.Engine.Post(() => errorCallback(new PubnubClientError { StatusCode = 112, Severity = PubnubErrorSeverity.Critical, Message = "Already subscribed", Channel = name }));
                     continue;
                 }
-                subscribers[name].Add(userCallback);
+                Subscribers.Add(subscription);
                 UnityEngine.Engine.Post(() => connectCallback(new JArray(1, "Connected", name).ToString(Newtonsoft.Json.Formatting.None)));
             }
         }
@@ -96,39 +118,83 @@ namespace PubNubMessaging.Core
         {
             foreach (string name in channel.Split(',').Where(c => c.Length > 0))
             {
-                subscribers.Remove(name);
+                Subscribers.RemoveAll(s => s.Key == name);
                 UnityEngine.Engine.Post(() => disconnectCallback(new JArray(0, "Unsubscribed from " + name, name).ToString(Newtonsoft.Json.Formatting.None)));
             }
         }
 
-        public void DetailedHistory<T>(string channel, int count, bool reverse, Action<string> userCallback, Action<PubnubClientError> errorCallback)
+        /// <summary>The channel's last messages, oldest first; with their time tokens if asked.</summary>
+        public void DetailedHistory<T>(string channel, int count, bool includeToken, Action<string> userCallback, Action<PubnubClientError> errorCallback)
         {
-            List<JToken> messages;
-            history.TryGetValue(channel, out messages);
-            JArray found = new JArray((messages ?? new List<JToken>()).Skip(Math.Max(0, (messages?.Count ?? 0) - count)));
-            UnityEngine.Engine.Post(() => userCallback(new JArray(found, 0, timetoken, channel).ToString(Newtonsoft.Json.Formatting.None)));
+            JArray kept = (JArray)Load()["history"][channel] ?? new JArray();
+            List<JToken> last = kept.Skip(Math.Max(0, kept.Count - count)).ToList();
+            JArray found = new JArray(last.Select(m => includeToken ? m : m["message"]));
+            long first = last.Count > 0 ? (long)last[0]["timetoken"] : 0, end = last.Count > 0 ? (long)last[last.Count - 1]["timetoken"] : 0;
+            UnityEngine.Engine.Post(() => userCallback(new JArray(found, first, end).ToString(Newtonsoft.Json.Formatting.None)));
         }
 
-        static void Publish(string channel, JToken message)
+        /// <summary>
+        /// A message on the channel: into its history, then to its subscribers. The host's hook for
+        /// another client's message too.
+        /// </summary>
+        public static long Publish(string channel, JToken message)
         {
-            if (!history.ContainsKey(channel))
-                history[channel] = new List<JToken>();
-            history[channel].Add(message);
-            long token = ++timetoken;
-            List<Action<string>> callbacks;
-            if (subscribers.TryGetValue(channel, out callbacks))
-                foreach (Action<string> callback in callbacks.ToList())
-                    UnityEngine.Engine.Post(() => callback(new JArray(message, token.ToString(), channel).ToString(Newtonsoft.Json.Formatting.None)));
+            JObject state = Load();
+            JObject history = (JObject)state["history"];
+            JArray kept = (JArray)history[channel] ?? (JArray)(history[channel] = new JArray());
+            // A time token counts 100 ns since 1970, one above the last kept, as the service's do.
+            long token = Math.Max((DateTime.UtcNow - DateTime.UnixEpoch).Ticks, history.Properties().SelectMany(p => p.Value).Select(m => (long)m["timetoken"]).DefaultIfEmpty(0).Max() + 1);
+            kept.Add(new JObject { ["message"] = message, ["timetoken"] = token });
+            while (kept.Count > Kept)
+                kept.RemoveAt(0);
+            Save(state);
+            foreach (KeyValuePair<string, Action<string>> subscription in Subscribers.Where(s => s.Key == channel).ToList())
+                UnityEngine.Engine.Post(() => subscription.Value(new JArray(message, token.ToString(), channel).ToString(Newtonsoft.Json.Formatting.None)));
+            return token;
         }
 
-        /// <summary>The REST address: GET publish/{pub}/{sub}/0/{channel}/0/{message}.</summary>
+        /// <summary>The kept messages and push registrations, as the --data folder holds them now.</summary>
+        static JObject Load()
+        {
+            string file = Path.Combine(UnityEngine.Engine.DataPath, "pubnub.json");
+            return File.Exists(file) ? JObject.Parse(File.ReadAllText(file)) : new JObject { ["history"] = new JObject(), ["push"] = new JObject() };
+        }
+
+        static void Save(JObject state)
+        {
+            File.WriteAllText(Path.Combine(UnityEngine.Engine.DataPath, "pubnub.json"), state.ToString());
+        }
+
+        /// <summary>
+        /// The REST address: GET publish/{pub}/{sub}/0/{channel}/0/{message}, and the push
+        /// registration GET v1/push/sub-key/{sub}/devices/{token}?add={channels}&amp;type={type}.
+        /// </summary>
         static WebResponse Answer(WebRequest request)
         {
             string[] parts = request.Uri.AbsolutePath.Trim('/').Split('/');
             if (parts.Length == 7 && parts[0] == "publish")
             {
-                Publish(Uri.UnescapeDataString(parts[4]), JToken.Parse(Uri.UnescapeDataString(parts[6])));
-                return new WebResponse { Body = new JArray(1, "Sent", timetoken.ToString()).ToString(Newtonsoft.Json.Formatting.None) };
+                JToken message;
+                try
+                {
+                    message = JToken.Parse(Uri.UnescapeDataString(parts[6]));
+                }
+                catch (Newtonsoft.Json.JsonException)
+                {
+                    return new WebResponse { StatusCode = 400, Body = new JArray(0, "Invalid JSON").ToString(Newtonsoft.Json.Formatting.None) };
+                }
+                long token = Publish(Uri.UnescapeDataString(parts[4]), message);
+                return new WebResponse { Body = new JArray(1, "Sent", token.ToString()).ToString(Newtonsoft.Json.Formatting.None) };
+            }
+            string add = request.Uri.Query.TrimStart('?').Split('&').Where(p => p.StartsWith("add=")).Select(p => Uri.UnescapeDataString(p.Substring(4))).FirstOrDefault();
+            if (parts.Length == 6 && parts[0] == "v1" && parts[1] == "push" && parts[4] == "devices" && add != null)
+            {
+                JObject state = Load();
+                JArray channels = (JArray)state["push"][parts[5]] ?? (JArray)(state["push"][parts[5]] = new JArray());
+                foreach (string name in add.Split(',').Where(c => c.Length > 0 && !channels.Any(k => (string)k == c)))
+                    channels.Add(name);
+                Save(state);
+                return new WebResponse { Body = new JArray(1, "Modified Channels", "Push").ToString(Newtonsoft.Json.Formatting.None) };
             }
             return new WebResponse { StatusCode = 400, Body = new JArray(0, "Invalid request").ToString(Newtonsoft.Json.Formatting.None) };
         }
