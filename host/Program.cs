@@ -206,7 +206,7 @@ public static class Program
         }
         int argCount = arg == null ? 0 : 1;
         MethodInfo method = target?.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
-            .Where(m => m.Name == names.Last() && m.GetParameters().Length >= argCount && m.GetParameters().Skip(argCount).All(p => p.IsOptional || typeof(Delegate).IsAssignableFrom(p.ParameterType)))
+            .Where(m => m.Name == names.Last() && m.GetParameters().Length >= argCount && m.GetParameters().Skip(argCount).All(p => p.IsOptional || p.ParameterType.IsClass && p.ParameterType != typeof(string)))
             .OrderBy(m => m.GetParameters().Length)
             .FirstOrDefault();
         if (method == null)
@@ -227,9 +227,11 @@ public static class Program
         Engine.Frame();
     }
 
-    /// <summary>A callback the caller leaves out: one that does nothing.</summary>
+    /// <summary>A callback the caller leaves out: one that does nothing; other data left out: none.</summary>
     static Delegate Nothing(System.Type type)
     {
+        if (!typeof(Delegate).IsAssignableFrom(type))
+            return null;
         ParameterExpression[] parameters = type.GetMethod("Invoke").GetParameters().Select(p => Expression.Parameter(p.ParameterType)).ToArray();
         return Expression.Lambda(type, Expression.Empty(), parameters).Compile();
     }
@@ -777,7 +779,7 @@ public static class Program
     /// <summary>
     /// The Main scene's team, invite and chat panels as the scene holds them: the panels with their
     /// faction look, the team and contact rows with their sprite and label, the team avatars (none),
-    /// the national chat shown.
+    /// the national chat shown, PubNub's keys.
     /// </summary>
     static void MapLivePanels(DrasaNia.GUIManager gui)
     {
@@ -789,6 +791,9 @@ public static class Program
         gui.teamAvatars = new List<Sprite>();
         gui.inviteFriendsPanel.contactListPanel.contactItemPrefab.gameObject.AddComponent<UILabel>();
         gui.chatPanel.chatAreaController.ShowNational();
+        DrasaNia.PubnubManager pubnub = UnityEngine.Object.FindObjectOfType<DrasaNia.PubnubManager>();
+        pubnub.pubnubPublishKey = "pub-key";
+        pubnub.pubnubSubscribeKey = "sub-key";
     }
 
     /// <summary>
