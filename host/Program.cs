@@ -33,7 +33,7 @@ public static class Program
         }
         if (game != "shooter" && game != "map")
         {
-            Console.Error.WriteLine("usage: Host shooter|map [--data DIR] [--location LAT,LON] [--facebook ID,NAME,EMAIL] [--blaster NAME] [--camera IMAGE] [--gallery IMAGE] [--capture]");
+            Console.Error.WriteLine("usage: Host shooter|map [--data DIR] [--location LAT,LON] [--facebook ID,NAME,EMAIL] [--blaster NAME] [--camera IMAGE] [--gallery IMAGE] [--capture] [--contacts \"NAME <EMAIL>;...\"]");
             return 2;
         }
         if (!Start(game, data ?? Path.Combine(Path.GetTempPath(), "game-data-" + Guid.NewGuid().ToString("N")), args))
@@ -63,6 +63,7 @@ public static class Program
         WebCamTexture.SetDeviceImage(Option(options, "--camera"));
         imagePicker.SetGalleryImage(Option(options, "--gallery"));
         PlayGamesPlatform.SetCaptureSupport(options.Contains("--capture"));
+        Contacts.SetDeviceContacts(Option(options, "--contacts"));
         if (Option(options, "--location") != null)
             Execute("location " + Option(options, "--location"));
         if (game == "shooter")
@@ -136,6 +137,11 @@ public static class Program
             case "db":
                 string[] write = rest.Split(' ', 2);
                 Engine.RunOnMain(() => FirebaseDatabase.ServerWrite(write[0], write.Length > 1 ? write[1] : "null"));
+                Engine.Frame();
+                break;
+            case "publish":
+                string[] message = rest.Split(' ', 2);
+                Engine.RunOnMain(() => PubNubMessaging.Core.Pubnub.Publish(message[0], Newtonsoft.Json.Linq.JToken.Parse(message[1])));
                 Engine.Frame();
                 break;
             case "blaster":
@@ -219,7 +225,7 @@ public static class Program
         }
         int argCount = arg == null ? 0 : 1;
         MethodInfo method = target?.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
-            .Where(m => m.Name == names.Last() && m.GetParameters().Length >= argCount && m.GetParameters().Skip(argCount).All(p => p.IsOptional || typeof(Delegate).IsAssignableFrom(p.ParameterType)))
+            .Where(m => m.Name == names.Last() && m.GetParameters().Length >= argCount && m.GetParameters().Skip(argCount).All(p => p.IsOptional || p.ParameterType.IsClass && p.ParameterType != typeof(string)))
             .OrderBy(m => m.GetParameters().Length)
             .FirstOrDefault();
         if (method == null)
@@ -240,9 +246,11 @@ public static class Program
         Engine.Frame();
     }
 
-    /// <summary>A callback the caller leaves out: one that does nothing.</summary>
+    /// <summary>A callback the caller leaves out: one that does nothing; other data left out: none.</summary>
     static Delegate Nothing(System.Type type)
     {
+        if (!typeof(Delegate).IsAssignableFrom(type))
+            return null;
         ParameterExpression[] parameters = type.GetMethod("Invoke").GetParameters().Select(p => Expression.Parameter(p.ParameterType)).ToArray();
         return Expression.Lambda(type, Expression.Empty(), parameters).Compile();
     }
@@ -784,6 +792,7 @@ public static class Program
     static void RegisterMapScenes()
     {
         MapGameServer.Register();
+        PubNubMessaging.Core.Pubnub.Register();
         Engine.RegisterScene(DrasaNia.GameManager.MenuSceneFile, () =>
         {
             DrasaNia.MainMenuManager menu = Make<DrasaNia.MainMenuManager>("MainMenu", Make("UIRoot"));
@@ -816,7 +825,28 @@ public static class Program
             managers.gameManager.mapNav.cam.gameObject.AddComponent<Camera>();
             foreach (SetVertexColors colors in UnityEngine.Object.FindObjectsOfType<SetVertexColors>())
                 colors.gameObject.AddComponent<MeshFilter>();
+            MapLivePanels(gui);
         });
+    }
+
+    /// <summary>
+    /// The Main scene's team, invite and chat panels as the scene holds them: the panels with their
+    /// faction look, the team and contact rows with their sprite and label, the team avatars (none),
+    /// the national chat shown, PubNub's keys.
+    /// </summary>
+    static void MapLivePanels(DrasaNia.GUIManager gui)
+    {
+        foreach (Component panel in new Component[] { gui.signup, gui.joinTeamPanel, gui.createTeamPanel, gui.inviteFriendsPanel })
+            panel.gameObject.AddComponent<DrasaNia.FactionLookSetter>();
+        DrasaNia.TeamScrollList teams = gui.joinTeamPanel.teamScrollList;
+        Replace(teams, "teamListItemPrefab", Make<DrasaNia.TeamItem>("teamListItemPrefab", teams.gameObject));
+        teams.teamListItemPrefab.gameObject.AddComponent<UI2DSprite>();
+        gui.teamAvatars = new List<Sprite>();
+        gui.inviteFriendsPanel.contactListPanel.contactItemPrefab.gameObject.AddComponent<UILabel>();
+        gui.chatPanel.chatAreaController.ShowNational();
+        DrasaNia.PubnubManager pubnub = UnityEngine.Object.FindObjectOfType<DrasaNia.PubnubManager>();
+        pubnub.pubnubPublishKey = "pub-key";
+        pubnub.pubnubSubscribeKey = "sub-key";
     }
 
     /// <summary>
