@@ -33,7 +33,7 @@ public static class Program
         }
         if (game != "shooter" && game != "map")
         {
-            Console.Error.WriteLine("usage: Host shooter|map [--data DIR] [--location LAT,LON] [--facebook ID,NAME,EMAIL] [--blaster NAME] [--camera IMAGE] [--gallery IMAGE] [--capture]");
+            Console.Error.WriteLine("usage: Host shooter|map [--data DIR] [--location LAT,LON] [--facebook ID,NAME,EMAIL] [--blaster NAME] [--camera IMAGE] [--face] [--gallery IMAGE] [--capture]");
             return 2;
         }
         if (!Start(game, data ?? Path.Combine(Path.GetTempPath(), "game-data-" + Guid.NewGuid().ToString("N")), args))
@@ -61,6 +61,7 @@ public static class Program
         Blaster.BlasterInReach(Option(options, "--blaster"));
         AndroidBleBridge.SetRadio(true);
         WebCamTexture.SetDeviceImage(Option(options, "--camera"));
+        NativeCameraPlugin.SetFaceInView(options.Contains("--face"));
         imagePicker.SetGalleryImage(Option(options, "--gallery"));
         PlayGamesPlatform.SetCaptureSupport(options.Contains("--capture"));
         if (Option(options, "--location") != null)
@@ -153,6 +154,9 @@ public static class Program
                 break;
             case "bluetooth":
                 AndroidBleBridge.SetRadio(rest != "off");
+                break;
+            case "face":
+                NativeCameraPlugin.SetFaceInView(rest == "on");
                 break;
             case "capture":
                 if (PlayGamesPlatform.Instance == null || !PlayGamesPlatform.Instance.Video.Tap(rest))
@@ -430,6 +434,28 @@ public static class Program
         hud.weaponAnimator.onReleased.Add(new EventDelegate(hud, "OnWeaponChanged"));
     }
 
+    /// <summary>The tagged UI root a scene's pages go under.</summary>
+    static GameObject UIRoot()
+    {
+        GameObject root = Make("UIRoot");
+        root.tag = Global.uiRootTag;
+        return root;
+    }
+
+    /// <summary>
+    /// NativeCameraHandler with the camera feed: the preview plane (CameraPreview with its
+    /// renderer) under the background camera that copies the game camera's view.
+    /// </summary>
+    static CameraPreview CameraFeed(Camera gameCamera)
+    {
+        NativeCameraHandler handler = Make<NativeCameraHandler>("NativeCameraHandler");
+        CameraPreview preview = handler.cameraPreview;
+        preview.transform.SetParent(Make<Camera>("CameraBackground", handler.gameObject).transform, false);
+        preview.gameObject.AddComponent<MeshRenderer>();
+        Replace(preview, "gameCamera", gameCamera);
+        return preview;
+    }
+
     public const string RecyclingListScene = "RecyclingListExample";
 
     /// <summary>The shooter's scenes, in build order.</summary>
@@ -619,6 +645,31 @@ public static class Program
             GameObject root = Make("UIRoot");
             root.tag = Global.uiRootTag;
             Make<UIDroneResultPage>("DroneResultPage", root).showOnStart = true;
+        });
+        Engine.RegisterScene(Global.HeadshotTutorial, () => Make<UIHeadshotTutorialPage>("HeadshotTutorialPage", UIRoot()));
+        Engine.RegisterScene(Global.HeadshotGameScene, () =>
+        {
+            Camera camera = Make<Camera>("GameCamera");
+            camera.tag = "PlayerCamera";
+            Make("Player").tag = "Player";
+            Make<HeadshotGameManager>("HeadshotGameManager");
+            Weapons();
+            IngameHud hud = Make<IngameHud>("IngameHud");
+            Lists(hud.countdownHud, 10);
+            HudControls(hud);
+            Replace(hud, "cameraPreview", CameraFeed(camera));
+            Make<Text>("ScoreTracker", hud.gameObject).gameObject.AddComponent<ScoreTracker>();
+            Make<Text>("MultiplierTracker", hud.gameObject).gameObject.AddComponent<MultiplierTracker>();
+            HeadShotMarker marker = Make<Image>("HeadShotMarker", hud.gameObject).gameObject.AddComponent<HeadShotMarker>();
+            marker.FaceDetected = Color.green;
+            marker.Undetected = Color.red;
+        });
+        Engine.RegisterScene(Global.HeadshotResults, () =>
+        {
+            // Its continue shows the tutorial page again, whose begin starts another game.
+            GameObject root = UIRoot();
+            Make<UIHeadshotResultPage>("HeadshotResultPage", root).showOnStart = true;
+            Make<UIHeadshotTutorialPage>("HeadshotTutorialPage", root);
         });
         Engine.RegisterScene(Global.FPSLobbyConfigurationSceneName, () =>
         {

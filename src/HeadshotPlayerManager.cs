@@ -150,7 +150,7 @@ public class HeadshotPlayerManager : MonoBehaviour
 			Debug.Log("switching");
 			activeWeapon.Switch();
 			activeWeapon = new_weapon;
-			StartCoroutine(DeactivateWeapon(weaponManagers[(activeWeaponIndex + 1) % weaponManagers.Length].gameObject));
+			StartCoroutine(DeactivateWeapon(weaponManagers[(activeWeaponIndex + weaponManagers.Length - 1) % weaponManagers.Length].gameObject));
 		}
 		else
 		{

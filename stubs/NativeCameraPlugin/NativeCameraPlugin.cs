@@ -2,14 +2,15 @@
 // phone's camera as a native texture, with the plugin's face detection and light readings. Its
 // frames are the image the host names with --camera (black without one), delivered at that
 // image's size; the texture (id 1) exists once the camera has started and updated. No face
-// detector runs here: no head is ever in front of the detection point. Brightness is the frame's
+// detector runs here: whether a face is in front of the detection point is the host's setting
+// (--face, `face on|off`), seen while the camera runs with a detector on. Brightness is the frame's
 // mean luma (0 to 255), luminance the same from 0 to 1. The exported functions are in
 // NativeCameraPlugin.c, which hands each call on to this class.
 using System;
 using System.Runtime.InteropServices;
 using UnityEngine;
 
-internal static class NativeCameraPlugin
+public static class NativeCameraPlugin
 {
     const int TextureId = 1;
 
@@ -52,6 +53,13 @@ internal static class NativeCameraPlugin
     static bool lightEstimation;
     static bool readBrightness;
     static float meanLuma = -1;
+    static bool faceInView;
+
+    /// <summary>The host's setting: a face is in front of the camera's detection point.</summary>
+    public static void SetFaceInView(bool face)
+    {
+        faceInView = face;
+    }
 
     /// <summary>A new run of the player: the camera is closed; the library is bound the first time.</summary>
     internal static void Reset()
@@ -93,7 +101,7 @@ internal static class NativeCameraPlugin
             new FloatFloatArguments((x, y) => { }),
             new IntArgument(overscan => { }),
             new IntFunction(() => started ? 1 : 0),
-            new IntFunction(() => 0),
+            new IntFunction(() => started && (builtInFaceDetection || visionFaceDetection) && faceInView ? 1 : 0),
             new IntArgument(eventId =>
             {
                 started = true;

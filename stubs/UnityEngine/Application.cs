@@ -104,6 +104,18 @@ namespace UnityEngine
         public static ScreenOrientation orientation { get; set; } = ScreenOrientation.Portrait;
 
         public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
+
+        /// <summary>The display's mode: the phone's screen.</summary>
+        public static Resolution currentResolution
+        {
+            get { return new Resolution { width = width, height = height }; }
+        }
+    }
+
+    public struct Resolution
+    {
+        public int width { get; set; }
+        public int height { get; set; }
     }
 
     public static class SystemInfo

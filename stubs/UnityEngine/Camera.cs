@@ -52,6 +52,8 @@ namespace UnityEngine
         public float orthographicSize { get; set; } = 5f;
         /// <summary>Null: the camera draws to the screen.</summary>
         public RenderTexture targetTexture { get; set; }
+        /// <summary>The part of the screen the camera draws to, 0 to 1 (kept; nothing is drawn).</summary>
+        public Rect rect { get; set; } = new Rect(0, 0, 1, 1);
 
         public Rect pixelRect
         {

@@ -185,11 +185,22 @@ namespace UnityEngine
         public static void Label(Rect position, string text)
         {
         }
+
+        public static void Label(Rect position, string text, GUIStyle style)
+        {
+        }
     }
 
     /// <summary>A serialized look for the immediate-mode GUI, which nothing here draws.</summary>
     public class GUIStyle
     {
+        public int fontSize { get; set; }
+        public GUIStyleState normal { get; set; } = new GUIStyleState();
+    }
+
+    public class GUIStyleState
+    {
+        public Color textColor { get; set; }
     }
 
     public static class GUILayout
