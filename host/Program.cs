@@ -658,6 +658,9 @@ public static class Program
             Lists(hud.countdownHud, 10);
             HudControls(hud);
             Replace(hud, "cameraPreview", CameraFeed(camera));
+            // No one is eliminated in this mode: the elimination message (which would ask for a
+            // match's GameManager when it starts) stays hidden.
+            hud.eliminatedHUD.gameObject.SetActive(false);
             Make<Text>("ScoreTracker", hud.gameObject).gameObject.AddComponent<ScoreTracker>();
             Make<Text>("MultiplierTracker", hud.gameObject).gameObject.AddComponent<MultiplierTracker>();
             HeadShotMarker marker = Make<Image>("HeadShotMarker", hud.gameObject).gameObject.AddComponent<HeadShotMarker>();

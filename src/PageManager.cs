@@ -120,9 +120,10 @@ public class PageManager : IZSingleton<PageManager>
     {
         if (showPageOnStart)
         {
-            // An unknown target name is dropped silently, and the flag is cleared either way.
+            // An unknown target name is dropped silently; the target and the flag are cleared either way.
             if (pages.ContainsKey(temporaryTargetPageName))
                 ShowPage(temporaryTargetPageName);
+            temporaryTargetPageName = string.Empty;
             showPageOnStart = false;
         }
     }
