@@ -688,7 +688,7 @@ public static class Program
             IngameHud hud = Make<IngameHud>("IngameHud");
             Lists(hud.countdownHud, 10);
             HudControls(hud);
-            Replace(hud, "cameraPreview", Make<NativeCameraHandler>("NativeCameraHandler").cameraPreview);
+            Replace(hud, "cameraPreview", CameraFeed(camera));
             ProfileMenu(hud);
             Lists(Make<WaveHud>("WaveHud", hud.gameObject), 10);
         });
@@ -762,7 +762,8 @@ public static class Program
             root.tag = Global.uiRootTag;
             OldPage<UIDeathMatchLeaderBoardPage>("DeathMatchLeaderBoardPage", root);
             OldPage<UITeamDeathMatchLeaderBoardPage>("TeamDeathMatchLeaderBoardPage", root);
-            Make<Camera>("GameCamera").tag = "PlayerCamera";
+            Camera camera = Make<Camera>("GameCamera");
+            camera.tag = "PlayerCamera";
             Make("Player").tag = "Player";
             Weapons();
             foreach (AbilityType type in Enum.GetValues(typeof(AbilityType)))
@@ -775,7 +776,7 @@ public static class Program
             IngameHud hud = Make<IngameHud>("IngameHud");
             Lists(hud.countdownHud, 10);
             HudControls(hud);
-            Replace(hud, "cameraPreview", Make<NativeCameraHandler>("NativeCameraHandler").cameraPreview);
+            Replace(hud, "cameraPreview", CameraFeed(camera));
             Make<BonusScoreNotificationController>("BonusScoreNotification");
             ProfileMenu(hud);
         });
