@@ -33,7 +33,7 @@ public static class Program
         }
         if (game != "shooter" && game != "map")
         {
-            Console.Error.WriteLine("usage: Host shooter|map [--data DIR] [--location LAT,LON] [--facebook ID,NAME,EMAIL] [--blaster NAME] [--camera IMAGE] [--gallery IMAGE] [--capture]");
+            Console.Error.WriteLine("usage: Host shooter|map [--data DIR] [--location LAT,LON] [--facebook ID,NAME,EMAIL] [--tiles DIR] [--blaster NAME] [--camera IMAGE] [--gallery IMAGE] [--capture]");
             return 2;
         }
         if (!Start(game, data ?? Path.Combine(Path.GetTempPath(), "game-data-" + Guid.NewGuid().ToString("N")), args))
@@ -68,7 +68,7 @@ public static class Program
         if (game == "shooter")
             RegisterShooterScenes();
         else
-            RegisterMapScenes();
+            RegisterMapScenes(Option(options, "--tiles"));
         if (SceneManager.sceneCountInBuildSettings == 0)
         {
             Console.Error.WriteLine(game + ": no scenes are in the build yet");
@@ -728,9 +728,10 @@ public static class Program
     /// panel, the message box) and Main (the UI under GUIManager, then the Managers hub with the
     /// game's managers and the map's navigation). Its REST server answers at its host.
     /// </summary>
-    static void RegisterMapScenes()
+    static void RegisterMapScenes(string tiles)
     {
         MapGameServer.Register();
+        VectorTileServer.Register(tiles);
         Engine.RegisterScene(DrasaNia.GameManager.MenuSceneFile, () =>
         {
             DrasaNia.MainMenuManager menu = Make<DrasaNia.MainMenuManager>("MainMenu", Make("UIRoot"));
@@ -756,14 +757,44 @@ public static class Program
             }
             DrasaNia.Managers managers = Make<DrasaNia.Managers>("Managers");
             Replace(managers, "guiManager", gui);
-            Make<DrasaNia.MeshBuildingGenerator>("MeshBuildingGenerator");
+            DrasaNia.MeshBuildingGenerator meshes = Make<DrasaNia.MeshBuildingGenerator>("MeshBuildingGenerator");
+            meshes.buildingsLayer = meshes.roadsLayer = meshes.waterLayer = meshes.landuseLayer = true;
+            meshes.batchCount = 20;
+            meshes.heightScale = 5;
+            meshes.building = new DrasaNia.LayerProperties { kindGroups = new DrasaNia.KindPropertiesList() };
+            meshes.landuse = new DrasaNia.LayerProperties { kindGroups = new DrasaNia.KindPropertiesList(), offset = 0.01f };
+            meshes.water = new DrasaNia.LayerProperties { kindGroups = new DrasaNia.KindPropertiesList(), offset = 0.02f };
+            meshes.road = new DrasaNia.LayerProperties { kindGroups = new DrasaNia.KindPropertiesList(), offset = 0.03f, width = 0.01f };
             managers.gameManager.debugSettings = new DrasaNia.GameManager.DebugSettings();
             managers.game.settings = new DrasaNia.GameSettings();
             managers.gameManager.mapNav.gameObject.AddComponent<GeoToUnityMap>();
-            managers.gameManager.mapNav.cam.gameObject.AddComponent<Camera>();
+            Camera mapCamera = managers.gameManager.mapNav.cam.gameObject.AddComponent<Camera>();
+            mapCamera.transform.position = new Vector3(0, 8, 0);
+            Make("viewCentre", mapCamera.gameObject).transform.localPosition = new Vector3(0, -8, 0);
+            Replace(gui, "mapCamera", mapCamera);
+            gui.defaultMapDistance = 8;
+            gui.minMapDistance = 2;
+            gui.maxMapDistance = 20;
+            gui.zoomRate = 6;
             foreach (SetVertexColors colors in UnityEngine.Object.FindObjectsOfType<SetVertexColors>())
                 colors.gameObject.AddComponent<MeshFilter>();
+            managers.game.gridOverlay.gameObject.AddComponent<MeshFilter>();
+            managers.game.gridOverlay.gameObject.AddComponent<DrasaNia.CameraDragControl>();
+            managers.game.pointOfInterestPrefabs = MapIcons<DrasaNia.PointOfInterest, DrasaNia.PointOfInterestSubCategory>((icon, kind) => icon.subcategory = kind)
+                .Concat(MapIcons<DrasaNia.Structure, DrasaNia.StructureCategory>((icon, kind) => icon.category = kind)).ToList();
         });
+    }
+
+    /// <summary>The map's icon prefabs (from Resources/MapIcons), one for each kind of building.</summary>
+    static IEnumerable<DrasaNia.Building> MapIcons<T, TKind>(Action<T, TKind> setKind) where T : DrasaNia.Building where TKind : struct, Enum
+    {
+        foreach (TKind kind in Enum.GetValues<TKind>())
+        {
+            T icon = Resources.Load<GameObject>("MapIcons/" + typeof(T).Name + kind).AddComponent<T>();
+            setKind(icon, kind);
+            icon.colorSwapper.gameObject.AddComponent<MeshFilter>();
+            yield return icon;
+        }
     }
 
     /// <summary>

@@ -1,6 +1,9 @@
+using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using System.Text;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Serialization;
 using UnityEngine;
 
 namespace DrasaNia
@@ -8,13 +11,35 @@ namespace DrasaNia
 	/// <summary>
 	/// A cache in two layers: the entries used most recently in memory (memoryCapacity of them),
 	/// and, under Application.persistentDataPath, the hardwareCapacity last stored on the device.
-	/// An entry forgotten by memory is read back from the device.
+	/// An entry forgotten by memory is read back from the device. Entries are stored as Unity
+	/// serializes them: their fields (public or [SerializeField]), not their properties.
 	/// </summary>
 	public class LayeredCache<TKey, TValue> : ICache<TKey, TValue>
 	{
 		readonly FixedSizeMemoryCache<TKey, TValue> memory;
 		readonly FixedSizeMemoryCache<TKey, string> stored;
 		readonly string folder;
+
+		static readonly JsonSerializerSettings Settings = new JsonSerializerSettings { ContractResolver = new FieldsResolver() };
+
+		class FieldsResolver : DefaultContractResolver
+		{
+			protected override List<MemberInfo> GetSerializableMembers(System.Type objectType)
+			{
+				var fields = new List<MemberInfo>();
+				foreach (var field in objectType.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+					if (field.IsPublic || field.IsDefined(typeof(SerializeField), false))
+						fields.Add(field);
+				return fields;
+			}
+
+			protected override JsonProperty CreateProperty(MemberInfo member, MemberSerialization memberSerialization)
+			{
+				var property = base.CreateProperty(member, memberSerialization);
+				property.Readable = property.Writable = true;
+				return property;
+			}
+		}
 
 		public LayeredCache(int memoryCapacity, int hardwareCapacity)
 		{
@@ -42,14 +67,14 @@ namespace DrasaNia
 			get
 			{
 				if (!memory.ContainsKey(key))
-					memory[key] = JsonConvert.DeserializeObject<TValue>(File.ReadAllText(stored[key]));
+					memory[key] = JsonConvert.DeserializeObject<TValue>(File.ReadAllText(stored[key]), Settings);
 				return memory[key];
 			}
 			set
 			{
 				memory[key] = value;
 				stored[key] = FileOf(key);
-				File.WriteAllText(stored[key], JsonConvert.SerializeObject(value));
+				File.WriteAllText(stored[key], JsonConvert.SerializeObject(value, Settings));
 			}
 		}
 	}

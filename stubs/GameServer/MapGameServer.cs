@@ -13,7 +13,7 @@ using System.Security.Cryptography;
 using System.Text;
 using Newtonsoft.Json.Linq;
 
-public static class MapGameServer
+public static partial class MapGameServer
 {
     public const string Host = "api2.game.example";
     const string Root = "/api/";
@@ -73,6 +73,9 @@ public static class MapGameServer
                 return Ok(new JObject { ["user"] = Public(me) });
             return Channels(Query(request, "lat"), Query(request, "lon"));
         }
+        WebResponse world = me == null ? null : World(state, me, request, path);
+        if (world != null)
+            return world;
         return Fail(404, "Not found");
     }
 
