@@ -159,6 +159,10 @@ public static class Program
                     Console.Out.WriteLine("capture: the capture overlay has no " + rest + " button now");
                 Engine.Frame();
                 break;
+            case "tap":
+                string[] tap = rest.Split(' ', 2);
+                MapTap(tap[0], tap[1].Split(',').Select(v => float.Parse(v, CultureInfo.InvariantCulture)).ToArray());
+                break;
             case "http":
                 Http(rest);
                 return true;
@@ -765,13 +769,19 @@ public static class Program
             meshes.landuse = new DrasaNia.LayerProperties { kindGroups = new DrasaNia.KindPropertiesList(), offset = 0.01f };
             meshes.water = new DrasaNia.LayerProperties { kindGroups = new DrasaNia.KindPropertiesList(), offset = 0.02f };
             meshes.road = new DrasaNia.LayerProperties { kindGroups = new DrasaNia.KindPropertiesList(), offset = 0.03f, width = 0.01f };
-            managers.gameManager.debugSettings = new DrasaNia.GameManager.DebugSettings();
+            managers.gameManager.debugSettings = new DrasaNia.GameManager.DebugSettings { pretendToBeInAnyArea = false };
+            Make<DrasaNia.CameraZoomControls>("zoomControls", gui.hud);
+            DrasaNia.RaidBar raidBar = gui.raidBarGameObject.AddComponent<DrasaNia.RaidBar>();
+            raidBar.minBarWidth = 10;
+            raidBar.maxBarWidth = 300;
+            gui.raidBarGameObject.SetActive(false);
             managers.game.settings = new DrasaNia.GameSettings();
             managers.gameManager.mapNav.gameObject.AddComponent<GeoToUnityMap>();
             Camera mapCamera = managers.gameManager.mapNav.cam.gameObject.AddComponent<Camera>();
             mapCamera.transform.position = new Vector3(0, 8, 0);
             Make("viewCentre", mapCamera.gameObject).transform.localPosition = new Vector3(0, -8, 0);
             Replace(gui, "mapCamera", mapCamera);
+            mapCamera.gameObject.AddComponent<DrasaNia.PinchZoom>();
             gui.defaultMapDistance = 8;
             gui.minMapDistance = 2;
             gui.maxMapDistance = 20;
@@ -780,17 +790,38 @@ public static class Program
                 colors.gameObject.AddComponent<MeshFilter>();
             managers.game.gridOverlay.gameObject.AddComponent<MeshFilter>();
             managers.game.gridOverlay.gameObject.AddComponent<DrasaNia.CameraDragControl>();
-            managers.game.pointOfInterestPrefabs = MapIcons<DrasaNia.PointOfInterest, DrasaNia.PointOfInterestSubCategory>((icon, kind) => icon.subcategory = kind)
-                .Concat(MapIcons<DrasaNia.Structure, DrasaNia.StructureCategory>((icon, kind) => icon.category = kind)).ToList();
+            GameObject icons = Make("mapIconPrefabs", managers.game.gameObject);
+            icons.SetActive(false);
+            managers.game.pointOfInterestPrefabs = MapIcons<DrasaNia.PointOfInterest, DrasaNia.PointOfInterestSubCategory>(icons, (icon, kind) => icon.subcategory = kind)
+                .Concat(MapIcons<DrasaNia.Structure, DrasaNia.StructureCategory>(icons, (icon, kind) => icon.category = kind)).ToList();
+            foreach (DrasaNia.Building animated in new DrasaNia.Building[] { managers.game.animatedPointsOfInterestPrefab, managers.game.animatedStructurePrefab })
+                animated.gameObject.AddComponent<MapIconAnimator>().objectsToAnimate = new List<SetVertexColors> { animated.colorSwapper };
+            foreach (Component box in new Component[] { gui.gameInfoSmallPopupBoxes.poiBox, gui.gameInfoSmallPopupBoxes.bankBox, gui.gameInfoSmallPopupBoxes.areaBox, gui.gameInfoSmallPopupBoxes.yourAreaBox, gui.gameInfoPopupBoxes.playerBox, gui.gameInfoPopupBoxes.buildingBox })
+                box.gameObject.SetActive(false);
+            gui.popupIcons = new[] { "info", "harvest", "add_poi", "harvest_drone", "deposit", "deposit_drone", "raid", "stop_raid", "claim", "conquer", "build", "upgrade" }
+                .Select(name => { Sprite icon = Resources.Load<Sprite>("PopupIcons/" + name); icon.name = name; return icon; }).ToList();
+            gui.areaSelector.objectsToAnimate = new List<SetVertexColors> { Make<SetVertexColors>("quad", gui.areaSelector.gameObject) };
+            gui.areaSelector.objectsToAnimate[0].gameObject.AddComponent<MeshFilter>();
         });
     }
 
-    /// <summary>The map's icon prefabs (from Resources/MapIcons), one for each kind of building.</summary>
-    static IEnumerable<DrasaNia.Building> MapIcons<T, TKind>(Action<T, TKind> setKind) where T : DrasaNia.Building where TKind : struct, Enum
+    /// <summary>
+    /// A finger's tap on the map game's map at LAT,LON: NGUI's camera records where it hit the
+    /// world and the grid overlay at PATH is clicked.
+    /// </summary>
+    static void MapTap(string path, float[] latLon)
+    {
+        UICamera.lastWorldPosition = DrasaNia.Managers.Game.Map[new GeoLocation(latLon[1], latLon[0])];
+        Call(path, "MeshGridOverlay.OnClick", null);
+        Engine.Frame();
+    }
+
+    /// <summary>The map's icon prefabs, one for each kind of building, held by the scene under PARENT.</summary>
+    static IEnumerable<DrasaNia.Building> MapIcons<T, TKind>(GameObject parent, Action<T, TKind> setKind) where T : DrasaNia.Building where TKind : struct, Enum
     {
         foreach (TKind kind in Enum.GetValues<TKind>())
         {
-            T icon = Resources.Load<GameObject>("MapIcons/" + typeof(T).Name + kind).AddComponent<T>();
+            T icon = Make<T>(typeof(T).Name + kind, parent);
             setKind(icon, kind);
             icon.colorSwapper.gameObject.AddComponent<MeshFilter>();
             yield return icon;

@@ -6,7 +6,7 @@ using UnityEngine;
 /// GPS map navigation: starts the location service, takes the first fix as the map's origin
 /// (iniRef, the fix in the map's Mercator units, 1/100 of a metre at the equator), then
 /// follows the phone: userLat/userLon and the player's place on the map (cam, the map camera
-/// rig, stays over it). In the tutorial the map is placed on a fixed location and no GPS is
+/// rig, is brought over it when the phone moves). In the tutorial the map is placed on a fixed location and no GPS is
 /// asked.
 /// </summary>
 public class MapNav : GameBehaviour
@@ -54,6 +54,8 @@ public class MapNav : GameBehaviour
 	public void Update()
 	{
 		if (!ready || tutorial || Input.location.status != LocationServiceStatus.Running)
+			return;
+		if (userLat == Input.location.lastData.latitude && userLon == Input.location.lastData.longitude)
 			return;
 		SetPosition(Input.location.lastData.latitude, Input.location.lastData.longitude);
 		Vector3 here = Mercator(userLat, userLon) - iniRef;
