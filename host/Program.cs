@@ -771,6 +771,19 @@ public static class Program
             meshes.road = new DrasaNia.LayerProperties { kindGroups = new DrasaNia.KindPropertiesList(), offset = 0.03f, width = 0.01f };
             managers.gameManager.debugSettings = new DrasaNia.GameManager.DebugSettings { pretendToBeInAnyArea = false };
             Make<DrasaNia.CameraZoomControls>("zoomControls", gui.hud);
+            gui.userPOICategoryDatas = new List<DrasaNia.StructureCategoryData>
+            {
+                Structure("Solar Panel", DrasaNia.StructureCategory.SolarPanel, 10, 0, false),
+                Structure("Crypto Miner", DrasaNia.StructureCategory.CryptoMiner, 20, 5, true, DrasaNia.StructureCategory.SolarPanel),
+                Structure("Vault", DrasaNia.StructureCategory.Vault, 30, 0, true, DrasaNia.StructureCategory.SolarPanel, DrasaNia.StructureCategory.CryptoMiner),
+                Structure("Warehouse", DrasaNia.StructureCategory.Warehouse, 15, 0, false, DrasaNia.StructureCategory.Vault, DrasaNia.StructureCategory.SolarPanel)
+            };
+            Lists(gui.poiSelectionPanel, 4);
+            foreach (DrasaNia.POIGridItem item in gui.poiSelectionPanel.children)
+                Make<UILabel>("label", item.button.gameObject);
+            gui.messageNotification.gameObject.AddComponent<UILabel>();
+            gui.messageNotification.gameObject.AddComponent<BoxCollider2D>();
+            gui.messageNotification.gameObject.AddComponent<TweenAlpha>();
             DrasaNia.RaidBar raidBar = gui.raidBarGameObject.AddComponent<DrasaNia.RaidBar>();
             raidBar.minBarWidth = 10;
             raidBar.maxBarWidth = 300;
@@ -814,6 +827,12 @@ public static class Program
         UICamera.lastWorldPosition = DrasaNia.Managers.Game.Map[new GeoLocation(latLon[1], latLon[0])];
         Call(path, "MeshGridOverlay.OnClick", null);
         Engine.Frame();
+    }
+
+    /// <summary>An entry of the build panel's list of structures, as the scene held it.</summary>
+    static DrasaNia.StructureCategoryData Structure(string name, DrasaNia.StructureCategory category, int coins, int energy, bool all, params DrasaNia.StructureCategory[] needs)
+    {
+        return new DrasaNia.StructureCategoryData { name = name, structureCategory = category, coinValue = coins, energyValue = energy, prerequisitesAnd = all, prerequisitesStructures = needs.ToList(), description = name };
     }
 
     /// <summary>The map's icon prefabs, one for each kind of building, held by the scene under PARENT.</summary>

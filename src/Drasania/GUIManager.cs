@@ -945,8 +945,8 @@ namespace DrasaNia
 
         private void ShowPoiSelectionPanel(Area area)
         {
-            poiSelectionPanel.Init(userPOICategoryDatas, area);
             poiSelectionPanel.gameObject.SetActive(true);
+            poiSelectionPanel.Init(userPOICategoryDatas, area);
         }
 
         private void ShowAreaInfo(Area area)

@@ -19,8 +19,8 @@ namespace DrasaNia
 			}
 			// There must be no more items than children.
 			foreach (StructureCategoryData data in items) {
-				children[count].Init(data, this, area);
 				children[count].gameObject.SetActive(true);
+				children[count].Init(data, this, area);
 				count++;
 			}
 			this.area = area;

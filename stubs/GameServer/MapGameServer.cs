@@ -73,7 +73,7 @@ public static partial class MapGameServer
                 return Ok(new JObject { ["user"] = Public(me) });
             return Channels(Query(request, "lat"), Query(request, "lon"));
         }
-        WebResponse world = me == null ? null : World(state, me, request, path);
+        WebResponse world = me == null ? null : World(state, me, request, path) ?? Action(state, me, request, path);
         if (world != null)
             return world;
         return Fail(404, "Not found");

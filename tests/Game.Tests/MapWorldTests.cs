@@ -14,7 +14,7 @@ using Xunit;
 /// </summary>
 static class MapWorld
 {
-    public const string Own = "1202213311101000230", Enemy = "1202213311101000231", Free = "1202213311101000232";
+    public const string Own = "1202213311101000230", Enemy = "1202213311101000231", Free = "1202213311101000320";
     public const string EnemyPlace = "46.070134,11.120567", FreePlace = "46.070134,11.121254";
     const string SavedLogin = "{\"strings\":{\"drasania.email\":\"ann@x.io\",\"drasania.password\":\"secret12\"}}";
 
