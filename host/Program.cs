@@ -33,7 +33,7 @@ public static class Program
         }
         if (game != "shooter" && game != "map")
         {
-            Console.Error.WriteLine("usage: Host shooter|map [--data DIR] [--location LAT,LON] [--facebook ID,NAME,EMAIL] [--blaster NAME] [--camera IMAGE] [--face] [--gallery IMAGE] [--capture] [--contacts \"NAME <EMAIL>;...\"]");
+            Console.Error.WriteLine("usage: Host shooter|map [--data DIR] [--location LAT,LON] [--facebook ID,NAME,EMAIL] [--tiles DIR] [--blaster NAME] [--camera IMAGE] [--face] [--gallery IMAGE] [--capture] [--contacts \"NAME <EMAIL>;...\"]");
             return 2;
         }
         if (!Start(game, data ?? Path.Combine(Path.GetTempPath(), "game-data-" + Guid.NewGuid().ToString("N")), args))
@@ -70,7 +70,7 @@ public static class Program
         if (game == "shooter")
             RegisterShooterScenes();
         else
-            RegisterMapScenes();
+            RegisterMapScenes(Option(options, "--tiles"));
         if (SceneManager.sceneCountInBuildSettings == 0)
         {
             Console.Error.WriteLine(game + ": no scenes are in the build yet");
@@ -173,6 +173,10 @@ public static class Program
                 if (PlayGamesPlatform.Instance == null || !PlayGamesPlatform.Instance.Video.Tap(rest))
                     Console.Out.WriteLine("capture: the capture overlay has no " + rest + " button now");
                 Engine.Frame();
+                break;
+            case "tap":
+                string[] tap = rest.Split(' ', 2);
+                MapTap(tap[0], tap[1].Split(',').Select(v => float.Parse(v, CultureInfo.InvariantCulture)).ToArray());
                 break;
             case "http":
                 Http(rest);
@@ -844,10 +848,11 @@ public static class Program
     /// panel, the message box) and Main (the UI under GUIManager, then the Managers hub with the
     /// game's managers and the map's navigation). Its REST server answers at its host.
     /// </summary>
-    static void RegisterMapScenes()
+    static void RegisterMapScenes(string tiles)
     {
         MapGameServer.Register();
         PubNubMessaging.Core.Pubnub.Register();
+        VectorTileServer.Register(tiles);
         Engine.RegisterScene(DrasaNia.GameManager.MenuSceneFile, () =>
         {
             DrasaNia.MainMenuManager menu = Make<DrasaNia.MainMenuManager>("MainMenu", Make("UIRoot"));
@@ -873,13 +878,60 @@ public static class Program
             }
             DrasaNia.Managers managers = Make<DrasaNia.Managers>("Managers");
             Replace(managers, "guiManager", gui);
-            Make<DrasaNia.MeshBuildingGenerator>("MeshBuildingGenerator");
-            managers.gameManager.debugSettings = new DrasaNia.GameManager.DebugSettings();
+            DrasaNia.MeshBuildingGenerator meshes = Make<DrasaNia.MeshBuildingGenerator>("MeshBuildingGenerator");
+            meshes.buildingsLayer = meshes.roadsLayer = meshes.waterLayer = meshes.landuseLayer = true;
+            meshes.batchCount = 20;
+            meshes.heightScale = 5;
+            meshes.building = new DrasaNia.LayerProperties { kindGroups = new DrasaNia.KindPropertiesList() };
+            meshes.landuse = new DrasaNia.LayerProperties { kindGroups = new DrasaNia.KindPropertiesList(), offset = 0.01f };
+            meshes.water = new DrasaNia.LayerProperties { kindGroups = new DrasaNia.KindPropertiesList(), offset = 0.02f };
+            meshes.road = new DrasaNia.LayerProperties { kindGroups = new DrasaNia.KindPropertiesList(), offset = 0.03f, width = 0.01f };
+            managers.gameManager.debugSettings = new DrasaNia.GameManager.DebugSettings { pretendToBeInAnyArea = false };
+            Make<DrasaNia.CameraZoomControls>("zoomControls", gui.hud);
+            gui.userPOICategoryDatas = new List<DrasaNia.StructureCategoryData>
+            {
+                Structure("Solar Panel", DrasaNia.StructureCategory.SolarPanel, 10, 0, false),
+                Structure("Crypto Miner", DrasaNia.StructureCategory.CryptoMiner, 20, 5, true, DrasaNia.StructureCategory.SolarPanel),
+                Structure("Vault", DrasaNia.StructureCategory.Vault, 30, 0, true, DrasaNia.StructureCategory.SolarPanel, DrasaNia.StructureCategory.CryptoMiner),
+                Structure("Warehouse", DrasaNia.StructureCategory.Warehouse, 15, 0, false, DrasaNia.StructureCategory.Vault, DrasaNia.StructureCategory.SolarPanel)
+            };
+            Lists(gui.poiSelectionPanel, 4);
+            foreach (DrasaNia.POIGridItem item in gui.poiSelectionPanel.children)
+                Make<UILabel>("label", item.button.gameObject);
+            gui.messageNotification.gameObject.AddComponent<UILabel>();
+            gui.messageNotification.gameObject.AddComponent<BoxCollider2D>();
+            gui.messageNotification.gameObject.AddComponent<TweenAlpha>();
+            DrasaNia.RaidBar raidBar = gui.raidBarGameObject.AddComponent<DrasaNia.RaidBar>();
+            raidBar.minBarWidth = 10;
+            raidBar.maxBarWidth = 300;
+            gui.raidBarGameObject.SetActive(false);
             managers.game.settings = new DrasaNia.GameSettings();
             managers.gameManager.mapNav.gameObject.AddComponent<GeoToUnityMap>();
-            managers.gameManager.mapNav.cam.gameObject.AddComponent<Camera>();
+            Camera mapCamera = managers.gameManager.mapNav.cam.gameObject.AddComponent<Camera>();
+            mapCamera.transform.position = new Vector3(0, 8, 0);
+            Make("viewCentre", mapCamera.gameObject).transform.localPosition = new Vector3(0, -8, 0);
+            Replace(gui, "mapCamera", mapCamera);
+            mapCamera.gameObject.AddComponent<DrasaNia.PinchZoom>();
+            gui.defaultMapDistance = 8;
+            gui.minMapDistance = 2;
+            gui.maxMapDistance = 20;
+            gui.zoomRate = 6;
             foreach (SetVertexColors colors in UnityEngine.Object.FindObjectsOfType<SetVertexColors>())
                 colors.gameObject.AddComponent<MeshFilter>();
+            managers.game.gridOverlay.gameObject.AddComponent<MeshFilter>();
+            managers.game.gridOverlay.gameObject.AddComponent<DrasaNia.CameraDragControl>();
+            GameObject icons = Make("mapIconPrefabs", managers.game.gameObject);
+            icons.SetActive(false);
+            managers.game.pointOfInterestPrefabs = MapIcons<DrasaNia.PointOfInterest, DrasaNia.PointOfInterestSubCategory>(icons, (icon, kind) => icon.subcategory = kind)
+                .Concat(MapIcons<DrasaNia.Structure, DrasaNia.StructureCategory>(icons, (icon, kind) => icon.category = kind)).ToList();
+            foreach (DrasaNia.Building animated in new DrasaNia.Building[] { managers.game.animatedPointsOfInterestPrefab, managers.game.animatedStructurePrefab })
+                animated.gameObject.AddComponent<MapIconAnimator>().objectsToAnimate = new List<SetVertexColors> { animated.colorSwapper };
+            foreach (Component box in new Component[] { gui.gameInfoSmallPopupBoxes.poiBox, gui.gameInfoSmallPopupBoxes.bankBox, gui.gameInfoSmallPopupBoxes.areaBox, gui.gameInfoSmallPopupBoxes.yourAreaBox, gui.gameInfoPopupBoxes.playerBox, gui.gameInfoPopupBoxes.buildingBox })
+                box.gameObject.SetActive(false);
+            gui.popupIcons = new[] { "info", "harvest", "add_poi", "harvest_drone", "deposit", "deposit_drone", "raid", "stop_raid", "claim", "conquer", "build", "upgrade" }
+                .Select(name => { Sprite icon = Resources.Load<Sprite>("PopupIcons/" + name); icon.name = name; return icon; }).ToList();
+            gui.areaSelector.objectsToAnimate = new List<SetVertexColors> { Make<SetVertexColors>("quad", gui.areaSelector.gameObject) };
+            gui.areaSelector.objectsToAnimate[0].gameObject.AddComponent<MeshFilter>();
             MapLivePanels(gui);
         });
     }
@@ -902,6 +954,35 @@ public static class Program
         DrasaNia.PubnubManager pubnub = UnityEngine.Object.FindObjectOfType<DrasaNia.PubnubManager>();
         pubnub.pubnubPublishKey = "pub-key";
         pubnub.pubnubSubscribeKey = "sub-key";
+    }
+
+    /// <summary>
+    /// A finger's tap on the map game's map at LAT,LON: NGUI's camera records where it hit the
+    /// world and the grid overlay at PATH is clicked.
+    /// </summary>
+    static void MapTap(string path, float[] latLon)
+    {
+        UICamera.lastWorldPosition = DrasaNia.Managers.Game.Map[new GeoLocation(latLon[1], latLon[0])];
+        Call(path, "MeshGridOverlay.OnClick", null);
+        Engine.Frame();
+    }
+
+    /// <summary>An entry of the build panel's list of structures, as the scene held it.</summary>
+    static DrasaNia.StructureCategoryData Structure(string name, DrasaNia.StructureCategory category, int coins, int energy, bool all, params DrasaNia.StructureCategory[] needs)
+    {
+        return new DrasaNia.StructureCategoryData { name = name, structureCategory = category, coinValue = coins, energyValue = energy, prerequisitesAnd = all, prerequisitesStructures = needs.ToList(), description = name };
+    }
+
+    /// <summary>The map's icon prefabs, one for each kind of building, held by the scene under PARENT.</summary>
+    static IEnumerable<DrasaNia.Building> MapIcons<T, TKind>(GameObject parent, Action<T, TKind> setKind) where T : DrasaNia.Building where TKind : struct, Enum
+    {
+        foreach (TKind kind in Enum.GetValues<TKind>())
+        {
+            T icon = Make<T>(typeof(T).Name + kind, parent);
+            setKind(icon, kind);
+            icon.colorSwapper.gameObject.AddComponent<MeshFilter>();
+            yield return icon;
+        }
     }
 
     /// <summary>

@@ -14,7 +14,7 @@ using System.Security.Cryptography;
 using System.Text;
 using Newtonsoft.Json.Linq;
 
-public static class MapGameServer
+public static partial class MapGameServer
 {
     public const string Host = "api2.game.example";
     const string Root = "/api/";
@@ -77,6 +77,9 @@ public static class MapGameServer
         WebResponse teams = TeamsAndInvites(state, me, request, path);
         if (teams != null)
             return teams;
+        WebResponse world = me == null ? null : World(state, me, request, path) ?? Action(state, me, request, path);
+        if (world != null)
+            return world;
         return Fail(404, "Not found");
     }
 

@@ -6,15 +6,12 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The map game's live parts: chat and push over the PubNub stand-in, teams, invites, the
-/// forgotten password, logout and referral codes. The world's grid (area/fetchGridByTerritory)
-/// is not answered yet, so the PubNub start that its load runs (Game.ResetGameWhenMapReady:
-/// ShowChat, PubnubManager.Init, then the chat channels) is called as that load calls it.
+/// The map game's live parts: chat and push over the PubNub stand-in (started by the world's load,
+/// Game.ResetGameWhenMapReady), teams, invites, the forgotten password, logout and referral codes.
 /// </summary>
 public class MapLiveTests
 {
-    const string National = "chat_country_N30E0";
-    const string Local = "chat_country_N30E0_region_N40E10_city_N46E11";
+    const string National = "chat_country_N30E0", Local = National + "_region_N40E10_city_N46E11";
 
     static string Login(string email, string extra = "")
     {
@@ -27,12 +24,6 @@ public class MapLiveTests
         MapSession.Start(prefs, options.Length > 0 ? options : new[] { "--location", MapSession.Location });
         MapSession.SignUp(username + "@x.io", "secret12", username, faction);
         return Session.Run("wait 7");
-    }
-
-    static string StartPubNub()
-    {
-        return Session.Run("call UIRoot/GUI GUIManager.ShowChat", "call Managers/pubnubManager PubnubManager.Init",
-            "call Managers/pubnubManager PubnubManager.SubscribeToNationalChannel", "wait 1");
     }
 
     static string CreateTeam(string name)
@@ -55,9 +46,9 @@ public class MapLiveTests
     [Fact]
     public void ChatShowsTheChannelsLastMessagesAndWhatThePanelSends()
     {
-        InGame(Login("ann@x.io"), "ann");
-        Session.Run("publish " + National + " {\"nickname\":\"bob\",\"msg\":\"hello nation\"}", "publish " + National + " {\"activityType\":\"claim\"}");
-        StartPubNub();
+        MapSession.Start(Login("ann@x.io"), "--location", MapSession.Location);
+        MapSession.SignUp("ann@x.io", "secret12", "ann");
+        Session.Run("publish " + National + " {\"nickname\":\"bob\",\"msg\":\"hello nation\"}", "publish " + National + " {\"activityType\":\"claim\"}", "wait 7");
         ChatAreaController chat = Managers.GUIManager.chatPanel.chatAreaController;
         Assert.Equal("bob: hello nation", chat.nationalGridArea.text);
 
@@ -73,7 +64,6 @@ public class MapLiveTests
     {
         InGame("{\"ints\":{\"drasania.claimedAreaId\":2},\"strings\":{\"drasania.email\":\"ann@x.io\",\"drasania.password\":\"secret12\","
             + "\"drasania.claimedAreaId[0]\":\"1202213311101\",\"drasania.claimedAreaId[1]\":\"1202213311102\"}}", "ann");
-        StartPubNub();
         JProperty device = ((JObject)PubNub()["push"]).Properties().Single();
         Assert.Equal(32, device.Name.Length);
         Assert.Equal(new[] { "area_owner_1202213311101", "area_owner_1202213311102" }, device.Value.Select(c => (string)c));
