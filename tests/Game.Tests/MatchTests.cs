@@ -81,6 +81,7 @@ public class MatchTests
         string log = InMatch();
         Assert.Contains("BLE write CONFIG 0101000064", log);
         Assert.Contains("BLE write PLAY 01", log);
+        Assert.True((long)Player(1)["lastSeen"] > 0);
         Assert.Equal("030", Session.Text("IngameHud/currentAmmo"));
 
         log = Session.Run("call IngameHud/shootButton HudButton.OnMouseDown", "wait 2", "call IngameHud/shootButton HudButton.OnMouseUp", "wait 1");
