@@ -933,6 +933,7 @@ public static class Program
             gui.areaSelector.objectsToAnimate = new List<SetVertexColors> { Make<SetVertexColors>("quad", gui.areaSelector.gameObject) };
             gui.areaSelector.objectsToAnimate[0].gameObject.AddComponent<MeshFilter>();
             MapLivePanels(gui);
+            MapTutorial(gui, managers.tutorialManager);
         });
     }
 
@@ -954,6 +955,24 @@ public static class Program
         DrasaNia.PubnubManager pubnub = UnityEngine.Object.FindObjectOfType<DrasaNia.PubnubManager>();
         pubnub.pubnubPublishKey = "pub-key";
         pubnub.pubnubSubscribeKey = "sub-key";
+    }
+
+    /// <summary>
+    /// The tutorial's objects as the Main scene holds them: the title, text and Next button
+    /// (TutorialButton) inside its panel, the player's marker (playerRoot, a PlayerGameIcon), the
+    /// panel, arrow and enemy raider hidden until a step shows them; the popup buttons' icons with
+    /// the colour tween that marks the step's button.
+    /// </summary>
+    static void MapTutorial(DrasaNia.GUIManager gui, DrasaNia.TutorialManager tutorial)
+    {
+        foreach (DrasaNia.PopupButton button in new[] { gui.popupMenu.popupButtonsPrefabLeft, gui.popupMenu.popupButtonsPrefabRight })
+            button.icon.gameObject.AddComponent<TweenColor>();
+        foreach (Component part in new Component[] { tutorial.titleLabel, tutorial.bodyLabel, tutorial.buttonNext })
+            part.transform.SetParent(tutorial.tutorialPanel.transform, false);
+        tutorial.buttonNext.gameObject.AddComponent<TutorialButton>();
+        Replace(tutorial, "playerRoot", Make<DrasaNia.PlayerGameIcon>("playerRoot", tutorial.gameObject).gameObject);
+        foreach (GameObject hidden in new[] { tutorial.tutorialPanel, tutorial.arrow.gameObject, tutorial.enemyRaider.gameObject })
+            hidden.SetActive(false);
     }
 
     /// <summary>

@@ -579,6 +579,7 @@ namespace DrasaNia
             GUIManager.HideMessage();
             GUIManager.gameInfoPopupBoxes.gameObject.SetActive(false);
             GUIManager.HidePopup();
+            RestoreResources();
             GameManager.GameMode = GameMode.Menus;
             GUIManager.ShowSignup(string.Empty);
             // Puts the player icon back at the origin for the next run, since Move leaves it on

@@ -74,6 +74,9 @@ public static partial class MapGameServer
                 return Ok(new JObject { ["user"] = Public(me) });
             return Channels(Query(request, "lat"), Query(request, "lon"));
         }
+        // The grid and a building are also read by a new player's tutorial, before any login.
+        if (call == "GET area/fetchGridByTerritory" || call.StartsWith("GET buildings/"))
+            return World(state, me, request, path);
         WebResponse teams = TeamsAndInvites(state, me, request, path);
         if (teams != null)
             return teams;

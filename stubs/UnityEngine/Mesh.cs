@@ -1,5 +1,6 @@
 // Stand-in for Unity's Mesh, MeshFilter, AudioSource and Tooltip: a mesh holds its vertices,
-// triangles, UVs and colours (nothing is drawn); an audio source plays nothing.
+// triangles, UVs and colours (nothing is drawn); an audio source plays nothing and prints when
+// it starts and stops.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -74,14 +75,17 @@ namespace UnityEngine
         }
     }
 
+    /// <summary>A sound player: plays nothing, prints when it starts and stops.</summary>
     public class AudioSource : Behaviour
     {
         public void Play()
         {
+            Debug.Log("[audio] " + name + " plays");
         }
 
         public void Stop()
         {
+            Debug.Log("[audio] " + name + " stops");
         }
     }
 
