@@ -33,7 +33,7 @@ static class MapWorld
         return JObject.Parse(File.ReadAllText(Path.Combine(Session.Data, "map-server.json")));
     }
 
-    static JObject Player(string id, string name, string faction, int coin, int energy)
+    public static JObject Player(string id, string name, string faction, int coin, int energy)
     {
         string hash = System.Convert.ToHexString(SHA256.HashData(Encoding.UTF8.GetBytes("ssecret12")));
         return JObject.FromObject(new
@@ -44,7 +44,7 @@ static class MapWorld
         });
     }
 
-    static JObject Building(string id, string area, double lon, double lat, int category, int coin, int energy)
+    public static JObject Building(string id, string area, double lon, double lat, int category, int coin, int energy)
     {
         return JObject.FromObject(new
         {
