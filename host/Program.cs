@@ -186,6 +186,11 @@ public static class Program
                 Engine.Frame();
                 Input.pressedKey = null;
                 return true;
+            case "pause":
+            case "resume":
+                Engine.RunOnMain(() => Engine.Pause(words[0] == "pause"));
+                Engine.Frame();
+                break;
             case "quit":
                 return false;
             default:
@@ -905,6 +910,8 @@ public static class Program
             raidBar.minBarWidth = 10;
             raidBar.maxBarWidth = 300;
             gui.raidBarGameObject.SetActive(false);
+            gui.upgradePopupBoxes.coinsSlider.onChange.Add(new EventDelegate(gui.upgradePopupBoxes, "setCryptocoinsValue"));
+            gui.upgradePopupBoxes.energySlider.onChange.Add(new EventDelegate(gui.upgradePopupBoxes, "setEnergyValue"));
             managers.game.settings = new DrasaNia.GameSettings();
             managers.gameManager.mapNav.gameObject.AddComponent<GeoToUnityMap>();
             Camera mapCamera = managers.gameManager.mapNav.cam.gameObject.AddComponent<Camera>();

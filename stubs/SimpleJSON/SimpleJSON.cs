@@ -27,9 +27,11 @@ namespace SimpleJSON
             get { return token == null || token.Type == JTokenType.Null; }
         }
 
+        /// <summary>Parses JSON text; a string that looks like a date stays a string, as SimpleJSON keeps it.</summary>
         public static JSONNode Parse(string aJSON)
         {
-            return Wrap(JToken.Parse(aJSON));
+            using (var reader = new Newtonsoft.Json.JsonTextReader(new System.IO.StringReader(aJSON)) { DateParseHandling = Newtonsoft.Json.DateParseHandling.None })
+                return Wrap(JToken.ReadFrom(reader));
         }
 
         public JSONNode this[string aKey]

@@ -584,6 +584,13 @@ namespace UnityEngine
             foreach (Behaviour b in Roots().SelectMany(Tree).SelectMany(g => g.components).OfType<Behaviour>().ToList())
                 Send(b, "OnApplicationQuit");
         }
+
+        /// <summary>The app goes to the background (true) or comes back: OnApplicationPause on every active script.</summary>
+        public static void Pause(bool paused)
+        {
+            foreach (Behaviour b in Roots().SelectMany(Tree).SelectMany(g => g.components).OfType<Behaviour>().Where(b => b.isActiveAndEnabled).ToList())
+                Send(b, "OnApplicationPause", paused);
+        }
     }
 
     sealed class MainThreadScheduler : TaskScheduler

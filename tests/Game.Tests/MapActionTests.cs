@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using System.Linq;
 using DrasaNia;
 using Newtonsoft.Json.Linq;
@@ -19,6 +21,14 @@ public class MapActionTests
     {
         MapWorld.Start();
         Session.Run("call Managers/game/mapIconRoot/" + icon + "(Clone) PointOfInterest.OnClick", "wait 0.5", button, "wait 1");
+    }
+
+    /// <summary>Changes the server's stored state, as other clients' calls or the server's own time would.</summary>
+    static void Server(Action<JObject> change)
+    {
+        JObject state = MapWorld.State();
+        change(state);
+        File.WriteAllText(Path.Combine(Session.Data, "map-server.json"), state.ToString());
     }
 
     static string Notice()
@@ -121,5 +131,63 @@ public class MapActionTests
         Session.Call(() => Managers.WWWManager.AddSTRUCTURE(StructureCategory.Vault, 0, 0, Managers.Game.GetArea(MapWorld.Own)));
         output = Session.Call(() => Managers.WWWManager.AddSTRUCTURE(StructureCategory.Vault, 0, 0, Managers.Game.GetArea(MapWorld.Own)));
         Assert.Contains("No free slot in this area", output);
+    }
+
+    [Fact]
+    public void ARaidOnAnOwnAreaToldByPubNubIsBlockedFromTheAreasPopup()
+    {
+        MapWorld.Start();
+        Server(state => state["raids"] = new JArray(new JObject { ["_id"] = "raid-bob", ["areaId"] = MapWorld.Own, ["raiderId"] = "p-bob",
+            ["raidRate"] = new JObject { ["coin"] = 4, ["energy"] = 2 }, ["resourceStolen"] = new JObject { ["coin"] = 8, ["energy"] = 4 } }));
+        Session.Run("publish area_1202213311101000 {\"raiderId\":\"p-bob\",\"areaId\":\"" + MapWorld.Own + "\",\"status\":\"start\",\"resources\":{\"coin\":\"4\",\"energy\":\"2\"},\"activityType\":\"raid\"}",
+            "tap Managers/game/gridOverlay " + MapSession.Location, "wait 0.5");
+        Assert.Equal(new[] { "BLOCK RAID", "HARVEST" }, MapWorld.PopupButtons());
+
+        string output = Session.Run(Right, "wait 1");
+        Assert.Contains("api/area/blockRaid/" + MapWorld.Own, output);
+        Assert.Equal("YOU BLOCKED THE RAID! RAID FINISHED! 8 COINS AND 4 ENERGY POINTS WERE STOLEN.", Notice());
+        Assert.False(Managers.Game.GetArea(MapWorld.Own).raidData.isBeingRaided);
+        Assert.Equal("blocked", (string)MapWorld.State()["raids"][0]["status"]);
+
+        Session.Call(() => Managers.WWWManager.BlockRaid(MapWorld.Own));
+        Assert.Equal("No raid on this area", MapSession.Label("UIRoot/GUI/messageBox/label"));
+    }
+
+    [Fact]
+    public void ResumingTheAppAsksForTheRaidAndClosesTheBarOfOneThatEnded()
+    {
+        MapWorld.Start();
+        Session.Run("location " + MapWorld.EnemyPlace, "wait 0.5", "tap Managers/game/gridOverlay " + MapWorld.EnemyPlace, "wait 0.5", Right, "wait 1", "pause");
+        string raid = (string)MapWorld.State()["raids"][0]["_id"];
+        string output = Session.Run("resume", "wait 0.5");
+        Assert.Contains("api/area/getRaidById/" + raid, output);
+        Assert.True(Session.Shown("UIRoot/GUI/raidBarGameObject"));
+
+        Server(state => { state["raids"][0]["attackEnd"] = "2026-01-01T00:00:00Z"; state["raids"][0]["resourceStolen"] = new JObject { ["coin"] = 3, ["energy"] = 1 }; });
+        Session.Run("pause", "resume", "wait 0.5");
+        Assert.False(Session.Shown("UIRoot/GUI/raidBarGameObject"));
+        Assert.Equal("You earned 3 coins and 1 energy from your last raid", MapSession.Label("UIRoot/GUI/messageBox/label"));
+    }
+
+    [Fact]
+    public void TheUpgradePopupsSlidersPayIntoTheBuildingAndARunningUpgradeShowsItsCountdown()
+    {
+        const string Popup = "UIRoot/GUI/upgradePopupBoxes", Upgrade = "call UIRoot/GUI/popupMenu/TopLeftAnchor/popupButtonsPrefabLeft(Clone) PopupButton.OnClick";
+        MapWorld.Start();
+        Server(state => state["players"][0]["resourcesTotal"] = state["players"][0]["resources"] = new JObject { ["coin"] = 100, ["energy"] = 50 });
+        Session.Call(() => Managers.WWWManager.UpdatePlayerData());
+        Session.Run("call Managers/game/mapIconRoot/PointOfInterestBusStop(Clone) PointOfInterest.OnClick", "wait 0.5", Upgrade, "wait 0.5",
+            "call " + Popup + "/coinsSlider UISlider.set_value 0.5");
+        Assert.Equal("22 / 45", MapSession.Label(Popup + "/CryptocoinsValueLabel"));
+
+        string output = Session.Run("call " + Popup + "/coinsSlider UISlider.set_value 1", "call " + Popup + "/energySlider UISlider.set_value 1",
+            "call " + Popup + " UpgradePopupBoxes.confirmUpgrade", "wait 1");
+        Assert.Contains("api/buildings/upgrade/" + MapWorld.Own + "/poi-bus", output);
+        Assert.Equal("45 COINS AND 20 ENERGY HAS BEEN TRANSFERED TO THE BUILDING. YOU UPGRADED THE BUILDING TO LEVEL 2", Notice());
+        Assert.Equal(2, (int)MapWorld.State()["pois"][2]["properties"]["upgradeLevel"]);
+
+        Session.Run("call UIRoot/GUI GUIManager.HidePopupIfPossible", "call Managers/game/mapIconRoot/PointOfInterestBusStop(Clone) PointOfInterest.OnClick", "wait 0.5", Upgrade, "wait 1.5");
+        Assert.Equal("This Bus Stop is upgrading to level 3", MapSession.Label(Popup + "/title"));
+        Assert.StartsWith("00 : 00 : 29 : 5", MapSession.Label(Popup + "/timerValue"));
     }
 }
