@@ -190,4 +190,45 @@ public class MapActionTests
         Assert.Equal("This Bus Stop is upgrading to level 3", MapSession.Label(Popup + "/title"));
         Assert.StartsWith("00 : 00 : 29 : 5", MapSession.Label(Popup + "/timerValue"));
     }
+
+    [Fact]
+    public void ADroneFliesToADistantOwnPoiHarvestsItAndComesBackAndIsBusyMeanwhile()
+    {
+        const string Bus = "call Managers/game/mapIconRoot/PointOfInterestBusStop(Clone) PointOfInterest.OnClick";
+        MapWorld.Start();
+        Session.Run("location " + MapWorld.EnemyPlace, "wait 0.5", Bus, "wait 0.5");
+        Assert.Equal(new[] { "HARVEST WITH DRONE", "INFO" }, MapWorld.PopupButtons());
+
+        string output = Session.Run(Left, "wait 1", Bus, "wait 0.5", Left, "wait 0.5");
+        Assert.DoesNotContain("api/buildings/harvest", output);
+        Assert.Equal("DRONE ALREADY IN USE", Notice());
+        Assert.True(Managers.Game.localDrone.IsBusy);
+        output = Session.Run("wait 40");
+        Assert.Contains("api/buildings/harvest/" + MapWorld.Own + "/poi-bus?drone=true", output);
+        Assert.Equal("15", MapSession.Label("UIRoot/GUI/energyBar/valueLabel"));
+        Assert.False(Managers.Game.localDrone.IsBusy);
+        Assert.False(Session.Shown("Managers/game/localDrone"));
+    }
+
+    [Fact]
+    public void DronesCarryToADistantBankAndFromADistantOwnArea()
+    {
+        MapWorld.Start();
+        string output = Session.Run("location " + MapWorld.EnemyPlace, "wait 0.5", "call Managers/game/mapIconRoot/PointOfInterestBank(Clone) PointOfInterest.OnClick", "wait 0.5", Right, "wait 40");
+        Assert.Contains("api/buildings/transferToBank/" + MapWorld.Own + "/poi-bank?drone=true", output);
+        Assert.Equal(90, (int)MapWorld.State()["deposits"][0]["coin"]);
+
+        output = Session.Run("tap Managers/game/gridOverlay " + MapSession.Location, "wait 0.5", Left, "wait 40");
+        Assert.Contains("api/area/transferResources/from/" + MapWorld.Own + "?drone=true", output);
+        Assert.Equal("40 COINS AND 25 ENERGY HAVE BEEN TRANSFERED FROM BASE.", Notice());
+    }
+
+    [Fact]
+    public void TheDroneIsFasterByAQuarterForEachLevelOfTransportInTheOwnAreaWhereThePlayerStands()
+    {
+        MapWorld.Start();
+        Assert.Equal(0.125f, Game.GetDroneSpeed(), 4);
+        Session.Run("location " + MapWorld.EnemyPlace, "wait 0.5");
+        Assert.Equal(0.1f, Game.GetDroneSpeed(), 4);
+    }
 }
