@@ -1,10 +1,9 @@
 namespace DrasaNia
 {
-    // The two sides a player can join; Rogue is the side PubnubManager gives any other name. Order: the grid's UV rows.
+    // The two sides a player can join. Order: the grid's UV rows.
     public enum Faction
     {
         Human,
-        Evolved,
-        Rogue
+        Evolved
     }
 }

@@ -614,6 +614,7 @@ namespace DrasaNia
 						StartCoroutine( GameManager.UpdatePlayerPositionToPubNub() );
 						StartCoroutine( GameManager.UpdatePlayerData() );
 						StartCoroutine( GameManager.CheckOtherPlayerTimestamp() );
+						StartCoroutine( GameManager.CheckOtherDronesTimestamp() );
 				
 					}
 			}

@@ -736,7 +736,7 @@ namespace DrasaNia
             var playerData = new PlayerData()
             {
                 ID = (string)map["userId"],
-                Faction = factionString.ToLower() == "evolved" ? Faction.Evolved : Faction.Rogue,
+                Faction = factionString.ToLower() == "evolved" ? Faction.Evolved : Faction.Human,
                 nickName = (string)map["nickName"]
             };
 

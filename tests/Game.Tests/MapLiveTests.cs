@@ -183,4 +183,70 @@ public class MapLiveTests
         output = Session.Call(() => Managers.PubnubManager.UpdatePlayerData("[" + other.ToJSONString() + ",\"1\",\"track_x\"]"));
         Assert.Contains("api/user/details?ids=bob1", output);
     }
+
+    /// <summary>Another client's message on the prepared world's territory channel of KIND (track or area).</summary>
+    static string Territory(string kind, string json)
+    {
+        return "publish " + kind + "_1202213311101000 " + json;
+    }
+
+    static string Track(string id, string lat, string lon, string more = "")
+    {
+        return Territory("track", "{\"id\":\"" + id + "\",\"lat\":\"" + lat + "\",\"lon\":\"" + lon + "\",\"rotation\":\"90\"" + more + "}");
+    }
+
+    [Fact]
+    public void TrackingPublishesTheOwnPositionAndShowsAnotherPlayerMovingUntilSilentFor20Seconds()
+    {
+        MapWorld.Start();
+        string output = Session.Run("wait 1", Track("p-bob", "46.070134", "11.120567"), "wait 0.5");
+        Assert.Contains("/publish/pub-key/sub-key/0/track_1202213311101000/0/%7B%22id%22%3A%22p-ann%22", output);
+        Assert.Contains("api/user/details?ids=p-bob", output);
+        PlayerGameIcon bob = GameObject.Find("UIRoot/GUI/mapGrid/p-bob").GetComponent<PlayerGameIcon>();
+        Assert.Equal("bob", bob.PlayerData.nickName);
+
+        Vector3 before = bob.transform.position;
+        Session.Run(Track("p-bob", "46.0702", "11.1208"), "wait 2");
+        Assert.Equal(Managers.Game.Map[new GeoLocation(11.1208f, 46.0702f)], bob.ReportedPosition);
+        Assert.True((bob.transform.position - bob.ReportedPosition).magnitude < (before - bob.ReportedPosition).magnitude / 10);
+        bool[] shown = new[] { 17, 2 }.Select(seconds => { Session.Run("wait " + seconds); return Session.Shown("UIRoot/GUI/mapGrid/p-bob"); }).ToArray();
+        Assert.Equal(new[] { true, false }, shown);
+    }
+
+    [Fact]
+    public void AnotherPlayersBusyDroneIsShownInItsFactionUntilSilentFor20Seconds()
+    {
+        MapWorld.Start();
+        Session.Run(Track("p-bob", "46.0701", "11.1203", ",\"drone\":\"1\",\"faction\":\"evolved\""), "wait 0.5");
+        Drone drone = GameObject.Find("UIRoot/GUI/mapGrid/p-bob").GetComponent<Drone>();
+        Assert.Same(drone.evolvedDroneMaterial, drone.renderer.sharedMaterial);
+        Session.Run("wait 21");
+        Assert.False(Session.Shown("UIRoot/GUI/mapGrid/p-bob"));
+    }
+
+    [Fact]
+    public void ActivityMessagesRecolourClaimedAreasFetchNewOrUpgradedBuildingsAndOwnerMessagesAreShown()
+    {
+        const string Next = "1202213311101000321";
+        MapWorld.Start(prefs: "{\"ints\":{\"drasania.claimedAreaId\":1},\"strings\":{\"drasania.email\":\"ann@x.io\",\"drasania.password\":\"secret12\",\"drasania.claimedAreaId[0]\":\"" + MapWorld.Own + "\"}}");
+        Session.Run(Territory("area", "{\"userId\":\"p-bob\",\"areaId\":\"" + MapWorld.Free + "\",\"faction\":\"evolved\",\"nickName\":\"bob\",\"activityType\":\"claim\"}"),
+            Territory("area", "{\"userId\":\"p-eve\",\"areaId\":\"" + Next + "\",\"faction\":\"human\",\"nickName\":\"eve\",\"activityType\":\"claim\"}"));
+        Assert.Equal(new Faction?[] { Faction.Evolved, Faction.Human }, new[] { MapWorld.Free, Next }.Select(a => Managers.Game.GetArea(a).ownerFaction));
+        Assert.Equal("bob", Managers.Game.GetArea(MapWorld.Free).ownerNickName);
+
+        JObject state = MapWorld.State();
+        JObject added = (JObject)state["structures"][0].DeepClone();
+        added["properties"]["_id"] = "st-bob";
+        added["properties"]["areaId"] = MapWorld.Enemy;
+        ((JArray)state["structures"]).Add(added);
+        File.WriteAllText(Path.Combine(Session.Data, "map-server.json"), state.ToString());
+        string output = Session.Run(Territory("area", "{\"buildingId\":\"st-bob\",\"areaId\":\"" + MapWorld.Enemy + "\",\"playerId\":\"p-bob\",\"activityType\":\"structureAdded\"}"),
+            Territory("area", "{\"buildingId\":\"poi-cafe\",\"activityType\":\"updatePoi\"}"), "wait 0.5");
+        Assert.Contains("api/buildings/" + MapWorld.Enemy + "/st-bob", output);
+        Assert.Contains(Managers.Game.GetArea(MapWorld.Enemy).PointsOfInterest, b => b.id == "st-bob");
+        Assert.Contains("api/buildings/" + MapWorld.Enemy + "/poi-cafe", output);
+
+        Session.Run("publish area_owner_" + MapWorld.Own + " \"Your area is under attack\"", "wait 0.2");
+        Assert.StartsWith("[\"Your area is under attack\"", MapSession.Label("UIRoot/GUI/messageBox/label"));
+    }
 }

@@ -19,9 +19,9 @@ static class MapWorld
     const string SavedLogin = "{\"strings\":{\"drasania.email\":\"ann@x.io\",\"drasania.password\":\"secret12\"}}";
 
     /// <summary>Starts the map game on the prepared world (and its vector tile with tiles) and waits until the grid is on the map.</summary>
-    public static string Start(bool tiles = false)
+    public static string Start(bool tiles = false, string prefs = SavedLogin)
     {
-        string output = MapSession.Start(SavedLogin);
+        string output = MapSession.Start(prefs);
         Prepare(Session.Data);
         if (tiles)
             output += Session.Restart("--location", MapSession.Location, "--tiles", Path.Combine(Session.Data, "tiles"));
