@@ -231,4 +231,23 @@ public class MapActionTests
         Session.Run("location " + MapWorld.EnemyPlace, "wait 0.5");
         Assert.Equal(0.1f, Game.GetDroneSpeed(), 4);
     }
+
+    [Fact]
+    public void ARaidNeedsStockInTheAreaAndEndsWhenItsTimeRunsOut()
+    {
+        MapWorld.Start();
+        Server(state => { state["areas"][1]["resources"] = new JObject { ["coin"] = 0, ["energy"] = 0 }; state["pois"][1]["properties"]["resources"] = new JObject { ["coin"] = 0, ["energy"] = 0 }; });
+        Session.Restart("--location", MapWorld.EnemyPlace);
+        string output = Session.Run("wait 9", "tap Managers/game/gridOverlay " + MapWorld.EnemyPlace, "wait 0.5", Right, "wait 1");
+        Assert.DoesNotContain("api/area/startRaid", output);
+        Assert.Equal("NO RESOURCES TO RAID IN THE AREA.", Notice());
+
+        Server(state => state["areas"][1]["resources"] = new JObject { ["coin"] = 2, ["energy"] = 1 });
+        output = Session.Run("tap Managers/game/gridOverlay " + MapWorld.EnemyPlace, "wait 0.5", Right, "wait 110");
+        Assert.Contains("api/area/startRaid/" + MapWorld.Enemy, output);
+        Assert.DoesNotContain("api/area/finishRaid", output);
+        output = Session.Run("wait 12");
+        Assert.Contains("api/area/finishRaid/" + MapWorld.Enemy, output);
+        Assert.False(Session.Shown("UIRoot/GUI/raidBarGameObject"));
+    }
 }

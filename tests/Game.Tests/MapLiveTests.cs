@@ -206,7 +206,8 @@ public class MapLiveTests
         Assert.Equal("bob", bob.PlayerData.nickName);
 
         Vector3 before = bob.transform.position;
-        Session.Run(Track("p-bob", "46.0702", "11.1208"), "wait 2");
+        output = Session.Run(Track("p-bob", "46.0702", "11.1208"), "wait 2");
+        Assert.Contains("/publish/pub-key/sub-key/0/p-bob/0/", output);
         Assert.Equal(Managers.Game.Map[new GeoLocation(11.1208f, 46.0702f)], bob.ReportedPosition);
         Assert.True((bob.transform.position - bob.ReportedPosition).magnitude < (before - bob.ReportedPosition).magnitude / 10);
         bool[] shown = new[] { 17, 2 }.Select(seconds => { Session.Run("wait " + seconds); return Session.Shown("UIRoot/GUI/mapGrid/p-bob"); }).ToArray();
@@ -248,5 +249,17 @@ public class MapLiveTests
 
         Session.Run("publish area_owner_" + MapWorld.Own + " \"Your area is under attack\"", "wait 0.2");
         Assert.StartsWith("[\"Your area is under attack\"", MapSession.Label("UIRoot/GUI/messageBox/label"));
+    }
+
+    [Fact]
+    public void TheOwnersBlockToldByPubNubStopsTheRaidersBar()
+    {
+        MapWorld.Start();
+        Session.Run("location " + MapWorld.EnemyPlace, "wait 0.5", "tap Managers/game/gridOverlay " + MapWorld.EnemyPlace, "wait 0.5",
+            "call UIRoot/GUI/popupMenu/BottomRightAnchor/popupButtonsPrefabRight(Clone) PopupButton.OnClick", "wait 1");
+        string output = Session.Run(Territory("area", "{\"raiderId\":\"p-ann\",\"areaId\":\"" + MapWorld.Enemy + "\",\"status\":\"block\",\"resources\":{\"coin\":\"1\",\"energy\":\"1\"},\"activityType\":\"raid\"}"), "wait 0.5");
+        Assert.False(Session.Shown("UIRoot/GUI/raidBarGameObject"));
+        Assert.False(Managers.Game.GetArea(MapWorld.Enemy).raidData.isBeingRaided);
+        Assert.Contains("api/user/details?ids=p-ann", output);
     }
 }
