@@ -21,10 +21,11 @@ public class PubnubTrackingData
         json["lon"] = lon.ToString();
         json["lat"] = lat.ToString();
         json["rotation"] = rotation.ToString();
-        // The drone flag is sent as "1" or "0"; "faction" is omitted entirely when null.
+        // The drone flag is sent as "1" or "0"; "faction" (lower case, as ParseFaction reads it) is
+        // omitted entirely when null.
         json["drone"] = isDrone ? "1" : "0";
         if (faction != null)
-            json["faction"] = faction.Value.ToString();
+            json["faction"] = faction.Value.ToParameterString();
 
         return json.ToString(string.Empty);
     }

@@ -201,6 +201,7 @@ public class MapActionTests
 
         string output = Session.Run(Left, "wait 1", Bus, "wait 0.5", Left, "wait 0.5");
         Assert.DoesNotContain("api/buildings/harvest", output);
+        Assert.Matches("track_1202213311101000/0/%7B%22id%22%3A%22p-ann%22\\S*%22drone%22%3A%221%22%2C%22faction%22%3A%22human%22", output);
         Assert.Equal("DRONE ALREADY IN USE", Notice());
         Assert.True(Managers.Game.localDrone.IsBusy);
         output = Session.Run("wait 40");
