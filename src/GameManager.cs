@@ -125,8 +125,9 @@ public class GameManager : IZSingleton<GameManager>
         PlayerList.Clear();
         float lobbyTime = matchRules.lobbyCountDownTime > 0 ? matchRules.lobbyCountDownTime : fpsDefaults.matchCountdown;
         startMatchRemainingTime = lobbyTime - (DataConnection.ServerTimestamp - matchRules.matchStartTime) / 1000f;
-        if (playerManager != null)
-            IZSingleton<ClassSelectionManager>.Instance.StartLobby();
+        // The local player's manager is made now; it asks the match for a player id.
+        _ = playerManager;
+        IZSingleton<ClassSelectionManager>.Instance.StartLobby();
     }
 
     /// <summary>
@@ -183,14 +184,13 @@ public class GameManager : IZSingleton<GameManager>
     public void ChangeTeam(Team team)
     {
         selectedTeam = team;
-        GlobalGameManager.playerTeamForCurrentMatch = team;
         playerManager.MainPlayer.team = team;
         playerManager.UpdatePlayer();
     }
 
     /// <summary>
-    /// The match scene: the class's weapons and ability, the blaster's config and its hits, the pre-match
-    /// countdown, then PLAYING until matchDuration is over.
+    /// The match scene: the class's weapons and ability, the blaster's config and its hits, the
+    /// pre-match countdown, then PLAYING until matchDuration is over.
     /// </summary>
     private IEnumerator StartMatch()
     {

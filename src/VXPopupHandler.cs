@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Firebase.Analytics;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
