@@ -574,6 +574,7 @@ public static class Program
             {
                 swipe.GetType().GetField("onTurningOn").SetValue(swipe, new List<EventDelegate> { new EventDelegate(options, "OnBatterySaverOn") });
                 swipe.GetType().GetField("onTurningOff").SetValue(swipe, new List<EventDelegate> { new EventDelegate(options, "OnBatterySaverOff") });
+                swipe.GetType().GetField("isEnable").SetValue(swipe, true);
             }
             Make<FollowLinker>("FollowLinker", options.gameObject);
             Make<UrlLinkOpener>("ForumButton", options.gameObject).URL = "https://forum.game.example/";
