@@ -523,7 +523,8 @@ public static class Program
             root.AddComponent<ClickSoundManager>();
             Make<UILandingPage>("LandingPage", root).showOnStart = true;
             Make<TacticalNoteUI>("TacticalUserWarning", root);
-            Make<UISignUpPage>("SignUpPage", root);
+            UISignUpPage signUp = Make<UISignUpPage>("SignUpPage", root);
+            signUp.GetComponentInChildren<Toggle>(true).onValueChanged.AddListener(on => signUp.CheckValuePressed());
             Make<UILoginSelectionPage>("LoginSelectionPage", root);
             Make<UILoginPage>("LoginPage", root);
             Make<UIUsernameRegistrationPage>("UsernamePage", root);
@@ -588,7 +589,10 @@ public static class Program
             UIChangeMail changeMail = Make<UIChangeMail>("ChangeMailPage", root);
             Typed(changeMail.newPassword, changeMail.newPasswordConfirmation);
             Make<UIProfilePage>("ProfilePage", root);
-            Make<Page>("ProfileSettingsPage", root).gameObject.AddComponent<ProfileUpdateManager>();
+            ProfileUpdateManager profileUpdate = Make<Page>("ProfileSettingsPage", root).gameObject.AddComponent<ProfileUpdateManager>();
+            profileUpdate.nicknameInput.onValueChanged.AddListener(text => profileUpdate.OnNickChanged());
+            profileUpdate.emailInput.onValueChanged.AddListener(text => profileUpdate.OnEmailChanged());
+            profileUpdate.passwordInput.onValueChanged.AddListener(text => profileUpdate.OnPasswordChanged());
             Make<UIAddInceptorPage>("AddInceptorPage", root);
             Make<UIPairingFailurePage>("PairingFailurePage", root);
             Make<UITakePicturePage>("TakePicturePage", root);
