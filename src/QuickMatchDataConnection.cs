@@ -246,11 +246,16 @@ public sealed class QuickMatchDataConnection : IZSingleton<QuickMatchDataConnect
 
     /// <summary>
     /// Waits, polling once a second, until the Inceptor manager is ready. It then stores the
-    /// activation location under usersPrivate and retries the whole routine if the write fails.
+    /// activation location under usersPrivate and retries the whole routine, a second later, if the
+    /// write fails.
     /// </summary>
-    IEnumerator checkInceptorConnectionRoutine(Coordinates coords)
+    IEnumerator checkInceptorConnectionRoutine(Coordinates coords, bool retry = false)
     {
         isSaveFirstLocationRoutineRunning = true;
+        if (retry)
+        {
+            yield return new WaitForSeconds(1);
+        }
         while (!IZSingleton<InceptorManagerv2>.Instance.IsInceptorReady)
         {
             yield return new WaitForSeconds(1);
@@ -264,7 +269,7 @@ public sealed class QuickMatchDataConnection : IZSingleton<QuickMatchDataConnect
             }
             else
             {
-                StartCoroutine(checkInceptorConnectionRoutine(coords));
+                StartCoroutine(checkInceptorConnectionRoutine(coords, true));
             }
 
         });
@@ -276,12 +281,16 @@ public sealed class QuickMatchDataConnection : IZSingleton<QuickMatchDataConnect
 
     /// <summary>
     /// Waits until GPS is running, then stores the last known location. A failed write starts the
-    /// routine again with the same coordinates.
+    /// routine again with the same coordinates, a second later.
     /// </summary>
-    IEnumerator SetLastKnownLocation(Coordinates coords)
+    IEnumerator SetLastKnownLocation(Coordinates coords, bool retry = false)
     {
 
         isSetLastKnownLoactionRunning = true;
+        if (retry)
+        {
+            yield return new WaitForSeconds(1);
+        }
         while (IZSingleton<LocationManager>.Instance.gpsStatus != LocationManager.GPSStatus.Running)
         {
             yield return new WaitForSeconds(1);
@@ -295,7 +304,7 @@ public sealed class QuickMatchDataConnection : IZSingleton<QuickMatchDataConnect
             }
             else
             {
-                StartCoroutine(SetLastKnownLocation(coords));
+                StartCoroutine(SetLastKnownLocation(coords, true));
             }
 
         });

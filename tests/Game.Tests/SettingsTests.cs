@@ -32,15 +32,17 @@ public class SettingsTests
     [Fact]
     public void BackgroundChecksShowTheConnectionAndBluetoothPopups()
     {
-        Session.SignedUp("ann@x.io", "secret12", "ann");
+        Session.SignedUp("ann@x.io", "secret12", "ann", "--location", "45.0,9.0");
         Assert.True(GlobalGameManager.goodConnection);
 
-        Session.Run("internet off", "wait 6");
+        // A move offline: the location write fails and is tried again a second later, until online.
+        Session.Run("internet off", "location 45.001,9.001", "wait 6");
         Assert.Equal("ConnectionCheck", Session.Text("PopupManager/messageBox/title"));
         Assert.False(GlobalGameManager.goodConnection);
         Session.Run("internet on", "wait 6");
         Assert.False(Session.Shown("PopupManager/messageBox"));
         Assert.True(GlobalGameManager.goodConnection);
+        Assert.Equal(45.001, (double)Session.Database()["usersPrivate"][Auth.Instance.UserId]["lastLocation"]["latitude"], 3);
 
         Session.Run("bluetooth off", "wait 1");
         Assert.Equal("BLUETOOTH ISSUE", Session.Text("PopupManager/messageBox/title"));
