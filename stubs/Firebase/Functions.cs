@@ -1,6 +1,6 @@
 // Stand-in for the back end's database functions (a game's server, not rebuilt): what the server
 // answers when the app writes a request the app then waits for (share and sell codes, the users
-// near a position).
+// near a position), and the index of the usernames taken that it keeps.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -33,6 +33,10 @@ namespace Firebase.Database
                 }
                 if (path.Length == 2 && path[0] == "nearbyUsers")
                     AnswerNearby(path[1]);
+                // usersPublic/{uid}/username: usernames/{name} = uid, the names taken.
+                if (path.Length >= 2 && path[0] == "usersPublic" && (path.Length == 2 || path[2] == "username")
+                    && Tree.ReadAt(new[] { "usersPublic", path[1], "username" }) is JValue name && name.Type == JTokenType.String)
+                    Tree.Write(new[] { "usernames", (string)name }, path[1]);
                 // sellQrcode/{uid}/ask: the code that hands the blaster over.
                 if (path.Length == 3 && path[0] == "sellQrcode" && path[2] == "ask")
                 {

@@ -71,7 +71,7 @@ public class AccountTests
     {
         Session.SignedUp("ann@x.io", "secret12", "ann");
         Session.Run("call PageManager PageManager.ShowPage UsernamePage", "wait 1",
-            "db usernames/bob \"someone\"", "db tacticalUsernames/carl \"someone\"", "db usernames/ann2 \"" + Auth.Instance.UserId + "\"");
+            "db usersPublic/someone/username \"bob\"", "db tacticalUsernames/carl \"someone\"", "db usernames/ann2 \"" + Auth.Instance.UserId + "\"");
 
         foreach (string taken in new[] { "bob", "carl" })
         {
