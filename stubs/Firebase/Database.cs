@@ -126,9 +126,22 @@ namespace Firebase.Database
             remove { Tree.Unsubscribe(this, Listen.ChildRemoved, value); }
         }
 
+        /// <summary>Answers at once; a read made offline is answered once the phone is online again, as the SDK does.</summary>
         public Task<DataSnapshot> GetValueAsync()
         {
-            return Done.Ok(Tree.Read(this));
+            if (UnityEngine.Application.internetReachability != UnityEngine.NetworkReachability.NotReachable)
+                return Done.Ok(Tree.Read(this));
+            TaskCompletionSource<DataSnapshot> answer = new TaskCompletionSource<DataSnapshot>();
+            Action online = null;
+            online = () =>
+            {
+                if (UnityEngine.Application.internetReachability == UnityEngine.NetworkReachability.NotReachable)
+                    UnityEngine.Engine.Post(online);
+                else
+                    answer.SetResult(Tree.Read(this));
+            };
+            UnityEngine.Engine.Post(online);
+            return answer.Task;
         }
 
         public Query OrderByChild(string path)

@@ -36,9 +36,10 @@ public class SettingsTests
         Assert.True(GlobalGameManager.goodConnection);
 
         // A move offline: the location write fails and is tried again a second later, until online.
-        Session.Run("internet off", "location 45.001,9.001", "wait 6");
+        // The ping's read waits for the internet: it times out.
+        string log = Session.Run("internet off", "location 45.001,9.001", "wait 11");
         Assert.Equal("ConnectionCheck", Session.Text("PopupManager/messageBox/title"));
-        Assert.False(GlobalGameManager.goodConnection);
+        Assert.Contains("Analytics event badconnection {event: bad connection", log);
         Session.Run("internet on", "wait 6");
         Assert.False(Session.Shown("PopupManager/messageBox"));
         Assert.True(GlobalGameManager.goodConnection);
