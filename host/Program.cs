@@ -147,6 +147,11 @@ public static class Program
                 break;
             case "blaster":
                 string[] notification = rest.Split(' ', 2);
+                if (notification[0] == "battery")
+                {
+                    Blaster.BatteryLevel = int.Parse(notification[1]);
+                    break;
+                }
                 byte[] bytes = System.Convert.FromHexString((notification.Length > 1 ? notification[1] : "").Replace(" ", ""));
                 Engine.RunOnMain(() => Blaster.Notify(notification[0], bytes));
                 Engine.Frame();

@@ -34,10 +34,12 @@ namespace startechplus.ble
             return new BluetoothLeDevice();
         }
 
-        /// <summary>The host's device input: the phone's Bluetooth is switched on or off.</summary>
+        /// <summary>The host's device input: the phone's Bluetooth is switched on or off (off drops the link).</summary>
         public static void SetRadio(bool on)
         {
             radioOn = on;
+            if (!on)
+                Blaster.Drop();
             Action<string> state = radioState;
             if (state != null)
                 Engine.Post(() => state(on ? "Powered On" : "Powered Off"));
@@ -60,7 +62,7 @@ namespace startechplus.ble
                 if (round != scan)
                     return;
                 bool matches = serviceUuids == null || serviceUuids.Length == 0 || serviceUuids.Any(Blaster.HasService);
-                if (frame++ % 10 == 0 && Blaster.InReach && !Blaster.connected && matches)
+                if (frame++ % 10 == 0 && radioOn && Blaster.InReach && !Blaster.connected && matches)
                 {
                     discovered(Blaster.PeripheralId, Blaster.Name);
                     rssi?.Invoke(Blaster.PeripheralId, Blaster.Rssi.ToString());
@@ -184,7 +186,7 @@ namespace startechplus.ble
 
         static bool IsBlaster(string peripheralId)
         {
-            return Blaster.InReach && string.Equals(peripheralId, Blaster.PeripheralId, StringComparison.OrdinalIgnoreCase);
+            return radioOn && Blaster.InReach && string.Equals(peripheralId, Blaster.PeripheralId, StringComparison.OrdinalIgnoreCase);
         }
 
         /// <summary>The characteristic of a connected blaster, or null (logged) as a failed GATT call.</summary>

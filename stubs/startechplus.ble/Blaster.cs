@@ -56,7 +56,7 @@ namespace startechplus.ble
 
         /// <summary>
         /// The host's --blaster: the blaster named is in reach (null: none). Going out of reach
-        /// drops a connection; a blaster of another name is a new device, not bonded.
+        /// drops a connection; a blaster of another name is a new device, not bonded, at 87%.
         /// </summary>
         public static void BlasterInReach(string name)
         {
@@ -75,6 +75,7 @@ namespace startechplus.ble
             PeripheralId = string.Format("00:A0:50:38:{0:X2}:{1:X2}", (h >> 8) & 0xFF, h & 0xFF);
             SerialNumber = "INC" + (h % 1000000).ToString("D6");
             Bonded = false;
+            BatteryLevel = 87;
             values.Clear();
             Writes.Clear();
         }

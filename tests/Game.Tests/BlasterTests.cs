@@ -77,6 +77,15 @@ public class BlasterTests
         log = Session.Run("wait 15");
         Assert.Contains("[BleManagerv2] OnDiscoverServicesCompleted", log);
         Assert.True(IZSingleton<InceptorManagerv2>.Instance.IsInceptorReady);
+
+        // Bluetooth off drops the link; on again, the reconnect sends the config again.
+        Session.Call(() => IZSingleton<InceptorManagerv2>.Instance.Config(1, 2, 0, 0, 100, () => { }));
+        log = Session.Run("bluetooth off", "wait 2");
+        Assert.Contains("[GlobalGameManager] OnInceptorDisconnected", log);
+        Assert.True(Session.Shown("UIRoot/MainMenu/FightTab/batteryManager/disconnectedIcon"));
+        log = Session.Run("bluetooth on", "wait 20");
+        Assert.Contains("[InceptorConfigManager] inceptor REconnected", log);
+        Assert.Contains("BLE write CONFIG 0102000064", log);
     }
 
     [Fact]
@@ -141,8 +150,22 @@ public class BlasterTests
 
         Secured();
         Session.Run("wait 12");
-        int cells = Enumerable.Range(1, 5).Count(i => Session.Shown("UIRoot/MainMenu/FightTab/batteryManager/cellContainer/Cell" + i));
-        Assert.Equal(4, cells);
+        Assert.Equal(4, Cells());
+
+        // 55%: two cells and quick match refused; full: five cells and the quick match page.
+        Session.Run("blaster battery 55", "wait 31");
+        Assert.Equal(2, Cells());
+        Session.Run("call UIRoot/MainMenu/FightTab UIFightPage.OnQuickMatchButtonPressed", "wait 1");
+        Assert.False(Session.Shown("UIRoot/QuickMatchPage"));
+        Session.Run("blaster battery 100", "wait 31");
+        Assert.Equal(5, Cells());
+        Session.Run("call UIRoot/MainMenu/FightTab UIFightPage.OnQuickMatchButtonPressed", "wait 1");
+        Assert.True(Session.Shown("UIRoot/QuickMatchPage"));
+    }
+
+    static int Cells()
+    {
+        return Enumerable.Range(1, 5).Count(i => Session.Shown("UIRoot/MainMenu/FightTab/batteryManager/cellContainer/Cell" + i));
     }
 
     [Fact]
