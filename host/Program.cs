@@ -76,7 +76,14 @@ public static class Program
             Console.Error.WriteLine(game + ": no scenes are in the build yet");
             return false;
         }
-        Engine.LoadScene(0);
+        if (Option(options, "--scene") == null)
+            Engine.LoadScene(0);
+        else
+        {
+            // The editor's Play of one scene: the app starts in it.
+            Engine.RunOnMain(() => SceneManager.LoadScene(Option(options, "--scene")));
+            Engine.Frame();
+        }
         return true;
     }
 
@@ -277,10 +284,10 @@ public static class Program
     {
         if (type.IsEnum)
             return Enum.Parse(type, text);
-        if (type == typeof(PointerEventData))
+        if (type == typeof(PointerEventData) || type == typeof(Vector3))
         {
             float[] delta = text.Split(',').Select(v => float.Parse(v, CultureInfo.InvariantCulture)).ToArray();
-            return new PointerEventData { delta = new Vector2(delta[0], delta[1]) };
+            return type == typeof(Vector3) ? (object)new Vector3(delta[0], delta[1], 0) : new PointerEventData { delta = new Vector2(delta[0], delta[1]) };
         }
         return System.Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
     }
@@ -824,6 +831,7 @@ public static class Program
             bench.bytesToWrite = Enumerable.Range(0, 8).Select(i => Make<Text>("Byte" + i, bench.gameObject)).ToArray();
             bench.hitNotified.gameObject.AddComponent<RawImage>();
             bench.sghNotified.gameObject.AddComponent<RawImage>();
+            bench.colorSelecter.AddOptions(BleCharacteristics.ColorList.Keys.ToList());
             foreach (composeString.configType type in new[] { composeString.configType.CONFIG, composeString.configType.SHOOT })
             {
                 composeString compose = Make<composeString>(type + "Composer");
@@ -840,12 +848,13 @@ public static class Program
             Make<Button>("ShootButton").gameObject.AddComponent<buttonVisibility>().enableIfConnected = true;
             Make<InceptorStats>("Stats");
         });
-        // The Gamelogic folder's example of the recycling list: no code loads it, so only a test does.
+        // The Gamelogic folder's example of the recycling list: no code loads it: `--scene` starts in it.
         Engine.RegisterScene(RecyclingListScene, () =>
         {
             GameObject scrollView = Make<UIScrollView>("ScrollView").gameObject;
             scrollView.GetComponent<UIScrollView>().movement = UIScrollView.Movement.Vertical;
-            scrollView.AddComponent<UIPanel>();
+            // Its clip region shows the five slots the grid shows at once.
+            scrollView.AddComponent<UIPanel>().baseClipRegion = new Vector4(0, -400, 100, 900);
             Gamelogic.UIGridExtension grid = Make<Gamelogic.UIGridExtension>("Grid", scrollView);
             grid.arrangement = UIGrid.Arrangement.Vertical;
             Gamelogic.UIGridController controller = grid.GetComponent<Gamelogic.UIGridController>();

@@ -147,8 +147,18 @@ namespace UnityEngine.UI
     public class Dropdown : Selectable
     {
         readonly List<string> options = new List<string>();
+        int m_Value;
 
-        public int value { get; set; }
+        /// <summary>The chosen option's index; choosing shows it in the caption.</summary>
+        public int value
+        {
+            get { return m_Value; }
+            set
+            {
+                m_Value = value;
+                RefreshShownValue();
+            }
+        }
 
         /// <summary>Shows the chosen option.</summary>
         public Text captionText;
@@ -156,11 +166,19 @@ namespace UnityEngine.UI
         public void ClearOptions()
         {
             options.Clear();
+            value = 0;
         }
 
         public void AddOptions(List<string> options)
         {
             this.options.AddRange(options);
+            RefreshShownValue();
+        }
+
+        void RefreshShownValue()
+        {
+            if (captionText != null)
+                captionText.text = m_Value >= 0 && m_Value < options.Count ? options[m_Value] : "";
         }
     }
 
