@@ -58,6 +58,7 @@ public static class Program
         ResetStatics();
         string[] facebook = Option(options, "--facebook")?.Split(',', 3);
         FB.SetDeviceAccount(facebook?[0], facebook?.ElementAtOrDefault(1), facebook?.ElementAtOrDefault(2));
+        FB.SetDeviceFriends(Option(options, "--facebook-friends"));
         Blaster.BlasterInReach(Option(options, "--blaster"));
         AndroidBleBridge.SetRadio(true);
         WebCamTexture.SetDeviceImage(Option(options, "--camera"));
@@ -642,7 +643,11 @@ public static class Program
             foreach (ClassStatsPanelManager classStats in root.GetComponentsInChildren<ClassStatsPanelManager>(true))
                 Lists(classStats, 4);
             foreach (PlayerStatsPanelManager playerStats in root.GetComponentsInChildren<PlayerStatsPanelManager>(true))
+            {
                 Lists(playerStats, 5);
+                // A friend's picture shows once it has loaded.
+                Array.ForEach(playerStats.friendsMiniImages, friend => friend.gameObject.SetActive(false));
+            }
         });
         Engine.RegisterScene(Global.FPSMatchConfigurationSceneName, () =>
         {

@@ -1,8 +1,11 @@
 // Stand-in for the Facebook SDK for Unity (a sign-in service, not rebuilt): logging in succeeds
 // only for the account the host was given (--facebook ID,NAME,EMAIL), else it is cancelled. The
-// Graph API answers "me" from that account; the stand-in knows no friends.
+// Graph API answers "me" from that account and "me/friends" from the friends the host gives
+// (--facebook-friends "ID,NAME,IMAGE;...": a picture file each).
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
 
 namespace Facebook.Unity
 {
@@ -53,6 +56,7 @@ namespace Facebook.Unity
     public static class FB
     {
         static string[] account;
+        static string[][] friends = new string[0][];
         static readonly Dictionary<string, string[]> tokens = new Dictionary<string, string[]>();
 
         public static bool IsInitialized { get; private set; }
@@ -65,6 +69,12 @@ namespace Facebook.Unity
             account = id == null ? null : new[] { id, name, email };
             IsInitialized = false;
             AccessToken.CurrentAccessToken = null;
+        }
+
+        /// <summary>The host's --facebook-friends: the account's friends (ID,NAME,IMAGE;...); null for none.</summary>
+        public static void SetDeviceFriends(string list)
+        {
+            friends = (list ?? "").Split(';', StringSplitOptions.RemoveEmptyEntries).Select(f => f.Split(',', 3)).ToArray();
         }
 
         /// <summary>The account (id, name, email) a token was issued for, as Facebook's server knows it.</summary>
@@ -109,7 +119,7 @@ namespace Facebook.Unity
             AccessToken.CurrentAccessToken = null;
         }
 
-        /// <summary>The Graph API: "me" answers the logged-in account; a friends list is empty.</summary>
+        /// <summary>The Graph API: "me" answers the logged-in account, "me/friends" its friends (id, first_name, picture.data.url).</summary>
         public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback, IDictionary<string, string> formData = null)
         {
             Result result = new Result { ResultDictionary = new Dictionary<string, object>() };
@@ -124,7 +134,12 @@ namespace Facebook.Unity
                 result.ResultDictionary["email"] = user[2];
             }
             else if (path == "me/friends")
-                result.ResultDictionary["data"] = new List<object>();
+                result.ResultDictionary["data"] = friends.Select(f => (object)new Dictionary<string, object>
+                {
+                    ["id"] = f[0],
+                    ["first_name"] = f[1],
+                    ["picture"] = new Dictionary<string, object> { ["data"] = new Dictionary<string, object> { ["url"] = new Uri(Path.GetFullPath(f[2])).AbsoluteUri } }
+                }).ToList();
             else
                 result.Error = "Unknown path components: /" + path;
             UnityEngine.Engine.Post(() => callback(result));
