@@ -96,8 +96,8 @@ public class ProfileBar : MonoBehaviour {
 
         int l = 0;
 
-        // Any xp above 20000 gives the top level, 10, with no next threshold shown.
-        if (levels[levels.Length-1] < xp) {
+        // 20000 xp and more give the top level, 10, with no next threshold shown.
+        if (levels[levels.Length-1] <= xp) {
             l = levels.Length-1;
             this.Exp.text = "XP " + xp + " // <color=#888888>-----</color>";
         } else {

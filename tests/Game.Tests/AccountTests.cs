@@ -191,4 +191,16 @@ public class AccountTests
         Assert.Equal("annie", (string)User("usersPublic")["username"]);
         Assert.Equal("annie", Auth.Instance.DisplayName);
     }
+
+    [Fact]
+    public void ProfileBarLevelStartsAtEachThresholdOfTheXpTableUpToTen()
+    {
+        Session.SignedUp("ann@x.io", "secret12", "ann");
+        foreach (int[] xpLevel in new[] { new[] { 199, 1 }, new[] { 200, 2 }, new[] { 19999, 10 }, new[] { 20000, 10 }, new[] { 50000, 10 } })
+        {
+            Session.Run("call UIRoot/MainMenu/ProfileBar ProfileBar.setPlayerLevel " + xpLevel[0]);
+            Assert.Equal(xpLevel[1].ToString(), Session.Text("UIRoot/MainMenu/ProfileBar/Level"));
+        }
+        Assert.Equal("XP 50000 // <color=#888888>-----</color>", Session.Text("UIRoot/MainMenu/ProfileBar/Exp"));
+    }
 }

@@ -51,6 +51,18 @@ public class ProfileTests
     }
 
     [Fact]
+    public void ALeaderboardEntryMissingForItsFirstTwoReadsIsFoundByTheLastRetry()
+    {
+        Session.SignedUp("ann@x.io", "secret12", "ann");
+        Session.Run("db leaderboard/0 {\"userId\":\"u2\",\"username\":\"bob\",\"score\":10}", "db leaderboard/2 {\"userId\":\"u3\",\"username\":\"carl\",\"score\":5}",
+            "call UIRoot/MainMenu/LeaderboardTabButton Button.onClick.Invoke", "wait 0.3");
+        // leaderboard/1 comes after its first two reads failed: the last retry finds it.
+        Session.Run("db leaderboard/1 {\"userId\":\"u4\",\"username\":\"dan\",\"score\":7}", "wait 5");
+        Text[] names = GameObject.Find("UIRoot/MainMenu/LeaderboardTab/Container").GetComponentsInChildren<Text>().Where(t => t.name == "userNameField").ToArray();
+        Assert.Equal(new[] { "bob", "dan", "carl" }, names.Select(t => t.text));
+    }
+
+    [Fact]
     public void NearbyTabListsTheUsersWithinTheRadiusNearestFirst()
     {
         Session.SignedUp("ann@x.io", "secret12", "ann", "--location", Location);
