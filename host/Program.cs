@@ -33,7 +33,7 @@ public static class Program
         }
         if (game != "shooter" && game != "map")
         {
-            Console.Error.WriteLine("usage: Host shooter|map [--data DIR] [--location LAT,LON] [--facebook ID,NAME,EMAIL] [--tiles DIR] [--blaster NAME] [--camera IMAGE] [--face] [--gallery IMAGE] [--capture] [--contacts \"NAME <EMAIL>;...\"]");
+            Console.Error.WriteLine("usage: Host shooter|map [--data DIR] [--location LAT,LON] [--facebook ID,NAME,EMAIL] [--facebook-friends \"ID,NAME,IMAGE;...\"] [--tiles DIR] [--blaster NAME] [--camera IMAGE] [--face] [--gallery IMAGE] [--capture] [--contacts \"NAME <EMAIL>;...\"] [--scene NAME]");
             return 2;
         }
         if (!Start(game, data ?? Path.Combine(Path.GetTempPath(), "game-data-" + Guid.NewGuid().ToString("N")), args))
