@@ -1,6 +1,6 @@
 // Stand-in for the native BLE plugin startechplus.ble (a device, not rebuilt): the Android bridge,
 // the radio the app uses on a phone. Bluetooth is on unless the host turns it off (then start-up
-// fails); it scans, connects, bonds, writes, reads and
+// fails and a link drops); it scans, connects, bonds, writes, reads and
 // subscribes to the simulated Blaster when the host has put one in reach. Callbacks come in a
 // later frame on the main thread (Engine.Post); ids are full lower-case UUIDs, as Android gives.
 using System;
