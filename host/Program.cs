@@ -647,6 +647,7 @@ public static class Program
             Replace(outdoor, "radarManager", radar.gameObject);
             outdoor.slider.onReleased.Add(new EventDelegate(outdoor, "OnSwitchRespawnEliminationPressed"));
             outdoor.slider.isEnable = true;
+            Make<Page>("OutdoorInfoPage", root);
             Replace(Make<UITeamSelectionPage>("TeamSelectionPage", root), "radarManager", radar);
             UIRespawnPointSelectionPage respawn = Make<UIRespawnPointSelectionPage>("RespawnPointSelectionPage", root);
             Replace(respawn, "map", radar.map.gameObject);
