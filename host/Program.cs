@@ -754,7 +754,13 @@ public static class Program
             teams.onReleased.Add(new EventDelegate(classes[0], "AskChange"));
             Replace(lobby, "teamSelector", teams);
             foreach (TeamManager roster in new[] { lobby.humanListManager, lobby.evolvedListManager })
+            {
                 Lists(roster.userPrefab.GetComponent<LobbyUser>(), 5);
+                // The row's animator: AskDestruction set plays its clip, whose event ends in DestroyMe.
+                RuntimeAnimatorController row = roster.userPrefab.GetComponent<Animator>().runtimeAnimatorController;
+                row.integerStates["AskDestruction"] = new[] { "Idle", "AskDestruction" };
+                row.endEvents["AskDestruction"] = "DestroyMe";
+            }
             // The older NGUI lobby pages, which an invitation opens through GameUIManager.
             foreach (UIPage page in new UIPage[] { OldPage<UIClassSelectionDeathMatchPage>("ClassSelectionDeathMatchPage", root), OldPage<UIClassSelectionTeamDeathMatchPage>("ClassSelectionTeamDeathMatchPage", root) })
             {

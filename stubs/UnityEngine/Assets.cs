@@ -310,6 +310,8 @@ namespace UnityEngine
                 triggers.Add(name);
             else
                 triggers.Remove(name);
+            if (runtimeAnimatorController.integerStates.ContainsKey(name))
+                SetInteger(name, value ? 1 : 0);
         }
 
         /// <summary>The state last played or moved on to; before any, the controller's default
@@ -353,7 +355,7 @@ namespace UnityEngine
         /// <summary>How long each clip plays, in seconds.</summary>
         public float clipLength { get; set; } = 0.3f;
 
-        /// <summary>Parameters whose value picks the state to play, by value.</summary>
+        /// <summary>Parameters whose value picks the state to play, by value (a bool's: false, true).</summary>
         public Dictionary<string, string[]> integerStates { get; } = new Dictionary<string, string[]>();
 
         /// <summary>The state played on the way between two ("From>To"); its exit leads on.</summary>
