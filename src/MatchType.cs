@@ -5,5 +5,6 @@ public enum MatchType
     DEATHMATCH_ELIMINATION,
     TEAM_DEATHMATCH_RESPAWN,
     TEAM_DEATHMATCH_ELIMINATION,
-    SINGLE_TEAM_DEATHMATCH
+    // The team deathmatch with respawn that the pages write, under the name PlayerManager tests.
+    SINGLE_TEAM_DEATHMATCH = TEAM_DEATHMATCH_RESPAWN
 }

@@ -34,8 +34,8 @@ public class MatchTests
     }
 
     /// <summary>
-    /// An outdoor team deathmatch with respawn points: ann of the humans at 45,9 and bob of the
-    /// evolved 20 m north, in the match after the lobby.
+    /// An outdoor team deathmatch with respawn points: ann of the humans at 45,9, bob of the
+    /// evolved 20 m north and cid of the humans, in the match after the lobby.
     /// </summary>
     static void InOutdoorMatch()
     {
@@ -48,6 +48,7 @@ public class MatchTests
             "call UIRoot/RespawnPointSelectionPage UIRespawnPointSelectionPage.OnRespawnPointConfirmation", "wait 0.5",
             "call PopupManager/messageBox/buttonContainer/ButtonPrefab(Clone) Button.onClick.Invoke", "wait 4",
             "db " + Game + "/players/playerID-2 {\"id\":2,\"username\":\"bob\",\"team\":1,\"life\":100,\"armor\":10,\"coordinates\":{\"latitude\":45.0002,\"longitude\":9.0}}",
+            "db " + Game + "/players/playerID-3 {\"id\":3,\"username\":\"cid\",\"team\":0,\"life\":100,\"armor\":10}",
             "wait 45", "location 45.00001,9.0", "wait 2");
     }
 
@@ -171,7 +172,7 @@ public class MatchTests
     }
 
     [Fact]
-    public void ADroppedAmmoKitIsPublishedAndPickedUpAndAnEnemyClaymoreHits()
+    public void ADroppedAmmoKitIsPublishedAndPickedUpOnlyAnEnemyClaymoreHitsAndTheDeadRespawnAtAPoint()
     {
         InOutdoorMatch();
         string log = Session.Run("call IngameHud/ability HudButton.OnMouseDown", "call IngameHud/ability HudButton.OnMouseUp", "wait 3");
@@ -181,9 +182,20 @@ public class MatchTests
         Assert.Contains("[ABILITY] manageAmmoKitEffects", log);
         Assert.Contains("ammoCratePrefab(Clone)", Session.Run("tree"));
 
-        Session.Run("db " + Game + "/notificationAbilityDrop/c1 {\"id\":\"c1\",\"abilityType\":3,\"abilityName\":\"CLAYMORE\",\"ownerID\":2,\"radius\":3,\"value\":100,\"duration\":60,\"spawnTime\":" + DataConnection.ServerTimestamp + ",\"location\":{\"latitude\":45.00001,\"longitude\":9.0}}", "wait 2");
+        string claymore = "/notificationAbilityDrop/c% {\"id\":\"c%\",\"abilityType\":3,\"abilityName\":\"CLAYMORE\",\"ownerID\":%,\"radius\":3,\"value\":100,\"duration\":60,\"spawnTime\":" + DataConnection.ServerTimestamp + ",\"location\":{\"latitude\":45.00001,\"longitude\":9.0}}";
+        Session.Run("db " + Game + claymore.Replace("%", "3"), "wait 2");
+        Assert.Equal(100, (int)Player(1)["life"]);
+        Session.Run("db " + Game + claymore.Replace("%", "2"), "wait 2");
         Assert.Equal(0, (int)Player(1)["armor"]);
         Assert.Equal(10, (int)Player(1)["life"]);
+
+        // Dead, the player comes back only inside a respawn point's radius (10 m); the HUD keeps the teams' kills.
+        Session.Run("blaster hit 020101000100", "wait 12");
+        Assert.True(GameManager.playerManager.isMainPlayerDead);
+        Assert.Equal("01", Session.Text("IngameHud/enemyScore"));
+        log = Session.Run("location 45.0,9.000254", "wait 12");
+        Assert.Contains("BLE write CONFIG 0101000164", log);
+        Assert.False(GameManager.playerManager.isMainPlayerDead);
     }
 
     [Fact]
