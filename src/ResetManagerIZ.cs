@@ -2,7 +2,8 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 
 /// <summary>
-/// Leaves a match: the match's manager goes, the reset scene loads, and from there the menu.
+/// Leaves a match: the match's manager goes, the match back end lets invites in again, the reset
+/// scene loads, and from there the menu.
 /// </summary>
 public static class ResetManagerIZ
 {
@@ -11,6 +12,7 @@ public static class ResetManagerIZ
         GameManager match = Object.FindObjectOfType<GameManager>();
         if (match != null)
             Object.Destroy(match.gameObject);
+        IZSingleton<QuickMatchDataConnection>.Instance.reset();
         SceneManager.sceneLoaded += BackToMain;
         SceneManager.LoadScene(Global.FPSResetScene);
     }

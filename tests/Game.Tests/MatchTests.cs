@@ -215,7 +215,7 @@ public class MatchTests
     }
 
     [Fact]
-    public void LeavingTheMatchRemovesThePlayerAndOpensMain()
+    public void LeavingTheMatchRemovesThePlayerAndOpensMainWhereANewGameInvitesAgain()
     {
         InMatch();
         Session.Run("call IngameHud IngameHud.ShowProfileMenu", "wait 0.5");
@@ -225,5 +225,8 @@ public class MatchTests
         Assert.Contains("BLE write PLAY 00", log);
         Assert.Null(Player(1));
         Assert.Equal(Global.FPSMainSceneName, Session.Run("scene").Trim());
+
+        Session.Run("db " + Game.Replace("gameID-1", "gameID-5") + " {\"ownerID\":\"u2\",\"matchRules\":{\"matchType\":1,\"placeType\":1,\"gameID\":5,\"matchStartTime\":" + DataConnection.ServerTimestamp + "},\"players\":{\"playerID-1\":{\"username\":\"bob\"}}}", "wait 2");
+        Assert.EndsWith("INVITED BY\nbob", Session.Text("PopupManager/messageBox/text"));
     }
 }
