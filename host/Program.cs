@@ -706,7 +706,9 @@ public static class Program
         {
             GameObject root = Make("UIRoot");
             root.tag = Global.uiRootTag;
-            Make<UIDroneResultPage>("DroneResultPage", root).showOnStart = true;
+            UIDroneResultPage result = Make<UIDroneResultPage>("DroneResultPage", root);
+            result.showOnStart = true;
+            result.scoresButton.SetActive(false); // shown once the scores are reported
             Make<UIDroneTutorialPage>("DroneTutorialPage", root);
         });
         Engine.RegisterScene(Global.HeadshotTutorial, () => Make<UIHeadshotTutorialPage>("HeadshotTutorialPage", UIRoot()));

@@ -167,7 +167,7 @@ namespace GooglePlayGames.BasicApi.Video
 namespace GooglePlayGames
 {
     /// <summary>The signed-in player; Authenticate signs in the phone's Google account.</summary>
-    public class PlayGamesLocalUser
+    public class PlayGamesLocalUser : UnityEngine.SocialPlatforms.ILocalUser
     {
         public bool authenticated { get; private set; }
 

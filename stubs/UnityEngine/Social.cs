@@ -1,6 +1,6 @@
-// Stand-in for Unity's Social API (Google Play Games / Game Center, a sign-in service): no one is
-// signed in to it here, so a score report fails, as Unity's does for a local user not
-// authenticated.
+// Stand-in for Unity's Social API (Google Play Games / Game Center, a sign-in service): its user is
+// Play Games' once the app activates it (no one before), a score report is printed and fails, as
+// Unity's does, for a local user not authenticated.
 using System;
 using UnityEngine.SocialPlatforms;
 
@@ -26,21 +26,22 @@ namespace UnityEngine
 
         static readonly ILocalUser user = new LocalUser();
 
+        /// <summary>The active platform's user: Play Games' once activated (its Activate makes it Social's platform).</summary>
         public static ILocalUser localUser
         {
-            get { return user; }
+            get { return (ILocalUser)GooglePlayGames.PlayGamesPlatform.Instance?.localUser ?? user; }
         }
 
-        /// <summary>The platform's leaderboards: the user is not signed in, so nothing opens.</summary>
+        /// <summary>The platform's leaderboards: they open for a signed-in user.</summary>
         public static void ShowLeaderboardUI()
         {
-            Debug.Log("Social.ShowLeaderboardUI: not signed in");
+            Debug.Log("Social.ShowLeaderboardUI" + (localUser.authenticated ? "" : ": not signed in"));
         }
 
         public static void ReportScore(long score, string board, Action<bool> callback)
         {
-            Debug.Log("Social.ReportScore " + score + " to " + board + ": not signed in");
-            callback?.Invoke(user.authenticated);
+            Debug.Log("Social.ReportScore " + score + " to " + board + (localUser.authenticated ? "" : ": not signed in"));
+            callback?.Invoke(localUser.authenticated);
         }
     }
 }
