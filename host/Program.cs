@@ -482,6 +482,14 @@ public static class Program
         hud.weaponAnimator.onReleased.Add(new EventDelegate(hud, "OnWeaponChanged"));
     }
 
+    /// <summary>The HUD's headshot marker (shown in debug mode): its Awake turns the camera's face detection on.</summary>
+    static void HeadshotMarker(IngameHud hud)
+    {
+        HeadShotMarker marker = Make<Image>("HeadShotMarker", hud.gameObject).gameObject.AddComponent<HeadShotMarker>();
+        marker.FaceDetected = Color.green;
+        marker.Undetected = Color.red;
+    }
+
     /// <summary>The tagged UI root a scene's pages go under.</summary>
     static GameObject UIRoot()
     {
@@ -728,9 +736,7 @@ public static class Program
             hud.eliminatedHUD.gameObject.SetActive(false);
             Make<Text>("ScoreTracker", hud.gameObject).gameObject.AddComponent<ScoreTracker>();
             Make<Text>("MultiplierTracker", hud.gameObject).gameObject.AddComponent<MultiplierTracker>();
-            HeadShotMarker marker = Make<Image>("HeadShotMarker", hud.gameObject).gameObject.AddComponent<HeadShotMarker>();
-            marker.FaceDetected = Color.green;
-            marker.Undetected = Color.red;
+            HeadshotMarker(hud);
         });
         Engine.RegisterScene(Global.HeadshotResults, () =>
         {
@@ -796,6 +802,7 @@ public static class Program
             HudControls(hud);
             Replace(hud, "cameraPreview", CameraFeed(camera));
             Make<BonusScoreNotificationController>("BonusScoreNotification");
+            HeadshotMarker(hud);
             ProfileMenu(hud);
         });
         Engine.RegisterScene(Global.leaderboardsSceneName, () =>
