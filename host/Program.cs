@@ -437,16 +437,16 @@ public static class Program
     }
 
     /// <summary>
-    /// The weapon prefabs: each with its WeaponManager and an animator whose controller starts
-    /// idle and moves on from the aim intro, shoot, reload, spawn and switch clips as the weapon's
-    /// controller asset does.
+    /// The weapon prefabs: each with its WeaponManager (the sniper rifle marked as one) and an
+    /// animator whose controller starts idle and moves on from the aim intro, shoot, reload, spawn
+    /// and switch clips as the weapon's controller asset does.
     /// </summary>
     static void Weapons()
     {
         foreach (WeaponType type in Enum.GetValues(typeof(WeaponType)))
         {
             GameObject prefab = Resources.Load<GameObject>("Weapons/" + EnumsUtility.GetWeponName(type));
-            prefab.GetComponent<WeaponManager>();
+            prefab.GetComponent<WeaponManager>().isSniperRifle = type == WeaponType.SNIPER;
             RuntimeAnimatorController controller = prefab.GetComponent<Animator>().runtimeAnimatorController;
             controller.defaultState = "Idle";
             foreach (string[] exit in new[] { new[] { "AimIntro", "AimLoop" }, new[] { "Shoot", "AimLoop" }, new[] { "NoAmmo", "AimLoop" }, new[] { "Reload", "Idle" }, new[] { "AimOutro", "Idle" }, new[] { "Spawn", "Idle" }, new[] { "Switch", "Idle" }, new[] { "Reset", "Idle" } })
@@ -505,6 +505,7 @@ public static class Program
     static CameraPreview CameraFeed(Camera gameCamera)
     {
         NativeCameraHandler handler = Make<NativeCameraHandler>("NativeCameraHandler");
+        handler.levelOfZoom = 1.5f; // the sniper scope's zoom, as the HUD's SniperZoomLevel
         CameraPreview preview = handler.cameraPreview;
         preview.transform.SetParent(Make<Camera>("CameraBackground", handler.gameObject).transform, false);
         preview.gameObject.AddComponent<MeshRenderer>();
