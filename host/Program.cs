@@ -701,7 +701,12 @@ public static class Program
                 foreach (string[] clip in new[] { new[] { "Scan", "StartScan" }, new[] { "ScanEnd", "EndScan" }, new[] { "Charge", "StartCharge" }, new[] { "Attack", "Shoot" } })
                     controller.enterEvents[clip[0]] = clip[1];
                 controller.endEvents["Hit"] = "Hit";
-                controller.endEvents["Death"] = "Death";
+                // The death clip plays on the dead drone the kill switches on; its event gives the rewards.
+                ai.deadDrone.gameObject.SetActive(false);
+                Replace(ai.deadDrone.gameObject.AddComponent<DroneEventCaster>(), "droneAiManager", ai);
+                RuntimeAnimatorController death = ai.deadDrone.gameObject.AddComponent<Animator>().runtimeAnimatorController;
+                death.defaultState = "Death";
+                death.endEvents["Death"] = "Death";
             }
             Weapons();
             IngameHud hud = Make<IngameHud>("IngameHud");

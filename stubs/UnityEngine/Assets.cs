@@ -1,7 +1,8 @@
 // Stand-ins for Unity's asset and inspector types the scripts name: ScriptableObject, Material,
 // Shader, AnimationCurve, Animator (keeps its parameters; plays no animation: a state it is told to
 // play becomes its current state, and moves on when its clip's time is up as the controller says;
-// the controller's states for a parameter's values and its animation events as the host gives them),
+// the controller's states for a parameter's values and its animation events as the host gives them;
+// nothing while its object is inactive),
 // its controller and clips, LayerMask and the attributes.
 using System;
 using System.Collections.Generic;
@@ -234,6 +235,8 @@ namespace UnityEngine
         /// the state the controller names (no clip is drawn).</summary>
         public void Play(int stateNameHash)
         {
+            if (!gameObject.activeInHierarchy)
+                return;
             currentState = stateNameHash;
             enteredAt = Time.time;
             started = true;
@@ -276,6 +279,8 @@ namespace UnityEngine
         int CurrentState()
         {
             RuntimeAnimatorController controller = runtimeAnimatorController;
+            if (!gameObject.activeInHierarchy)
+                return currentState;
             if (!started && controller.defaultState != null)
                 Play(StringToHash(controller.defaultState));
             if (!clipEnded && Time.time - enteredAt >= controller.clipLength)

@@ -44,8 +44,19 @@ public class DroneTests
     public void FireKillsTheDroneWhoseShotLowersArmourAndTheWaveResultLeadsToTheNextWave()
     {
         InDroneScene();
-        Session.Run("wait 20", "call IngameHud/shootButton HudButton.OnMouseDown", "aim Drone0(Clone)/drone", "wait 40", "call IngameHud/shootButton HudButton.OnMouseUp", "wait 5");
+        Session.Run("wait 30");
         Assert.True(int.Parse(Session.Text("IngameHud/armor")) < 100);
+
+        // The kill's reward comes with the death clip, and the dead drone shoots no more.
+        string log = Session.Run("call IngameHud/shootButton HudButton.OnMouseDown", "aim Drone0(Clone)/drone");
+        for (int i = 0; i < 600 && !log.Contains("DroneExplosion"); i++)
+            log = Session.Run("wait 0.1");
+        Session.Run("wait 0.5");
+        Assert.Equal(10, DroneGameManager.Instance.currentScore);
+        string armor = Session.Text("IngameHud/armor");
+        Session.Run("call IngameHud/shootButton HudButton.OnMouseUp", "wait 3");
+        Assert.Equal(armor, Session.Text("IngameHud/armor"));
+        Session.Run("wait 12");
         Assert.False(Session.Shown("Drone0(Clone)"));
 
         // The first wave's one drone scored its reward, 10, and the wave's result added its bonus:
