@@ -713,6 +713,8 @@ public static class Program
             Lists(hud.countdownHud, 10);
             HudControls(hud);
             Replace(hud, "cameraPreview", CameraFeed(camera));
+            // The elimination message (which would ask for a match's GameManager) stays hidden, as in HeadshotGameScene.
+            hud.eliminatedHUD.gameObject.SetActive(false);
             ProfileMenu(hud);
             Lists(Make<WaveHud>("WaveHud", hud.gameObject), 10);
         });
