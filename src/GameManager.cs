@@ -301,9 +301,8 @@ public class GameManager : IZSingleton<GameManager>
     }
 
     /// <summary>
-    /// A manager asked for outside a match (the HUD's eliminated message asks for one in the drone
-    /// and headshot scenes) goes with its scene, unless the lobby is next, so the next scenes don't
-    /// take it for a match.
+    /// A manager asked for outside a match goes with its scene, unless the lobby is next, so the
+    /// next scenes don't take it for a match.
     /// </summary>
     public override void OnAwake()
     {
@@ -381,7 +380,7 @@ public class GameManager : IZSingleton<GameManager>
     private IEnumerator ShowLeaderboard()
     {
         yield return new WaitForSeconds(leaderboardDelay);
-        bool teams = matchType == MatchType.TEAM_DEATHMATCH_ELIMINATION || matchType == MatchType.TEAM_DEATHMATCH_RESPAWN || matchType == MatchType.SINGLE_TEAM_DEATHMATCH;
+        bool teams = matchType == MatchType.TEAM_DEATHMATCH_ELIMINATION || matchType == MatchType.TEAM_DEATHMATCH_RESPAWN;
         IZSingleton<FadeManager>.Instance.FadeOut(() =>
         {
             SceneManager.LoadScene(teams ? Global.teamLeaderboardsSceneName : Global.leaderboardsSceneName);
@@ -410,7 +409,7 @@ public class GameManager : IZSingleton<GameManager>
     public void setPlayerInceptorLedColor()
     {
         Person player = playerManager.MainPlayer;
-        bool teams = matchType == MatchType.TEAM_DEATHMATCH_ELIMINATION || matchType == MatchType.TEAM_DEATHMATCH_RESPAWN || matchType == MatchType.SINGLE_TEAM_DEATHMATCH;
+        bool teams = matchType == MatchType.TEAM_DEATHMATCH_ELIMINATION || matchType == MatchType.TEAM_DEATHMATCH_RESPAWN;
         IZSingleton<InceptorManagerv2>.Instance.SetLedColor(teams ? (int)player.team : player.id, () => { });
     }
 
