@@ -156,6 +156,17 @@ public class MatchTests
     }
 
     [Fact]
+    public void AnEliminationLeftWithoutADeathAndWithEqualKillsAndScoresIsADraw()
+    {
+        InMatch();
+        Session.Run("db " + Game + "/players/playerID-2/life 0", "wait 6");
+        Assert.Equal(Global.leaderboardsSceneName, Session.Run("scene").Trim());
+        Assert.True(Session.Shown("FFAMatchResultManager/DrawBadge"));
+        Assert.False(Session.Shown("FFAMatchResultManager/VictoryBadge"));
+        Assert.False(Session.Shown("FFAMatchResultManager/DefeatBadge"));
+    }
+
+    [Fact]
     public void TeamEliminationGivesTheTeamResultsToTheTeamLeftAlive()
     {
         CreatingAMatch();
