@@ -450,16 +450,16 @@ public static class Program
     }
 
     /// <summary>
-    /// The weapon prefabs: each with its WeaponManager and an animator whose controller starts
-    /// idle and moves on from the aim intro, shoot, reload, spawn and switch clips as the weapon's
-    /// controller asset does.
+    /// The weapon prefabs: each with its WeaponManager (the sniper rifle marked as one) and an
+    /// animator whose controller starts idle and moves on from the aim intro, shoot, reload, spawn
+    /// and switch clips as the weapon's controller asset does.
     /// </summary>
     static void Weapons()
     {
         foreach (WeaponType type in Enum.GetValues(typeof(WeaponType)))
         {
             GameObject prefab = Resources.Load<GameObject>("Weapons/" + EnumsUtility.GetWeponName(type));
-            prefab.GetComponent<WeaponManager>();
+            prefab.GetComponent<WeaponManager>().isSniperRifle = type == WeaponType.SNIPER;
             RuntimeAnimatorController controller = prefab.GetComponent<Animator>().runtimeAnimatorController;
             controller.defaultState = "Idle";
             foreach (string[] exit in new[] { new[] { "AimIntro", "AimLoop" }, new[] { "Shoot", "AimLoop" }, new[] { "NoAmmo", "AimLoop" }, new[] { "Reload", "Idle" }, new[] { "AimOutro", "Idle" }, new[] { "Spawn", "Idle" }, new[] { "Switch", "Idle" }, new[] { "Reset", "Idle" } })
@@ -495,6 +495,14 @@ public static class Program
         hud.weaponAnimator.onReleased.Add(new EventDelegate(hud, "OnWeaponChanged"));
     }
 
+    /// <summary>The HUD's headshot marker (shown in debug mode): its Awake turns the camera's face detection on.</summary>
+    static void HeadshotMarker(IngameHud hud)
+    {
+        HeadShotMarker marker = Make<Image>("HeadShotMarker", hud.gameObject).gameObject.AddComponent<HeadShotMarker>();
+        marker.FaceDetected = Color.green;
+        marker.Undetected = Color.red;
+    }
+
     /// <summary>The tagged UI root a scene's pages go under.</summary>
     static GameObject UIRoot()
     {
@@ -510,6 +518,7 @@ public static class Program
     static CameraPreview CameraFeed(Camera gameCamera)
     {
         NativeCameraHandler handler = Make<NativeCameraHandler>("NativeCameraHandler");
+        handler.levelOfZoom = 1.5f; // the sniper scope's zoom, as the HUD's SniperZoomLevel
         CameraPreview preview = handler.cameraPreview;
         preview.transform.SetParent(Make<Camera>("CameraBackground", handler.gameObject).transform, false);
         preview.gameObject.AddComponent<MeshRenderer>();
@@ -669,6 +678,7 @@ public static class Program
             Replace(outdoor, "radarManager", radar.gameObject);
             outdoor.slider.onReleased.Add(new EventDelegate(outdoor, "OnSwitchRespawnEliminationPressed"));
             outdoor.slider.isEnable = true;
+            Make<Page>("OutdoorInfoPage", root);
             Replace(Make<UITeamSelectionPage>("TeamSelectionPage", root), "radarManager", radar);
             UIRespawnPointSelectionPage respawn = Make<UIRespawnPointSelectionPage>("RespawnPointSelectionPage", root);
             Replace(respawn, "map", radar.map.gameObject);
@@ -713,13 +723,20 @@ public static class Program
                 foreach (string[] clip in new[] { new[] { "Scan", "StartScan" }, new[] { "ScanEnd", "EndScan" }, new[] { "Charge", "StartCharge" }, new[] { "Attack", "Shoot" } })
                     controller.enterEvents[clip[0]] = clip[1];
                 controller.endEvents["Hit"] = "Hit";
-                controller.endEvents["Death"] = "Death";
+                // The death clip plays on the dead drone the kill switches on; its event gives the rewards.
+                ai.deadDrone.gameObject.SetActive(false);
+                Replace(ai.deadDrone.gameObject.AddComponent<DroneEventCaster>(), "droneAiManager", ai);
+                RuntimeAnimatorController death = ai.deadDrone.gameObject.AddComponent<Animator>().runtimeAnimatorController;
+                death.defaultState = "Death";
+                death.endEvents["Death"] = "Death";
             }
             Weapons();
             IngameHud hud = Make<IngameHud>("IngameHud");
             Lists(hud.countdownHud, 10);
             HudControls(hud);
             Replace(hud, "cameraPreview", CameraFeed(camera));
+            // The elimination message (which would ask for a match's GameManager) stays hidden, as in HeadshotGameScene.
+            hud.eliminatedHUD.gameObject.SetActive(false);
             ProfileMenu(hud);
             Lists(Make<WaveHud>("WaveHud", hud.gameObject), 10);
         });
@@ -727,7 +744,9 @@ public static class Program
         {
             GameObject root = Make("UIRoot");
             root.tag = Global.uiRootTag;
-            Make<UIDroneResultPage>("DroneResultPage", root).showOnStart = true;
+            UIDroneResultPage result = Make<UIDroneResultPage>("DroneResultPage", root);
+            result.showOnStart = true;
+            result.scoresButton.SetActive(false); // shown once the scores are reported
             Make<UIDroneTutorialPage>("DroneTutorialPage", root);
         });
         Engine.RegisterScene(Global.HeadshotTutorial, () => Make<UIHeadshotTutorialPage>("HeadshotTutorialPage", UIRoot()));
@@ -747,9 +766,7 @@ public static class Program
             hud.eliminatedHUD.gameObject.SetActive(false);
             Make<Text>("ScoreTracker", hud.gameObject).gameObject.AddComponent<ScoreTracker>();
             Make<Text>("MultiplierTracker", hud.gameObject).gameObject.AddComponent<MultiplierTracker>();
-            HeadShotMarker marker = Make<Image>("HeadShotMarker", hud.gameObject).gameObject.AddComponent<HeadShotMarker>();
-            marker.FaceDetected = Color.green;
-            marker.Undetected = Color.red;
+            HeadshotMarker(hud);
         });
         Engine.RegisterScene(Global.HeadshotResults, () =>
         {
@@ -775,7 +792,13 @@ public static class Program
             teams.onReleased.Add(new EventDelegate(classes[0], "AskChange"));
             Replace(lobby, "teamSelector", teams);
             foreach (TeamManager roster in new[] { lobby.humanListManager, lobby.evolvedListManager })
+            {
                 Lists(roster.userPrefab.GetComponent<LobbyUser>(), 5);
+                // The row's animator: AskDestruction set plays its clip, whose event ends in DestroyMe.
+                RuntimeAnimatorController row = roster.userPrefab.GetComponent<Animator>().runtimeAnimatorController;
+                row.integerStates["AskDestruction"] = new[] { "Idle", "AskDestruction" };
+                row.endEvents["AskDestruction"] = "DestroyMe";
+            }
             // The older NGUI lobby pages, which an invitation opens through GameUIManager.
             foreach (UIPage page in new UIPage[] { OldPage<UIClassSelectionDeathMatchPage>("ClassSelectionDeathMatchPage", root), OldPage<UIClassSelectionTeamDeathMatchPage>("ClassSelectionTeamDeathMatchPage", root) })
             {
@@ -809,6 +832,7 @@ public static class Program
             HudControls(hud);
             Replace(hud, "cameraPreview", CameraFeed(camera));
             Make<BonusScoreNotificationController>("BonusScoreNotification");
+            HeadshotMarker(hud);
             ProfileMenu(hud);
         });
         Engine.RegisterScene(Global.leaderboardsSceneName, () =>
