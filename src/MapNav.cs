@@ -6,8 +6,8 @@ using UnityEngine;
 /// GPS map navigation: starts the location service, takes the first fix as the map's origin
 /// (iniRef, the fix in the map's Mercator units, 1/100 of a metre at the equator), then
 /// follows the phone: userLat/userLon and the player's place on the map (cam, the map camera
-/// rig, is brought over it when the phone moves). In the tutorial the map is placed on a fixed location and no GPS is
-/// asked.
+/// rig, is brought over it when the phone moves; leaving the loaded block reloads the grid around it). In the
+/// tutorial the map is placed on a fixed location and no GPS is asked.
 /// </summary>
 public class MapNav : GameBehaviour
 {
@@ -19,6 +19,7 @@ public class MapNav : GameBehaviour
 	public float userLon;
 
 	bool tutorial;
+	Rect block;
 
 	public IEnumerator Reset(bool tutorial, GeoLocation start)
 	{
@@ -40,6 +41,7 @@ public class MapNav : GameBehaviour
 			SetPosition(Input.location.lastData.latitude, Input.location.lastData.longitude);
 		}
 		iniRef = Mercator(userLat, userLon);
+		block = Game.settings.GetBlock(new GeoLocation(userLon, userLat));
 		gpsFix = true;
 		ready = true;
 	}
@@ -60,6 +62,11 @@ public class MapNav : GameBehaviour
 		SetPosition(Input.location.lastData.latitude, Input.location.lastData.longitude);
 		Vector3 here = Mercator(userLat, userLon) - iniRef;
 		cam.position = new Vector3(here.x, cam.position.y, here.z);
+		if (Game.GameStarted && !block.Contains(new Vector2(userLon, userLat)))
+		{
+			block = Game.settings.GetBlock(new GeoLocation(userLon, userLat));
+			Game.UpdateGrid();
+		}
 	}
 
 	void SetPosition(float lat, float lon)

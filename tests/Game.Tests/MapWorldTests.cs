@@ -101,7 +101,7 @@ public class MapWorldTests
     static Game Game { get { return Managers.Game; } }
 
     [Fact]
-    public void GridLoadBuildsTheAreasSpawnsTheBuildingsNearestFirstAndTheCacheServesTheNextLoad()
+    public void GridLoadBuildsTheAreasSpawnsTheBuildingsNearestFirstTheCacheServesTheNextLoadAndAMoveOutOfTheBoxLoadsTheNext()
     {
         string output = MapWorld.Start();
 
@@ -122,6 +122,10 @@ public class MapWorldTests
         output = Session.Call(() => Managers.WWWManager.LoadBoundingBox(false));
         Assert.Matches("Territories. Found: [0-9]+. Missing: 0", output);
         Assert.DoesNotContain("fetchGridByTerritory", output);
+
+        output = Session.Run("location 46.07,11.134768", "wait 0.5");
+        Assert.Matches("Territories. Found: [0-9]+. Missing: 0", output);
+        Assert.NotNull(DrasaNia.GameManager.GetPlayerArea());
     }
 
     [Fact]
