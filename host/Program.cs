@@ -893,6 +893,9 @@ public static class Program
             meshes.road = new DrasaNia.LayerProperties { kindGroups = new DrasaNia.KindPropertiesList(), offset = 0.03f, width = 0.01f };
             managers.gameManager.debugSettings = new DrasaNia.GameManager.DebugSettings { pretendToBeInAnyArea = false };
             Make<DrasaNia.CameraZoomControls>("zoomControls", gui.hud);
+            foreach (Component part in new Component[] { gui.coinsBar, gui.energyBar, gui.experienceBar, gui.powerBar, gui.inviteFriendsButton, gui.cameraControls })
+                part.transform.SetParent(gui.hud.transform, false);
+            gui.inviteFriendsButton.onClick.Add(new EventDelegate(gui, "ShowInviteFriendsPanel"));
             gui.userPOICategoryDatas = new List<DrasaNia.StructureCategoryData>
             {
                 Structure("Solar Panel", DrasaNia.StructureCategory.SolarPanel, 10, 0, false),

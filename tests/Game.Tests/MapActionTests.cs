@@ -45,7 +45,7 @@ public class MapActionTests
         Assert.Equal("THE AREA HAS BEEN CLAIMED!", Notice());
         Assert.Equal(new[] { MapWorld.Free }, MapSession.GameManager.ClaimedAreaIDs);
         Assert.Equal("ann", Managers.Game.GetArea(MapWorld.Free).ownerNickName);
-        Assert.Equal("40", MapSession.Label("UIRoot/GUI/powerBar/valueLabel"));
+        Assert.Equal("40", MapSession.Label("UIRoot/GUI/hud/powerBar/valueLabel"));
         Assert.Equal("p-ann", (string)MapWorld.State()["areas"][2]["_owner"]);
 
         output = Session.Call(() => Managers.WWWManager.ClaimArea(MapWorld.Enemy));
@@ -59,12 +59,12 @@ public class MapActionTests
     {
         Press("PointOfInterestBusStop", Left);
         Assert.Equal("0 COINS AND 3 ENERGY HAS BEEN HARVESTED.", Notice());
-        Assert.Equal("15", MapSession.Label("UIRoot/GUI/energyBar/valueLabel"));
+        Assert.Equal("15", MapSession.Label("UIRoot/GUI/hud/energyBar/valueLabel"));
         Assert.Equal(0, (int)MapWorld.State()["pois"][2]["properties"]["resources"]["energy"]);
 
         Session.Run("tap Managers/game/gridOverlay " + MapSession.Location, "wait 0.5", Left, "wait 1");
         Assert.Equal("40 COINS AND 25 ENERGY HAVE BEEN TRANSFERED FROM BASE.", Notice());
-        Assert.Equal(new[] { "70", "40" }, new[] { "coinsBar", "energyBar" }.Select(b => MapSession.Label("UIRoot/GUI/" + b + "/valueLabel")));
+        Assert.Equal(new[] { "70", "40" }, new[] { "coinsBar", "energyBar" }.Select(b => MapSession.Label("UIRoot/GUI/hud/" + b + "/valueLabel")));
         Assert.Equal(0, Managers.Game.GetArea(MapWorld.Own).coins);
 
         string output = Session.Call(() => Managers.WWWManager.HarvestPOI(MapWorld.Own, "nothing", false));
@@ -76,7 +76,7 @@ public class MapActionTests
     {
         Press("PointOfInterestBank", Right);
         Assert.Equal("30 COINS & 12 ENERGY POINTS HAVE BEEN TRANFERED TO BANK.", Notice());
-        Assert.Equal("0", MapSession.Label("UIRoot/GUI/coinsBar/valueLabel"));
+        Assert.Equal("0", MapSession.Label("UIRoot/GUI/hud/coinsBar/valueLabel"));
         Assert.Equal(90, MapSession.GameManager.BanksWithPlayerMoney.Single().coin);
         Assert.Equal(90, (int)MapWorld.State()["deposits"][0]["coin"]);
         Session.Call(() => Managers.GUIManager.UpdateHud());
@@ -206,7 +206,7 @@ public class MapActionTests
         Assert.True(Managers.Game.localDrone.IsBusy);
         output = Session.Run("wait 40");
         Assert.Contains("api/buildings/harvest/" + MapWorld.Own + "/poi-bus?drone=true", output);
-        Assert.Equal("15", MapSession.Label("UIRoot/GUI/energyBar/valueLabel"));
+        Assert.Equal("15", MapSession.Label("UIRoot/GUI/hud/energyBar/valueLabel"));
         Assert.False(Managers.Game.localDrone.IsBusy);
         Assert.False(Session.Shown("Managers/game/localDrone"));
     }

@@ -91,16 +91,16 @@ public class MapSignupTests
 
         string output = Session.Run("tap Managers/game/gridOverlay " + TutorialWorld.PlayerPlace, "wait 0.5", TutorialWorld.Right, "wait 0.5");
         Assert.Equal(TutorialStep.Step4_3, Tutorial.CurrentStep);
-        Assert.Equal("65", MapSession.Label("UIRoot/GUI/powerBar/valueLabel"));
+        Assert.Equal("65", MapSession.Label("UIRoot/GUI/hud/powerBar/valueLabel"));
         output += Session.Run(TutorialWorld.Next, TutorialWorld.Next, "wait 1", TutorialWorld.Cafe, "wait 0.5", TutorialWorld.Harvest, "wait 0.5");
         Assert.Equal(TutorialStep.Step5_3, Tutorial.CurrentStep);
-        Assert.Equal("30", MapSession.Label("UIRoot/GUI/coinsBar/valueLabel"));
+        Assert.Equal("30", MapSession.Label("UIRoot/GUI/hud/coinsBar/valueLabel"));
 
         output += Session.Run(TutorialWorld.Next, TutorialWorld.Next, "wait 1", "tap Managers/game/gridOverlay " + TutorialWorld.PlayerPlace, "wait 0.5", TutorialWorld.Right, "wait 0.5");
         Assert.Equal("Good job! You blocked the raid.", MapSession.Label("Managers/tutorialManager/tutorialPanel/bodyLabel"));
         output += Session.Run(TutorialWorld.Next, "wait 1", "tap Managers/game/gridOverlay " + TutorialWorld.EvolvedPlace, "wait 0.5", TutorialWorld.Right, "wait 0.5");
         Assert.Equal(TutorialStep.Step8_3, Tutorial.CurrentStep);
-        Assert.Equal("35", MapSession.Label("UIRoot/GUI/powerBar/valueLabel"));
+        Assert.Equal("35", MapSession.Label("UIRoot/GUI/hud/powerBar/valueLabel"));
         Assert.DoesNotContain("area/claim", output);
         Assert.DoesNotContain("buildings/harvest", output);
         Assert.DoesNotContain("area/startRaid", output);

@@ -195,11 +195,11 @@ public class MapWorldTests
     public void TheHudShowsThePlayersDataAndPowerComesBackEachInterval()
     {
         MapWorld.Start();
-        Assert.Equal(new[] { "30", "12", "90", "ann Lv 2" }, new[] { "coinsBar/valueLabel", "energyBar/valueLabel", "powerBar/valueLabel", "experienceBar/label" }.Select(p => MapSession.Label("UIRoot/GUI/" + p)));
+        Assert.Equal(new[] { "30", "12", "90", "ann Lv 2" }, new[] { "coinsBar/valueLabel", "energyBar/valueLabel", "powerBar/valueLabel", "experienceBar/label" }.Select(p => MapSession.Label("UIRoot/GUI/hud/" + p)));
 
         string output = Session.Run("wait 60");
         Assert.Contains("api/user/updateHealth/" + MapWorld.Own, output);
-        Assert.Equal("91", MapSession.Label("UIRoot/GUI/powerBar/valueLabel"));
+        Assert.Equal("91", MapSession.Label("UIRoot/GUI/hud/powerBar/valueLabel"));
         Assert.Equal(91, (int)MapWorld.State()["players"][0]["power"]);
     }
 
