@@ -938,6 +938,11 @@ public static class Program
                 animated.gameObject.AddComponent<MapIconAnimator>().objectsToAnimate = new List<SetVertexColors> { animated.colorSwapper };
             foreach (Component box in new Component[] { gui.gameInfoSmallPopupBoxes.poiBox, gui.gameInfoSmallPopupBoxes.bankBox, gui.gameInfoSmallPopupBoxes.areaBox, gui.gameInfoSmallPopupBoxes.yourAreaBox, gui.gameInfoPopupBoxes.playerBox, gui.gameInfoPopupBoxes.buildingBox })
                 box.gameObject.SetActive(false);
+            DrasaNia.InfoBuildingBox info = gui.gameInfoPopupBoxes.buildingBox;
+            info.infoPanelConstructors = Enum.GetValues<DrasaNia.PointOfInterestSubCategory>().Select(kind => InfoPanel(info, DrasaNia.PointOfInterestCategoryExtensions.getPointOfInterestSubCategoryName(kind), panel => { panel.poiSubCategory = kind; panel.hasBankInfo = kind <= DrasaNia.PointOfInterestSubCategory.Excange; }))
+                .Concat(Enum.GetValues<DrasaNia.StructureCategory>().Select(kind => InfoPanel(info, DrasaNia.StructureCategoryExtensions.getStructureCategoryName(kind), panel => { panel.isStructure = true; panel.structureCategory = kind; }))).ToArray();
+            info.InfoPanelConstructorContainer.SetActive(false);
+            Replace(info, "originalPanelConstructor", Make<DrasaNia.InfoPanelConstructor>("originalPanelConstructor", info.gameObject));
             gui.popupIcons = new[] { "info", "harvest", "add_poi", "harvest_drone", "deposit", "deposit_drone", "raid", "stop_raid", "claim", "conquer", "build", "upgrade" }
                 .Select(name => { Sprite icon = Resources.Load<Sprite>("PopupIcons/" + name); icon.name = name; return icon; }).ToList();
             gui.areaSelector.objectsToAnimate = new List<SetVertexColors> { Make<SetVertexColors>("quad", gui.areaSelector.gameObject) };
@@ -994,6 +999,17 @@ public static class Program
         UICamera.lastWorldPosition = DrasaNia.Managers.Game.Map[new GeoLocation(latLon[1], latLon[0])];
         Call(path, "MeshGridOverlay.OnClick", null);
         Engine.Frame();
+    }
+
+    /// <summary>A template of the building info box's panel, one a kind of building, as the scene
+    /// held it: its description and the stock it shows (coins and energy; a bank's: the deposit).</summary>
+    static DrasaNia.InfoPanelConstructor InfoPanel(DrasaNia.InfoBuildingBox box, string description, Action<DrasaNia.InfoPanelConstructor> setKind)
+    {
+        DrasaNia.InfoPanelConstructor panel = Make<DrasaNia.InfoPanelConstructor>(description, box.InfoPanelConstructorContainer);
+        panel.description = description;
+        panel.hasCryptocoinsInfo = panel.hasEnergyInfo = true;
+        setKind(panel);
+        return panel;
     }
 
     /// <summary>An entry of the build panel's list of structures, as the scene held it.</summary>
