@@ -321,7 +321,7 @@ namespace DrasaNia
 
         public void StopRaidBar()
         {
-            raidBar.DeInit();
+            raidBar.DeInit(false);
         }
 
         public void ShowVideoSplashScreen()

@@ -98,6 +98,7 @@ public class MapActionTests
         Session.Run(Right, "wait 1");
         Assert.Equal("RAID FINISHED! 2 COINS AND 2 ENERGY POINTS HAVE BEEN TRANSFERRED.", Notice());
         Assert.False(Session.Shown("UIRoot/GUI/raidBarGameObject"));
+        Assert.False(Session.Shown("UIRoot/GUI/messageBox"));
         Assert.Equal(32, (int)Me()["resources"]["coin"]);
         Assert.Equal(16, (int)MapWorld.State()["areas"][1]["resources"]["coin"]);
     }

@@ -261,5 +261,7 @@ public class MapLiveTests
         Assert.False(Session.Shown("UIRoot/GUI/raidBarGameObject"));
         Assert.False(Managers.Game.GetArea(MapWorld.Enemy).raidData.isBeingRaided);
         Assert.Contains("api/user/details?ids=p-ann", output);
+        Assert.DoesNotContain("api/area/finishRaid", output);
+        Assert.False(Session.Shown("UIRoot/GUI/messageBox"));
     }
 }
