@@ -8,7 +8,8 @@
 // what was taken is lost), area/getRaidById/{raid}, buildings/create/{area}/{category} (a structure
 // on a free slot of an own area) and buildings/upgrade/{area}/{building} (the coins and energy
 // paid go to the upgrade; a paid-up cost raises the level). Carried resources stay within the
-// player's limits. An unknown id, or an action the state does not allow, answers
+// player's limits; the player's totals (resourcesTotal) go up and down with them. An unknown id,
+// or an action the state does not allow, answers
 // {"success":false,"error":"..."}.
 using System;
 using System.Linq;
@@ -186,6 +187,7 @@ public static partial class MapGameServer
         foreach (string kind in new[] { "coin", "energy" })
         {
             carried[kind] = (int)carried[kind] - (int)paid[kind];
+            me["resourcesTotal"][kind] = (int)me["resourcesTotal"][kind] - (int)paid[kind];
             stored[kind] = (int)stored[kind] + (int)paid[kind];
         }
         if ((int)stored["coin"] >= (int)cost["coin"] && (int)stored["energy"] >= (int)cost["energy"])
@@ -199,10 +201,12 @@ public static partial class MapGameServer
 
     /// <summary>
     /// Moves what FROM holds to TO; when TO is a player's resources (PLAYER given), only as much
-    /// as the player can still carry, also counted in the player's totals. Answers what moved.
+    /// as the player can still carry, also counted in the player's totals; what a player's
+    /// resources give is taken off the player's totals. Answers what moved.
     /// </summary>
     static JObject Move(JToken from, JToken to, JObject player)
     {
+        JToken payerTotal = from.Parent?.Parent?["resourcesTotal"];
         JObject gap = new JObject();
         foreach (string kind in new[] { "coin", "energy" })
         {
@@ -212,6 +216,8 @@ public static partial class MapGameServer
                 amount = Math.Max(0, Math.Min(amount, (int)player["resourceLimit"][kind] - (int)to[kind]));
                 player["resourcesTotal"][kind] = (int)player["resourcesTotal"][kind] + amount;
             }
+            if (payerTotal != null)
+                payerTotal[kind] = (int)payerTotal[kind] - amount;
             from[kind] = (int)from[kind] - amount;
             to[kind] = (int)to[kind] + amount;
             gap[kind] = amount;

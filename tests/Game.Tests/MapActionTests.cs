@@ -72,7 +72,7 @@ public class MapActionTests
     }
 
     [Fact]
-    public void TransferringToABankMovesWhatThePlayerCarriesIntoTheDeposit()
+    public void TransferringToABankMovesWhatThePlayerCarriesIntoTheDepositAndOutOfTheTotals()
     {
         Press("PointOfInterestBank", Right);
         Assert.Equal("30 COINS & 12 ENERGY POINTS HAVE BEEN TRANFERED TO BANK.", Notice());
@@ -81,6 +81,10 @@ public class MapActionTests
         Assert.Equal(90, (int)MapWorld.State()["deposits"][0]["coin"]);
         Session.Call(() => Managers.GUIManager.UpdateHud());
         Assert.Equal("poi-bank: 90 coins, 16 energy", MapSession.Label("UIRoot/GUI/bankPanel/label"));
+
+        Session.Run("call UIRoot/GUI GUIManager.HidePopupIfPossible", "tap Managers/game/gridOverlay " + MapSession.Location, "wait 0.5", Right, "wait 0.5",
+            "call UIRoot/GUI/poiSelectionPanel/children0 POIGridItem.OnClick", "wait 1");
+        Assert.Equal(new[] { 0, 0 }, new[] { MapSession.GameManager.PlayerData.totalCoins, MapSession.GameManager.PlayerData.totalEnergy });
     }
 
     [Fact]
@@ -171,7 +175,7 @@ public class MapActionTests
     }
 
     [Fact]
-    public void TheUpgradePopupsSlidersPayIntoTheBuildingAndARunningUpgradeShowsItsCountdown()
+    public void TheUpgradePopupsSlidersPayIntoTheBuildingInPartsAndARunningUpgradeShowsItsCountdown()
     {
         const string Popup = "UIRoot/GUI/upgradePopupBoxes", Upgrade = "call UIRoot/GUI/popupMenu/TopLeftAnchor/popupButtonsPrefabLeft(Clone) PopupButton.OnClick";
         MapWorld.Start();
@@ -180,12 +184,15 @@ public class MapActionTests
         Session.Run("call Managers/game/mapIconRoot/PointOfInterestBusStop(Clone) PointOfInterest.OnClick", "wait 0.5", Upgrade, "wait 0.5",
             "call " + Popup + "/coinsSlider UISlider.set_value 0.5");
         Assert.Equal("22 / 45", MapSession.Label(Popup + "/CryptocoinsValueLabel"));
+        Session.Run("call " + Popup + " UpgradePopupBoxes.confirmUpgrade", "wait 1", "call UIRoot/GUI GUIManager.HidePopupIfPossible",
+            "call Managers/game/mapIconRoot/PointOfInterestBusStop(Clone) PointOfInterest.OnClick", "wait 0.5", Upgrade, "wait 0.5");
 
         string output = Session.Run("call " + Popup + "/coinsSlider UISlider.set_value 1", "call " + Popup + "/energySlider UISlider.set_value 1",
             "call " + Popup + " UpgradePopupBoxes.confirmUpgrade", "wait 1");
         Assert.Contains("api/buildings/upgrade/" + MapWorld.Own + "/poi-bus", output);
-        Assert.Equal("45 COINS AND 20 ENERGY HAS BEEN TRANSFERED TO THE BUILDING. YOU UPGRADED THE BUILDING TO LEVEL 2", Notice());
+        Assert.Equal("23 COINS AND 20 ENERGY HAS BEEN TRANSFERED TO THE BUILDING. YOU UPGRADED THE BUILDING TO LEVEL 2", Notice());
         Assert.Equal(2, (int)MapWorld.State()["pois"][2]["properties"]["upgradeLevel"]);
+        Assert.Equal(new[] { 55, 30 }, new[] { MapSession.GameManager.PlayerData.totalCoins, MapSession.GameManager.PlayerData.totalEnergy });
 
         Session.Run("call UIRoot/GUI GUIManager.HidePopupIfPossible", "call Managers/game/mapIconRoot/PointOfInterestBusStop(Clone) PointOfInterest.OnClick", "wait 0.5", Upgrade, "wait 1.5");
         Assert.Equal("This Bus Stop is upgrading to level 3", MapSession.Label(Popup + "/title"));
