@@ -1,6 +1,6 @@
 // Stand-in for the map game's REST server (a game's server, not rebuilt), its action part: each
 // call applies its plain effect to the state in map-server.json and answers in the shape the app
-// reads. area/claim/{id} (the area becomes the player's, for 50 power), buildings/harvest/{area}/{poi},
+// reads. area/claim/{id} (the area becomes the player's, for 50 power), buildings/harvest/{area}/{building},
 // area/transferResources/from|to/{area} (an own area's stock), buildings/transferToBank and
 // transferFromBank/{area}/{bank} (the player's deposit), area/startRaid/{area} (a raid on another
 // faction's area, taking a tenth of its stock a minute), area/tickRaid/{raid} (half a minute of it),
@@ -33,7 +33,7 @@ public static partial class MapGameServer
         switch (call)
         {
             case "POST area/claim": answer = Claim(state, me, areaId, area); break;
-            case "POST buildings/harvest": answer = Harvest(state, me, Building(state, "pois", areaId, id)); break;
+            case "POST buildings/harvest": answer = Harvest(state, me, Building(state, "pois", areaId, id) ?? Building(state, "structures", areaId, id)); break;
             case "POST area/transferResources/from": answer = OwnArea(me, area) ?? Ok(new JObject { ["gap"] = Move(area["resources"], me["resources"], me) }); break;
             case "POST area/transferResources/to": answer = OwnArea(me, area) ?? Ok(new JObject { ["gap"] = Move(me["resources"], area["resources"], null) }); break;
             case "POST buildings/transferToBank": answer = Bank(state, me, areaId, id, true); break;

@@ -55,7 +55,7 @@ public class MapActionTests
     }
 
     [Fact]
-    public void HarvestingAPoiAndTheOwnBaseMovesTheirStockToThePlayer()
+    public void HarvestingAPoiAStructureAndTheOwnBaseMovesTheirStockToThePlayer()
     {
         Press("PointOfInterestBusStop", Left);
         Assert.Equal("0 COINS AND 3 ENERGY HAS BEEN HARVESTED.", Notice());
@@ -66,6 +66,9 @@ public class MapActionTests
         Assert.Equal("40 COINS AND 25 ENERGY HAVE BEEN TRANSFERED FROM BASE.", Notice());
         Assert.Equal(new[] { "70", "40" }, new[] { "coinsBar", "energyBar" }.Select(b => MapSession.Label("UIRoot/GUI/hud/" + b + "/valueLabel")));
         Assert.Equal(0, Managers.Game.GetArea(MapWorld.Own).coins);
+
+        Session.Run("call Managers/game/mapIconRoot/StructureSolarPanel(Clone) Structure.OnClick", "wait 0.5", Left, "wait 1");
+        Assert.Equal("0 COINS AND 6 ENERGY HAS BEEN HARVESTED.", Notice());
 
         string output = Session.Call(() => Managers.WWWManager.HarvestPOI(MapWorld.Own, "nothing", false));
         Assert.Equal("Building not found", MapSession.Label("UIRoot/GUI/messageBox/label"));
