@@ -6,8 +6,9 @@ using UnityEngine;
 /// GPS map navigation: starts the location service, takes the first fix as the map's origin
 /// (iniRef, the fix in the map's Mercator units, 1/100 of a metre at the equator), then
 /// follows the phone: userLat/userLon and the player's place on the map (cam, the map camera
-/// rig, is brought over it when the phone moves; leaving the loaded block reloads the grid around it). In the
-/// tutorial the map is placed on a fixed location and no GPS is asked.
+/// rig, and the player's marker are brought there when the phone moves; leaving the loaded block
+/// reloads the grid around it). In the tutorial the map is placed on a fixed location and no GPS
+/// is asked.
 /// </summary>
 public class MapNav : GameBehaviour
 {
@@ -62,6 +63,8 @@ public class MapNav : GameBehaviour
 		SetPosition(Input.location.lastData.latitude, Input.location.lastData.longitude);
 		Vector3 here = Mercator(userLat, userLon) - iniRef;
 		cam.position = new Vector3(here.x, cam.position.y, here.z);
+		Transform marker = Game.localPlayerIcon.transform;
+		marker.position = new Vector3(here.x, marker.position.y, here.z);
 		if (Game.GameStarted && !block.Contains(new Vector2(userLon, userLat)))
 		{
 			block = Game.settings.GetBlock(new GeoLocation(userLon, userLat));

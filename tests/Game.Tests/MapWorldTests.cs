@@ -126,6 +126,8 @@ public class MapWorldTests
         output = Session.Run("location 46.07,11.134768", "wait 0.5");
         Assert.Matches("Territories. Found: [0-9]+. Missing: 0", output);
         Assert.NotNull(DrasaNia.GameManager.GetPlayerArea());
+        Vector3 marker = Game.localPlayerIcon.transform.position, camera = Managers.GUIManager.mapCamera.transform.position;
+        Assert.Equal(new[] { camera.x, camera.z }, new[] { marker.x, marker.z });
     }
 
     [Fact]
