@@ -160,6 +160,9 @@ public static class Program
                 string[] swipe = rest.Split(' ', 2);
                 Swipe(swipe[0], float.Parse(swipe[1], CultureInfo.InvariantCulture));
                 break;
+            case "pinch":
+                Pinch(float.Parse(rest, CultureInfo.InvariantCulture));
+                break;
             case "internet":
                 Application.internetReachability = rest == "off" ? NetworkReachability.NotReachable : NetworkReachability.ReachableViaLocalAreaNetwork;
                 break;
@@ -296,6 +299,20 @@ public static class Program
         Input.SetDeviceTouch(new Vector2(dx, 0));
         Engine.Frame();
         Message(go, "OnMouseUp");
+        Input.SetDeviceTouch(null);
+        Engine.Frame();
+    }
+
+    /// <summary>What two fingers pinching the screen do: they go down 300 pixels apart, move DX pixels
+    /// further apart (together when DX is negative) over a second and are lifted.</summary>
+    static void Pinch(float dx)
+    {
+        for (int i = 0; i <= 30; i++)
+        {
+            float half = (300 + dx * i / 30) / 2;
+            Input.SetDeviceTouch(new Vector2(-half, 0), new Vector2(half, 0));
+            Engine.Frame();
+        }
         Input.SetDeviceTouch(null);
         Engine.Frame();
     }

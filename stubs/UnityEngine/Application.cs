@@ -269,13 +269,19 @@ namespace UnityEngine
             get { return Vector3.zero; }
         }
 
-        /// <summary>The fingers on the screen: none, or the one the host's swipe moves.</summary>
+        /// <summary>The fingers on the screen: none, the one the host's swipe moves or the two its pinch moves.</summary>
         public static Touch[] touches { get; private set; } = new Touch[0];
 
         /// <summary>The host's device input: a finger down at position, or lifted (null).</summary>
         public static void SetDeviceTouch(Vector2? position)
         {
             touches = position == null ? new Touch[0] : new[] { new Touch { position = position.Value, phase = TouchPhase.Moved } };
+        }
+
+        /// <summary>The host's device input: two fingers down at these positions.</summary>
+        public static void SetDeviceTouch(Vector2 first, Vector2 second)
+        {
+            touches = new[] { new Touch { position = first, phase = TouchPhase.Moved }, new Touch { position = second, phase = TouchPhase.Moved } };
         }
 
         public static Touch GetTouch(int index)
