@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Text;
 using Newtonsoft.Json;
@@ -11,13 +12,14 @@ namespace DrasaNia
 	/// <summary>
 	/// A cache in two layers: the entries used most recently in memory (memoryCapacity of them),
 	/// and, under Application.persistentDataPath, the hardwareCapacity last stored on the device.
-	/// An entry forgotten by memory is read back from the device. Entries are stored as Unity
-	/// serializes them: their fields (public or [SerializeField]), not their properties.
+	/// An entry forgotten by memory is read back from the device; the files an earlier start stored
+	/// are known to a new one. Entries are stored as Unity serializes them: their fields (public or
+	/// [SerializeField]), not their properties.
 	/// </summary>
 	public class LayeredCache<TKey, TValue> : ICache<TKey, TValue>
 	{
 		readonly FixedSizeMemoryCache<TKey, TValue> memory;
-		readonly FixedSizeMemoryCache<TKey, string> stored;
+		readonly FixedSizeMemoryCache<string, string> stored;
 		readonly string folder;
 
 		static readonly JsonSerializerSettings Settings = new JsonSerializerSettings { ContractResolver = new FieldsResolver() };
@@ -44,9 +46,11 @@ namespace DrasaNia
 		public LayeredCache(int memoryCapacity, int hardwareCapacity)
 		{
 			memory = new FixedSizeMemoryCache<TKey, TValue>(memoryCapacity);
-			stored = new FixedSizeMemoryCache<TKey, string>(hardwareCapacity);
+			stored = new FixedSizeMemoryCache<string, string>(hardwareCapacity);
 			folder = Path.Combine(Application.persistentDataPath, "cache-" + typeof(TValue).Name.Split('`')[0]);
 			Directory.CreateDirectory(folder);
+			foreach (var file in Directory.GetFiles(folder).OrderBy(File.GetLastWriteTimeUtc))
+				stored[file] = file;
 		}
 
 		string FileOf(TKey key)
@@ -59,7 +63,7 @@ namespace DrasaNia
 
 		public bool ContainsKey(TKey key)
 		{
-			return memory.ContainsKey(key) || (stored.ContainsKey(key) && File.Exists(stored[key]));
+			return memory.ContainsKey(key) || (stored.ContainsKey(FileOf(key)) && File.Exists(FileOf(key)));
 		}
 
 		public TValue this[TKey key]
@@ -67,14 +71,14 @@ namespace DrasaNia
 			get
 			{
 				if (!memory.ContainsKey(key))
-					memory[key] = JsonConvert.DeserializeObject<TValue>(File.ReadAllText(stored[key]), Settings);
+					memory[key] = JsonConvert.DeserializeObject<TValue>(File.ReadAllText(stored[FileOf(key)]), Settings);
 				return memory[key];
 			}
 			set
 			{
 				memory[key] = value;
-				stored[key] = FileOf(key);
-				File.WriteAllText(stored[key], JsonConvert.SerializeObject(value, Settings));
+				stored[FileOf(key)] = FileOf(key);
+				File.WriteAllText(FileOf(key), JsonConvert.SerializeObject(value, Settings));
 			}
 		}
 	}
