@@ -48,7 +48,8 @@ public static class Program
 
     /// <summary>
     /// Clears the world, sets up the phone from the options (where it is, the Facebook account
-    /// it is logged into, the blaster in reach), registers the program's scenes and loads scene 0.
+    /// it is logged into, the blaster in reach), registers the program's scenes, loads scene 0 and
+    /// runs its first frame (the scripts' Start), as the phone does before the user can tap.
     /// </summary>
     public static bool Start(string game, string dataPath, params string[] options)
     {
@@ -77,6 +78,7 @@ public static class Program
             return false;
         }
         Engine.LoadScene(0);
+        Engine.Frame();
         return true;
     }
 
