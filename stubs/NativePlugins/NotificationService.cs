@@ -1,5 +1,6 @@
 // Stand-in for the VoxelBusters Native Plugins' notification service (push, a device service):
-// registering for remote notifications answers a device token made for this phone.
+// registering for remote notifications answers the device token of this phone (made once a data
+// folder and kept there, as a phone keeps its token).
 using System;
 
 namespace VoxelBusters.NativePlugins
@@ -12,7 +13,10 @@ namespace VoxelBusters.NativePlugins
 
         public void RegisterForRemoteNotifications()
         {
-            string token = Guid.NewGuid().ToString("N");
+            string path = System.IO.Path.Combine(UnityEngine.Engine.DataPath, "push-token");
+            if (!System.IO.File.Exists(path))
+                System.IO.File.WriteAllText(path, Guid.NewGuid().ToString("N"));
+            string token = System.IO.File.ReadAllText(path);
             UnityEngine.Engine.Post(() => DidFinishRegisterForRemoteNotificationEvent?.Invoke(token, null));
         }
     }

@@ -259,6 +259,13 @@ namespace UnityEngine
         {
             return HashCode.Combine(x, y, z);
         }
+
+        /// <summary>As Unity prints a vector: "(1.00, 2.00, 3.00)".</summary>
+        public override string ToString()
+        {
+            return "(" + x.ToString("F2", System.Globalization.CultureInfo.InvariantCulture) + ", " + y.ToString("F2", System.Globalization.CultureInfo.InvariantCulture)
+                + ", " + z.ToString("F2", System.Globalization.CultureInfo.InvariantCulture) + ")";
+        }
     }
 
     /// <summary>Four floats; a colour converts to one (r, g, b, a) and back.</summary>
