@@ -47,7 +47,20 @@ public class MapRulesTests
     }
 
     [Fact]
-    public void CachesForgetTheLeastRecentlyUsedEntryAndTheDeviceLayerKeepsMore()
+    public void TheTutorialsStepDecidesWhichMapAndPoiTapsItTakesAndItShowsNoInfoBox()
+    {
+        TutorialWorld.Start();
+        TutorialWorld.Tutorial();
+        TutorialManager tutorial = Managers.TutorialManager;
+        foreach (var (step, map, cafe) in new[] { (TutorialStep.Step1_1, false, false), (TutorialStep.Step4_1, true, false), (TutorialStep.Step5_1, false, true), (TutorialStep.Step8_1, true, false) })
+        {
+            typeof(TutorialManager).GetProperty("CurrentStep").SetValue(tutorial, step);
+            Assert.Equal(new[] { map, cafe, false, false }, new[] { tutorial.CanClickOnMap(), tutorial.CanClickOnPOI("poi-cafe"), tutorial.CanClickOnPOI("poi-bank"), tutorial.CanShowInfo() });
+        }
+    }
+
+    [Fact]
+    public void CachesForgetTheLeastRecentlyUsedEntryAndTheDeviceLayerKeepsMoreForANewStart()
     {
         var memory = new FixedSizeMemoryCache<string, int>(2);
         memory["a"] = 1;
@@ -65,5 +78,6 @@ public class MapRulesTests
         Assert.False(layered.ContainsKey("t1"));
         Assert.Equal(new List<int> { 2 }, layered["t2"]);
         Assert.Equal(new List<int> { 3 }, layered["t3"]);
+        Assert.Equal(new List<int> { 3 }, new LayeredCache<string, List<int>>(1, 2)["t3"]);
     }
 }
