@@ -958,7 +958,7 @@ public static class Program
             foreach (Component box in new Component[] { gui.gameInfoSmallPopupBoxes.poiBox, gui.gameInfoSmallPopupBoxes.bankBox, gui.gameInfoSmallPopupBoxes.areaBox, gui.gameInfoSmallPopupBoxes.yourAreaBox, gui.gameInfoPopupBoxes.playerBox, gui.gameInfoPopupBoxes.buildingBox })
                 box.gameObject.SetActive(false);
             DrasaNia.InfoBuildingBox info = gui.gameInfoPopupBoxes.buildingBox;
-            info.infoPanelConstructors = Enum.GetValues<DrasaNia.PointOfInterestSubCategory>().Select(kind => InfoPanel(info, DrasaNia.PointOfInterestCategoryExtensions.getPointOfInterestSubCategoryName(kind), panel => { panel.poiSubCategory = kind; panel.hasBankInfo = kind <= DrasaNia.PointOfInterestSubCategory.Excange; }))
+            info.infoPanelConstructors = Enum.GetValues<DrasaNia.PointOfInterestSubCategory>().Select(kind => InfoPanel(info, DrasaNia.PointOfInterestCategoryExtensions.getPointOfInterestSubCategoryName(kind), panel => { panel.poiSubCategory = kind; panel.hasBankInfo = kind == DrasaNia.PointOfInterestSubCategory.Bank || kind == DrasaNia.PointOfInterestSubCategory.Excange; }))
                 .Concat(Enum.GetValues<DrasaNia.StructureCategory>().Select(kind => InfoPanel(info, DrasaNia.StructureCategoryExtensions.getStructureCategoryName(kind), panel => { panel.isStructure = true; panel.structureCategory = kind; }))).ToArray();
             info.InfoPanelConstructorContainer.SetActive(false);
             Replace(info, "originalPanelConstructor", Make<DrasaNia.InfoPanelConstructor>("originalPanelConstructor", info.gameObject));
