@@ -48,7 +48,8 @@ public static class Program
 
     /// <summary>
     /// Clears the world, sets up the phone from the options (where it is, the Facebook account
-    /// it is logged into, the blaster in reach), registers the program's scenes and loads scene 0.
+    /// it is logged into, the blaster in reach), registers the program's scenes, loads scene 0 and
+    /// runs its first frame (the scripts' Start), as the phone does before the user can tap.
     /// </summary>
     public static bool Start(string game, string dataPath, params string[] options)
     {
@@ -85,6 +86,7 @@ public static class Program
             Engine.RunOnMain(() => SceneManager.LoadScene(Option(options, "--scene")));
             Engine.Frame();
         }
+        Engine.Frame();
         return true;
     }
 
@@ -172,6 +174,9 @@ public static class Program
             case "swipe":
                 string[] swipe = rest.Split(' ', 2);
                 Swipe(swipe[0], float.Parse(swipe[1], CultureInfo.InvariantCulture));
+                break;
+            case "pinch":
+                Pinch(float.Parse(rest, CultureInfo.InvariantCulture));
                 break;
             case "internet":
                 Application.internetReachability = rest == "off" ? NetworkReachability.NotReachable : NetworkReachability.ReachableViaLocalAreaNetwork;
@@ -309,6 +314,20 @@ public static class Program
         Input.SetDeviceTouch(new Vector2(dx, 0));
         Engine.Frame();
         Message(go, "OnMouseUp");
+        Input.SetDeviceTouch(null);
+        Engine.Frame();
+    }
+
+    /// <summary>What two fingers pinching the screen do: they go down 300 pixels apart, move DX pixels
+    /// further apart (together when DX is negative) over a second and are lifted.</summary>
+    static void Pinch(float dx)
+    {
+        for (int i = 0; i <= 30; i++)
+        {
+            float half = (300 + dx * i / 30) / 2;
+            Input.SetDeviceTouch(new Vector2(-half, 0), new Vector2(half, 0));
+            Engine.Frame();
+        }
         Input.SetDeviceTouch(null);
         Engine.Frame();
     }
@@ -941,6 +960,9 @@ public static class Program
             meshes.road = new DrasaNia.LayerProperties { kindGroups = new DrasaNia.KindPropertiesList(), offset = 0.03f, width = 0.01f };
             managers.gameManager.debugSettings = new DrasaNia.GameManager.DebugSettings { pretendToBeInAnyArea = false };
             Make<DrasaNia.CameraZoomControls>("zoomControls", gui.hud);
+            foreach (Component part in new Component[] { gui.coinsBar, gui.energyBar, gui.experienceBar, gui.powerBar, gui.inviteFriendsButton, gui.cameraControls })
+                part.transform.SetParent(gui.hud.transform, false);
+            gui.inviteFriendsButton.onClick.Add(new EventDelegate(gui, "ShowInviteFriendsPanel"));
             gui.userPOICategoryDatas = new List<DrasaNia.StructureCategoryData>
             {
                 Structure("Solar Panel", DrasaNia.StructureCategory.SolarPanel, 10, 0, false),
@@ -983,6 +1005,11 @@ public static class Program
                 animated.gameObject.AddComponent<MapIconAnimator>().objectsToAnimate = new List<SetVertexColors> { animated.colorSwapper };
             foreach (Component box in new Component[] { gui.gameInfoSmallPopupBoxes.poiBox, gui.gameInfoSmallPopupBoxes.bankBox, gui.gameInfoSmallPopupBoxes.areaBox, gui.gameInfoSmallPopupBoxes.yourAreaBox, gui.gameInfoPopupBoxes.playerBox, gui.gameInfoPopupBoxes.buildingBox })
                 box.gameObject.SetActive(false);
+            DrasaNia.InfoBuildingBox info = gui.gameInfoPopupBoxes.buildingBox;
+            info.infoPanelConstructors = Enum.GetValues<DrasaNia.PointOfInterestSubCategory>().Select(kind => InfoPanel(info, DrasaNia.PointOfInterestCategoryExtensions.getPointOfInterestSubCategoryName(kind), panel => { panel.poiSubCategory = kind; panel.hasBankInfo = kind == DrasaNia.PointOfInterestSubCategory.Bank || kind == DrasaNia.PointOfInterestSubCategory.Excange; }))
+                .Concat(Enum.GetValues<DrasaNia.StructureCategory>().Select(kind => InfoPanel(info, DrasaNia.StructureCategoryExtensions.getStructureCategoryName(kind), panel => { panel.isStructure = true; panel.structureCategory = kind; }))).ToArray();
+            info.InfoPanelConstructorContainer.SetActive(false);
+            Replace(info, "originalPanelConstructor", Make<DrasaNia.InfoPanelConstructor>("originalPanelConstructor", info.gameObject));
             gui.popupIcons = new[] { "info", "harvest", "add_poi", "harvest_drone", "deposit", "deposit_drone", "raid", "stop_raid", "claim", "conquer", "build", "upgrade" }
                 .Select(name => { Sprite icon = Resources.Load<Sprite>("PopupIcons/" + name); icon.name = name; return icon; }).ToList();
             gui.areaSelector.objectsToAnimate = new List<SetVertexColors> { Make<SetVertexColors>("quad", gui.areaSelector.gameObject) };
@@ -1039,6 +1066,17 @@ public static class Program
         UICamera.lastWorldPosition = DrasaNia.Managers.Game.Map[new GeoLocation(latLon[1], latLon[0])];
         Call(path, "MeshGridOverlay.OnClick", null);
         Engine.Frame();
+    }
+
+    /// <summary>A template of the building info box's panel, one a kind of building, as the scene
+    /// held it: its description and the stock it shows (coins and energy; a bank's: the deposit).</summary>
+    static DrasaNia.InfoPanelConstructor InfoPanel(DrasaNia.InfoBuildingBox box, string description, Action<DrasaNia.InfoPanelConstructor> setKind)
+    {
+        DrasaNia.InfoPanelConstructor panel = Make<DrasaNia.InfoPanelConstructor>(description, box.InfoPanelConstructorContainer);
+        panel.description = description;
+        panel.hasCryptocoinsInfo = panel.hasEnergyInfo = true;
+        setKind(panel);
+        return panel;
     }
 
     /// <summary>An entry of the build panel's list of structures, as the scene held it.</summary>

@@ -45,7 +45,7 @@ public class MapActionTests
         Assert.Equal("THE AREA HAS BEEN CLAIMED!", Notice());
         Assert.Equal(new[] { MapWorld.Free }, MapSession.GameManager.ClaimedAreaIDs);
         Assert.Equal("ann", Managers.Game.GetArea(MapWorld.Free).ownerNickName);
-        Assert.Equal("40", MapSession.Label("UIRoot/GUI/powerBar/valueLabel"));
+        Assert.Equal("40", MapSession.Label("UIRoot/GUI/hud/powerBar/valueLabel"));
         Assert.Equal("p-ann", (string)MapWorld.State()["areas"][2]["_owner"]);
 
         output = Session.Call(() => Managers.WWWManager.ClaimArea(MapWorld.Enemy));
@@ -55,32 +55,39 @@ public class MapActionTests
     }
 
     [Fact]
-    public void HarvestingAPoiAndTheOwnBaseMovesTheirStockToThePlayer()
+    public void HarvestingAPoiAStructureAndTheOwnBaseMovesTheirStockToThePlayer()
     {
         Press("PointOfInterestBusStop", Left);
         Assert.Equal("0 COINS AND 3 ENERGY HAS BEEN HARVESTED.", Notice());
-        Assert.Equal("15", MapSession.Label("UIRoot/GUI/energyBar/valueLabel"));
+        Assert.Equal("15", MapSession.Label("UIRoot/GUI/hud/energyBar/valueLabel"));
         Assert.Equal(0, (int)MapWorld.State()["pois"][2]["properties"]["resources"]["energy"]);
 
         Session.Run("tap Managers/game/gridOverlay " + MapSession.Location, "wait 0.5", Left, "wait 1");
         Assert.Equal("40 COINS AND 25 ENERGY HAVE BEEN TRANSFERED FROM BASE.", Notice());
-        Assert.Equal(new[] { "70", "40" }, new[] { "coinsBar", "energyBar" }.Select(b => MapSession.Label("UIRoot/GUI/" + b + "/valueLabel")));
+        Assert.Equal(new[] { "70", "40" }, new[] { "coinsBar", "energyBar" }.Select(b => MapSession.Label("UIRoot/GUI/hud/" + b + "/valueLabel")));
         Assert.Equal(0, Managers.Game.GetArea(MapWorld.Own).coins);
+
+        Session.Run("call Managers/game/mapIconRoot/StructureSolarPanel(Clone) Structure.OnClick", "wait 0.5", Left, "wait 1");
+        Assert.Equal("0 COINS AND 6 ENERGY HAS BEEN HARVESTED.", Notice());
 
         string output = Session.Call(() => Managers.WWWManager.HarvestPOI(MapWorld.Own, "nothing", false));
         Assert.Equal("Building not found", MapSession.Label("UIRoot/GUI/messageBox/label"));
     }
 
     [Fact]
-    public void TransferringToABankMovesWhatThePlayerCarriesIntoTheDeposit()
+    public void TransferringToABankMovesWhatThePlayerCarriesIntoTheDepositAndOutOfTheTotals()
     {
         Press("PointOfInterestBank", Right);
         Assert.Equal("30 COINS & 12 ENERGY POINTS HAVE BEEN TRANFERED TO BANK.", Notice());
-        Assert.Equal("0", MapSession.Label("UIRoot/GUI/coinsBar/valueLabel"));
+        Assert.Equal("0", MapSession.Label("UIRoot/GUI/hud/coinsBar/valueLabel"));
         Assert.Equal(90, MapSession.GameManager.BanksWithPlayerMoney.Single().coin);
         Assert.Equal(90, (int)MapWorld.State()["deposits"][0]["coin"]);
         Session.Call(() => Managers.GUIManager.UpdateHud());
         Assert.Equal("poi-bank: 90 coins, 16 energy", MapSession.Label("UIRoot/GUI/bankPanel/label"));
+
+        Session.Run("call UIRoot/GUI GUIManager.HidePopupIfPossible", "tap Managers/game/gridOverlay " + MapSession.Location, "wait 0.5", Right, "wait 0.5",
+            "call UIRoot/GUI/poiSelectionPanel/children0 POIGridItem.OnClick", "wait 1");
+        Assert.Equal(new[] { 0, 0 }, new[] { MapSession.GameManager.PlayerData.totalCoins, MapSession.GameManager.PlayerData.totalEnergy });
     }
 
     [Fact]
@@ -98,6 +105,7 @@ public class MapActionTests
         Session.Run(Right, "wait 1");
         Assert.Equal("RAID FINISHED! 2 COINS AND 2 ENERGY POINTS HAVE BEEN TRANSFERRED.", Notice());
         Assert.False(Session.Shown("UIRoot/GUI/raidBarGameObject"));
+        Assert.False(Session.Shown("UIRoot/GUI/messageBox"));
         Assert.Equal(32, (int)Me()["resources"]["coin"]);
         Assert.Equal(16, (int)MapWorld.State()["areas"][1]["resources"]["coin"]);
     }
@@ -170,7 +178,7 @@ public class MapActionTests
     }
 
     [Fact]
-    public void TheUpgradePopupsSlidersPayIntoTheBuildingAndARunningUpgradeShowsItsCountdown()
+    public void TheUpgradePopupsSlidersPayIntoTheBuildingInPartsAndARunningUpgradeShowsItsCountdown()
     {
         const string Popup = "UIRoot/GUI/upgradePopupBoxes", Upgrade = "call UIRoot/GUI/popupMenu/TopLeftAnchor/popupButtonsPrefabLeft(Clone) PopupButton.OnClick";
         MapWorld.Start();
@@ -179,12 +187,15 @@ public class MapActionTests
         Session.Run("call Managers/game/mapIconRoot/PointOfInterestBusStop(Clone) PointOfInterest.OnClick", "wait 0.5", Upgrade, "wait 0.5",
             "call " + Popup + "/coinsSlider UISlider.set_value 0.5");
         Assert.Equal("22 / 45", MapSession.Label(Popup + "/CryptocoinsValueLabel"));
+        Session.Run("call " + Popup + " UpgradePopupBoxes.confirmUpgrade", "wait 1", "call UIRoot/GUI GUIManager.HidePopupIfPossible",
+            "call Managers/game/mapIconRoot/PointOfInterestBusStop(Clone) PointOfInterest.OnClick", "wait 0.5", Upgrade, "wait 0.5");
 
         string output = Session.Run("call " + Popup + "/coinsSlider UISlider.set_value 1", "call " + Popup + "/energySlider UISlider.set_value 1",
             "call " + Popup + " UpgradePopupBoxes.confirmUpgrade", "wait 1");
         Assert.Contains("api/buildings/upgrade/" + MapWorld.Own + "/poi-bus", output);
-        Assert.Equal("45 COINS AND 20 ENERGY HAS BEEN TRANSFERED TO THE BUILDING. YOU UPGRADED THE BUILDING TO LEVEL 2", Notice());
+        Assert.Equal("23 COINS AND 20 ENERGY HAS BEEN TRANSFERED TO THE BUILDING. YOU UPGRADED THE BUILDING TO LEVEL 2", Notice());
         Assert.Equal(2, (int)MapWorld.State()["pois"][2]["properties"]["upgradeLevel"]);
+        Assert.Equal(new[] { 55, 30 }, new[] { MapSession.GameManager.PlayerData.totalCoins, MapSession.GameManager.PlayerData.totalEnergy });
 
         Session.Run("call UIRoot/GUI GUIManager.HidePopupIfPossible", "call Managers/game/mapIconRoot/PointOfInterestBusStop(Clone) PointOfInterest.OnClick", "wait 0.5", Upgrade, "wait 1.5");
         Assert.Equal("This Bus Stop is upgrading to level 3", MapSession.Label(Popup + "/title"));
@@ -206,7 +217,7 @@ public class MapActionTests
         Assert.True(Managers.Game.localDrone.IsBusy);
         output = Session.Run("wait 40");
         Assert.Contains("api/buildings/harvest/" + MapWorld.Own + "/poi-bus?drone=true", output);
-        Assert.Equal("15", MapSession.Label("UIRoot/GUI/energyBar/valueLabel"));
+        Assert.Equal("15", MapSession.Label("UIRoot/GUI/hud/energyBar/valueLabel"));
         Assert.False(Managers.Game.localDrone.IsBusy);
         Assert.False(Session.Shown("Managers/game/localDrone"));
     }

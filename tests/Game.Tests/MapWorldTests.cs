@@ -101,7 +101,7 @@ public class MapWorldTests
     static Game Game { get { return Managers.Game; } }
 
     [Fact]
-    public void GridLoadBuildsTheAreasSpawnsTheBuildingsNearestFirstAndTheCacheServesTheNextLoad()
+    public void GridLoadBuildsTheAreasSpawnsTheBuildingsNearestFirstTheCacheServesTheNextLoadAndAMoveOutOfTheBoxLoadsTheNext()
     {
         string output = MapWorld.Start();
 
@@ -122,6 +122,12 @@ public class MapWorldTests
         output = Session.Call(() => Managers.WWWManager.LoadBoundingBox(false));
         Assert.Matches("Territories. Found: [0-9]+. Missing: 0", output);
         Assert.DoesNotContain("fetchGridByTerritory", output);
+
+        output = Session.Run("location 46.07,11.134768", "wait 0.5");
+        Assert.Matches("Territories. Found: [0-9]+. Missing: 0", output);
+        Assert.NotNull(DrasaNia.GameManager.GetPlayerArea());
+        Vector3 marker = Game.localPlayerIcon.transform.position, camera = Managers.GUIManager.mapCamera.transform.position;
+        Assert.Equal(new[] { camera.x, camera.z }, new[] { marker.x, marker.z });
     }
 
     [Fact]
@@ -191,11 +197,11 @@ public class MapWorldTests
     public void TheHudShowsThePlayersDataAndPowerComesBackEachInterval()
     {
         MapWorld.Start();
-        Assert.Equal(new[] { "30", "12", "90", "ann Lv 2" }, new[] { "coinsBar/valueLabel", "energyBar/valueLabel", "powerBar/valueLabel", "experienceBar/label" }.Select(p => MapSession.Label("UIRoot/GUI/" + p)));
+        Assert.Equal(new[] { "30", "12", "90", "ann Lv 2" }, new[] { "coinsBar/valueLabel", "energyBar/valueLabel", "powerBar/valueLabel", "experienceBar/label" }.Select(p => MapSession.Label("UIRoot/GUI/hud/" + p)));
 
         string output = Session.Run("wait 60");
         Assert.Contains("api/user/updateHealth/" + MapWorld.Own, output);
-        Assert.Equal("91", MapSession.Label("UIRoot/GUI/powerBar/valueLabel"));
+        Assert.Equal("91", MapSession.Label("UIRoot/GUI/hud/powerBar/valueLabel"));
         Assert.Equal(91, (int)MapWorld.State()["players"][0]["power"]);
     }
 
