@@ -92,7 +92,8 @@ public class DroneTests
     public void LeavingFromTheInMatchMenuGoesBackToMain()
     {
         InDroneScene();
-        Session.Run("wait 16", "call IngameHud IngameHud.ShowProfileMenu", "wait 0.5", "call PopupManager/ProfileMenu InGameProfileMenu.QuitMatch", "wait 3");
+        string log = Session.Run("wait 16", "call IngameHud IngameHud.ShowProfileMenu", "wait 0.5", "call PopupManager/ProfileMenu InGameProfileMenu.QuitMatch", "wait 3");
+        Assert.Contains("End Drone", log);
         Assert.Equal(Global.FPSMainSceneName, Session.Run("scene").Trim());
     }
 }
