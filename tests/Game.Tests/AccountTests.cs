@@ -57,7 +57,7 @@ public class AccountTests
         Assert.Equal("Warning", Session.Text("PopupManager/messageBox/title"));
         Assert.True(Auth.Instance.IsAnonymous);
 
-        string log = Session.Run("call UIRoot/SignUpPage/coppa Toggle.set_isOn True", "call UIRoot/SignUpPage UISignUpPage.CheckValuePressed",
+        string log = Session.Run("call UIRoot/SignUpPage/coppa Toggle.set_isOn True",
             "call UIRoot/SignUpPage UISignUpPage.OnSignUpButtonPressed", "wait 1");
         Assert.False(Auth.Instance.IsAnonymous);
         Assert.Equal(uid, Auth.Instance.UserId);
@@ -185,7 +185,7 @@ public class AccountTests
 
         Session.Run("call PageManager PageManager.ShowPage ProfileSettingsPage", "wait 1");
         Assert.Equal("ann@x.io", GameObject.Find("UIRoot/ProfileSettingsPage/emailInput").GetComponent<UnityEngine.UI.InputField>().text);
-        Session.Run("type UIRoot/ProfileSettingsPage/nicknameInput annie", "call UIRoot/ProfileSettingsPage ProfileUpdateManager.OnNickChanged",
+        Session.Run("type UIRoot/ProfileSettingsPage/nicknameInput annie",
             "call UIRoot/ProfileSettingsPage ProfileUpdateManager.UsernameCheck", "wait 0.5",
             "call UIRoot/ProfileSettingsPage ProfileUpdateManager.OnSaveButtonPressed", "wait 1");
         Assert.Equal("annie", (string)User("usersPublic")["username"]);

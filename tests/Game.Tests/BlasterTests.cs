@@ -197,8 +197,7 @@ public class BlasterTests
     [Fact]
     public void TestBenchConnectsConfiguresShootsAndLogsHits()
     {
-        Session.Start(null, "--blaster", "Inceptor-7");
-        Engine.RunOnMain(() => UnityEngine.SceneManagement.SceneManager.LoadScene(Global.InceptorConfigurationSceneName));
+        Session.Start(null, "--blaster", "Inceptor-7", "--scene", Global.InceptorConfigurationSceneName);
         Session.Run("wait 1", "call InceptorTestManager InceptorTestManager.Connect", "wait 8");
         Assert.Contains("inceptor connected " + Blaster.PeripheralId, Session.Text("InceptorTestManager/debugLogger"));
 
@@ -216,5 +215,10 @@ public class BlasterTests
 
         Session.Run("blaster hit 0102030405060708", "wait 0.5");
         Assert.Contains("-> 1  2  3  4  5  6  7  8", Session.Text("InceptorTestManager/dataHitsLogger"));
+
+        // The LED colour chosen in the dropdown, by its name.
+        log = Session.Run("call InceptorTestManager/colorSelecter Dropdown.set_value 3", "call InceptorTestManager InceptorTestManager.ChangeLedColor", "wait 0.5");
+        Assert.Contains("BLUE", log);
+        Assert.Contains("BLE write LED 6300000000000400", log);
     }
 }

@@ -1,5 +1,4 @@
 using System.Linq;
-using UnityEngine.SceneManagement;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -173,9 +172,7 @@ public class RecyclingListTests
     [Fact]
     public void ItemsAreRecycledAsTheListScrolls()
     {
-        Session.Start();
-        Session.Run("wait 1");
-        Session.Call(() => SceneManager.LoadScene(Program.RecyclingListScene));
+        Session.Start(null, "--scene", Program.RecyclingListScene);
         Assert.Equal(new[] { "0", "1", "2", "3", "4", "5", "6" }, Shown());
 
         UIScrollView view = Object.FindObjectOfType<UIScrollView>();

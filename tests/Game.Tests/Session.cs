@@ -56,7 +56,7 @@ static class Session
             "call GlobalGameManager GlobalGameManager.HideDisclaimerReckless", "wait 8",
             "call UIRoot/TacticalUserWarning TacticalNoteUI.OnContinuePressed", "wait 1",
             "type UIRoot/SignUpPage/emailInput " + email, "type UIRoot/SignUpPage/passwordInput " + password,
-            "call UIRoot/SignUpPage/coppa Toggle.set_isOn True", "call UIRoot/SignUpPage UISignUpPage.CheckValuePressed",
+            "call UIRoot/SignUpPage/coppa Toggle.set_isOn True",
             "call UIRoot/SignUpPage UISignUpPage.OnSignUpButtonPressed", "wait 1",
             "type UIRoot/UsernamePage/UsernameInput " + username, "call UIRoot/UsernamePage UIUsernameRegistrationPage.UsernameCheck",
             "wait 0.5", "call UIRoot/UsernamePage UIUsernameRegistrationPage.UserNameSubmit", "wait 1");

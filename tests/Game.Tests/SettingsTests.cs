@@ -16,6 +16,11 @@ public class SettingsTests
         Assert.Contains("AkSoundEngine.SetRTPCValue Volume 0", log);
         Assert.Contains("AkSoundEngine.SetRTPCValue VolumeSFX 40", log);
 
+        Session.Run("swipe UIRoot/OptionPage/BatterySaverSwipe 60", "wait 0.5");
+        Assert.Equal(1, PlayerPrefs.GetInt("BatterySave"));
+        Session.Run("swipe UIRoot/OptionPage/BatterySaverSwipe -60", "wait 0.5");
+        Assert.Equal(0, PlayerPrefs.GetInt("BatterySave"));
+
         Session.Run("call UIRoot/OptionPage/GraphicSettingsSwipe GraphicSettingsSwipe.OnDrag 5,0", "wait 0.5");
         Assert.Equal(60, Application.targetFrameRate);
         Assert.Equal(0, PlayerPrefs.GetInt("BatterySave"));
