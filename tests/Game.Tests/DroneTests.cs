@@ -81,6 +81,8 @@ public class DroneTests
         Assert.Equal((long)stats.Value["stopTime"] - (long)stats.Value["startTime"], (long)stats.Value["gameDuration"]);
         Assert.True(PlayerPrefs.GetInt("DroneFight_Time") > 0);
         Assert.Equal("YOU REACHED WAVE 1", Session.Text("UIRoot/DroneResultPage/levelReachedText"));
+        // The score is reported to the signed-in Play Games account, which shows the scores button.
+        Assert.True(Session.Shown("UIRoot/DroneResultPage/scoresButton"));
 
         string log = Session.Run("call UIRoot/DroneResultPage UIDroneResultPage.OnContinuePressed", "wait 1", "call UIRoot/DroneTutorialPage UIDroneTutorialPage.OnBeginPressed", "wait 20");
         Assert.Equal(Global.DroneScene, Session.Run("scene").Trim());

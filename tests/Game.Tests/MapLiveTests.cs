@@ -115,7 +115,7 @@ public class MapLiveTests
     public void InvitesGoToTypedOrPickedAddressesAndTheCountLeftIsSaved()
     {
         InGame(Login("ann@x.io"), "ann", "human", "--location", MapSession.Location, "--contacts", "Cy <cy@x.io>;Dee <dee@x.io>");
-        Session.Run("call UIRoot/GUI GUIManager.ShowInviteFriendsPanel", "type UIRoot/GUI/inviteFriendsPanel/email bob.x.io",
+        Session.Run("call UIRoot/GUI/hud/inviteFriendsButton UIButton.OnClick", "type UIRoot/GUI/inviteFriendsPanel/email bob.x.io",
             "call UIRoot/GUI/inviteFriendsPanel InviteFriendsPanel.Invite");
         Assert.Equal("Enter a valid email address", MapSession.Label("UIRoot/GUI/messageBox/label"));
 

@@ -206,7 +206,7 @@ public class MapWorldTests
     }
 
     [Fact]
-    public void ZoomButtonsMoveTheCameraWithinItsLimitsAndResetZoomPutsItBack()
+    public void ZoomButtonsAndPinchMoveTheCameraWithinItsLimitsAndResetZoomPutsItBack()
     {
         MapWorld.Start();
         Transform camera = Managers.GUIManager.mapCamera.transform;
@@ -216,6 +216,13 @@ public class MapWorldTests
         Assert.Equal(20f, camera.position.y);
         Session.Run("call UIRoot/GUI GUIManager.ResetZoom");
         Assert.Equal(8f, camera.position.y);
+
+        // Two fingers moving apart bring the camera closer to the map, together take it further.
+        Session.Run("pinch 300");
+        float closer = camera.position.y;
+        Assert.InRange(closer, 2f, 7.9f);
+        Session.Run("pinch -250");
+        Assert.True(camera.position.y > closer);
     }
 }
 

@@ -82,6 +82,8 @@ public class MatchSetupTests
         Assert.True(Session.Shown("UIRoot/OutdoorMatchSelectionPage"));
         Assert.True(Session.Shown("RadarManagerMapBox/map"));
         Assert.True(Session.Shown("LocationProvider"));
+        Session.Run("call UIRoot/OutdoorMatchSelectionPage UIOutdoorMatchSelectionPage.OnInfoButtonPressed", "wait 1");
+        Assert.True(Session.Shown("UIRoot/OutdoorInfoPage"));
 
         Session.Run("call PageManager PageManager.ShowPage IndoorOutdoorSelectionPage", "wait 1",
             "call UIRoot/IndoorOutdoorSelectionPage UIIndoorOutdoorSelectionPage.OnBackButtonPressed", "wait 2");

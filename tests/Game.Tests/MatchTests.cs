@@ -86,10 +86,13 @@ public class MatchTests
         Assert.Equal("030", Session.Text("IngameHud/currentAmmo"));
 
         log = Session.Run("call IngameHud/shootButton HudButton.OnMouseDown", "wait 2", "call IngameHud/shootButton HudButton.OnMouseUp", "wait 1");
-        Assert.Contains("BLE write SHOOT", log);
+        Assert.Contains("BLE write SHOOT 000A0200", log);
         Assert.NotNull(Player(1)["lastShootAt"]);
         Assert.True(int.Parse(Session.Text("IngameHud/currentAmmo")) < 30);
         Assert.StartsWith("09:", Session.Text("IngameHud/timer"));
+        // A face in front of the camera makes a headshot: the damage sent doubles.
+        log = Session.Run("face on", "call IngameHud/shootButton HudButton.OnMouseDown", "wait 0.5", "call IngameHud/shootButton HudButton.OnMouseUp", "face off", "wait 1");
+        Assert.Contains("BLE write SHOOT 000A0400", log);
 
         Session.Run("call IngameHud/reloading HudButton.OnMouseDown", "call IngameHud/reloading HudButton.OnMouseUp", "wait 2");
         Assert.Equal("030", Session.Text("IngameHud/currentAmmo"));
