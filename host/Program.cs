@@ -514,6 +514,16 @@ public static class Program
         hud.weaponAnimator.onReleased.Add(new EventDelegate(hud, "OnWeaponChanged"));
     }
 
+    /// <summary>A game scene's HUD: its countdown digits, its controls wired and the camera feed under the game camera.</summary>
+    static IngameHud Hud(Camera camera)
+    {
+        IngameHud hud = Make<IngameHud>("IngameHud");
+        Lists(hud.countdownHud, 10);
+        HudControls(hud);
+        Replace(hud, "cameraPreview", CameraFeed(camera));
+        return hud;
+    }
+
     /// <summary>The HUD's headshot marker (shown in debug mode): its Awake turns the camera's face detection on.</summary>
     static void HeadshotMarker(IngameHud hud)
     {
@@ -750,10 +760,7 @@ public static class Program
                 death.endEvents["Death"] = "Death";
             }
             Weapons();
-            IngameHud hud = Make<IngameHud>("IngameHud");
-            Lists(hud.countdownHud, 10);
-            HudControls(hud);
-            Replace(hud, "cameraPreview", CameraFeed(camera));
+            IngameHud hud = Hud(camera);
             // The elimination message (which would ask for a match's GameManager) stays hidden, as in HeadshotGameScene.
             hud.eliminatedHUD.gameObject.SetActive(false);
             ProfileMenu(hud);
@@ -776,10 +783,7 @@ public static class Program
             Make("Player").tag = "Player";
             Make<HeadshotGameManager>("HeadshotGameManager");
             Weapons();
-            IngameHud hud = Make<IngameHud>("IngameHud");
-            Lists(hud.countdownHud, 10);
-            HudControls(hud);
-            Replace(hud, "cameraPreview", CameraFeed(camera));
+            IngameHud hud = Hud(camera);
             // No one is eliminated in this mode: the elimination message (which would ask for a
             // match's GameManager when it starts) stays hidden.
             hud.eliminatedHUD.gameObject.SetActive(false);
@@ -846,10 +850,7 @@ public static class Program
             radar.colors = new[] { new Color(0, 0, 1, 1), new Color(1, 0, 0, 1) };
             radar.RADAROtherPlayersPrefab.AddComponent<SpriteRenderer>();
             Make<DeviceLocationProvider>("LocationProvider");
-            IngameHud hud = Make<IngameHud>("IngameHud");
-            Lists(hud.countdownHud, 10);
-            HudControls(hud);
-            Replace(hud, "cameraPreview", CameraFeed(camera));
+            IngameHud hud = Hud(camera);
             Make<BonusScoreNotificationController>("BonusScoreNotification");
             HeadshotMarker(hud);
             ProfileMenu(hud);
