@@ -588,7 +588,12 @@ public static class Program
             Make<Text>("Text", tabs.highlight.gameObject);
             UIFightPage fight = Make<UIFightPage>("FightTab", menu);
             fight.isFirstSelected = true;
-            Tab[] menuTabs = { fight, Make<UILeaderboard>("LeaderboardTab", menu), Make<UINearbyUsers>("NearbyTab", menu) };
+            UILeaderboard leaderboard = Make<UILeaderboard>("LeaderboardTab", menu);
+            UINearbyUsers nearby = Make<UINearbyUsers>("NearbyTab", menu);
+            // A row shows the default picture until its own is loaded.
+            leaderboard.UserRecapPrefab.GetComponent<UsersRecap>().UserImage.sprite = leaderboard.defaultImage;
+            nearby.UserRecapPrefab.GetComponent<UsersRecap>().UserImage.sprite = nearby.defaultImage;
+            Tab[] menuTabs = { fight, leaderboard, nearby };
             for (int i = 0; i < menuTabs.Length; i++)
             {
                 menuTabs[i].tabName = menuTabs[i].name.Replace("Tab", "").ToUpperInvariant();

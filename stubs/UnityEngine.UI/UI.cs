@@ -9,7 +9,10 @@ namespace UnityEngine.UI
 {
     public class Graphic : UIBehaviour
     {
-        public Color color { get; set; } = new Color(1, 1, 1, 1);
+        // Kept in serialized fields, so a copy keeps them as Unity's would.
+        [SerializeField] Color m_Color = new Color(1, 1, 1, 1);
+
+        public Color color { get { return m_Color; } set { m_Color = value; } }
 
         /// <summary>A UI object's transform is a RectTransform.</summary>
         public RectTransform rectTransform
@@ -20,7 +23,9 @@ namespace UnityEngine.UI
 
     public class Image : Graphic
     {
-        public Sprite sprite { get; set; }
+        [SerializeField] Sprite m_Sprite;
+
+        public Sprite sprite { get { return m_Sprite; } set { m_Sprite = value; } }
         public float fillAmount { get; set; } = 1f;
         public Material material { get; set; } = new Material();
     }
@@ -35,7 +40,9 @@ namespace UnityEngine.UI
 
     public class Text : Graphic
     {
-        public string text { get; set; } = "";
+        [SerializeField] string m_Text = "";
+
+        public string text { get { return m_Text; } set { m_Text = value; } }
     }
 
     public class Selectable : UIBehaviour

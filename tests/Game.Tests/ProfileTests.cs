@@ -48,6 +48,13 @@ public class ProfileTests
         Session.Run("call UIRoot/MainMenu/LeaderboardTab/Container/UserRecapPrefab(Clone)/btn Button.onClick.Invoke");
         Assert.Equal("bob", Session.Text("UIRoot/MainMenu/LeaderboardTab/pstat/playerNameText"));
         Assert.Equal("7", Session.Text("UIRoot/MainMenu/LeaderboardTab/cstat/battlesCountersTexts1"));
+
+        // Leaving the tab clears its rows: opened again, each entry shows once.
+        string log = Session.Run("call UIRoot/MainMenu/FightTabButton Button.onClick.Invoke", "wait 1",
+            "call UIRoot/MainMenu/LeaderboardTabButton Button.onClick.Invoke", "wait 5");
+        Assert.DoesNotContain("Exception", log);
+        names = GameObject.Find("UIRoot/MainMenu/LeaderboardTab/Container").GetComponentsInChildren<Text>().Where(t => t.name == "userNameField").ToArray();
+        Assert.Equal(new[] { "bob", "carl" }, names.Select(t => t.text));
     }
 
     [Fact]
@@ -77,6 +84,12 @@ public class ProfileTests
 
         Session.Run("call UIRoot/MainMenu/NearbyTab/Container/UserRecapPrefab(Clone)/btn Button.onClick.Invoke");
         Assert.Contains(Session.Text("UIRoot/MainMenu/NearbyTab/pstat/playerNameText"), new[] { "bob", "carl" });
+
+        string log = Session.Run("call UIRoot/MainMenu/FightTabButton Button.onClick.Invoke", "wait 1",
+            "call UIRoot/MainMenu/NearbyTabButton Button.onClick.Invoke", "wait 5");
+        Assert.DoesNotContain("Exception", log);
+        rows = GameObject.Find("UIRoot/MainMenu/NearbyTab/Container").GetComponentsInChildren<Text>();
+        Assert.Equal(2, rows.Count(t => t.name == "distanceField"));
     }
 
     [Fact]
