@@ -1,7 +1,8 @@
 // Stand-in for the Facebook SDK for Unity (a sign-in service, not rebuilt): logging in succeeds
 // only for the account the host was given (--facebook ID,NAME,EMAIL), else it is cancelled. The
 // Graph API answers "me" from that account and "me/friends" from the friends the host gives
-// (--facebook-friends "ID,NAME,IMAGE;...": a picture file each).
+// (--facebook-friends "ID,NAME,IMAGE;...": a picture file each). As the SDK, it keeps its login
+// across starts: the token and its account in the data folder until LogOut.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -89,9 +90,20 @@ namespace Facebook.Unity
             Init(onInitComplete);
         }
 
+        static string SessionFile
+        {
+            get { return Path.Combine(UnityEngine.Engine.DataPath, "facebook-session"); }
+        }
+
         public static void Init(InitDelegate onInitComplete, HideUnityDelegate onHideUnity = null)
         {
             IsInitialized = true;
+            if (File.Exists(SessionFile))
+            {
+                string[] kept = File.ReadAllLines(SessionFile);
+                tokens[kept[0]] = kept.Skip(1).ToArray();
+                AccessToken.CurrentAccessToken = new AccessToken { TokenString = kept[0], UserId = kept[1] };
+            }
             if (onInitComplete != null)
                 onInitComplete();
         }
@@ -110,6 +122,7 @@ namespace Facebook.Unity
                 AccessToken.CurrentAccessToken = new AccessToken { TokenString = token, UserId = account[0] };
                 result.AccessToken = AccessToken.CurrentAccessToken;
                 result.ResultDictionary["access_token"] = token;
+                File.WriteAllLines(SessionFile, new[] { token }.Concat(account));
             }
             UnityEngine.Engine.Post(() => callback(result));
         }
@@ -117,6 +130,7 @@ namespace Facebook.Unity
         public static void LogOut()
         {
             AccessToken.CurrentAccessToken = null;
+            File.Delete(SessionFile);
         }
 
         /// <summary>The Graph API: "me" answers the logged-in account, "me/friends" its friends (id, first_name, picture.data.url).</summary>

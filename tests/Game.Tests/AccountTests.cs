@@ -124,6 +124,17 @@ public class AccountTests
         Assert.True((bool)User("usersPrivate")["facebookConnected"]);
         Assert.False(Session.Shown("UIRoot/OptionPage/facebookButton"));
 
+        // The Facebook login outlives the app: started again, the profile shows the friends.
+        Session.Restart("--location", Location);
+        Session.Run("wait 25", "call UIRoot/MainMenu/ProfileBar ProfileBar.OnProfilePressed", "wait 1");
+        Assert.True(Session.Shown("UIRoot/ProfilePage/playerStatsManager/friendsPanel"));
+        Session.Run("call PageManager PageManager.ShowPage MainMenu", "wait 1", "call UIRoot/MainMenu/ProfileBar ProfileBar.OnSettingsPressed", "wait 1", "call UIRoot/OptionPage UIOptionsPage.OnSignOutPressed",
+            "call PopupManager/messageBox/buttonContainer/ButtonPrefab(Clone) Button.onClick.Invoke", "wait 2");
+        Session.Restart("--location", Location);
+        Session.Run("wait 25");
+        Assert.True(Facebook.Unity.FB.IsInitialized);
+        Assert.False(Facebook.Unity.FB.IsLoggedIn);
+
         Session.StartInMain();
         Session.Run("wait 8", "call PageManager PageManager.ShowPage LoginPage", "wait 1",
             "call UIRoot/LoginPage UILoginPage.OnFacebookLoginButtonPressed", "wait 1");
