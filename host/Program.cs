@@ -483,6 +483,8 @@ public static class Program
             controller.defaultState = "Idle";
             foreach (string[] exit in new[] { new[] { "AimIntro", "AimLoop" }, new[] { "Shoot", "AimLoop" }, new[] { "NoAmmo", "AimLoop" }, new[] { "Reload", "Idle" }, new[] { "AimOutro", "Idle" }, new[] { "Spawn", "Idle" }, new[] { "Switch", "Idle" }, new[] { "Reset", "Idle" } })
                 controller.exits[exit[0]] = exit[1];
+            controller.exitsWhenFalse["AimLoop"] = new[] { "Shooting", "AimOutro" };
+            controller.animationClips = new[] { new AnimationClip { name = "AimOutro" } };
         }
     }
 

@@ -231,8 +231,9 @@ namespace UnityEngine
             numbers[name] = value;
         }
 
-        /// <summary>The state becomes the current one at once; when its clip ends it moves on to
-        /// the state the controller names (no clip is drawn).</summary>
+        /// <summary>The state becomes the current one at once and its clip's events at time 0 are
+        /// called; when its clip ends it moves on to the state the controller names (no clip is
+        /// drawn).</summary>
         public void Play(int stateNameHash)
         {
             if (!gameObject.activeInHierarchy)
@@ -242,17 +243,24 @@ namespace UnityEngine
             started = true;
             clipEnded = false;
             Event(runtimeAnimatorController.enterEvents);
+            string state = runtimeAnimatorController.NameOf(currentState);
+            foreach (AnimationClip clip in runtimeAnimatorController.animationClips.Where(c => c.name == state))
+                clip.FunctionsAtStart().ForEach(Call);
         }
 
         bool clipEnded;
 
-        /// <summary>An animation event of the current state: the method of the scripts on this
-        /// object that the controller names.</summary>
+        /// <summary>An animation event of the current state that the controller names.</summary>
         void Event(Dictionary<string, string> events)
         {
             string method;
-            if (!events.TryGetValue(runtimeAnimatorController.NameOf(currentState) ?? "", out method))
-                return;
+            if (events.TryGetValue(runtimeAnimatorController.NameOf(currentState) ?? "", out method))
+                Call(method);
+        }
+
+        /// <summary>An animation event: the method of the scripts on this object.</summary>
+        void Call(string method)
+        {
             foreach (MonoBehaviour script in gameObject.GetComponents<MonoBehaviour>())
             {
                 try
@@ -295,6 +303,12 @@ namespace UnityEngine
                     enteredAt = clipEnd;
                     return CurrentState();
                 }
+            }
+            string[] whenFalse;
+            if (clipEnded && controller.exitsWhenFalse.TryGetValue(controller.NameOf(currentState) ?? "", out whenFalse) && !triggers.Contains(whenFalse[0]))
+            {
+                Play(StringToHash(whenFalse[1]));
+                return CurrentState();
             }
             return currentState;
         }
@@ -349,7 +363,8 @@ namespace UnityEngine
 
     public class RuntimeAnimatorController : Object
     {
-        public AnimationClip[] animationClips { get; } = new AnimationClip[0];
+        /// <summary>The clips, each named after the state it plays in.</summary>
+        public AnimationClip[] animationClips { get; set; } = new AnimationClip[0];
 
         /// <summary>The state an animator starts in (none: a state with no name).</summary>
         public string defaultState { get; set; }
@@ -363,6 +378,10 @@ namespace UnityEngine
         /// <summary>Parameters whose value picks the state to play, by value (a bool's: false, true).</summary>
         public Dictionary<string, string[]> integerStates { get; } = new Dictionary<string, string[]>();
 
+        /// <summary>States left, once their clip has played, while a bool parameter is false:
+        /// state -> { parameter, next state }.</summary>
+        public Dictionary<string, string[]> exitsWhenFalse { get; } = new Dictionary<string, string[]>();
+
         /// <summary>The state played on the way between two ("From>To"); its exit leads on.</summary>
         public Dictionary<string, string> passes { get; } = new Dictionary<string, string>();
 
@@ -374,6 +393,7 @@ namespace UnityEngine
         internal string NameOf(int hash)
         {
             return new[] { defaultState }.Concat(exits.Keys).Concat(exits.Values).Concat(integerStates.Values.SelectMany(s => s)).Concat(passes.Values)
+                .Concat(exitsWhenFalse.Keys).Concat(exitsWhenFalse.Values.Select(e => e[1]))
                 .FirstOrDefault(n => n != null && Animator.StringToHash(n) == hash);
         }
     }
@@ -385,6 +405,12 @@ namespace UnityEngine
         public void AddEvent(AnimationEvent evt)
         {
             events.Add(evt);
+        }
+
+        /// <summary>The methods its events at time 0 call.</summary>
+        internal List<string> FunctionsAtStart()
+        {
+            return events.Where(e => e.time == 0).Select(e => e.functionName).ToList();
         }
     }
 

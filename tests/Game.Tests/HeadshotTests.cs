@@ -102,7 +102,8 @@ public class HeadshotTests
         Session.Run("call IngameHud/shootButton HudButton.OnMouseDown", "wait 1");
         Assert.Equal(0.047f, preview.mVOffsetRelative, 3);
         Assert.True(preview.GetCurrentZoomLevel() > 1);
-        Session.Run("call IngameHud/shootButton HudButton.OnMouseUp", "wait 2", "call IngameHud/reloading HudButton.OnMouseDown", "call IngameHud/reloading HudButton.OnMouseUp", "wait 3");
+        // Released, the weapon leaves aim: the preview is back.
+        Session.Run("call IngameHud/shootButton HudButton.OnMouseUp", "wait 2");
         Assert.Equal(0f, preview.mVOffsetRelative, 3);
         Assert.Equal(1f, preview.GetCurrentZoomLevel());
     }

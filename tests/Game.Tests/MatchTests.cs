@@ -93,6 +93,7 @@ public class MatchTests
         // A face in front of the camera makes a headshot: the damage sent doubles.
         log = Session.Run("face on", "call IngameHud/shootButton HudButton.OnMouseDown", "wait 0.5", "call IngameHud/shootButton HudButton.OnMouseUp", "face off", "wait 1");
         Assert.Contains("BLE write SHOOT 000A0400", log);
+        Assert.True(GameManager.playerManager.CurrentWeapon.OnIdle());
 
         Session.Run("call IngameHud/reloading HudButton.OnMouseDown", "call IngameHud/reloading HudButton.OnMouseUp", "wait 2");
         Assert.Equal("030", Session.Text("IngameHud/currentAmmo"));
