@@ -966,10 +966,10 @@ public static class Program
             gui.inviteFriendsButton.onClick.Add(new EventDelegate(gui, "ShowInviteFriendsPanel"));
             gui.userPOICategoryDatas = new List<DrasaNia.StructureCategoryData>
             {
-                Structure("Solar Panel", DrasaNia.StructureCategory.SolarPanel, 10, 0, false),
-                Structure("Crypto Miner", DrasaNia.StructureCategory.CryptoMiner, 20, 5, true, DrasaNia.StructureCategory.SolarPanel),
-                Structure("Vault", DrasaNia.StructureCategory.Vault, 30, 0, true, DrasaNia.StructureCategory.SolarPanel, DrasaNia.StructureCategory.CryptoMiner),
-                Structure("Warehouse", DrasaNia.StructureCategory.Warehouse, 15, 0, false, DrasaNia.StructureCategory.Vault, DrasaNia.StructureCategory.SolarPanel)
+                Structure("Solar Panel", DrasaNia.StructureCategory.SolarPanel, false),
+                Structure("Crypto Miner", DrasaNia.StructureCategory.CryptoMiner, true, DrasaNia.StructureCategory.SolarPanel),
+                Structure("Vault", DrasaNia.StructureCategory.Vault, true, DrasaNia.StructureCategory.SolarPanel, DrasaNia.StructureCategory.CryptoMiner),
+                Structure("Warehouse", DrasaNia.StructureCategory.Warehouse, false, DrasaNia.StructureCategory.Vault, DrasaNia.StructureCategory.SolarPanel)
             };
             Lists(gui.poiSelectionPanel, 4);
             foreach (DrasaNia.POIGridItem item in gui.poiSelectionPanel.children)
@@ -1080,10 +1080,11 @@ public static class Program
         return panel;
     }
 
-    /// <summary>An entry of the build panel's list of structures, as the scene held it.</summary>
-    static DrasaNia.StructureCategoryData Structure(string name, DrasaNia.StructureCategory category, int coins, int energy, bool all, params DrasaNia.StructureCategory[] needs)
+    /// <summary>An entry of the build panel's list of structures, as the scene held it, at the price the server stand-in charges.</summary>
+    static DrasaNia.StructureCategoryData Structure(string name, DrasaNia.StructureCategory category, bool all, params DrasaNia.StructureCategory[] needs)
     {
-        return new DrasaNia.StructureCategoryData { name = name, structureCategory = category, coinValue = coins, energyValue = energy, prerequisitesAnd = all, prerequisitesStructures = needs.ToList(), description = name };
+        int[] price = MapGameServer.StructurePrices[DrasaNia.StructureCategoryExtensions.ToDataString(category)];
+        return new DrasaNia.StructureCategoryData { name = name, structureCategory = category, coinValue = price[0], energyValue = price[1], prerequisitesAnd = all, prerequisitesStructures = needs.ToList(), description = name };
     }
 
     /// <summary>The map's icon prefabs, one for each kind of building, held by the scene under PARENT.</summary>

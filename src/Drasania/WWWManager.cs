@@ -2028,6 +2028,7 @@ namespace DrasaNia
 		{
 			Game.IncPOIResourcesOfAnArea(areaId, bankPOIId, resourcesTranferred);
 			Game.DropMoney(resourcesTranferred);
+			GameManager.RemoveMoneyFromTotal(resourcesTranferred);
 			GetAreasWithPlayerBanks();
 
 			GameManager.GUIManager.ShowNotification(string.Format("{0} coins & {1} energy points have been tranfered to bank.", resourcesTranferred.coins, resourcesTranferred.energy));

@@ -6,12 +6,14 @@
 // faction's area, taking a tenth of its stock a minute), area/tickRaid/{raid} (half a minute of it),
 // area/finishRaid/{area} (the loot goes to the raider), area/blockRaid/{area} (the owner ends it;
 // what was taken is lost), area/getRaidById/{raid}, buildings/create/{area}/{category} (a structure
-// on a free slot of an own area) and buildings/upgrade/{area}/{building} (the coins and energy
-// paid go to the upgrade; a paid-up cost raises the level). Carried resources stay within the
-// player's limits; the player's totals (resourcesTotal) go up and down with them. An unknown id,
-// or an action the state does not allow, answers
-// {"success":false,"error":"..."}.
+// on a free slot of an own area, for its price in StructurePrices) and
+// buildings/upgrade/{area}/{building} (the coins and energy paid go to the upgrade; a paid-up cost
+// raises the level). A price or payment comes off what the player carries and the totals, refused
+// when the player carries less. Carried resources stay within the player's limits; the player's
+// totals (resourcesTotal) go up and down with them. An unknown id, or an action the state does not
+// allow, answers {"success":false,"error":"..."}.
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using Newtonsoft.Json.Linq;
 
@@ -19,6 +21,12 @@ public static partial class MapGameServer
 {
     const int ClaimPowerCost = 50;
     static readonly string[] StructureNames = { "solarpanel", "cryptominer", "vault", "armory", "warehouse", "emp" };
+
+    /// <summary>The coins and energy a structure costs; the host's build cards show them (the armory and the EMP, which no card offers, cost nothing).</summary>
+    public static readonly Dictionary<string, int[]> StructurePrices = new Dictionary<string, int[]>
+    {
+        ["solarpanel"] = new[] { 10, 0 }, ["cryptominer"] = new[] { 20, 5 }, ["vault"] = new[] { 30, 0 }, ["warehouse"] = new[] { 15, 0 }
+    };
 
     /// <summary>The answer to a logged-in player's action, or null when it is no action call.</summary>
     static WebResponse Action(JObject state, JObject me, WebRequest request, string path)
@@ -159,6 +167,10 @@ public static partial class MapGameServer
             return Fail(404, "Unknown structure");
         if ((int)area["slotsLeft"] <= 0)
             return Fail(409, "No free slot in this area");
+        int[] price = StructurePrices.GetValueOrDefault(category, new int[2]);
+        refused = Pay(me, new JObject { ["coin"] = price[0], ["energy"] = price[1] });
+        if (refused != null)
+            return refused;
         area["slotsLeft"] = (int)area["slotsLeft"] - 1;
         JObject structure = new JObject
         {
@@ -180,16 +192,12 @@ public static partial class MapGameServer
         if (building == null)
             return Fail(404, "Building not found");
         JToken paid = new JObject { ["coin"] = (int)Number(Field(request, "coin")), ["energy"] = (int)Number(Field(request, "energy")) };
-        JToken carried = me["resources"];
-        if ((int)paid["coin"] > (int)carried["coin"] || (int)paid["energy"] > (int)carried["energy"])
-            return Fail(403, "You do not carry that much");
+        WebResponse refused = Pay(me, paid);
+        if (refused != null)
+            return refused;
         JToken properties = building["properties"], stored = properties["upgradeResources"], cost = properties["upgradeCost"];
         foreach (string kind in new[] { "coin", "energy" })
-        {
-            carried[kind] = (int)carried[kind] - (int)paid[kind];
-            me["resourcesTotal"][kind] = (int)me["resourcesTotal"][kind] - (int)paid[kind];
             stored[kind] = (int)stored[kind] + (int)paid[kind];
-        }
         if ((int)stored["coin"] >= (int)cost["coin"] && (int)stored["energy"] >= (int)cost["energy"])
         {
             properties["upgradeLevel"] = (int)properties["upgradeLevel"] + 1;
@@ -197,6 +205,20 @@ public static partial class MapGameServer
             properties["upgradeResources"] = new JObject { ["coin"] = 0, ["energy"] = 0 };
         }
         return Ok((JObject)building.DeepClone());
+    }
+
+    /// <summary>Takes PAID off what the player carries and off the totals; refused when the player carries less.</summary>
+    static WebResponse Pay(JObject me, JToken paid)
+    {
+        JToken carried = me["resources"];
+        if ((int)paid["coin"] > (int)carried["coin"] || (int)paid["energy"] > (int)carried["energy"])
+            return Fail(403, "You do not carry that much");
+        foreach (string kind in new[] { "coin", "energy" })
+        {
+            carried[kind] = (int)carried[kind] - (int)paid[kind];
+            me["resourcesTotal"][kind] = (int)me["resourcesTotal"][kind] - (int)paid[kind];
+        }
+        return null;
     }
 
     /// <summary>

@@ -10,6 +10,7 @@ public class MapActionTests
 {
     const string Left = "call UIRoot/GUI/popupMenu/BottomLeftAnchor/popupButtonsPrefabLeft(Clone) PopupButton.OnClick";
     const string Right = "call UIRoot/GUI/popupMenu/BottomRightAnchor/popupButtonsPrefabRight(Clone) PopupButton.OnClick";
+    const string Upgrade = "call UIRoot/GUI/popupMenu/TopLeftAnchor/popupButtonsPrefabLeft(Clone) PopupButton.OnClick";
 
     static JObject Me()
     {
@@ -75,7 +76,7 @@ public class MapActionTests
     }
 
     [Fact]
-    public void TransferringToABankMovesWhatThePlayerCarriesIntoTheDepositAndOutOfTheTotals()
+    public void TransferringToABankMovesWhatThePlayerCarriesIntoTheDepositAndOutOfTheTotalsTheUpgradeOffers()
     {
         Press("PointOfInterestBank", Right);
         Assert.Equal("30 COINS & 12 ENERGY POINTS HAVE BEEN TRANFERED TO BANK.", Notice());
@@ -84,10 +85,12 @@ public class MapActionTests
         Assert.Equal(90, (int)MapWorld.State()["deposits"][0]["coin"]);
         Session.Call(() => Managers.GUIManager.UpdateHud());
         Assert.Equal("poi-bank: 90 coins, 16 energy", MapSession.Label("UIRoot/GUI/bankPanel/label"));
-
-        Session.Run("call UIRoot/GUI GUIManager.HidePopupIfPossible", "tap Managers/game/gridOverlay " + MapSession.Location, "wait 0.5", Right, "wait 0.5",
-            "call UIRoot/GUI/poiSelectionPanel/children0 POIGridItem.OnClick", "wait 1");
         Assert.Equal(new[] { 0, 0 }, new[] { MapSession.GameManager.PlayerData.totalCoins, MapSession.GameManager.PlayerData.totalEnergy });
+
+        Session.Run("call UIRoot/GUI GUIManager.HidePopupIfPossible", "tap Managers/game/gridOverlay " + MapSession.Location, "wait 0.5", Left, "wait 1",
+            "call UIRoot/GUI GUIManager.HidePopupIfPossible", "call Managers/game/mapIconRoot/PointOfInterestBusStop(Clone) PointOfInterest.OnClick", "wait 0.5", Upgrade, "wait 0.5",
+            "call UIRoot/GUI/upgradePopupBoxes/coinsSlider UISlider.set_value 1", "call UIRoot/GUI/upgradePopupBoxes UpgradePopupBoxes.confirmUpgrade", "wait 1");
+        Assert.Equal("40 COINS AND 0 ENERGY HAS BEEN TRANSFERED TO THE BUILDING.", Notice());
     }
 
     [Fact]
@@ -123,7 +126,7 @@ public class MapActionTests
     }
 
     [Fact]
-    public void BuildingOffersWhatThePrerequisitesAllowAndTakesASlot()
+    public void BuildingOffersWhatThePrerequisitesAllowAndTakesASlotAndItsPrice()
     {
         MapWorld.Start();
         Session.Run("tap Managers/game/gridOverlay " + MapSession.Location, "wait 0.5", Right, "wait 0.5");
@@ -132,12 +135,15 @@ public class MapActionTests
 
         string output = Session.Run("call UIRoot/GUI/poiSelectionPanel/children1 POIGridItem.OnClick", "wait 1");
         Assert.Contains("api/buildings/create/" + MapWorld.Own + "/cryptominer", output);
+        Assert.Equal(new[] { "10", "7" }, new[] { "coinsBar", "energyBar" }.Select(b => MapSession.Label("UIRoot/GUI/hud/" + b + "/valueLabel")));
         Assert.Equal(1, Managers.Game.GetArea(MapWorld.Own).slotsLeft);
         Assert.Contains(Managers.Game.GetArea(MapWorld.Own).PointsOfInterest, p => p is StructureData s && s.category == StructureCategory.CryptoMiner);
         Assert.Equal(2, MapWorld.State()["structures"].Count());
 
-        Session.Call(() => Managers.WWWManager.AddSTRUCTURE(StructureCategory.Vault, 0, 0, Managers.Game.GetArea(MapWorld.Own)));
         output = Session.Call(() => Managers.WWWManager.AddSTRUCTURE(StructureCategory.Vault, 0, 0, Managers.Game.GetArea(MapWorld.Own)));
+        Assert.Contains("{\"success\":false,\"error\":\"You do not carry that much\"}", output);
+        Session.Call(() => Managers.WWWManager.AddSTRUCTURE(StructureCategory.SolarPanel, 0, 0, Managers.Game.GetArea(MapWorld.Own)));
+        output = Session.Call(() => Managers.WWWManager.AddSTRUCTURE(StructureCategory.SolarPanel, 0, 0, Managers.Game.GetArea(MapWorld.Own)));
         Assert.Contains("No free slot in this area", output);
     }
 
@@ -180,7 +186,7 @@ public class MapActionTests
     [Fact]
     public void TheUpgradePopupsSlidersPayIntoTheBuildingInPartsAndARunningUpgradeShowsItsCountdown()
     {
-        const string Popup = "UIRoot/GUI/upgradePopupBoxes", Upgrade = "call UIRoot/GUI/popupMenu/TopLeftAnchor/popupButtonsPrefabLeft(Clone) PopupButton.OnClick";
+        const string Popup = "UIRoot/GUI/upgradePopupBoxes";
         MapWorld.Start();
         Server(state => state["players"][0]["resourcesTotal"] = state["players"][0]["resources"] = new JObject { ["coin"] = 100, ["energy"] = 50 });
         Session.Call(() => Managers.WWWManager.UpdatePlayerData());
