@@ -183,6 +183,7 @@ public static partial class MapGameServer
                 ["upgradeResources"] = new JObject { ["coin"] = 0, ["energy"] = 0 }, ["upgradeCost"] = new JObject { ["coin"] = 0, ["energy"] = 0 }
             }
         };
+        List(state, "structures");
         ((JArray)state["structures"]).Add(structure);
         return Ok(new JObject { ["structure"] = structure.DeepClone() });
     }

@@ -38,7 +38,7 @@ public class MapActionTests
     }
 
     [Fact]
-    public void ClaimingAFreeAreaMakesItThePlayersForPower()
+    public void ClaimingAFreeAreaMakesItThePlayersForPowerAndABuildingPlace()
     {
         MapWorld.Start();
         string output = Session.Run("location " + MapWorld.FreePlace, "wait 0.5", "tap Managers/game/gridOverlay " + MapWorld.FreePlace, "wait 0.5", Right, "wait 1");
@@ -48,6 +48,13 @@ public class MapActionTests
         Assert.Equal("ann", Managers.Game.GetArea(MapWorld.Free).ownerNickName);
         Assert.Equal("40", MapSession.Label("UIRoot/GUI/hud/powerBar/valueLabel"));
         Assert.Equal("p-ann", (string)MapWorld.State()["areas"][2]["_owner"]);
+
+        Server(state => state.Remove("structures"));
+        Session.Run("call UIRoot/GUI GUIManager.HidePopupIfPossible", "tap Managers/game/gridOverlay " + MapWorld.FreePlace, "wait 0.5", Right, "wait 0.5",
+            "call UIRoot/GUI/poiSelectionPanel/children0 POIGridItem.OnClick", "wait 1");
+        Assert.Equal("20", MapSession.Label("UIRoot/GUI/hud/coinsBar/valueLabel"));
+        Assert.Contains(Managers.Game.GetArea(MapWorld.Free).PointsOfInterest, p => p is StructureData s && s.category == StructureCategory.SolarPanel);
+        Assert.Equal(MapWorld.Free, (string)MapWorld.State()["structures"].Single()["properties"]["areaId"]);
 
         output = Session.Call(() => Managers.WWWManager.ClaimArea(MapWorld.Enemy));
         Assert.Contains("This area is already claimed", output);
