@@ -545,8 +545,9 @@ public class Auth : IZSingleton<Auth> {
 
         if (auth != null)
         {
+            signedIn = auth.CurrentUser != null;
             // Reference comparison: a sign-in that already stored task.Result in user skips this
-            // block, leaving signedIn unchanged.
+            // block; signedIn is still set above.
             if (auth.CurrentUser != user)
             {
                 // With the outer check, the second clause is always true here, so signedIn just
