@@ -95,7 +95,7 @@ public class BatteryManager : MonoBehaviour
             isEnable = true;
             // Read again on every enable, so cells added or removed under cellContainer are picked
             // up; displayBatteryLevel indexes this array.
-            batteryCells = cellContainer.GetComponentsInChildren<Image>();
+            batteryCells = cellContainer.GetComponentsInChildren<Image>(true);
             batteryContainer.SetActive(false);
             // The read callback goes through this delegate, so once OnDisable removes
             // writeBatteryValue, replies arriving later are dropped.
