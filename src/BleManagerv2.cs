@@ -84,6 +84,7 @@ public class BleManagerv2 : IZSingleton<BleManagerv2>
                     (error) =>
                     {
                         OnBleError(error);
+                        initializationStarted = false;
 
                         if (failure != null)
                             failure(error);
@@ -362,6 +363,13 @@ public class BleManagerv2 : IZSingleton<BleManagerv2>
                     if (connectionAttempts-- > 0)
                     {
                         Connect(bleDevice, pairAfterConnect, success, failure, connectionAttempts);
+                    }
+                    else
+                    {
+                        if (failure != null)
+                            failure("Connection Failed");
+                        if (BleDeviceConnectionFailed != null)
+                            this.BleDeviceConnectionFailed(this, EventArgs.Empty);
                     }
                 }
 
