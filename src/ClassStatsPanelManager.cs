@@ -38,10 +38,10 @@ public class ClassStatsPanelManager : MonoBehaviour
     public void setAccuracyPercentage(int classIndex, float accuracyP)
     {
         Debug.Log("class " + classIndex + " accuracy percentage " + accuracyP);
-        // Unlike wins, accuracy text is not multiplied by 100, while the same value also drives
-        // fillAmount, which Unity clamps to 0..1.
+        // Unlike wins, accuracy arrives as a 0..100 percentage (the mean of the matches'
+        // accuracy), so the text shows it as it is and only the fill is scaled to 0..1.
         accuracyPercentageTexts[classIndex].text = Mathf.RoundToInt(accuracyP).ToString() + "%";
-        accuracyCircleFill[classIndex].fillAmount = accuracyP;
+        accuracyCircleFill[classIndex].fillAmount = accuracyP / 100;
     }
 
     public void setBattlesCount(int classIndex, string battles)
