@@ -236,7 +236,9 @@ public class DataConnection : IZSingleton<DataConnection>
                         // The database returns numbers as long or double, so Convert.ChangeType
                         // maps them to T. For example, a stored 3 arrives as long 3 and becomes an
                         // int when T is int.
-                        var casted = (T) Convert.ChangeType(task.Result.Value, typeof(T));
+                        var casted = task.Result.Value == null
+                            ? default(T)
+                            : (T) Convert.ChangeType(task.Result.Value, typeof(T));
                         OnGetResult(true, casted);
                     }
                     else
@@ -323,7 +325,18 @@ public class DataConnection : IZSingleton<DataConnection>
         // mapData/geometry/15/3/7. This must match the key built in CreateFetchMapDataRequest.
         DatabaseReference geometryRef = dbRoot.Child("mapData/geometry").Child(zoom.ToString())
             .Child(location.x.ToString()).Child(location.y.ToString());
-        geometryRef.GetValueAsync().ContinueWith(task => { OnGetCachedMapInfo(task.Result, onSuccess, location, zoom); });
+        geometryRef.GetValueAsync().ContinueWith(task =>
+        {
+            if (task.IsCanceled || task.IsFaulted)
+            {
+                if (onFailure != null)
+                {
+                    onFailure(task.IsFaulted ? task.Exception.InnerExceptions[0].ToString() : "task is canceled");
+                }
+                return;
+            }
+            OnGetCachedMapInfo(task.Result, onSuccess, location, zoom);
+        });
     }
 
     private void OnGetCachedMapInfo(DataSnapshot cachedData, Action<string> OnGetMapDataSuccess, Vector2 location,
@@ -712,11 +725,17 @@ public class DataConnection : IZSingleton<DataConnection>
     /// <param name="path">The subscribed point you want to unsubscribe</param>
     public void UnsubscribeFromQueryValue(Action<string, object> action, params string[] path)
     {
-        // The lookup key here is a reference rebuilt from path, and it is matched against the
-        // queries stored by SubscribeToQueryValue.
+        // The reference rebuilt from path is matched against the location of each query stored
+        // by SubscribeToQueryValue.
         DatabaseReference reference = DatabaseReferenceConstructor(path);
         
-        RemoveHandlerFromQueryValuesDictionary(reference, action);
+        foreach (Query query in new List<Query>(valueChangedQueryDictionary.Keys))
+        {
+            if (query.Reference.Equals(reference))
+            {
+                RemoveHandlerFromQueryValuesDictionary(query, action);
+            }
+        }
     }
 
     private void RemoveHandlerFromQueryValuesDictionary(Query database, Action<string, object> action)

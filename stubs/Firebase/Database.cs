@@ -71,6 +71,12 @@ namespace Firebase.Database
             this.path = path;
         }
 
+        /// <summary>The plain location this query reads.</summary>
+        public DatabaseReference Reference
+        {
+            get { return new DatabaseReference(path); }
+        }
+
         internal bool Filtered
         {
             get { return order != Order.None || hasStart || hasEnd || limitFirst > 0 || limitLast > 0; }
