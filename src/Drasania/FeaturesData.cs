@@ -24,6 +24,14 @@ namespace DrasaNia
         {
             SerializableFeatureData serializableFeatureData = new SerializableFeatureData();
             serializableFeatureData.id = id;
+            serializableFeatureData.height = height;
+            if (vertexList != null)
+            {
+                serializableFeatureData.vertexList = vertexList.ConvertAll(v => v == null ? null : new List<Vector3>(v));
+            }
+            serializableFeatureData.type = type;
+            serializableFeatureData.geometricType = geometricType;
+            serializableFeatureData.kind = kind;
             return serializableFeatureData;
         }
     }
