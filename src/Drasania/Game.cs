@@ -44,6 +44,7 @@ namespace DrasaNia
 		private Dictionary<string, GameObject>		raidIndicators;
 		
 		private List<RaidData>					raidsInProgress;
+		private Coroutine						resetPOIsRoutine;
 		
 		/// <summary>
 		/// Drone speed starts at 0.1 and each upgrade level of a Transport point of interest adds
@@ -638,11 +639,14 @@ namespace DrasaNia
 			
 				ResetPlayerBases();
 			
+				if (resetPOIsRoutine != null)
+					StopCoroutine(resetPOIsRoutine);
+			
 				// This links POIs from boundingBoxData.buildings, not from pointsOfInterestData.
 				// That dictionary is cleared and refilled frame by frame by the ResetPOIs
 				// coroutine started on the next line.
 				LinkPOIs(boundingBoxData);
-				StartCoroutine(ResetPOIs(boundingBoxData));
+				resetPOIsRoutine = StartCoroutine(ResetPOIs(boundingBoxData));
 			
 				BankDetails = boundingBoxData.bankDetails;
 		}
