@@ -16,15 +16,15 @@ namespace DrasaNia
         {
             GetComponent<FactionLookSetter>().UpdateFactionLook(faction);
 
-            // The count is of all teams, before the faction filter, so the list can be shown yet
-            // empty.
-            if (teams.Count > 0)
+            // The count is of the teams after the faction filter, so an empty list is never shown.
+            var factionTeams = teams.Where(t => t.faction == GameManager.PlayerData.Faction).ToList();
+            if (factionTeams.Count > 0)
             {
                 subTitle.text = "FOUND THESE TEAMS IN " + city;
                 teamScrollList.gameObject.SetActive(true);
                 Console.Log(ConsoleMessageType.Game, GameManager.PlayerData.Faction.ToString());
                 // Only show teams in the same faction
-                teamScrollList.Init(teams.Where(t => t.faction == GameManager.PlayerData.Faction));
+                teamScrollList.Init(factionTeams);
             }
             else
             {
