@@ -201,6 +201,7 @@ namespace Drasania.Map {
 
 					Texture2D tex = new Texture2D(0, 0);
 					if(!tex.LoadImage(tile.Data)) {
+						Destroy(tex);
 						return;
 					}
 
@@ -211,6 +212,8 @@ namespace Drasania.Map {
 					}
 
 					mat.mainTexture = tex;
+
+					destroyTileObject(tile.Id.ToString());
 
 					GameObject mapTile = GameObject.CreatePrimitive(PrimitiveType.Quad);
 					mapTile.transform.SetParent(root);
@@ -234,6 +237,23 @@ namespace Drasania.Map {
 		#endregion
 
 		#region utils
+
+		private void destroyTileObject(string tileName) {
+			for(int i = root.childCount - 1; i >= 0; i--) {
+				Transform child = root.GetChild(i);
+				if(child.name != tileName) {
+					continue;
+				}
+				MeshRenderer mr = child.GetComponent<MeshRenderer>();
+				if(mr != null && mr.sharedMaterial != null) {
+					if(mr.sharedMaterial.mainTexture != null) {
+						Destroy(mr.sharedMaterial.mainTexture);
+					}
+					Destroy(mr.sharedMaterial);
+				}
+				Destroy(child.gameObject);
+			}
+		}
 
 		/// <summary>
 		/// Flat-earth approximation: offset.x is meters north and offset.y meters east, turned into
