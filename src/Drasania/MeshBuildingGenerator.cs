@@ -473,7 +473,7 @@ namespace DrasaNia {
 					floorTriangles.Add (2*cleanedVertices.Count + i+1);
 					floorTriangles.Add  (cleanedVertices.Count + i);
 					floorTriangles.Add  (2*cleanedVertices.Count + i+1);
-					floorTriangles.Add (i+1);
+					floorTriangles.Add (cleanedVertices.Count + i+1);
 				}
 				//closing building
 				floorTriangles.Add (2 * cleanedVertices.Count - 1);
