@@ -38,8 +38,8 @@ namespace DrasaNia
 
             // Breaks down the dependencies for the structure
             string requirementsDescription = "Requires: ";
-            // Starts at the number of prerequisites and goes down by one for each matching
-            // structure in the area; it stays 0 when there are none.
+            // Starts at the number of prerequisites and goes down by one for each prerequisite
+            // found in the area; it stays 0 when there are none.
             var numberOfDependencies = 0;
             if (poiCategory.prerequisitesStructures != null && poiCategory.prerequisitesStructures.Count > 0)
             {
@@ -80,9 +80,10 @@ namespace DrasaNia
                             StructureData structure = (StructureData)poi;
                             if (poiCategory.prerequisitesStructures[i].Equals(structure.category))
                             {
-                                // Every matching structure lowers the count, so two of the same
-                                // prerequisite lower it twice and the value can go below zero.
+                                // The first matching structure lowers the count once for this
+                                // prerequisite.
                                 numberOfDependencies--;
+                                break;
                             }
                         }
                     }
