@@ -564,6 +564,7 @@ namespace DrasaNia
             }, e =>
             {
                 DisplayErrorMessage("SubscribeToChannel " + channelName, e);
+                onError();
             });
         }
 
