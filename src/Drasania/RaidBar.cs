@@ -169,9 +169,9 @@ namespace DrasaNia
 
             currentTime = Mathf.Clamp(currentTime, 0, startTime);
             // Width goes from full down to the minimum as currentTime falls toward 0.
-            backgroundBarSprite.width = maxBarWidth - Mathf.RoundToInt(Mathf.Lerp(minBarWidth, maxBarWidth, (float)(currentTime / startTime)));
-            // Rounded rather than truncated, so 90 seconds shows as 2:30.
-            minutes = Mathf.RoundToInt(currentTime / 60);
+            backgroundBarSprite.width = Mathf.RoundToInt(Mathf.Lerp(minBarWidth, maxBarWidth, (float)(currentTime / startTime)));
+            // Truncated rather than rounded, so 90 seconds shows as 1:30.
+            minutes = Mathf.FloorToInt(currentTime / 60);
 
 
 
