@@ -36,7 +36,7 @@ namespace DrasaNia
                 JSONNode resourcesLooted = jsonData["resourceStolen"];
                 return new RaidData()
                 {
-                    id = (string)jsonData["result"]["_id"],
+                    id = (string)jsonData["_id"],
                     coinRate = resourcesLooted["coin"].AsInt,
                     energyRate = resourcesLooted["energy"].AsInt,
                     isBeingRaided = false,
