@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using Gamelogic;
 using Gamelogic.Grids;
 using UnityEngine;
@@ -34,15 +35,15 @@ namespace DrasaNia
                 theta += 2 * Mathf.PI;
             }
 
-            // For example, theta = pi/2 gives floor(2.25) = 2, which is North. The % 8 folds
+            // For example, theta = pi/2 gives floor(2.5) = 2, which is North. The % 8 folds
             // angles just under 2*pi back to 0, East.
-            var indx = Mathf.FloorToInt(8f * (theta + Mathf.PI / 16) / (2 * Mathf.PI)) % 8;
+            var indx = Mathf.FloorToInt(8f * (theta + Mathf.PI / 8) / (2 * Mathf.PI)) % 8;
             return indx;
         }
 
         public static IEnumerable<RectPoint> SortByDirection(int directionIndex)
         {
-            return SortedDirections.RotateLeft(directionIndex);
+            return SortedDirections.Select(p => CardinalDirections[(System.Array.IndexOf(CardinalDirections, p) + directionIndex) % 8]);
         }
 
         public static IEnumerable<RectPoint> SortedByDirection(Vector3 furthestPosition, Vector3 playerPosition)
