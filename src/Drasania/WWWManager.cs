@@ -104,7 +104,7 @@ namespace DrasaNia
 				}
 				else
 				{
-					if (json.HasKey("error") && json["error"] != null)
+					if (json != null && json.HasKey("error") && json["error"] != null)
 					{
 						Fail<T>(failHandler, json);
 					}
@@ -191,8 +191,11 @@ namespace DrasaNia
 			{
 				OnLoginFromMenuDone(success, node, dataAsText);
 
-				// Credentials are written whatever the outcome, including failed logins.
-				GameManager.WriteLoginData(data);
+				// Credentials are written only when the login succeeds.
+				if (success)
+				{
+					GameManager.WriteLoginData(data);
+				}
 			}
 
 			MainMenuManager.loadingWindow.SetActive(true);
@@ -1672,14 +1675,15 @@ namespace DrasaNia
 
 			for (var i = 0; i < nameValuePairs.Length; i += 2)
 			{
-				// Values are sent through ToString(), so floats go out in the current culture's
-				// number format.
-				httpRequest.AddField(nameValuePairs[i].ToString(), nameValuePairs[i + 1].ToString());
+				// Values are sent in the invariant culture's number format, so floats always use
+				// a dot as decimal separator.
+				var value = Convert.ToString(nameValuePairs[i + 1], System.Globalization.CultureInfo.InvariantCulture);
+				httpRequest.AddField(nameValuePairs[i].ToString(), value);
 
 				var fieldName = nameValuePairs[i].ToString();
 				// Passwords and access tokens are masked in the log. Every other field is logged
 				// as sent.
-				var loggedValue = fieldName == "password" || fieldName == "access_token" ? "********" : nameValuePairs[i + 1].ToString();
+				var loggedValue = fieldName == "password" || fieldName == "access_token" ? "********" : value;
 
 				Console.Log(ConsoleMessageType.WWW, "\t" + fieldName + ": " + loggedValue);
 			}
@@ -2631,9 +2635,9 @@ namespace DrasaNia
 		{
 			MainMenuManager.loadingWindow.SetActive(true);
 
-			// Get prefixes Base, which already ends in '/', so this path yields a double slash.
+			// Get prefixes Base, which already ends in '/', so this path has no leading slash.
 			// The email is escaped so '+' and '&' survive in the query.
-			Get(MakeHandler(node => true, OnSendForgotPasswordSuccess, OnSendForgotPasswordFailure), false, $"/user/forgotPassword?email={Uri.EscapeDataString(email ?? string.Empty)}");
+			Get(MakeHandler(node => true, OnSendForgotPasswordSuccess, OnSendForgotPasswordFailure), false, $"user/forgotPassword?email={Uri.EscapeDataString(email ?? string.Empty)}");
 		}
 
 		private void OnSendForgotPasswordSuccess(bool dummy)
