@@ -396,7 +396,7 @@ public class DroneAIManager : MonoBehaviour {
                 attackDestination.z += offset;
                 transform.DOMove(attackDestination, 1).OnComplete(() =>
                 {
-                    StartCoroutine(chargingAttackRoutine());
+                    chargeRoutine = StartCoroutine(chargingAttackRoutine());
                 });
                 break;
             case 1:
@@ -406,7 +406,7 @@ public class DroneAIManager : MonoBehaviour {
                 {
                     transform.DOMove(attackDestination, 1).OnComplete(() =>
                     {
-                        StartCoroutine(chargingAttackRoutine());
+                        chargeRoutine = StartCoroutine(chargingAttackRoutine());
                     });
                 });
                 // Waits 2.1 seconds, about the length of the two 1 second moves chained above.
@@ -419,7 +419,7 @@ public class DroneAIManager : MonoBehaviour {
                 Vector3 sincDestination = new Vector3(transform.position.x, transform.position.y + DroneSettings.attackYOffset[droneLevel] * Mathf.Sin(DroneSettings.attackYSpeed[droneLevel] * (Time.time + 1)), transform.position.z);
                 drone.DOMove(sincDestination, 1).OnComplete(() =>
                 {
-                    StartCoroutine(chargingAttackRoutine());
+                    chargeRoutine = StartCoroutine(chargingAttackRoutine());
                     attackMovementRoutine = StartCoroutine(attackBehaviourRoutine());
                 });
                 break;
@@ -431,7 +431,7 @@ public class DroneAIManager : MonoBehaviour {
                 sincDestination = new Vector3(localPosition.x, transform.position.y + DroneSettings.attackYOffset[droneLevel] * Mathf.Sin(DroneSettings.attackYSpeed[droneLevel] * (Time.time + 1)), localPosition.z);
                 drone.DOMove(sincDestination, 1).OnComplete(() =>
                 {
-                    StartCoroutine(chargingAttackRoutine());
+                    chargeRoutine = StartCoroutine(chargingAttackRoutine());
                     attackMovementRoutine = StartCoroutine(attackBehaviourRoutine());
                 });
                 break;
@@ -439,11 +439,11 @@ public class DroneAIManager : MonoBehaviour {
                  localPosition = transform.TransformPoint(
                 new Vector3(0,
                     0, 
-                    transform.position.z + DroneSettings.attackZOffset[droneLevel] * Mathf.Sin(DroneSettings.attackZSpeed[droneLevel] * (Time.time + 1))));
+                    DroneSettings.attackZOffset[droneLevel] * Mathf.Sin(DroneSettings.attackZSpeed[droneLevel] * (Time.time + 1))));
                 sincDestination = new Vector3(localPosition.x, transform.position.y + DroneSettings.attackYOffset[droneLevel] * Mathf.Sin(DroneSettings.attackYSpeed[droneLevel] * (Time.time + 1)), localPosition.z);
                 drone.DOMove(sincDestination,1).OnComplete(()=>
                 {
-                    StartCoroutine(chargingAttackRoutine());
+                    chargeRoutine = StartCoroutine(chargingAttackRoutine());
                     attackMovementRoutine = StartCoroutine(attackBehaviourRoutine());
                 });
             break;
@@ -454,7 +454,7 @@ public class DroneAIManager : MonoBehaviour {
                 attackDestination.y += elevation;
                 transform.DOMove(attackDestination, 1).OnComplete(() =>
                 {
-                    StartCoroutine(chargingAttackRoutine());
+                    chargeRoutine = StartCoroutine(chargingAttackRoutine());
                 });
                 break;
         }
