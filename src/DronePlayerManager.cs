@@ -126,6 +126,7 @@ public class DronePlayerManager : MonoBehaviour
         // Cleared first so changeWeapon treats the first equip as a fresh equip rather than a
         // switch away from a destroyed weapon.
         this.activeWeapon = null;
+        this.activeWeaponIndex = 0;
         Debug.LogWarning("[561] setup weapon inventory  " + inventory.Count);
         if (this.weaponManagers != null)
         {
@@ -133,9 +134,8 @@ public class DronePlayerManager : MonoBehaviour
             {
                 if (this.weaponManagers[i] != null)
                 {
-                    // Destroy receives the WeaponManager component, so only that component is
-                    // removed.
-                    Destroy(this.weaponManagers[i]);
+                    // Destroy receives the weapon's GameObject, so the whole weapon is removed.
+                    Destroy(this.weaponManagers[i].gameObject);
                 }
             }
 
@@ -292,11 +292,11 @@ public class DronePlayerManager : MonoBehaviour
         if (activeWeapon != null)
         {
             Debug.Log("switching");
+            GameObject lastWeapon = activeWeapon.gameObject;
             activeWeapon.Switch();
             activeWeapon = new_weapon;
-            // The weapon hidden is the one at activeWeaponIndex + 1 (mod count), so this relies on
-            // the caller's index matching the new weapon's position.
-            StartCoroutine(this.DeactivateWeapon(weaponManagers[(activeWeaponIndex + 1) % weaponManagers.Length].gameObject));
+            // The weapon hidden is the one that was active before this switch.
+            StartCoroutine(this.DeactivateWeapon(lastWeapon));
         }
         else
         {
