@@ -48,9 +48,9 @@ namespace Gamelogic
 		/// </summary>
 		public bool CanScrollDown {
 			get {
-				// Scrolling down needs an index of at least 2, so it stops once the index is back
-				// to 1.
-				return (indexPosition > 1);
+				// Scrolling down needs an index of at least 1, so it stops once the index is back
+				// to 0.
+				return (indexPosition > 0);
 			}
 		}
 
@@ -151,7 +151,7 @@ namespace Gamelogic
 
 			int index = (itemList.Count - 1);
 			ScrollItem lastItem = itemList [index];
-			// Uses the height saved by the last upward scroll; an index above 1 means at least one
+			// Uses the height saved by the last upward scroll; an index above 0 means at least one
 			// happened.
 			gameObject.transform.SetY (repositionPoint);
 			lastItem.gameObject.transform.SetAsFirstSibling ();
