@@ -452,6 +452,7 @@ public class GlobalGameManager : IZSingleton<GlobalGameManager>
                     }, error =>
                     {
                         Debug.Log(error);
+                        onComplete();
                     });
 
                 }
