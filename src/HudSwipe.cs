@@ -91,8 +91,12 @@ public class HudSwipe : MonoBehaviour
 
         if (!clicked)
         {
-            // newmouseposition is updated only while clicked is true, so at this point it still
-            // holds the x from the end of the previous touch.
+            // newmouseposition is updated by ManageTouch only while clicked is true, so it is read
+            // from the present touch here to start this swipe from where the finger went down.
+            if (Input.touches.Length > 0)
+            {
+                newmouseposition = Input.GetTouch(0).position.x;
+            }
             mousestartpos = newmouseposition;
             //set next weapon graphic 
 
