@@ -40,7 +40,7 @@ public class InGameProfileMenu : MonoBehaviour
         switch (team)
         {
             case Team.EVOLVED:
-                switch (GameManager.playerManager.MainPlayer.playerClassType)
+                switch (classType)
                 {
                     case PlayerClassType.ASSAULT:
                         classImage.sprite = classes[4];
