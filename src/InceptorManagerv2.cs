@@ -187,7 +187,9 @@ public class InceptorManagerv2 : IZSingleton<InceptorManagerv2>
 
             // Clears the stored id and bond first, so a stale device is not tried again on the
             // next start.
+            var attempts = BleConfig.connectionAttempts;
             ForgetDevice();
+            BleConfig.connectionAttempts = attempts;
 
             ConnectToNearest(success, failure);
         }
