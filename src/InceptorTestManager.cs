@@ -39,8 +39,8 @@ public class InceptorTestManager : IZSingleton<InceptorTestManager>
     public Dropdown[] filters = new Dropdown[6];
 
     /// <summary>
-    /// Hits are keyed by Time.time on arrival. Two notifications in one frame get the same key, and
-    /// Dictionary.Add throws on the second one.
+    /// Hits are keyed by Time.time on arrival. Two notifications in one frame share that time, so
+    /// the later one is stored under the next larger float key.
     /// </summary>
     private Dictionary<float, byte[]> dataHits = new Dictionary<float, byte[]>();
 
@@ -433,7 +433,12 @@ public class InceptorTestManager : IZSingleton<InceptorTestManager>
 
         Debug.Log("[blemanagerv2] hit notification received " + hit[0] + "  " + hit[1] + "  " + hit[2]);
 
-        dataHits.Add(Time.time, hit);
+        float hitTime = Time.time;
+        while (dataHits.ContainsKey(hitTime))
+        {
+            hitTime = BitConverter.ToSingle(BitConverter.GetBytes(BitConverter.ToInt32(BitConverter.GetBytes(hitTime), 0) + 1), 0);
+        }
+        dataHits.Add(hitTime, hit);
 
         // Equal nonzero first and second bytes are treated as an anticheat hit and show the
         // hiiiiit object.
