@@ -387,6 +387,17 @@ public class IngameHud : IZSingleton<IngameHud>
             {
                 MapRespawnText.SetActive(false);
             }
+            foreach (Camera gameCamera in gameCameras)
+            {
+                gameCamera.gameObject.SetActive(true);
+            }
+            foreach (GameObject mapstuff in mapstuffs)
+            {
+                if (mapstuff != null)
+                {
+                    mapstuff.SetActive(false);
+                }
+            }
             mapCapera.gameObject.SetActive(false);
             IZSingleton<FadeManager>.Instance.FadeIn(() =>
             {
@@ -592,7 +603,7 @@ public class IngameHud : IZSingleton<IngameHud>
             deathSimbol = Instantiate(deadAllyPrefab, radarObjectContainer);
         }
         float simbolAngle = radarElements[ID].radarAngle;
-        float simbolRelativeDistance = radarElements[ID].radarDistance;
+        float simbolRelativeDistance = radarRadius * Mathf.InverseLerp(0.0f, maxVisibileDistance, radarElements[ID].radarDistance);
         deathSimbol.GetComponent<RadarUIElement>().ChangePositionOnRadar(simbolAngle, simbolRelativeDistance);
         yield return new WaitForSeconds(deathSimbolDuration);
 
