@@ -167,7 +167,7 @@ public class LaserBeam : MonoBehaviour
 
 		//update the position of the burn quad
 		Vector3 rICNCP = rayIntersectionCameraNearClipPlane;
-		if (rICNCP != new Vector3 (float.PositiveInfinity, float.PositiveInfinity, float.PositiveInfinity)) {
+		if (!float.IsPositiveInfinity (rICNCP.x)) {
 			burnSplatQuad.SetActive (true);
 			burnSplatQuad.transform.position = rICNCP;
 			burnSplatQuad.transform.rotation = Camera.main.transform.rotation;
@@ -182,6 +182,9 @@ public class LaserBeam : MonoBehaviour
 	{
 		if (m_burnSplatQuad != null) {
 			Destroy (m_burnSplatQuad.gameObject);
+		}
+		if (m_startFlareQuad != null) {
+			Destroy (m_startFlareQuad);
 		}
 	}
 
