@@ -59,7 +59,8 @@ public class MatchTypeSwipe : MonoBehaviour, IDragHandler
         if (!clicked)
         {
             // Positions come from the first touch's x, read in Update only while clicked, so the
-            // start value is whatever the last tracked touch was.
+            // start value is read here from the current press.
+            newmouseposition = Input.touchCount > 0 ? Input.GetTouch(0).position.x : Input.mousePosition.x;
             mousestartpos = this.newmouseposition;
             Debug.LogWarning("Swipeme " + gameObject.name);
             clicked = true;
