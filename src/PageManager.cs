@@ -57,7 +57,7 @@ public class PageManager : IZSingleton<PageManager>
         // A switch is ignored while the current page is not fully showing, so a second request
         // during a transition does nothing.
         if (currentPage != null && !currentPage.isShowing) return;
-        if (!pages.ContainsKey(pageName)) return;
+        if (!pages.ContainsKey(pageName) || pages[pageName] == currentPage) return;
         if (currentPage != null)
         {
             previousPage = currentPage;
@@ -84,6 +84,7 @@ public class PageManager : IZSingleton<PageManager>
     }
     public void ShowPreviousPage()
     {
+        if (previousPage == null) return;
         ShowPage(previousPage.gameObject.name);
     }
     public void SetCurrentPage(Page page)
