@@ -938,7 +938,7 @@ public class PlayerManager : MonoBehaviour
             for (int i = 0; i < weaponManagers.Length; i++)
             {
                 if (weaponManagers[i] != null)
-                    Object.Destroy(weaponManagers[i]);
+                    Object.Destroy(weaponManagers[i].gameObject);
             }
 
             weaponManagers = null;
@@ -1001,10 +1001,11 @@ public class PlayerManager : MonoBehaviour
         {
             Debug.Log("switching");
             activeWeapon.Switch();
+            GameObject previousWeapon = activeWeapon.gameObject;
             activeWeapon = new_weapon;
             // The weapon switched to is enabled and the previous one disabled after 0.2 s, giving
             // the switch animation time to play.
-            StartCoroutine(DeactivateWeapon(weaponManagers[(activeWeaponIndex + 1) % weaponManagers.Length].gameObject));
+            StartCoroutine(DeactivateWeapon(previousWeapon));
         }
         else
         {
@@ -1186,6 +1187,8 @@ public class PlayerManager : MonoBehaviour
         {
             int totalHealth = target.life + target.armor;
             int targetHealth = Mathf.Clamp(totalHealth - damage, 0, 255);
+            target.armor = Mathf.Max(target.armor - damage, 0);
+            target.life = targetHealth - target.armor;
 
             if (target.life <= 0)
             {
@@ -1344,9 +1347,10 @@ public class PlayerManager : MonoBehaviour
         {
             Debug.Log("[ABILITY] manageAmmoKitEffects triggered for " + takenAbility.abilityName + takenAbility.id);
             Debug.Log("[ABILITY] totalammocount was " + CurrentWeapon.TotalAmmoCount);
-            // An ammo kit adds one magazine to the reserve, capped at MaxAmmoCount. The ammo setup
-            // is then called without refilling the clip.
-            CurrentWeapon.TotalAmmoCount = Mathf.Clamp((CurrentWeapon.TotalAmmoCount + CurrentWeapon.MagazineCapacity), 0, CurrentWeapon.MaxAmmoCount);
+            // An ammo kit adds one magazine to the reserve, with clip and reserve together capped at
+            // MaxAmmoCount. The clip is counted in because the ammo setup, called without refilling
+            // the clip, takes it out of the reserve again.
+            CurrentWeapon.TotalAmmoCount = Mathf.Clamp((CurrentWeapon.TotalAmmoCount + CurrentWeapon.CurrentAmmoCount + CurrentWeapon.MagazineCapacity), 0, CurrentWeapon.MaxAmmoCount);
             Debug.Log("[ABILITY] totalammocount is now " + CurrentWeapon.TotalAmmoCount);
 
             setupWeaponAmmo(CurrentWeapon, false);
