@@ -85,14 +85,14 @@ public class PlayerStatsPanelManager : MonoBehaviour
 
     /// <summary>
     /// Returns the index of the first threshold above xp. For example, 250 lies between 200 and 300
-    /// and gives 2, 0 gives 1, and anything above 20000 gives 10. Negative xp matches no band and
+    /// and gives 2, 0 gives 1, and 20000 or more gives 10. Negative xp matches no band and
     /// gives 0.
     /// </summary>
     public static int CalculateCurrentLevelFromExp(int xp)
     {
         int[] maxExps = new int[] { 0, 200, 300, 500, 1000, 2000, 4000, 6000, 10000, 15000, 20000 };
         int result = 0;
-        if (maxExps[maxExps.Length - 1] < xp)
+        if (maxExps[maxExps.Length - 1] <= xp)
         {
             result = maxExps.Length - 1;
         }
