@@ -59,8 +59,9 @@ public class Popup : MonoBehaviour {
 
         closeButtonPrefab.gameObject.SetActive(popupContent.hasQuitButton);
 
-        // A listener is added on every show and never removed, so the close button builds up one
+        // Listeners from the previous show are cleared, so the close button runs one
         // hide call per use.
+        closeButtonPrefab.GetComponent<Button>().onClick.RemoveAllListeners();
         if (popupContent.hasQuitButton)
         {
             closeButtonPrefab.GetComponent<Button>().onClick.AddListener(() => { PopupManager.Instance.HidePopup(popupContent); });
