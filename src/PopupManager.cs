@@ -40,9 +40,10 @@ public class PopupManager : IZSingleton<PopupManager>
 
         if (currentPopup != null && currentPopup.gameObject.activeInHierarchy)
         {
-            // Queued when another popup is visible, but the code below still shows the new one at
-            // once. The entry stays in the queue until it is hidden or removed.
+            // Queued when another popup is visible; it is shown once the visible one is hidden.
+            // The entry stays in the queue until it is shown or removed.
             popupStack.Add(popupToShow);
+            return;
         }
 
         Popup GOpopup = messageBox.GetComponent<Popup>();
@@ -94,7 +95,11 @@ public class PopupManager : IZSingleton<PopupManager>
         currentPopup = null;
 
         if (popupStack.Count > 0)
-            ShowMessageBox(popupStack[0]);
+        {
+            PopupComposer nextPopup = popupStack[0];
+            popupStack.RemoveAt(0);
+            ShowMessageBox(nextPopup);
+        }
     }
 
     /// <summary>
