@@ -104,7 +104,7 @@ public class ProfileBar : MonoBehaviour {
             for (int i=1; i<levels.Length; i++) {
                 if (levels[i-1] <= xp && levels[i] > xp) {
                     l = i;
-                    this.Exp.text = "XP " + xp + " // <color=#888888>" + (i + 1 < levels.Length ? levels[i+1].ToString() : "-----") + "</color>";
+                    this.Exp.text = "XP " + xp + " // <color=#888888>" + levels[i].ToString() + "</color>";
                     break;
                 }
             }
