@@ -184,9 +184,14 @@ public class ProfileUpdateManager : MonoBehaviour
         taskEmail = false;
         if (nicknameChanged && !errorsomething)
         {
-            // An empty nickname starts no save and never sets taskNick, so the wait below keeps
-            // polling without end.
-            if (!string.IsNullOrEmpty(nicknameInput.text))
+            // A name not confirmed available counts as an error; an empty nickname starts no save
+            // and is marked done at once.
+            if (!isUsernameValid)
+            {
+                errorsomething = true;
+                taskNick = true;
+            }
+            else if (!string.IsNullOrEmpty(nicknameInput.text))
             {
                 Auth.Instance.UpdateDisplayName(nicknameInput.text.ToString(),
                 () =>
@@ -202,6 +207,10 @@ public class ProfileUpdateManager : MonoBehaviour
                     Debug.Log(error);
                 });
             }
+            else
+            {
+                taskNick = true;
+            }
         }
         else
         {
@@ -211,8 +220,7 @@ public class ProfileUpdateManager : MonoBehaviour
 
         if (emailChanged)
         {
-            // Same rule as the nickname: an empty e-mail leaves taskEmail false and the wait never
-            // ends.
+            // Same rule as the nickname: an empty e-mail starts no save and is marked done at once.
             if (!string.IsNullOrEmpty(emailInput.text.ToString()))
             {
                 Auth.Instance.ChangeEmail(emailInput.text.ToString(),
@@ -229,6 +237,10 @@ public class ProfileUpdateManager : MonoBehaviour
                     Debug.Log(error);
                 });
             }
+            else
+            {
+                taskEmail = true;
+            }
         }
         else
         {
@@ -237,7 +249,7 @@ public class ProfileUpdateManager : MonoBehaviour
 
         if (passwordChanged)
         {
-            // An empty password also leaves its task flag false, keeping the coroutine waiting.
+            // An empty password also starts no save and is marked done at once.
             if (!string.IsNullOrEmpty(passwordInput.text.ToString()))
             {
                 Auth.Instance.ChangePassword(passwordInput.text.ToString(),
@@ -253,6 +265,10 @@ public class ProfileUpdateManager : MonoBehaviour
                     taskPassword = true;
                     Debug.Log(error);
                 });
+            }
+            else
+            {
+                taskPassword = true;
             }
         }
         else
