@@ -1,3 +1,4 @@
+using System.Globalization;
 using DrasaNia;
 using SimpleJSON;
 using UnityEngine;
@@ -16,11 +17,11 @@ public class PubnubTrackingData
         JSONNode json = new JSONClass();
 
         json["id"] = id;
-        // Numbers are formatted with the current culture, so the decimal separator can differ
-        // between devices.
-        json["lon"] = lon.ToString();
-        json["lat"] = lat.ToString();
-        json["rotation"] = rotation.ToString();
+        // Numbers are formatted with the invariant culture, so the decimal separator is the same
+        // on every device.
+        json["lon"] = lon.ToString(CultureInfo.InvariantCulture);
+        json["lat"] = lat.ToString(CultureInfo.InvariantCulture);
+        json["rotation"] = rotation.ToString(CultureInfo.InvariantCulture);
         // The drone flag is sent as "1" or "0"; "faction" (lower case, as ParseFaction reads it) is
         // omitted entirely when null.
         json["drone"] = isDrone ? "1" : "0";
