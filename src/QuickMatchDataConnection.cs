@@ -441,6 +441,14 @@ public sealed class QuickMatchDataConnection : IZSingleton<QuickMatchDataConnect
             Debug.Log(" current match path is: " + currentMatchPath);
             IZSingleton<DataConnection>.Instance.SetValue(matchRules, new string[] { currentMatchPath, "matchRules" }, success =>
             {
+                if (!success)
+                {
+                    if (onFailure != null)
+                    {
+                        onFailure(new Exception("Could not write match rules for " + newId));
+                    }
+                    return;
+                }
                 OnSuccessfulGameID("success", newId, onSuccess, onFailure, onCanceled);
                 Dictionary<string, object> parametersDictionary = new Dictionary<string, object>();
                 parametersDictionary.Add("matchType", matchRules.matchType.ToString());
@@ -515,7 +523,7 @@ public sealed class QuickMatchDataConnection : IZSingleton<QuickMatchDataConnect
             yield return new WaitForSeconds(0.3f);
 
             // Reads are async, so a late answer can arrive after the loop has ended. The found
-            // flag keeps the callback to a single call from within the loop.
+            // flag, also set by the fallback below, keeps the callback to a single call.
             IZSingleton<DataConnection>.Instance.ReadValueAs<string>(new string[] { path, "username" }, (success, ownername) =>
             {
                 if (success)
@@ -535,6 +543,7 @@ public sealed class QuickMatchDataConnection : IZSingleton<QuickMatchDataConnect
 
         if (!found)
         {
+            found = true;
             callback.Invoke("Unknown User");
         }
 
@@ -667,12 +676,24 @@ public sealed class QuickMatchDataConnection : IZSingleton<QuickMatchDataConnect
             }
             IZSingleton<DataConnection>.Instance.SetValue<object>(playerData, new string[] { currentMatchPath, "players", newId }, success =>
             {
+                if (!success)
+                {
+                    if (onFailure != null)
+                    {
+                        onFailure(new Exception("Could not write player node " + newId));
+                    }
+                    return;
+                }
                 onSuccessufulPlayerID("success", playerData, newId, databaseReference.Child(newId), onSuccess, onFailure, onCanceled);
             });
         }
         catch (Exception e)
         {
             Debug.LogWarning(e);
+            if (onFailure != null)
+            {
+                onFailure(e);
+            }
 
         }
 
@@ -1346,8 +1367,8 @@ public sealed class QuickMatchDataConnection : IZSingleton<QuickMatchDataConnect
 
 
     /// <summary>
-    /// Runs the Firebase transaction and passes the resulting snapshot to onSuccess. onFailure and
-    /// onCanceled are accepted here but never called.
+    /// Runs the Firebase transaction and passes the resulting snapshot to onSuccess. A failed or
+    /// cancelled transaction goes to onFailure; onCanceled is accepted here but never called.
     /// </summary>
     public void RunTransaction(DatabaseReference database, Func<MutableData, TransactionResult> transactionFunction, Action<DataSnapshot> onSuccess, Action<System.Exception> onFailure = null, Action<FirebaseCanceledType> onCanceled = null)
     {
@@ -1356,6 +1377,14 @@ public sealed class QuickMatchDataConnection : IZSingleton<QuickMatchDataConnect
         database.RunTransaction(mutable => transactionFunction(mutable)).ContinueWith(task =>
         {
             Debug.Log("running transaction");
+            if (task.IsFaulted || task.IsCanceled)
+            {
+                if (onFailure != null)
+                {
+                    onFailure(task.IsFaulted ? (Exception)task.Exception : new OperationCanceledException());
+                }
+                return;
+            }
             onSuccess(task.Result);
         });
     }
