@@ -175,9 +175,12 @@ public class RadarManagerMapBox : IZSingleton<RadarManagerMapBox>
         // Every marker is pinned to the same height regardless of coordinates.
         targetPosition.y = 2000;
 
-        // The player ID must already be a key in players, or the indexer throws
-        // KeyNotFoundException.
-        players[playerLocationData.playerID].position = targetPosition;
+        // Only players that already have a key in players are moved.
+        Transform playerTransform;
+        if (players.TryGetValue(playerLocationData.playerID, out playerTransform))
+        {
+            playerTransform.position = targetPosition;
+        }
 
     }
 
@@ -614,6 +617,7 @@ public class RadarManagerMapBox : IZSingleton<RadarManagerMapBox>
                 if (GlobalGameManager.matchRules.matchType == MatchType.DEATHMATCH_RESPAWN)
                 {
                     _target = UnityEngine.Object.Instantiate(this.prefabRespawnPointTeamAIcon);
+                    i++;
                 }
                 else
                 {
@@ -644,8 +648,8 @@ public class RadarManagerMapBox : IZSingleton<RadarManagerMapBox>
                     _item.longitude
                 ).GeoToWorldPosition(map.CenterMercator, map.WorldRelativeScale).ToVector3xz();
 
-                // In team modes i has already been incremented, so the first point is named
-                // REPSPAWNPOINT-1. isTeamBlue was taken from the value before the increment.
+                // i has already been incremented, so the first point is named REPSPAWNPOINT-1.
+                // isTeamBlue was taken from the value before the increment.
                 _target.name = "REPSPAWNPOINT-" + i;
                 // The parent is kept in world space because the world position is assigned right
                 // after.
