@@ -55,6 +55,7 @@ public class SoundSwipe : MonoBehaviour
 			else
 			{
 				Application.targetFrameRate = 30;
+				SetAttribute(1f);
 				isBatterySavingActive = true;
 			}
 		}
@@ -75,6 +76,10 @@ public class SoundSwipe : MonoBehaviour
 	{
 		if (isEnable && !clicked)
 		{
+			if (Input.touches.Length > 0)
+			{
+				newmouseposition = Input.GetTouch(0).position.x;
+			}
 			mousestartpos = newmouseposition;
 			Debug.LogWarning("Swipeme " + base.gameObject.name);
 			clicked = true;
