@@ -83,8 +83,12 @@ public class TeamSwipe : MonoBehaviour {
         }
         if (!clicked)
         {
-            // Positions come from the first touch tracked in Update, not from the mouse, so with
+            // Positions come from the first touch, not from the mouse, so with
             // no touch the start and end are equal and nothing happens.
+            if (Input.touches.Length > 0)
+            {
+                newmouseposition = (Input.GetTouch(0).position.x);
+            }
             mousestartpos = newmouseposition;
             Debug.LogWarning("Swipeme " + gameObject.name);
             clicked = true;
