@@ -25,7 +25,16 @@ public class UIDragGestureSplit : MonoBehaviour
         UICamera.onDrag += OnDragHandler;
         // Clears the flag on any drag end, not only drags on this object, so the next drag chooses
         // its direction again.
-        UICamera.onDragEnd += (go) => { isDragging = false; };
+        UICamera.onDragEnd += OnDragEndHandler;
+    }
+    private void OnDestroy()
+    {
+        UICamera.onDrag -= OnDragHandler;
+        UICamera.onDragEnd -= OnDragEndHandler;
+    }
+    void OnDragEndHandler(GameObject go)
+    {
+        isDragging = false;
     }
     void OnDragHandler(GameObject go, Vector2 delta)
     {
