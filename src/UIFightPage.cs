@@ -54,10 +54,12 @@ public class UIFightPage : Tab
 			if (!Auth.signedIn)
 			{
 				yield return null;
+				continue;
 			}
 			if (IZSingleton<Auth>.Instance.IsAnonymous)
 			{
 				yield return null;
+				continue;
 			}
 			batteryManager.inceptorRegisteredSetup();
 			yield break;
