@@ -69,6 +69,11 @@ public class UIGridResizeChildren : MonoBehaviour
         ResizeChildren();
     }
 
+    void OnDestroy()
+    {
+        UICamera.onScreenResize -= ResizeChildren;
+    }
+
     void LateUpdate()
     {
         if (waitForResizeFirstTime > 0)
@@ -109,15 +114,14 @@ public class UIGridResizeChildren : MonoBehaviour
             switch (grid.arrangement)
             {
                 case UIGrid.Arrangement.Horizontal:
-                    // Example: 7 children with 3 per line gives floor(7/3) - 7%3 = 2 - 1 = 1 row
-                    // of divisor. Integer division happens before Floor.
-                    finalHeight = widget.height / (Mathf.Floor(childCount / maxPerLine) - childCount % maxPerLine);
+                    // Example: 7 children with 3 per line gives ceil(7/3) = 3 rows of divisor.
+                    finalHeight = widget.height / (float)((childCount + maxPerLine - 1) / maxPerLine);
                     finalWidth = widget.width / maxPerLine;
                     break;
                 case UIGrid.Arrangement.Vertical:
                     finalHeight = widget.height / maxPerLine;
-                    // Example: 7 children with 3 per line gives 2 - 1 + 1 = 2 columns of divisor.
-                    finalWidth = widget.width / (Mathf.Floor(childCount / maxPerLine) - childCount % maxPerLine + 1);
+                    // Example: 7 children with 3 per line gives ceil(7/3) = 3 columns of divisor.
+                    finalWidth = widget.width / (float)((childCount + maxPerLine - 1) / maxPerLine);
                     break;
                 case UIGrid.Arrangement.CellSnap:
                     break;
