@@ -177,11 +177,15 @@ public class UIPopupHandler : MonoBehaviour {
 	/// </summary>
 	public virtual void Hide(string popupTag) {
         if (popupDictionary.ContainsKey(popupTag)) {
+			var popup = popupDictionary[popupTag];
 			System.Action<WidgetControl> onHideHandler = null;
 			onHideHandler = (WidgetControl w) => {
-                popupDictionary[popupTag].tweenedControl.OnHide -= onHideHandler;
-				Destroy(popupDictionary[popupTag].gameObject);
-				popupDictionary.Remove(popupTag);
+                popup.tweenedControl.OnHide -= onHideHandler;
+				Destroy(popup.gameObject);
+				UIPopup registered;
+				if(popupDictionary.TryGetValue(popupTag, out registered) && registered == popup) {
+					popupDictionary.Remove(popupTag);
+				}
 			};
 			popupDictionary[popupTag].tweenedControl.OnHide += onHideHandler;
 			popupDictionary[popupTag].Hide();
