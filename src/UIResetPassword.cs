@@ -13,7 +13,7 @@ public class UIResetPassword : Page
         // and no message is shown.
         if (newPassword.text.Equals(newPasswordConfirmation.text))
         {
-            Auth.Instance.ChangePassword(newPassword.text, () => { },error => { });
+            Auth.Instance.ChangePassword(newPassword.text, () => { },error => { Debug.LogError(error); });
         }
     }
 }
