@@ -4,10 +4,14 @@ public class UIScanQRCodePage : UIVXPage
 {
     public FIOQRDecodeTest decoder;
     public RectTransform qRPlane;
+    private bool showHandlerAdded;
     protected override void OnEnable()
     {
-        // Runs on every show; the decoder is reset once the page is visible. Each enable adds
-        // another handler.
+        // Runs on every show; the decoder is reset once the page is visible. The handler is
+        // added only once.
+        if (showHandlerAdded)
+            return;
+        showHandlerAdded = true;
         pageTweener.OnShow += (_) =>
         {
             decoder.Reset();
