@@ -49,4 +49,9 @@ public class UIScrollDirectionControl : MonoBehaviour
         scrollView.centerOnChild.onCenter -= HandleDragEnd;
     }
 
+    void OnDestroy()
+    {
+        UICamera.onDrag -= HandleDragOnCenter;
+    }
+
 }
