@@ -114,6 +114,11 @@ public class UIScrollViewChildrenResize : MonoBehaviour
         ResizeChildren();
     }
 
+    void OnDestroy()
+    {
+        UICamera.onScreenResize -= ResizeChildren;
+    }
+
     void LateUpdate()
     {
         // Recentering waits 20 frames after a resize so Reposition has taken effect. It then runs
@@ -191,7 +196,7 @@ public class UIScrollViewChildrenResize : MonoBehaviour
 
     /// <summary>
     /// Returns the direct child closest to the view's current offset. The offset is negated because
-    /// scrolling moves this transform against the content. It uses the cached childCount.
+    /// scrolling moves this transform against the content. It uses the current child count.
     /// </summary>
     GameObject GetChildOver()
     {
@@ -200,7 +205,7 @@ public class UIScrollViewChildrenResize : MonoBehaviour
         Transform closerChild = null;
         
 
-        for (int i = 0; i < childCount; i++)
+        for (int i = 0; i < transform.childCount; i++)
         {
             distance = Vector3.Distance(transform.GetChild(i).localPosition, -transform.localPosition);
             if (distance < distanceSaving)
