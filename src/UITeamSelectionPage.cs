@@ -48,8 +48,8 @@ public class UITeamSelectionPage : Page
             else
             {
                 // Indoor matches and outdoor elimination go to the lobby scene once the ID
-                // arrives. After an ID error once stays false, and the buttons stay locked until
-                // the page is shown again.
+                // arrives. After an ID error once is set back to true, so the buttons can be
+                // used again.
                 QuickMatchDataConnection.Instance.RequestGameID(GlobalGameManager.matchRules, (gameId) =>
                 {
 
@@ -75,6 +75,8 @@ public class UITeamSelectionPage : Page
                     }
                 }, (exception) =>
                 {
+                    once = true;
+                    Debug.LogError("Teamselection  game ID request failed: " + exception);
                 }, (cancelled) =>
                 {
                     once = true;
@@ -128,6 +130,8 @@ public class UITeamSelectionPage : Page
                     }
                 }, (exception) =>
                 {
+                    once = true;
+                    Debug.LogError("TeamSelectionPage  game ID request failed: " + exception);
                 }, (cancelled) =>
                 {
                     once = true;
