@@ -10,6 +10,7 @@ using UnityEngine.UI;
 public class UiBtn : MonoBehaviour {
 
 	private Animator anim;
+	private Vector3 pressPosition;
 
 	//Used to call the functions
 	public bool clicked = false;
@@ -47,6 +48,7 @@ public class UiBtn : MonoBehaviour {
 			
 			Debug.LogWarning("btn "+ this.gameObject.name);
 			clicked = true;
+			pressPosition = Input.mousePosition;
 			foreach(EventDelegate once in onClick){
 				once.Execute();
 			}
@@ -73,7 +75,7 @@ public class UiBtn : MonoBehaviour {
 	{
 		if(!isEnable)
 			return;
-		if(clicked){
+		if(clicked && Input.mousePosition != pressPosition){
 			clicked = false;
 
 			foreach(EventDelegate onceup in onReleased)
