@@ -47,9 +47,9 @@ public class WeaponGyroAnim : MonoBehaviour {
             Input.gyro.enabled = true;
 
             initialYAngle = transform.eulerAngles.y;
-            // No gyro rotation has been applied yet, so appliedGyroYAngle is 0 and the offset
-            // starts as -initialYAngle. With initialYAngle 30, each frame's yaw is turned 30
-            // degrees further.
+            // The gyro rotation is applied once here, so appliedGyroYAngle holds the current
+            // raw yaw and the starting heading maps back to initialYAngle.
+            ApplyGyroRotation();
             CalibrateYAngle();
             StartCoroutine(GyroscopeHandler());
         } else {
