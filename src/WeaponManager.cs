@@ -271,10 +271,10 @@ public class WeaponManager : MonoBehaviour
 			transform.rotation = idleRotation;
 
 		// Adds a ResetFOV event at the start of the aim-exit clips so leaving aim always restores
-		// the camera. The event is added to the shared clip assets each time Start runs.
+		// the camera. The event is added to the shared clip assets only when it is not already there.
 		foreach (AnimationClip clip in animator.runtimeAnimatorController.animationClips)
 		{
-			if (clip.name == "AimOutro" || clip.name == "DropAim")
+			if ((clip.name == "AimOutro" || clip.name == "DropAim") && !Array.Exists(clip.events, ev => ev.functionName == "ResetFOV"))
 			{
 				AnimationEvent evt = new AnimationEvent();
 				evt.time = 0;
@@ -336,12 +336,12 @@ public class WeaponManager : MonoBehaviour
 		// A zero cache expiry asks for fresh values on every fetch, which the service may
 		// throttle.
 		Task fetchTask = FirebaseRemoteConfig.FetchAsync(TimeSpan.Zero);
-		fetchTask.ContinueWith(FetchComplete);
+		fetchTask.ContinueWith(FetchComplete, TaskScheduler.FromCurrentSynchronizationContext());
 	}
 
 	/// <summary>
-	/// Runs as a task continuation, which may not be on Unity's main thread, yet it starts a
-	/// coroutine.
+	/// Runs as a task continuation on the caller's synchronization context (Unity's main thread),
+	/// so it can start a coroutine.
 	/// </summary>
 	private void FetchComplete(Task fetchTask)
 	{

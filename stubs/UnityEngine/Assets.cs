@@ -400,17 +400,22 @@ namespace UnityEngine
 
     public class AnimationClip : Object
     {
-        readonly List<AnimationEvent> events = new List<AnimationEvent>();
+        readonly List<AnimationEvent> added = new List<AnimationEvent>();
+
+        public AnimationEvent[] events
+        {
+            get { return added.ToArray(); }
+        }
 
         public void AddEvent(AnimationEvent evt)
         {
-            events.Add(evt);
+            added.Add(evt);
         }
 
         /// <summary>The methods its events at time 0 call.</summary>
         internal List<string> FunctionsAtStart()
         {
-            return events.Where(e => e.time == 0).Select(e => e.functionName).ToList();
+            return added.Where(e => e.time == 0).Select(e => e.functionName).ToList();
         }
     }
 
