@@ -20,8 +20,7 @@ public class WidgetControl : MonoBehaviour
 
     protected bool m_IsStarted;
     /// <summary>
-    /// Meant to hold a show request made before start; nothing shown here assigns it, so it stays
-    /// null.
+    /// Holds the last show request made before start; it stays null if none was made.
     /// </summary>
     bool? m_BufferShowCommandBeforeStart;
     protected bool m_Show;
@@ -52,6 +51,8 @@ public class WidgetControl : MonoBehaviour
         {
             // Setting show always runs Show or Hide, even if the value has not changed.
             m_Show = value;
+            if (!m_IsStarted)
+                m_BufferShowCommandBeforeStart = value;
             if (value)
                 Show();
             else
@@ -62,13 +63,13 @@ public class WidgetControl : MonoBehaviour
 
     protected virtual void Start()
     {
-        m_Show = showOnStart;
+        m_Show = m_BufferShowCommandBeforeStart ?? showOnStart;
         Image[] rendrers = GetComponents<Image>();
         foreach (Image r in rendrers)
         {
-            // Multiplying by alpha 1 or 0 leaves the colours visible or fully transparent to match
-            // the starting state.
-            Color rendererColor = r.color * new Color(1, 1, 1, m_Show ? 1 : 0);
+            // Multiplying by alpha 1 leaves the colours as set; the starting state is applied by
+            // activating or deactivating the object.
+            Color rendererColor = r.color * new Color(1, 1, 1, 1);
             r.color = rendererColor;
         }
         gameObject.SetActive(m_Show);
