@@ -196,6 +196,10 @@ public class AccountTests
 
         Session.Run("call PageManager PageManager.ShowPage ProfileSettingsPage", "wait 1");
         Assert.Equal("ann@x.io", GameObject.Find("UIRoot/ProfileSettingsPage/emailInput").GetComponent<UnityEngine.UI.InputField>().text);
+        Session.Run("db usernames/bob \"someone\"", "type UIRoot/ProfileSettingsPage/nicknameInput bob",
+            "call UIRoot/ProfileSettingsPage ProfileUpdateManager.UsernameCheck", "wait 0.5",
+            "call UIRoot/ProfileSettingsPage ProfileUpdateManager.OnSaveButtonPressed", "wait 1");
+        Assert.Equal("ann", (string)User("usersPublic")["username"]);
         Session.Run("type UIRoot/ProfileSettingsPage/nicknameInput annie",
             "call UIRoot/ProfileSettingsPage ProfileUpdateManager.UsernameCheck", "wait 0.5",
             "call UIRoot/ProfileSettingsPage ProfileUpdateManager.OnSaveButtonPressed", "wait 1");
