@@ -217,5 +217,8 @@ public class AccountTests
             Assert.Equal(xpLevel[1].ToString(), Session.Text("UIRoot/MainMenu/ProfileBar/Level"));
         }
         Assert.Equal("XP 50000 // <color=#888888>-----</color>", Session.Text("UIRoot/MainMenu/ProfileBar/Exp"));
+
+        Session.Run("call UIRoot/MainMenu/ProfileBar ProfileBar.setPlayerLevel 250");
+        Assert.Equal("XP 250 // <color=#888888>300</color>", Session.Text("UIRoot/MainMenu/ProfileBar/Exp"));
     }
 }
