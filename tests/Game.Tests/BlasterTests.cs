@@ -54,6 +54,10 @@ public class BlasterTests
             "call PageManager PageManager.ShowPage AddInceptorPage", "wait 1", "call UIRoot/AddInceptorPage UIAddInceptorPage.OnScanQRCodeButtonPressed", "wait 4");
         Assert.True(Session.Shown("UIRoot/PairingFailurePage"));
         Assert.False(Blaster.Bonded);
+
+        // Bluetooth on again, Try again starts Bluetooth anew and pairs.
+        Session.Run("bluetooth on", "call UIRoot/PairingFailurePage UIPairingFailurePage.OnTryAgainButtonPressed", "wait 10");
+        Assert.True(Blaster.Bonded);
     }
 
     [Fact]
