@@ -161,6 +161,8 @@ public class BlasterTests
         Assert.Equal(2, Cells());
         Session.Run("call UIRoot/MainMenu/FightTab UIFightPage.OnQuickMatchButtonPressed", "wait 1");
         Assert.False(Session.Shown("UIRoot/QuickMatchPage"));
+        // Away to the options and back: the hidden cells still show once the battery is full.
+        Session.Run("call UIRoot/MainMenu/FightTab UIFightPage.OnOptionsButtonPressed", "wait 1", "call PageManager PageManager.ShowPage MainMenu", "wait 1");
         Session.Run("blaster battery 100", "wait 31");
         Assert.Equal(5, Cells());
         Session.Run("call UIRoot/MainMenu/FightTab UIFightPage.OnQuickMatchButtonPressed", "wait 1");
