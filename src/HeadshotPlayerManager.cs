@@ -90,7 +90,7 @@ public class HeadshotPlayerManager : MonoBehaviour
 			{
 				if (weaponManagers[i] != null)
 				{
-					UnityEngine.Object.Destroy(weaponManagers[i]);
+					UnityEngine.Object.Destroy(weaponManagers[i].gameObject);
 				}
 			}
 			weaponManagers = null;
