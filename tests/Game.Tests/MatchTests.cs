@@ -101,6 +101,9 @@ public class MatchTests
         Session.Run("swipe IngameHud/weaponAnimator 200", "wait 1");
         Assert.True(Session.Shown("GameCamera/HandGun(Clone)"));
         Assert.Equal("015", Session.Text("IngameHud/currentAmmo"));
+        // A tap, with no sideways move, keeps the weapon.
+        Session.Run("swipe IngameHud/weaponAnimator 0", "wait 1");
+        Assert.True(Session.Shown("GameCamera/HandGun(Clone)"));
 
         // Bob's blaster hits ann's: 60 life left of 100 and 10 armour.
         Session.Run("blaster hit 02010100003c", "wait 1");
