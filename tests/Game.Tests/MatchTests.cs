@@ -193,12 +193,17 @@ public class MatchTests
     public void ADroppedAmmoKitIsPublishedAndPickedUpOnlyAnEnemyClaymoreHitsAndTheDeadRespawnAtAPoint()
     {
         InOutdoorMatch();
+        // Shooting and reloading leave four magazines in reserve; the kit, with a loaded clip, brings a fifth.
+        Session.Run("call IngameHud/shootButton HudButton.OnMouseDown", "wait 1", "call IngameHud/shootButton HudButton.OnMouseUp", "wait 1",
+            "call IngameHud/reloading HudButton.OnMouseDown", "call IngameHud/reloading HudButton.OnMouseUp", "wait 2");
+        Assert.Equal("04", Session.Text("IngameHud/currentClip"));
         string log = Session.Run("call IngameHud/ability HudButton.OnMouseDown", "call IngameHud/ability HudButton.OnMouseUp", "wait 3");
         JProperty drop = (JProperty)Session.Database().SelectToken(Game.Replace('/', '.') + ".notificationAbilityDrop").First;
         Assert.Equal((int)AbilityType.AMMOKIT, (int)drop.Value["abilityType"]);
         Assert.Equal(1, (int)drop.Value["ownerID"]);
         Assert.Contains("[ABILITY] manageAmmoKitEffects", log);
         Assert.Contains("ammoCratePrefab(Clone)", Session.Run("tree"));
+        Assert.Equal("05", Session.Text("IngameHud/currentClip"));
 
         string claymore = "/notificationAbilityDrop/c% {\"id\":\"c%\",\"abilityType\":3,\"abilityName\":\"CLAYMORE\",\"ownerID\":%,\"radius\":3,\"value\":100,\"duration\":60,\"spawnTime\":" + DataConnection.ServerTimestamp + ",\"location\":{\"latitude\":45.00001,\"longitude\":9.0}}";
         Session.Run("db " + Game + claymore.Replace("%", "3"), "wait 2");
