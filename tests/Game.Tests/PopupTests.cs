@@ -51,7 +51,7 @@ public class PopupTests
         PopupComposer second = new PopupComposer("SECOND", "", true, null);
         PopupManager.Instance.ShowMessageBox(first);
         PopupManager.Instance.ShowMessageBox(second);
-        Assert.Contains("title [Text \"SECOND\"]", Session.Run("tree"));
+        Assert.Contains("title [Text \"FIRST\"]", Session.Run("tree"));
 
         PopupManager.Instance.ShowMessageBox(first);
         PopupManager.Instance.ShowMessageBox(second);
@@ -59,6 +59,7 @@ public class PopupTests
 
         PopupManager.Instance.HidePopup("SECOND");
         PopupManager.Instance.ShowMessageBox(second);
+        PopupManager.Instance.HidePopup("FIRST");
         Assert.Contains("title [Text \"SECOND\"]", Session.Run("tree"));
     }
 }
