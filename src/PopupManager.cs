@@ -74,6 +74,7 @@ public class PopupManager : IZSingleton<PopupManager>
         if (currentPopup != null && currentPopup.gameObject.activeInHierarchy)
         {
             popupStack.Add(popupToShow);
+            return;
         }
 
         Popup GOpopup = messageBox.GetComponent<Popup>();
