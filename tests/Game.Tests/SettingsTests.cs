@@ -18,6 +18,9 @@ public class SettingsTests
 
         Session.Run("swipe UIRoot/OptionPage/BatterySaverSwipe 60", "wait 0.5");
         Assert.Equal(1, PlayerPrefs.GetInt("BatterySave"));
+        // A tap, where the finger does not move, changes nothing.
+        Session.Run("swipe UIRoot/OptionPage/BatterySaverSwipe 0", "wait 0.5");
+        Assert.Equal(1, PlayerPrefs.GetInt("BatterySave"));
         Session.Run("swipe UIRoot/OptionPage/BatterySaverSwipe -60", "wait 0.5");
         Assert.Equal(0, PlayerPrefs.GetInt("BatterySave"));
 
