@@ -81,6 +81,10 @@ public class GraphicSettingsSwipe : MonoBehaviour, IDragHandler, IEventSystemHan
 	{
 		if (isEnable && !clicked)
 		{
+			if (Input.touches.Length > 0)
+			{
+				newmouseposition = Input.GetTouch(0).position.x;
+			}
 			mousestartpos = newmouseposition;
 			Debug.LogWarning("Swipeme " + base.gameObject.name);
 			clicked = true;
