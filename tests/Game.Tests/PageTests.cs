@@ -24,6 +24,10 @@ public class PageTests
         Assert.False(Page("LandingPage").activeSelf);
         Assert.True(Page("AddInceptorPage").activeSelf);
         Assert.Equal(0f, Page("AddInceptorPage").transform.localPosition.x);
+
+        // Asking for the page already shown leaves it shown.
+        Session.Run("call UIRoot/AddInceptorPage UIAddInceptorPage.ShowPage AddInceptorPage", "wait 0.5");
+        Assert.True(Page("AddInceptorPage").activeSelf);
     }
 
     [Fact]
