@@ -48,7 +48,7 @@ public class AccountTests
     [Fact]
     public void EmailSignUpNeedsTheTermsThenLinksTheAnonymousAccount()
     {
-        Session.StartInMain();
+        Session.StartInMain(null, "--location", Location);
         Session.Run("call GlobalGameManager GlobalGameManager.HidedisclaimerGPS", "wait 8",
             "call UIRoot/TacticalUserWarning TacticalNoteUI.OnContinuePressed", "wait 1");
         string uid = Auth.Instance.UserId;
@@ -92,7 +92,7 @@ public class AccountTests
     [Fact]
     public void EmailSignInFailsOnAWrongPasswordAndASecondStartGoesStraightToTheMainMenu()
     {
-        Session.SignedUp("ann@x.io", "secret12", "ann");
+        Session.SignedUp("ann@x.io", "secret12", "ann", "--location", Location);
         string uid = Auth.Instance.UserId;
         Session.Run("call UIRoot/MainMenu/ProfileBar ProfileBar.OnSettingsPressed", "wait 1", "call UIRoot/OptionPage UIOptionsPage.OnSignOutPressed",
             "call PopupManager/messageBox/buttonContainer/ButtonPrefab(Clone) Button.onClick.Invoke", "wait 2",
@@ -171,7 +171,7 @@ public class AccountTests
     [Fact]
     public void SignOutAsksThenStartsANewAnonymousSessionOnTheSignUpPage()
     {
-        Session.SignedUp("ann@x.io", "secret12", "ann");
+        Session.SignedUp("ann@x.io", "secret12", "ann", "--location", Location);
         string uid = Auth.Instance.UserId;
         Session.Run("call UIRoot/MainMenu/ProfileBar ProfileBar.OnSettingsPressed", "wait 1", "call UIRoot/OptionPage UIOptionsPage.OnSignOutPressed");
         Assert.Equal("SIGN OUT", Session.Text("PopupManager/messageBox/title"));
