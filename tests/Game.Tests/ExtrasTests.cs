@@ -185,6 +185,19 @@ public class RecyclingListTests
         Session.Run("wait 1");
         Assert.Equal(new[] { "2", "3", "4", "5", "6", "7", "8" }, Shown());
     }
+
+    [Fact]
+    public void ScrollingBackDownReachesTheFirstItemAgain()
+    {
+        Session.Start(null, "--scene", Program.RecyclingListScene);
+        UIScrollView view = Object.FindObjectOfType<UIScrollView>();
+        Session.Call(() => view.MoveRelative(new Vector3(0, 450, 0)));
+        Assert.Equal(new[] { "1", "2", "3", "4", "5", "6", "7" }, Shown());
+
+        Session.Call(() => view.MoveRelative(new Vector3(0, -450, 0)));
+        Session.Run("wait 1");
+        Assert.Equal(new[] { "0", "1", "2", "3", "4", "5", "6" }, Shown());
+    }
 }
 
 public class DebugToolTests
