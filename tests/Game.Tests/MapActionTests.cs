@@ -109,6 +109,9 @@ public class MapActionTests
         Assert.Equal("THE RAID HAS STARTED AT A RATE OF 1 COINS AND 1 ENERGY PER MINUTE.", Notice());
         Assert.True(Session.Shown("UIRoot/GUI/raidBarGameObject"));
         Assert.True(Managers.Game.GetArea(MapWorld.Enemy).raidData.isBeingRaided);
+        // 25 minutes to take the 25 coins at 1 a minute: the bar starts full and the clock below 25:00.
+        Assert.StartsWith("24:5", MapSession.Label("UIRoot/GUI/raidBarGameObject/raidLabel"));
+        Assert.InRange(Managers.GUIManager.raidBarGameObject.GetComponent<RaidBar>().backgroundBarSprite.width, 290, 300);
 
         Session.Run("wait 30", "call UIRoot/GUI GUIManager.HidePopupIfPossible", "tap Managers/game/gridOverlay " + MapWorld.EnemyPlace, "wait 0.5");
         Assert.Equal(new[] { "FINISH RAID" }, MapWorld.PopupButtons());
