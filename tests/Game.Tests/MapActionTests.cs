@@ -158,6 +158,19 @@ public class MapActionTests
     }
 
     [Fact]
+    public void TwoOfOnePrerequisiteDoNotStandInForAnotherThatIsMissing()
+    {
+        MapWorld.Start();
+        Server(state => state["players"][0]["resourcesTotal"] = state["players"][0]["resources"] = new JObject { ["coin"] = 100, ["energy"] = 50 });
+        Session.Call(() => Managers.WWWManager.UpdatePlayerData());
+        Session.Call(() => Managers.WWWManager.AddSTRUCTURE(StructureCategory.SolarPanel, 0, 0, Managers.Game.GetArea(MapWorld.Own)));
+        Session.Run("tap Managers/game/gridOverlay " + MapSession.Location, "wait 0.5", Right, "wait 0.5");
+        // The vault needs a solar panel and a crypto miner: two solar panels are not enough.
+        bool[] enabled = Managers.GUIManager.poiSelectionPanel.children.Select(c => c.button.isEnabled).ToArray();
+        Assert.Equal(new[] { true, true, false, true }, enabled);
+    }
+
+    [Fact]
     public void ARaidOnAnOwnAreaToldByPubNubIsBlockedFromTheAreasPopup()
     {
         MapWorld.Start();
