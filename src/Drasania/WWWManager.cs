@@ -1032,7 +1032,7 @@ namespace DrasaNia
 
 		public void GetChannels()
 		{
-			Get(MakeHandler(GetChannelParser, OnGetChannelsSuccess, ShowError), true, "user/chatChannels?lat=" + GameManager.GetPlayerGeoLocation().Lattitude + "&lon=" + GameManager.GetPlayerGeoLocation().Longitude);
+			Get(MakeHandler(GetChannelParser, OnGetChannelsSuccess, ShowError), true, string.Format(System.Globalization.CultureInfo.InvariantCulture, "user/chatChannels?lat={0}&lon={1}", GameManager.GetPlayerGeoLocation().Lattitude, GameManager.GetPlayerGeoLocation().Longitude));
 		}
 
 		#region Modified
@@ -1570,9 +1570,10 @@ namespace DrasaNia
 
 			for (var i = 0; i < nameValuePairs.Length; i += 2)
 			{
-				// Only the values are appended as path segments; the names are ignored. For
-				// example, ("lat", 1, "lon", 2) on "team/near" becomes "team/near/1/2".
-				url = url + "/" + nameValuePairs[i + 1];
+				// Only the values are appended as path segments, in the invariant culture's number
+				// format; the names are ignored. For example, ("lat", 1.5, "lon", 2) on "team/near"
+				// becomes "team/near/1.5/2".
+				url = url + "/" + Convert.ToString(nameValuePairs[i + 1], System.Globalization.CultureInfo.InvariantCulture);
 			}
 
 			void OnRequestFinished(HTTPRequest request, HTTPResponse response)
