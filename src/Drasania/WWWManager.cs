@@ -77,10 +77,11 @@ namespace DrasaNia
 					// Check is success field false
 					// Check if error field true
 					// Success == false handler for all calls
+					// A body that is not JSON (a null node) goes to the fail handler as text
 
-					if (json.HasKey("success") && json["success"] != null && json["success"].AsBool == false)
+					if (json == null || json.HasKey("success") && json["success"] != null && json["success"].AsBool == false)
 					{
-						if (json.HasKey("error") && json["error"] != null)
+						if (json != null && json.HasKey("error") && json["error"] != null)
 						{
 							Fail<T>(failHandler, json);
 						}
