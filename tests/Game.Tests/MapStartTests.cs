@@ -36,6 +36,7 @@ public class MapStartTests
         string output = MapSession.LogIn("ann@x.io", "wrong12");
         Assert.Contains("{\"success\":false,\"error\":\"Wrong password\"}", output);
         Assert.StartsWith("Could not log you in.", MapSession.Label("UIRoot/MainMenu/messageBox/label"));
+        Assert.False(PlayerPrefs.HasKey("drasania.password"));
         Session.Run("wait 1.5");
         Assert.Equal("Menu", Session.Run("scene").Trim());
 
