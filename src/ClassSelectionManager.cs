@@ -126,11 +126,11 @@ public class ClassSelectionManager : IZSingleton <ClassSelectionManager> {
         if (selectedTeam == Team.HUMAN)
         {
 
-			var main = particleSystemRight.main;
-			main.startColor = humanColor;
+			var rightMain = particleSystemRight.main;
+			rightMain.startColor = humanColor;
 
-			var mainx = particleSystemLeft.main;
-			mainx.startColor = humanColor;
+			var leftMain = particleSystemLeft.main;
+			leftMain.startColor = humanColor;
 
 			leftHalo.GetComponent<Animator>().SetTrigger("SwitchToH");
 			rightHalo.GetComponent<Animator>().SetTrigger("SwitchToH");
@@ -139,11 +139,11 @@ public class ClassSelectionManager : IZSingleton <ClassSelectionManager> {
         else if (selectedTeam == Team.EVOLVED)
         {
 
-			var main = particleSystemRight.main;
-			main.startColor = evolvedColor;
+			var rightMain = particleSystemRight.main;
+			rightMain.startColor = evolvedColor;
 
-			var mainx = particleSystemLeft.main;
-			mainx.startColor = evolvedColor;
+			var leftMain = particleSystemLeft.main;
+			leftMain.startColor = evolvedColor;
 
 			leftHalo.GetComponent<Animator>().SetTrigger("SwitchToE");
 			rightHalo.GetComponent<Animator>().SetTrigger("SwitchToE");

@@ -306,8 +306,8 @@ public class DroneGameManager : IZSingleton<DroneGameManager>
         Ray ray = new Ray(playerCamera.transform.position, playerCamera.transform.forward);
         if (Physics.Raycast(ray, out hit, 10000f, collisionMask))
         {
-            DroneEventCaster haat = hit.collider.gameObject.GetComponent<DroneEventCaster>();
-            if (haat != null) haat.ReceiveHit(damage, hit.point, hit.normal);
+            DroneEventCaster eventCaster = hit.collider.gameObject.GetComponent<DroneEventCaster>();
+            if (eventCaster != null) eventCaster.ReceiveHit(damage, hit.point, hit.normal);
 
         }
     }

@@ -48,10 +48,10 @@ public class EliminatedMsg : MonoBehaviour {
         // The button stays hidden until ShowRespawnButton. Its animator is re-enabled here so it
         // is not left in the state Respawn set.
         respawnButton.SetActive(false);
-        Animator AINUt = respawnButton.GetComponent<Animator>();
-        if (AINUt != null)
+        Animator respawnButtonAnimator = respawnButton.GetComponent<Animator>();
+        if (respawnButtonAnimator != null)
         {
-            AINUt.SetBool("IsEnabled", true);
+            respawnButtonAnimator.SetBool("IsEnabled", true);
         }
         gameObject.SetActive(true);
     }
@@ -65,10 +65,10 @@ public class EliminatedMsg : MonoBehaviour {
     public void Respawn()
     {
         anim.SetBool("Respawn", true);
-        Animator AINUt = respawnButton.GetComponent<Animator>();
-        if (AINUt != null)
+        Animator respawnButtonAnimator = respawnButton.GetComponent<Animator>();
+        if (respawnButtonAnimator != null)
         {
-            AINUt.SetBool("IsEnabled", false);
+            respawnButtonAnimator.SetBool("IsEnabled", false);
         }
     }
 

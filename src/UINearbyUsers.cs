@@ -232,10 +232,10 @@ public class UINearbyUsers : Tab
             {
                 if (!string.IsNullOrEmpty(u.urlImg))
                 {
-                    WWW wwww = new WWW(u.urlImg);
-                    yield return wwww;
+                    WWW www = new WWW(u.urlImg);
+                    yield return www;
 
-                    Texture2D tex = wwww.texture;
+                    Texture2D tex = www.texture;
                     u.UserImage.sprite = Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), new Vector2(0.5f, 0.5f)); ;
 
                 }
