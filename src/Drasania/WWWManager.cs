@@ -553,12 +553,12 @@ namespace DrasaNia
 
 		private Vector3 GeoToUnity(GeoLocation geoPoint)
 		{
-			// 2.0037508e7 metres is half the Web Mercator world width, so distancePerLeon is per
+			// 2.0037508e7 metres is half the Web Mercator world width, so distancePerLon is per
 			// 1/100 degree. The subtracted constants shift the origin.
-			var distancePerLeon = 2.0037508e+7f / 18000;
+			var distancePerLon = 2.0037508e+7f / 18000;
 			var distancePerLat = 1113.195f;
-			var unityLon = geoPoint.Longitude * distancePerLeon - 12385.71f;
-			var unityLat = Mathf.Log(Mathf.Tan((90 + geoPoint.Lattitude) * Mathf.PI / 360f)) * distancePerLat / (Mathf.PI / 180) - 57917.04f;
+			var unityLon = geoPoint.Longitude * distancePerLon - 12385.71f;
+			var unityLat = Mathf.Log(Mathf.Tan((90 + geoPoint.Lattitude) * Mathf.PI / 360f)) * distancePerLat / Mathf.Deg2Rad - 57917.04f;
 
 			return new Vector3(unityLon, .01f, unityLat);
 
