@@ -529,9 +529,7 @@ public class CameraPreview : MonoBehaviour
 
     public float GetNormalizedBrightness()
     {
-        float vk_nativ = this.GetBrightness();
-        float vk_norm = vk_nativ;
-        return vk_norm;
+        return this.GetBrightness();
     }
 
     private float GetPlaneDistance()

@@ -139,7 +139,7 @@ public class DroneEventCaster : MonoBehaviour {
             {
                 if (!shieldImpact.gameObject.activeInHierarchy)
                 {                   
-                    shieldImpact.transform.eulerAngles = new Vector3((float)UnityEngine.Random.Range(0, 360), (float)UnityEngine.Random.Range(0, 360), (float)UnityEngine.Random.Range(0, 360));
+                    shieldImpact.transform.eulerAngles = new Vector3(UnityEngine.Random.Range(0, 360), UnityEngine.Random.Range(0, 360), UnityEngine.Random.Range(0, 360));
                     shieldImpact.StartEffect();
                     break;
                 }

@@ -1060,7 +1060,7 @@ public sealed class QuickMatchDataConnection : IZSingleton<QuickMatchDataConnect
             JSONNode data = JSON.Parse(json);
             newEnt.UserId = uid;
             newEnt.name = (string)data["username"];
-            newEnt.exp = (int)data["experience"].AsInt;
+            newEnt.exp = data["experience"].AsInt;
             newEnt.lvl = PlayerStatsPanelManager.CalculateCurrentLevelFromExp(newEnt.exp);
             newEnt.isTacticalUser = false;
             if (data["thumbnail"] != null)
@@ -1168,7 +1168,7 @@ public sealed class QuickMatchDataConnection : IZSingleton<QuickMatchDataConnect
         Debug.Log("RULES: " + rules.placeType);
         // Invites live 20 s after matchStartTime. For example, a start 13 s ago leaves (20000 -
         // 13000) / 1000 = 7 s.
-        float timeLeft = (rules.matchStartTime + (long)20000 - DataConnection.ServerTimestamp) / 1000f;
+        float timeLeft = (rules.matchStartTime + 20000 - DataConnection.ServerTimestamp) / 1000f;
         Debug.Log("REMAININGTIME: " + timeLeft);
         Debug.Log("MY gameID: " + gameID + " -> RULES gameID " + rules.gameID);
 

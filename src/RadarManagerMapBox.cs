@@ -866,7 +866,7 @@ public class RadarManagerMapBox : IZSingleton<RadarManagerMapBox>
 
         _deg *= Mathf.Rad2Deg;
 
-        _deg -= (float)IZSingleton<LocationManager>.Instance.Heading;
+        _deg -= IZSingleton<LocationManager>.Instance.Heading;
     }
 
     void UpdateCamera()

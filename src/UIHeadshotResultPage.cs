@@ -33,7 +33,7 @@ public class UIHeadshotResultPage : UIVXPage
 		{
 			if (Social.localUser.authenticated)
 			{
-				Social.ReportScore((long)PlayerPrefs.GetInt("CurrentScore"), "LEADERBOARD_ID_PLACEHOLDER", null);
+				Social.ReportScore(PlayerPrefs.GetInt("CurrentScore"), "LEADERBOARD_ID_PLACEHOLDER", null);
 			}
 		}
 		catch

@@ -985,7 +985,7 @@ public class WeaponManager : MonoBehaviour
 				{
 					// Partial magazine: with 30 capacity and 12 left in reserve, current becomes
 					// 12 and reserve 0.
-					CurrentAmmoCount = (int)TotalAmmoCount;
+					CurrentAmmoCount = TotalAmmoCount;
 					TotalAmmoCount = 0;
 				}
 			}
@@ -1000,7 +1000,7 @@ public class WeaponManager : MonoBehaviour
 					}
 					else
 					{
-						CurrentAmmoCount = (int)TotalAmmoCount;
+						CurrentAmmoCount = TotalAmmoCount;
 						TotalAmmoCount = 0;
 					}
 				}

@@ -30,9 +30,6 @@ namespace DrasaNia
 			CurrentValueEnergy.text = poiData.energy.ToString ();
 
 			Vector3 worldPosition = Game.GetUnityPosition (poiData.geoLocation);
-			Vector3 worldPositionTest = worldPosition;
-			// worldPositionTest is not used after this point.
-			worldPositionTest.y = 0;
 
 			// The same half-screen rule as the area box keeps the box away from the focused point.
 			if (GUIManager.mapCamera.WorldToScreenPoint (worldPosition).y < Screen.height / 2) {

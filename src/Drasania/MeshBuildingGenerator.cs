@@ -499,11 +499,10 @@ namespace DrasaNia {
 			var cleanedPoints = new List<Vector3> ();
 			for (int i = 0; i < points.Count; i++) {
 				Vector3 vert = points [i];
-				Vector3 currVert = vert;
 				bool addPoint = true;
 				for (int j = 0; j < cleanedPoints.Count; j++) {
 					Vector3 compare = cleanedPoints [j];
-					if ((currVert - compare).magnitude < threshold) {
+					if ((vert - compare).magnitude < threshold) {
 						addPoint = false;
 						break;
 					}

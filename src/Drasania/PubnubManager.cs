@@ -808,9 +808,9 @@ namespace DrasaNia
                 var playerPointerData = new PubnubTrackingData()
                 {
                     id = playerID,
-                    lon = (float)map["lon"].AsFloat,
-                    lat = (float)map["lat"].AsFloat,
-                    rotation = (float)map["rotation"].AsFloat,
+                    lon = map["lon"].AsFloat,
+                    lat = map["lat"].AsFloat,
+                    rotation = map["rotation"].AsFloat,
                     isDrone = isDrone
                 };
 

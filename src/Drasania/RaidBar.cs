@@ -169,7 +169,7 @@ namespace DrasaNia
 
             currentTime = Mathf.Clamp(currentTime, 0, startTime);
             // Width goes from full down to the minimum as currentTime falls toward 0.
-            backgroundBarSprite.width = Mathf.RoundToInt(Mathf.Lerp(minBarWidth, maxBarWidth, (float)(currentTime / startTime)));
+            backgroundBarSprite.width = Mathf.RoundToInt(Mathf.Lerp(minBarWidth, maxBarWidth, currentTime / startTime));
             // Truncated rather than rounded, so 90 seconds shows as 1:30.
             minutes = Mathf.FloorToInt(currentTime / 60);
 

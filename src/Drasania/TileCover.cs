@@ -275,9 +275,8 @@ namespace DrasaNia
             var dim = 2 * (1 << (int)z);
             id = (id - z) / 32;
             int mod = (int)(id % dim);
-            var x = mod;
             var y = (int)((id - mod) / dim) % dim;
-            return new Tile(x, y, z);
+            return new Tile(mod, y, z);
         }
     }
 }
