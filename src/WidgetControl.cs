@@ -64,14 +64,6 @@ public class WidgetControl : MonoBehaviour
     protected virtual void Start()
     {
         m_Show = m_BufferShowCommandBeforeStart ?? showOnStart;
-        Image[] rendrers = GetComponents<Image>();
-        foreach (Image r in rendrers)
-        {
-            // Multiplying by alpha 1 leaves the colours as set; the starting state is applied by
-            // activating or deactivating the object.
-            Color rendererColor = r.color * new Color(1, 1, 1, 1);
-            r.color = rendererColor;
-        }
         gameObject.SetActive(m_Show);
         OnStart.Invoke();
     }
