@@ -976,16 +976,16 @@ public class WeaponManager : MonoBehaviour
 			if (gminstance != null || hsgmInstance != null)
 			{
 
-				if (TotalAmmoCount >= MagazineCapacity)
+				if (TotalAmmoCount >= MagazineCapacity - CurrentAmmoCount)
 				{
+					TotalAmmoCount -= MagazineCapacity - CurrentAmmoCount;
 					CurrentAmmoCount = MagazineCapacity;
-					TotalAmmoCount -= MagazineCapacity;
 				}
 				else
 				{
-					// Partial magazine: with 30 capacity and 12 left in reserve, current becomes
-					// 12 and reserve 0.
-					CurrentAmmoCount = TotalAmmoCount;
+					// Partial magazine: with 30 capacity, 10 loaded and 12 left in reserve,
+					// current becomes 22 and reserve 0.
+					CurrentAmmoCount += TotalAmmoCount;
 					TotalAmmoCount = 0;
 				}
 			}
@@ -993,14 +993,14 @@ public class WeaponManager : MonoBehaviour
 			{
 				if (WeaponName != "Hand Gun")
 				{
-					if (TotalAmmoCount >= MagazineCapacity)
+					if (TotalAmmoCount >= MagazineCapacity - CurrentAmmoCount)
 					{
+						TotalAmmoCount -= MagazineCapacity - CurrentAmmoCount;
 						CurrentAmmoCount = MagazineCapacity;
-						TotalAmmoCount -= MagazineCapacity;
 					}
 					else
 					{
-						CurrentAmmoCount = TotalAmmoCount;
+						CurrentAmmoCount += TotalAmmoCount;
 						TotalAmmoCount = 0;
 					}
 				}

@@ -95,8 +95,12 @@ public class MatchTests
         Assert.Contains("BLE write SHOOT 000A0400", log);
         Assert.True(GameManager.playerManager.CurrentWeapon.OnIdle());
 
+        int loaded = int.Parse(Session.Text("IngameHud/currentAmmo"));
+        int reserve = GameManager.playerManager.CurrentWeapon.TotalAmmoCount;
         Session.Run("call IngameHud/reloading HudButton.OnMouseDown", "call IngameHud/reloading HudButton.OnMouseUp", "wait 2");
         Assert.Equal("030", Session.Text("IngameHud/currentAmmo"));
+        // The rounds still loaded stay: only those fired come out of the reserve.
+        Assert.Equal(reserve - (30 - loaded), GameManager.playerManager.CurrentWeapon.TotalAmmoCount);
 
         Session.Run("swipe IngameHud/weaponAnimator 200", "wait 1");
         Assert.True(Session.Shown("GameCamera/HandGun(Clone)"));
