@@ -834,9 +834,7 @@ public sealed class QuickMatchDataConnection : IZSingleton<QuickMatchDataConnect
     public void SubscribeToNodes()
     {
         Debug.Log("subscribing to match path: " + currentMatchPath);
-        // This watches "MatchRules" while the rules are written under "matchRules". Database keys
-        // are case-sensitive.
-        RootDatabase.Child(currentMatchPath).Child("MatchRules").ChildRemoved += _OnMatchDeleted;
+        RootDatabase.Child(currentMatchPath).Child("matchRules").ChildRemoved += _OnMatchDeleted;
         RootDatabase.Child(currentMatchPath).Child("players").ChildAdded += OnSomeoneJoinedGame;
         RootDatabase.Child(currentMatchPath).Child("players").ChildChanged += OnUpdatePlayerNotification;
         RootDatabase.Child(currentMatchPath).Child("players").ChildRemoved += OnSomeoneLeftGame;
@@ -856,7 +854,7 @@ public sealed class QuickMatchDataConnection : IZSingleton<QuickMatchDataConnect
         {
             return;
         }
-        RootDatabase.Child(currentMatchPath).Child("MatchRules").ChildRemoved -= _OnMatchDeleted;
+        RootDatabase.Child(currentMatchPath).Child("matchRules").ChildRemoved -= _OnMatchDeleted;
         RootDatabase.Child(currentMatchPath).Child("players").ChildAdded -= OnSomeoneJoinedGame;
         RootDatabase.Child(currentMatchPath).Child("players").ChildChanged -= OnUpdatePlayerNotification;
         RootDatabase.Child(currentMatchPath).Child("players").ChildRemoved -= OnSomeoneLeftGame;
@@ -875,6 +873,10 @@ public sealed class QuickMatchDataConnection : IZSingleton<QuickMatchDataConnect
         {
             Debug.LogError(args.DatabaseError.Message);
             return;
+        }
+        if (OnMatchDeleted != null)
+        {
+            OnMatchDeleted();
         }
     }
 

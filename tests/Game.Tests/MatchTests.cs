@@ -118,6 +118,9 @@ public class MatchTests
         Session.Run("blaster hit 020101000100", "wait 1");
         Assert.Equal(1, (int)Player(1)["deathCount"]);
         Assert.True(GameManager.playerManager.isMainPlayerDead);
+
+        // The host deletes the match: its rules go, and the player's manager hears of it.
+        Assert.Contains("Analytics event match_status {match: deleted", Session.Run("db " + Game + " null", "wait 1"));
     }
 
     [Fact]
