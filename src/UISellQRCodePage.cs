@@ -117,10 +117,10 @@ public class UISellQRCodePage : UIVXPage
 
     void returnToMainMenu(object sender, ChildChangedEventArgs args)
     {
-        RootDatabase.Child("sellQrcode").Child(Auth.Instance.UserId).ChildRemoved -= returnToMainMenu;
         Debug.Log("sell return " + args.Snapshot.Key);
         if (args.Snapshot.Key == "qrcode")
         {
+            RootDatabase.Child("sellQrcode").Child(Auth.Instance.UserId).ChildRemoved -= returnToMainMenu;
             InceptorManagerv2.Instance.Disconnect();
             ShowPage("MainMenu");
         }

@@ -187,7 +187,8 @@ public class BlasterTests
         string sellCode = (string)Session.Database()["sellQrcode"][uid]["qrcode"];
         Assert.Equal(sellCode, Decode(GameObject.Find("UIRoot/SellQRCode/frameQRSprite").GetComponent<UnityEngine.UI.Image>().sprite.texture));
 
-        Session.Run("db sellQrcode/" + uid + "/qrcode null", "wait 1");
+        // Another ask, answered and removed, leaves the watch on the code, whose removal hands the blaster over.
+        Session.Run("db sellQrcode/" + uid + "/ask \"qrcode\"", "wait 1", "db sellQrcode/" + uid + "/qrcode null", "wait 1");
         Assert.False(IZSingleton<BleManagerv2>.Instance.isConnected);
         Assert.True(Session.Shown("UIRoot/MainMenu"));
     }
