@@ -260,12 +260,12 @@ public class InceptorConfigManager : IZSingleton<InceptorConfigManager>
         // cycle.
         IZSingleton<InceptorConfigManager>.Instance.startColorCycler(1f);
  
-        // Stops any earlier read loop without starting a new one or clearing the field, so no
-        // battery reads run after this.
+        // Stops any earlier read loop, so repeated secure events leave one loop reading the battery.
         if (batteryLevelRoutine != null)
         {
             this.StopCoroutine(batteryLevelRoutine);
         }
+        batteryLevelRoutine = this.StartCoroutine(ReadBatteryLevels(10f));
  
         if (InceptorSecured != null)
         {

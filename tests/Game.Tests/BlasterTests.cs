@@ -117,6 +117,8 @@ public class BlasterTests
         Session.Run("wait 0.5");
         Assert.Equal(Blaster.BatteryLevel, battery);
         Assert.Equal(Blaster.SerialNumber, serial);
+        // The secured blaster's battery is read by the config manager too.
+        Assert.Equal(Blaster.BatteryLevel, IZSingleton<InceptorConfigManager>.Instance.batteryLevel);
     }
 
     [Fact]
