@@ -76,6 +76,8 @@ public class popupBehaviour : MonoBehaviour
             {
                 ((System.Action)parameters[4])();
             };
+            // A popup shown again keeps only this show's action.
+            Button1.GetComponent<Button>().onClick.RemoveAllListeners();
             Button1.GetComponent<Button>().onClick.AddListener(action);
             popUpType = PopUpType.OneButton;
         }
@@ -93,6 +95,7 @@ public class popupBehaviour : MonoBehaviour
             {
                 ((System.Action)parameters[6])();
             };
+            Button2.GetComponent<Button>().onClick.RemoveAllListeners();
             Button2.GetComponent<Button>().onClick.AddListener(action);
 
             // Auto-close is read only when a second button is given.

@@ -158,6 +158,14 @@ public class OldPopupTests
         Assert.False(Session.Shown(Panel + "first"));
         Assert.Equal("SECOND", Session.Text(Panel + "second/titleText"));
         Assert.Equal("OK", Session.Text(Panel + "second/Button1/Text"));
+
+        // Shown again, the popup's button runs only the newest action.
+        popupBehaviour second = GameObject.Find(Panel + "second").GetComponent<popupBehaviour>();
+        int first = 0, again = 0;
+        Session.Call(() => second.Show(null, "SECOND", "two", "OK", (System.Action)(() => first++)));
+        Session.Call(() => second.Show(null, "SECOND", "two", "OK", (System.Action)(() => again++)));
+        Session.Run("call " + Panel + "second/Button1 Button.onClick.Invoke");
+        Assert.Equal((0, 1), (first, again));
     }
 }
 
