@@ -12,11 +12,12 @@ public class UIChangeMail : Page
 
     public void OnChangeMailPressed()
     {
-        // Passes the first field's text as the new e-mail; the confirmation field is never checked
-        // and both result callbacks are empty.
+        // Passes the first field's text as the new e-mail; the confirmation field is never checked.
+        // A refused change is shown in a popup.
         IZSingleton<Auth>.Instance.ChangeEmail(newPassword.text, () => {
             //success
         }, (error) => {
+            PopupManager.Instance.ShowMessageBox(new PopupComposer("Warning", error, true, null, new Vector2(720, 640)));
         });
     }
 

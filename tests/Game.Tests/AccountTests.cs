@@ -145,7 +145,7 @@ public class AccountTests
     [Fact]
     public void PasswordResetMailAndChangesOfPasswordAndEmail()
     {
-        Session.SignedUp("ann@x.io", "secret12", "ann");
+        Session.SignedUp("ann@x.io", "secret12", "ann", "--location", Location);
         string uid = Auth.Instance.UserId;
         string log = Session.Run("call PageManager PageManager.ShowPage ResetPasswordRequestPage", "wait 1",
             "type UIRoot/ResetPasswordRequestPage/email nobody@x.io", "call UIRoot/ResetPasswordRequestPage UIResetPasswordProcedure.OnSendResetLinkPressed", "wait 1");
@@ -163,7 +163,9 @@ public class AccountTests
         Assert.Equal("abc123", (string)AuthUser(uid)["password"]);
 
         Session.Run("call PageManager PageManager.ShowPage ChangeMailPage", "wait 1",
-            "type UIRoot/ChangeMailPage/newPassword ann@y.io", "call UIRoot/ChangeMailPage UIChangeMail.OnChangeMailPressed", "wait 1");
+            "type UIRoot/ChangeMailPage/newPassword ann.y.io", "call UIRoot/ChangeMailPage UIChangeMail.OnChangeMailPressed", "wait 1");
+        Assert.Equal("The email address is badly formatted.", Session.Text("PopupManager/messageBox/text"));
+        Session.Run("type UIRoot/ChangeMailPage/newPassword ann@y.io", "call UIRoot/ChangeMailPage UIChangeMail.OnChangeMailPressed", "wait 1");
         Assert.Equal("ann@y.io", Auth.Instance.Mail);
         Assert.Equal("ann@y.io", (string)User("usersPrivate")["email"]);
     }
