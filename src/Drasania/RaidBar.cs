@@ -200,7 +200,7 @@ namespace DrasaNia
                     {
                         DeInit(false);
 
-                        // The rates are what is shown as the amount earned.
+                        // A finished raid's rate fields hold its looted totals (RaidData.FromJson).
                         string message = String.Format("You earned {0} coins and {1} energy from your last raid",
                             raidData.coinRate, raidData.energyRate);
                         GUIManager.ShowMessage(message, Game.DoNothing);
